@@ -1,0 +1,139 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Runtime.InteropServices;
+using System.Collections;
+using DevExpress.Spreadsheet.Functions;
+
+namespace CyvaTra
+{
+    /// <summary>
+    /// Spreadsheet function for the beta-geometric distribution: returns the probability or
+    /// cumulative probability at x, computed by the native core.
+    /// </summary>
+    public class LantarioBetaGeometricProb : ICustomFunction
+    {
+        /// <summary>
+        /// Count of required arguments: 3 here, so Cumulative is index 3, the min bound 4 and the
+        /// max bound 5.
+        /// </summary>
+        public static int BaseParametersCount = 3;
+
+        private readonly ParameterInfo[] functionParameters;
+        /// <summary>
+        /// Returns nonzero on success. A null optional array means that feature is off.
+        /// </summary>
+        [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, EntryPoint = "LantarioBetaGeometricProb_Core")]
+        public static extern byte LantarioBetaGeometricProb_Core(out double rc, double[] x, int x_count, double alpha, double beta, int[] pCumulative = null, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
+        /// <summary>
+        /// A static buffer shared by all calls of this class, filled by the core with error text.
+        /// </summary>
+        private static byte[] error_buffer = new byte[400];
+        private string functionName = "LantarioBetaGeometricProb";
+
+        public LantarioBetaGeometricProb()
+        {
+            // The order must match the index reads in Evaluate. Empty cells stay empty instead of
+            // becoming 0.
+            this.functionParameters = new ParameterInfo[] { 
+                new ParameterInfo(ParameterType.Variant, ParameterAttributes.None) { ConvertEmptyValueToZero = false }, // array or value x
+                new ParameterInfo(ParameterType.Number, ParameterAttributes.None) { ConvertEmptyValueToZero = false }, // shape parameter alpha
+                new ParameterInfo(ParameterType.Number, ParameterAttributes.None) { ConvertEmptyValueToZero = false }, // shape parameter beta
+                new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false }, // optional Cumulative
+                new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false }, // optional min bound
+                new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false }  //  optional max bound
+
+            };
+        }
+
+        public string Name
+        {
+            get
+            {
+                return functionName;
+            }
+        }
+
+        ParameterInfo[] IFunction.Parameters
+        {
+            get
+            {
+                return functionParameters;
+            }
+        }
+
+        ParameterType IFunction.ReturnType
+        {
+            get
+            {
+                return ParameterType.Number;
+            }
+        }
+
+        bool IFunction.Volatile
+        {
+            get
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The first invalid argument, checked in order, decides the returned message.
+        /// </summary>
+        ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+        {
+            double[] v;
+            int v_count;
+            CDistrExtendedParams pSpecialParams = null;
+
+            // x may be a single value or a range, giving v with v_count items.
+            if (!CDigitsArray.InitSingleDimArray(parameters[0], out v, out v_count))
+                return "Error: x is not valid";
+            double a = 0;
+            if (!Utils.coerce_to_double(parameters[1], ref a))
+                return "Error: alpha is not valid";
+            double b = 0;
+            if (!Utils.coerce_to_double(parameters[2], ref b))
+                return "Error: beta is not valid";
+            bool pC = false;
+            // Without the optional arguments, the result is non-cumulative and unbounded.
+            if (parameters.Count > BaseParametersCount)
+            {
+                if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref pC))
+                    return "Error: Cumulative is not valid";
+                // Bounds are read only if an argument follows Cumulative.
+                if (parameters.Count > BaseParametersCount + 1)
+                {
+                    // special params
+                    pSpecialParams = new CDistrExtendedParams(parameters, BaseParametersCount, false);
+                    if (!pSpecialParams.ReflectDistribBounds())
+                        return pSpecialParams.Error;
+                }
+            }
+            // Cumulative travels to the core as a one-element int array, 1 or 0.
+            int[] C = new int[] { pC ? 1 : 0 };
+            byte success = 0;
+            double val = 0;
+            if (pSpecialParams == null)
+            {
+                success = LantarioBetaGeometricProb_Core(out val, v, v_count, a, b, C, null, null, null, null, error_buffer);
+            }
+            else
+            {
+                // The shift is passed only when UseShiftValue is set.
+                success = LantarioBetaGeometricProb_Core(out val, v, v_count, a, b, C, pSpecialParams.pBoundsMode, pSpecialParams.pMin, pSpecialParams.pMax, pSpecialParams.UseShiftValue ? pSpecialParams.pShift : null, error_buffer);
+                pSpecialParams = null;
+            }
+            // A result of 0 is failure, and the message is taken from error_buffer.
+            if (success == 0)
+                return Utils.ReturnErrorStr(ref error_buffer);
+            return val;
+        }
+
+
+        string IFunction.GetName(CultureInfo culture)
+        {
+            return functionName;
+        }
+    }
+}

@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using DevExpress.Spreadsheet;
+using DevExpress.Spreadsheet.Functions;
+using System.Collections;
+using System.Globalization;
+using System.Runtime.InteropServices;
+
+namespace CyvaTra
+{
+	/// <summary>
+	/// Worksheet function that fits this distribution to the data column and spills the fitted
+	/// results across the calling range.
+	/// </summary>
+	public class LantarioBradfordFit : ICustomFunction
+	{
+        /// <summary>
+        /// Native export; the signature must match the core's argument order and types exactly.
+        /// </summary>
+        [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
+        public static extern byte LantarioBradfordFit_Core(Int32 idTwister, [In, Out] Double[] rc, [In] Double[] data, Int32 data_len, [In] Int32[] uncertainty,
+            Double cMin = 1e100, Double cMax = 1e100, Double U = 1e100, Int32 rc_len = 1, byte bCahingFunction = (byte)0);
+
+
+		string functionName = "LantarioBradfordFit";
+		static byte[] error_buffer = new byte[400];
+
+
+
+		// info about function parameters
+		readonly ParameterInfo[] functionParameters;
+
+		public LantarioBradfordFit()
+		{
+			// Argument order: data, Uncertainty, U, cMin, cMax. Evaluate reads them by index.
+			functionParameters = new ParameterInfo[]
+			{
+				// data
+				new ParameterInfo(ParameterType.Array, ParameterAttributes.Required) { ConvertEmptyValueToZero = false },
+				// Uncertainty
+				new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false },
+				// U
+				new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false },
+                // cMin
+                new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false },
+                // cMax
+                new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false },
+			};
+		}
+
+
+		public string Name => functionName;
+
+		ParameterInfo[] IFunction.Parameters => functionParameters;
+
+		ParameterType IFunction.ReturnType => ParameterType.Value;
+
+		/// <summary>
+		/// Volatile, so the fit is recomputed on each recalculation.
+		/// </summary>
+		bool IFunction.Volatile => true;
+
+		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+		{
+            string outMessage;
+			// Get output cells count and ranges
+			int rowsCount = 0, colsCount = 0;
+			// The size of the calling range decides how many values the core is asked to produce.
+			int outCellsCount = Utils.GetOutputCellsCount(out outMessage, out rowsCount, out colsCount, ref context);
+
+			// Convert argument to double[]
+			double[] data;
+			int data_len;
+            if (!CDigitsArray.InitSingleDimArray(parameters[0], out data, out data_len))
+            {
+				return Utils.ReturnErrorStr("Error: data must be a valid array!");
+            }
+
+            double cMin, cMax;
+            // cMin and cMax are taken from this call, not from the arguments at index 3 and 4.
+            Utils.CheckTruncData(out cMin, out cMax);
+
+            // Uncertinaty
+            bool bUncertainty = false;
+            if (parameters.Count > 1)
+            {
+                if (!Utils.GetDefaultArgBool(parameters[1], ref bUncertainty))
+                    return "Error: Uncertainty must boolean";
+            }
+
+            // U determinacy index
+            double U = Utils.FITPARAM_INFINITY;
+            // A missing U keeps the FITPARAM_INFINITY default, which is what the core receives.
+            if (parameters.Count > 2)
+            {
+                if (!Utils.GetDefaultArgDouble(parameters[2], ref U))
+                    return "Error: U must be value in [0,1]";
+            }
+
+			// Sized to the output cell count, which is also passed as rc_len.
+			double[] rc = new double[outCellsCount];
+
+            // Uncertainty is sent as a single int (1 or 0) in an array; only a return of 1 counts
+            // as success.
+            if (LantarioBradfordFit_Core(-1, rc, data, data_len, new int[] { bUncertainty ? 1:0 }, cMin, cMax, U, outCellsCount) != 1)
+            {
+                return Utils.GetFitCoreError();
+            }
+
+			CellValue[,] relativeRangeValues = new CellValue[rowsCount, colsCount];
+			int index = 0;
+			// Row-major fill: in a 3x1 range, rc[0], rc[1], rc[2] go down the column.
+			for (int row = 0; row < rowsCount; row++)
+			{
+				for (int col = 0; col < colsCount; col++)
+				{
+					relativeRangeValues[row, col] = rc[index++];
+					if (index == outCellsCount)
+						return relativeRangeValues;
+				}
+			}
+
+			return relativeRangeValues;
+		}
+
+		string IFunction.GetName(CultureInfo culture)
+		{
+			return functionName;
+		}
+	}
+}

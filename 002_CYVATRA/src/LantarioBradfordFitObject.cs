@@ -1,0 +1,119 @@
+using DevExpress.Spreadsheet.Functions;
+using CyvaTra;
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+namespace CyvaTra
+{
+    /// <summary>
+    /// Spreadsheet function that fits the LantarioBradford distribution to a data range and returns
+    /// a fitted-distribution object for one cell.
+    /// </summary>
+    public class LantarioBradfordFitObject : ICustomFunction
+    {
+        private readonly ParameterInfo[] functionParameters;
+
+        /// <summary>
+        /// The entry point returns 1 on success and fills rc with rc_len doubles. The shift,
+        /// start-value and caching arguments keep their defaults.
+        /// </summary>
+        [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, EntryPoint = "LantarioBradfordFitP_Core")]
+        public static extern byte LantarioBradfordFitP_Core(double[] rc, int rc_len, double[] data, int data_len, int[] uncertainty, double cMin = 1e+100, double cMax = 1e+100, double[] Shift = null, byte[] UseStartValues = null, double[] StartVal = null, byte bCahingFunction = 0);
+        static byte[] error_buffer= new byte[400] ;
+        /// <summary>
+        /// There are three fitted values, so at least three data points are required.
+        /// </summary>
+        public static int rc_len = 3;
+
+        private string functionName = "LantarioBradfordFitObject";
+
+        public LantarioBradfordFitObject()
+        {
+            // Argument order is data, then uncertainty flag. The two further optional slots are
+            // not read by Evaluate.
+            functionParameters = new ParameterInfo[]
+            {
+                    new ParameterInfo(ParameterType.Array, ParameterAttributes.Required) { ConvertEmptyValueToZero = false },
+                    new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false },
+                    new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false },
+                    new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false },
+            };
+        }
+
+        public string Name => functionName;
+
+        ParameterInfo[] IFunction.Parameters => functionParameters;
+
+        ParameterType IFunction.ReturnType => ParameterType.Value;
+
+        //We are declaring the function as volatile to force its calculation every time the worksheet is recalculated.
+        //We do this because the EvaluationContext.CacheKey property, that the function can use to determine if it needs re-calculation,
+        //is hard-coded to always return 0.        
+        bool IFunction.Volatile => true;
+
+        ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+        {
+            // Calculate string with CA reference - if more than 1 cell is selected returns error
+            string CAReference;
+            int nRows = 0;
+            int nCols = 0;
+            // A single output cell is required because one fitted-distribution object is returned.
+            int numberOfOutputCells = Utils.GetOutputCellsCount(out CAReference, out nRows, out nCols, ref context);
+            if (numberOfOutputCells != 1) return "Error: Please select 1 cell";
+
+            double[] data_array;
+            int data_len;
+
+            if (!CyvaTra.CDigitsArray.InitSingleDimArray(parameters[0], out data_array, out data_len))
+            {
+                return Utils.ReturnErrorStr("Error: data must be a valid array!");
+            }
+
+            // This rejects ranges with fewer points than parameters, for example two values when
+            // rc_len is 3.
+            if (data_len < rc_len) return "Error: The size of the input array should be more or equal to the number of estimated parameters.";
+
+            double cMin, cMax;
+            // The truncation bounds are obtained once and passed unchanged to both core calls.
+            Utils.CheckTruncData(out cMin, out cMax);
+
+            bool returnUncertainty = false;
+            if (parameters.Count > 1)
+            {
+                if (!Utils.GetDefaultArgBool(parameters[1], ref returnUncertainty)) return "Error: Uncertainty must boolean";
+            }
+
+            double[] rc_params = new double[rc_len];
+
+            // The zero-filled int[1] selects the point estimate. The uncertainty call below passes
+            // { 1 }.
+            if (LantarioBradfordFitP_Core(rc_params, rc_len, data_array, data_len, new int[1],  cMin, cMax) != 1)
+            {
+                return Utils.GetFitCoreError();
+            }
+
+            // This array remains null when uncertainty is not requested.
+            double[] rc_uncert = null;
+            if (returnUncertainty)
+            {
+                rc_uncert = new double[rc_len];
+                // The uncertainty fit is an independent core call, and its failure overrides the
+                // successful point fit.
+                if (LantarioBradfordFitP_Core(rc_uncert, rc_len, data_array, data_len, new int[] { 1 }, cMin, cMax) != 1)
+                {
+                    return Utils.GetFitCoreError();
+                }
+            }
+
+            return Utils.ReturnDistributionFitObject(CAReference, "LantarioBradford", rc_params, rc_uncert, rc_len, data_array, data_len);
+
+        }
+
+
+        string IFunction.GetName(System.Globalization.CultureInfo culture)
+        {
+            return functionName;
+        }
+    }
+}

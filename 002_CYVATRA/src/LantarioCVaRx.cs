@@ -1,0 +1,92 @@
+using DevExpress.Spreadsheet;
+using DevExpress.Spreadsheet.Functions;
+using DevExpress.XtraSpreadsheet;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq.Expressions;
+using System.Runtime.InteropServices;
+using System.Xml.XPath;
+
+namespace CyvaTra
+{
+    /// <summary>
+    /// Spreadsheet function returning the conditional value at risk of a data set at threshold x,
+    /// computed by the native library.
+    /// </summary>
+    public class LantarioCVARx : ICustomFunction
+    {
+        // delegate to appropriate the C++ implementation
+        [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
+        public static extern byte LantarioCVARx_Core(
+                            out double rc,
+                            double[] data,
+                            int data_len,
+                            double x,
+                            byte[] error_buffer);
+
+        /// <summary>
+        /// Shared by every call; the native code writes its error message here.
+        /// </summary>
+        private static byte[] error_buffer = new byte[400];
+
+        private string functionName = "LantarioCVARx";
+
+        private readonly ParameterInfo[] functionParameters; // EXCEL function parameters
+
+        public LantarioCVARx()
+        {
+            functionParameters = new ParameterInfo[] {
+                new ParameterInfo(ParameterType.Array, ParameterAttributes.Required) { ConvertEmptyValueToZero = false },
+                new ParameterInfo(ParameterType.Value, ParameterAttributes.Required) { ConvertEmptyValueToZero = false }
+            };
+        }
+
+        public string Name { get { return functionName; } }
+
+        ParameterInfo[] IFunction.Parameters
+        {
+            get
+            {
+                return functionParameters;
+            }
+        }
+        ParameterType IFunction.ReturnType
+        {
+            get
+            {
+                return ParameterType.Value;
+            }
+        }
+        bool IFunction.Volatile { get { return false; } }
+
+        ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+        {
+            double[] DataArray;
+            int DataArraySize;
+            // The data is flattened into one dimension, and DataArraySize is passed as data_len so
+            // extra entries are ignored.
+            if (!CDigitsArray.InitSingleDimArray(parameters[0], out DataArray, out DataArraySize))
+                return Utils.ReturnErrorStr("Error: {Data} must be a valid array!");
+
+            double x = double.NaN;
+            // A non-numeric x is rejected before reaching the native code.
+            if (!Utils.coerce_to_double(parameters[1], ref x)) return "Error: x value is not valid";
+
+            double rc;
+            // Success is a return of exactly 1; other values return the error text left in
+            // error_buffer.
+            if (1 != LantarioCVARx_Core(out rc, DataArray, DataArraySize, x, error_buffer))
+                return Utils.ReturnErrorStr(ref error_buffer);
+            // A NaN result is shown as the text N/A.
+            if (double.IsNaN(rc)) return "N/A";
+
+            return rc;
+        }
+
+        string IFunction.GetName(CultureInfo culture)
+        {
+            return functionName;
+        }
+    }
+}

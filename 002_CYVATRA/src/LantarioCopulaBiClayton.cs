@@ -1,0 +1,107 @@
+namespace CyvaTra;
+
+using DevExpress.Spreadsheet;
+using DevExpress.Spreadsheet.Functions;
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+
+/// <summary>
+/// Custom function LantarioCopulaBiClayton
+/// </summary>
+public class LantarioCopulaBiClayton: ICustomFunction
+{
+    private readonly ParameterInfo[] functionParameters;
+
+	[DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
+	public extern static byte LantarioCopulaBiClayton_Core(double[] rc, int rc_len, double alpha, int Direction, int idTwister = -1, byte[] error_bufer = null);
+
+	private string functionName = "LantarioCopulaBiClayton";
+	public LantarioCopulaBiClayton()
+	{
+		functionParameters = new ParameterInfo[] {
+			new ParameterInfo(ParameterType.Reference, ParameterAttributes.Required) { ConvertEmptyValueToZero = false },
+			new ParameterInfo(ParameterType.Reference, ParameterAttributes.Required) { ConvertEmptyValueToZero = false }
+		};
+	}
+
+	#region Implementation of ICustomFunction
+	public string Name { get { return functionName; } }
+	#endregion Implementation of ICustomFunction
+
+	#region Implementation of IFunction
+	ParameterInfo[] IFunction.Parameters { get { return functionParameters; } }
+
+	ParameterType IFunction.ReturnType { get { return ParameterType.Array; } }
+
+	bool IFunction.Volatile { get { return true; } }
+
+	/// <summary>
+	/// Samples one pair from a Clayton copula with the given alpha and direction; the parameter
+	/// ranges are validated natively.
+	/// </summary>
+	ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+	{
+		double alpha = 0;
+
+		if (!Utils.coerce_to_double(parameters[0], ref alpha))
+			return "Error: Alpha is not valid";
+
+		// Direction starts at 1, but the coerce call decides the final value.
+		int direction = 1;
+
+		if (!Utils.coerce_to_int(parameters[1], ref direction))
+			return "Error: Direction is not valid";
+
+
+		int numOfCols = 1;
+		int numOfRows = 1;
+
+
+		// Exactly two output cells are needed, because a single pair is produced.
+		int output_numCells = Utils.GetOutputCellsCount(out numOfCols, out numOfRows, ref context); 
+
+		if (output_numCells != 2)
+		{
+			return "Error: output array must contain 2 cells";
+		}
+
+		int k;
+		double[] output = new double[2];
+		// A return of 0 means the native call failed, and the error buffer then holds a message to
+		// show in the cell.
+		k = LantarioCopulaBiClayton_Core(output, 2, alpha, direction, -1, error_buffer);
+
+		if (k == 0)
+			return Utils.ReturnErrorStr(ref error_buffer);
+
+		// The result array is indexed [column, row] to mirror the selected range's shape.
+		CellValue[,] rc_values = new CellValue[numOfCols, numOfRows];
+		
+		// Verify array orientation
+		if (numOfCols > numOfRows)
+		{
+			rc_values[0, 0] = output[0]; //sic
+			rc_values[1, 0] = output[1];
+		}
+		else
+		{
+			rc_values[0, 0] = output[0]; //sic
+			rc_values[0, 1] = output[1];
+		}
+
+		return rc_values;
+	}
+
+	string IFunction.GetName(System.Globalization.CultureInfo culture)
+	{
+		return functionName;
+	}
+	#endregion Implementation of IFunction
+
+	/// <summary>
+	/// This buffer is shared across all calls of this function and is overwritten on each failure.
+	/// </summary>
+	private static byte[] error_buffer = new byte[400];
+}

@@ -1,0 +1,169 @@
+using System.Globalization;
+using DevExpress.Internal;
+using DevExpress.Spreadsheet;
+using DevExpress.Spreadsheet.Functions;
+using System.Runtime.InteropServices;
+
+namespace CyvaTra
+{
+    /// <summary>
+    /// Spreadsheet function that fits the LantarioErlang distribution to a column of sample data
+    /// and returns a fit object holding two estimated parameters.
+    /// </summary>
+    public class LantarioErlangFitObject : ICustomFunction
+    {
+        private readonly ParameterInfo[] functionParameters;
+
+        /// <summary>
+        /// Native fit entry point, which returns 1 on success. It writes rc_len estimates into rc
+        /// and reads data_len samples. The trailing optional arrays go as null and bCahingFunction
+        /// goes as 0.
+        /// </summary>
+        [DllImport("ModelRisk_CoreForLIB.dll", EntryPoint = "LantarioErlangFitP_Core", CharSet = CharSet.Unicode)]
+        public static extern Byte LantarioErlangFitP_Core([MarshalAs(UnmanagedType.LPArray,
+                ArraySubType = UnmanagedType.R8, SizeParamIndex = 1)]
+            double[] rc, int rc_len, [MarshalAs(UnmanagedType.LPArray,
+                ArraySubType = UnmanagedType.R8, SizeParamIndex = 3)]
+            double[] data, int data_len,
+            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I4, SizeParamIndex = 2)]
+            int[] uncertainty, Double cMin = 1e100, Double cMax = 1e100,
+            [MarshalAs(UnmanagedType.LPArray,
+                ArraySubType = UnmanagedType.R8, SizeConst = 2)]
+            Double[] Shift = null,
+            [MarshalAs(UnmanagedType.LPArray,
+                ArraySubType = UnmanagedType.U1, SizeConst = 3)]
+            Byte[] UseStartValues = null,
+            [MarshalAs(UnmanagedType.LPArray,
+                ArraySubType = UnmanagedType.R8, SizeConst = 7)]
+            Double[] StartVal = null, Byte bCahingFunction = 0
+        );
+
+        private static byte[] error_buffer = new byte[400];
+
+        #region "Main"
+
+        private string functionName = "LantarioErlangFitObject";
+
+        public LantarioErlangFitObject()
+        {
+            // The first argument is the data range. Three optional numbers follow, but only the
+            // second (uncertainty) is used. Empty cells are not turned into zero.
+            functionParameters = [
+                new ParameterInfo(ParameterType.Reference, ParameterAttributes.None)
+                {
+                    ConvertEmptyValueToZero = false
+                }
+                ,
+                new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional)
+                {
+                    ConvertEmptyValueToZero = false
+                }
+                ,
+                new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional)
+                {
+                    ConvertEmptyValueToZero = false
+                }
+                ,
+                new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional)
+                {
+                    ConvertEmptyValueToZero = false
+                }
+            ];
+        }
+
+        #region ICustomFunction Members
+
+        public string Name
+        {
+            get { return functionName; }
+        }
+
+        ParameterInfo[] IFunction.Parameters
+        {
+            get { return functionParameters; }
+        }
+
+        ParameterType IFunction.ReturnType
+        {
+            get { return ParameterType.Number; }
+        }
+
+        bool IFunction.Volatile
+        {
+            // Volatile, so the fit object is rebuilt on every recalculation.
+            get { return true; }
+        }
+
+        /// <summary>
+        /// Two parameters are estimated, so at least two data points are required. A single value
+        /// triggers the size error.
+        /// </summary>
+        public static int rc_len = 2;
+
+        ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+        {
+            int col1 = 0, row1 = 0;
+            string tmpSheet;
+            // Exactly one output cell is required for the single fit object.
+            int cells_count = Utils.GetOutputCellsCount(out tmpSheet, out col1, out row1, ref context);
+            if (cells_count != 1)
+                return "Error: Please select 1 cell";
+            
+            double[] data;
+            int data_len;
+            if (!CDigitsArray.InitSingleDimArray(parameters[0], out data, out data_len))
+                return Utils.ReturnErrorStr("Error: data must be a valid array!");
+
+            if (data_len < rc_len)
+                return "Error: The size of the input array should be more or equal to the number of estimated parameters.";
+
+            double cMin, cMax;
+            // The truncation bounds from Utils go unchanged to both native passes.
+            Utils.CheckTruncData(out cMin, out cMax);
+
+            Boolean bReturnStdevs = false;
+            if (parameters.Count > 1)
+            {
+                if (!Utils.GetDefaultArgBool(parameters[1], ref bReturnStdevs))
+                    return "Error: Uncertainty must boolean";
+            }
+
+
+            double[] rc = new double[rc_len];
+
+            int[] Uncertainty = new int[1];
+            // The first pass uses uncertainty flag 0 for the point estimates. Only a return value
+            // of 1 is treated as success.
+            if (1 != LantarioErlangFitP_Core(rc, rc_len, data, data_len, Uncertainty, cMin, cMax))
+            {
+                return Utils.GetFitCoreError();
+            }
+
+            double[] rc_st = null;
+            if (bReturnStdevs)
+            {
+                rc_st = new double[rc_len];
+                // The second pass uses flag 1 and fills rc_st with the uncertainty of both
+                // parameters. If it fails, the whole result is dropped.
+                Uncertainty[0] = 1;
+                if (1 != LantarioErlangFitP_Core(rc_st, rc_len, data, data_len, Uncertainty, cMin, cMax))
+                {
+                    return Utils.GetFitCoreError();
+                }
+            }
+
+            // rc_st is null when the uncertainty argument is false or omitted.
+            return Utils.ReturnDistributionFitObject(tmpSheet, "LantarioErlang", rc, rc_st, rc_len, data, data_len);
+        }
+
+        string IFunction.GetName(CultureInfo culture)
+        {
+            return functionName;
+        }
+
+        #endregion
+
+        #endregion
+
+    }
+}

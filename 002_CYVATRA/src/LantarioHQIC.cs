@@ -1,0 +1,85 @@
+using System;
+using System.Globalization;
+using System.Collections.Generic;
+using Microsoft.VisualBasic;
+
+using DevExpress.Spreadsheet;
+using DevExpress.Spreadsheet.Functions;
+
+namespace CyvaTra
+{
+    /// <summary>
+    /// Returns the HQIC stored at index 2 of a fit object's statistics.
+    /// </summary>
+    public class LantarioHQIC : ICustomFunction
+    {
+        readonly ParameterInfo[] functionParameters;
+        public LantarioHQIC()
+        {
+            functionParameters = new ParameterInfo[]{new ParameterInfo(ParameterType.Array, ParameterAttributes.Default){ConvertEmptyValueToZero = false}};
+        }
+        private string functionName = "LantarioHQIC";
+        public string Name
+        {
+            get
+            {
+                return functionName;
+            }
+        }
+
+        #region IFunction Members
+
+        ParameterInfo[] IFunction.Parameters
+        {
+            get
+            {
+                return functionParameters;
+            }
+        }
+
+        ParameterType IFunction.ReturnType
+        {
+            get
+            {
+                return ParameterType.Value;
+            }
+        }
+
+        bool IFunction.Volatile
+        {
+            get
+            {
+                return false;
+            }
+        }
+
+        ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+        {
+            // Index 0 is SIC, 1 AIC, 2 HQIC and 3 log-likelihood, matching the order the fit
+            // functions store.
+            double[] outStat = new double[4];
+
+            // get FIT OBJECT stats
+            if (!Utils.GetStatsFactors(parameters[0], outStat, context))
+            {
+                return Utils.ReturnErrorStr("Error: parameter must be a valid Fit Object");
+            }
+
+
+            // An infinite log-likelihood marks the criteria as not meaningful, so text "N/A" is
+            // returned instead of a number.
+            if (CyvaTra.Utils.is_infinity(outStat[3])) return  "N/A";
+
+
+            return outStat[2];
+        }
+
+        string IFunction.GetName(CultureInfo culture)
+        {
+            return functionName;
+        }
+
+        #endregion
+
+    }
+}

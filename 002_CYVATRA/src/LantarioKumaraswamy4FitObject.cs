@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using DevExpress.Spreadsheet.Functions;
+using System.Globalization;
+
+namespace CyvaTra
+{
+    /// <summary>
+    /// Spreadsheet function fitting a four-parameter distribution on a range; a caller-fixed Min or
+    /// Max reduces the data required.
+    /// </summary>
+    public class LantarioKumaraswamy4FitObject : ICustomFunction
+    {
+        readonly ParameterInfo[] functionParameters;
+        
+        /// <summary>
+        /// Native fit with fixed bounds; FITPARAM_INFINITY for a bound means it is estimated.
+        /// </summary>
+        [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
+        public static extern byte LantarioKumaraswamy4FitP_Core(double[] rc, int rc_len, double[] data, int data_len,
+                                                            double Min, double Max, int[] uncertainty,
+                                                            double cMin = 1e+100,
+                                                            double cMax = 1e+100,
+                                                            double[] Shift = null,
+                                                            byte[] UseStartValues = null,
+                                                            double[] StartVal = null,
+                                                            byte bCahingFunction = 0);
+
+        string functionName = "LantarioKumaraswamy4FitObject";
+        public LantarioKumaraswamy4FitObject()
+        {
+            // Arguments are data, uncertainty flag, Min and Max; the fifth and sixth are accepted
+            // but not read.
+            functionParameters = new ParameterInfo[]{
+            new ParameterInfo(ParameterType.Value | ParameterType.Array, ParameterAttributes.Required){ ConvertEmptyValueToZero = false },
+            new ParameterInfo(ParameterType.Reference, ParameterAttributes.Optional){ ConvertEmptyValueToZero = false },
+            new ParameterInfo(ParameterType.Reference, ParameterAttributes.Optional){ ConvertEmptyValueToZero = false },
+            new ParameterInfo(ParameterType.Reference, ParameterAttributes.Optional){ ConvertEmptyValueToZero = false },
+            new ParameterInfo(ParameterType.Reference, ParameterAttributes.Optional){ ConvertEmptyValueToZero = false },
+            new ParameterInfo(ParameterType.Reference, ParameterAttributes.Optional){ ConvertEmptyValueToZero = false }
+            };
+        }
+        public string Name { get { return functionName; } }
+        ParameterInfo[] IFunction.Parameters { get { return functionParameters; } }
+        ParameterType IFunction.ReturnType { get { return ParameterType.Reference; } }
+        bool IFunction.Volatile { get { return true; } }
+
+        ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+        {
+            string firstCellAddress;
+
+            int row = 0, col = 0;
+            // One output cell only, since a single fit object is returned.
+            int rows_cols = Utils.GetOutputCellsCount(out firstCellAddress, out row, out col, ref context);
+            if (rows_cols != 1)
+                return "Error: Please select 1 cell";
+            
+            double[] inputData;
+            int rowCountData;
+
+            // start code here if every input needed is passed in
+            if (!CDigitsArray.InitSingleDimArray(parameters[0], out inputData, out rowCountData))
+            {
+                return Utils.ReturnErrorStr("Error: data must be a valid array!");
+            }
+            else
+            {
+                double cMin, cMax; // Cutoffs:
+                Utils.CheckTruncData(out cMin, out cMax);
+
+                bool bUncertaintyOutput = false;
+                if (parameters.Count > 1)
+                {
+                    if (!Utils.GetDefaultArgBool(parameters[1], ref bUncertaintyOutput))
+                        return "Error: Uncertainty must boolean";
+                }
+
+                // get max count of possible py fitting py shift
+                int maxCount = 4;
+
+                // Min
+                double Min = Utils.FITPARAM_INFINITY;
+                // Any Min argument passed at all, if valid, counts as fixed and lowers the
+                // required data count.
+                if (parameters.Count > 2)
+                {
+                    if (!Utils.GetDefaultArgDouble(parameters[2], ref Min))
+                    {
+                        return "Error: Min is invalid";
+                    }
+                    // A fixed Min is no longer estimated.
+                    --maxCount;
+                }
+
+                // Max
+                double Max = Utils.FITPARAM_INFINITY;
+                if (parameters.Count > 3)
+                {
+                    if (!Utils.GetDefaultArgDouble(parameters[3], ref Max))
+                    {
+                        return "Error: Max is invalid";
+                    }
+                    // A fixed Max is no longer estimated; both fixed leave 2 to fit.
+                    --maxCount;
+                }
+
+                // Must follow the bound parsing, since the minimum depends on it, e.g. 2 values
+                // pass when both bounds are fixed.
+                if (rowCountData < maxCount)
+                    return "Error: The size of the input array should be more or equal to the number of estimated parameters.";
+
+                //fitted parameters
+                double[] output_Array = new double[rc_len];
+                if (1 != LantarioKumaraswamy4FitP_Core(output_Array, rc_len, inputData, rowCountData, Min, Max, new int[1], cMin, cMax, null, null, null, 0))
+                {
+                    return Utils.GetFitCoreError();
+                }
+
+                double[] output_Array_unc = null;
+                if (bUncertaintyOutput)
+                {
+                    output_Array_unc = new double[rc_len];
+                    // The uncertainty fit repeats the same bounds and cut-offs, writing to its own
+                    // array.
+                    if (1 != LantarioKumaraswamy4FitP_Core(output_Array_unc, rc_len, inputData, rowCountData, Min, Max, new int[] { 1 }, cMin, cMax, null, null, null, 0))
+                    {
+                        return Utils.GetFitCoreError();
+                    }
+                }
+
+                // final
+                return Utils.ReturnDistributionFitObject(firstCellAddress, "LantarioKumaraswamy4", output_Array, output_Array_unc, rc_len, inputData, rowCountData);
+
+            }
+        }
+
+        string IFunction.GetName(CultureInfo culture)
+        {
+            return functionName;
+        }
+      
+        static byte[] error_buffer = new byte[400];
+        /// <summary>
+        /// Full parameter count for the output arrays; the data check uses maxCount.
+        /// </summary>
+        public static int rc_len = 4;
+
+    }
+}

@@ -1,0 +1,142 @@
+using System;
+using System.Runtime.InteropServices;
+using DevExpress.Spreadsheet.Functions;
+using DevExpress.Spreadsheet;
+using System.Collections;
+using System.Globalization;
+using System.Collections.Generic;
+using System.Threading;
+
+namespace CyvaTra
+{
+    /// <summary>
+    /// Spreadsheet function that fits a three-parameter distribution to one data column and returns
+    /// a fit object to the single calling cell.
+    /// </summary>
+    public class LantarioLogLaplaceFitObject : ICustomFunction
+    {
+        /// <summary>
+        /// The native core writes rc_len fitted parameters into rc and returns 1 on success. A
+        /// bound of 1.0E+100 is the value sent when no truncation is given.
+        /// </summary>
+        [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
+        public static extern Byte LantarioLogLaplaceFitP_Core([In,Out] Double[] rc, Int32 rc_len, Double[] data, Int32 data_len, Int32[] uncertainty, Double cMin = 1.0E+100, Double cMax = 1.0E+100, Double[] Shift = null, Byte[] UseStartValues = null, Double[] StartVal = null, Byte bCahingFunction = 0);
+        
+        static byte[] error_buffer = new byte[400];
+        /// <summary>
+        /// Three fitted parameters. This value sizes both result arrays and is the smallest data
+        /// length accepted, so it must match what the core writes.
+        /// </summary>
+        static public int rc_len = 3;
+        string functionName = "LantarioLogLaplaceFitObject";
+        readonly ParameterInfo[] functionParameters;
+
+        public LantarioLogLaplaceFitObject()
+        {
+            // Only the data array and the uncertainty flag are read. The trailing numeric slots
+            // are declared but never read.
+            functionParameters = new ParameterInfo[] {
+                new ParameterInfo(ParameterType.Array, ParameterAttributes.None) { ConvertEmptyValueToZero = false},
+                new ParameterInfo(ParameterType.Logical, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false},
+                new ParameterInfo(ParameterType.Numeric, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false},
+                new ParameterInfo(ParameterType.Numeric, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false}
+            };
+        }
+
+        #region ICustomFunction Members
+
+        public string Name
+        {
+            get { return functionName; }
+        }
+
+        #endregion
+
+        #region IFunction Members
+
+        ParameterInfo[] IFunction.Parameters
+        {
+            get
+            {
+                return functionParameters;
+            }
+        }
+
+        ParameterType IFunction.ReturnType
+        {
+            get { return ParameterType.Numeric; }
+        }
+
+        /// <summary>
+        /// Volatile, so every recalculation repeats the native fit, and twice when uncertainty is
+        /// on.
+        /// </summary>
+        bool IFunction.Volatile
+        {
+            get { return true; }
+        }
+
+        ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+        {
+            string current_address = "";
+            int current_sheet_index = 0;
+            int number_of_areas = 0;
+            // A fit object is bound to a single cell address, so any other output shape is refused
+            // before parsing.
+            int number_of_cells = Utils.GetOutputCellsCount(out current_address, out current_sheet_index, out number_of_areas, ref context);
+            if (number_of_cells != 1) return "Error: Please select 1 cell";
+
+            if (!CDigitsArray.InitSingleDimArray(parameters[0], out double[] data, out int data_len))
+            {
+                return Utils.ReturnErrorStr("Error: data must be a valid array!");
+            }
+            // Data shorter than the parameter count cannot be fitted. For example, two values
+            // against three parameters is rejected.
+            if (data_len < rc_len) return "Error: The size of the input array should be more or equal to the number of estimated parameters.";
+
+            Double truncMin, truncMax;
+            // Truncation bounds come from shared state instead of cell arguments, and the same
+            // pair goes to both fit calls.
+            Utils.CheckTruncData(out truncMin, out truncMax);
+
+            bool uncertainty_case = false;
+            if (parameters.Count > 1)
+            {
+                if (!Utils.GetDefaultArgBool(parameters[1], ref uncertainty_case)) return "Error: Uncertainty must boolean";
+            }
+
+            var rc = new Double[rc_len];
+            // A zero uncertainty flag gives the point estimate. Any return value other than 1 ends
+            // with the core's error text.
+            byte result = LantarioLogLaplaceFitP_Core(rc, rc_len, data, data_len, new Int32[1], truncMin, truncMax);
+            if (result != 1)
+            {
+                 return Utils.GetFitCoreError();
+            }
+
+            Double[] rcSim = null;
+            if (uncertainty_case)
+            {
+                rcSim = new Double[rc_len];
+                // A flag of 1 asks for the uncertainty parameters in their own array. If this call
+                // fails, the point fit is discarded too.
+                result = LantarioLogLaplaceFitP_Core(rcSim, rc_len, data, data_len, new Int32[1] { 1 }, truncMin, truncMax);
+                if (result != 1)
+                {
+                    return Utils.GetFitCoreError();
+                }
+            }
+
+            // rcSim is null when uncertainty is off, and the fit object carries both parameter
+            // sets and the data.
+            return Utils.ReturnDistributionFitObject(current_address, "LantarioLogLaplace", rc, rcSim , rc_len, data, data_len);
+        }
+
+        string IFunction.GetName(CultureInfo culture)
+        {
+            return functionName;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,178 @@
+namespace CyvaTra;
+using DevExpress;
+using DevExpress.Spreadsheet.Functions;
+
+using System.Collections.Generic;
+using System.Globalization;
+using System;
+
+
+/// <summary>
+/// Spreadsheet function that checks two value/probability pairs and a minimum and returns the
+/// formula text LantarioLogLogisticAlt(v1, p1, v2, p2, min[, extras]).
+/// </summary>
+public class LantarioLogLogisticAltObject : ICustomFunction
+{
+    static byte[] error_buffer = new byte[400];
+    /// <summary>
+    /// Five required arguments. Extended arguments start at index 5, so this must match the
+    /// Required count.
+    /// </summary>
+    static public int BaseParametersCount = 5;
+    /// <summary>
+    /// Significant digits kept when a number is written into the formula text.
+    /// </summary>
+    static public int PARAM_VIEW_PRECISION = 15;
+
+    readonly ParameterInfo[] functionParameters;
+    string functionName = "LantarioLogLogisticAltObject";
+
+
+    public LantarioLogLogisticAltObject()
+    {
+        // Five required arguments, then up to three optional ones, for eight in all. Empty cells
+        // are not coerced to zero.
+        functionParameters = new ParameterInfo[]{
+            new ParameterInfo(ParameterType.Value, ParameterAttributes.Required)
+            { ConvertEmptyValueToZero = false },
+            new ParameterInfo(ParameterType.Value, ParameterAttributes.Required)
+            { ConvertEmptyValueToZero = false },
+            new ParameterInfo(ParameterType.Value, ParameterAttributes.Required)
+            { ConvertEmptyValueToZero = false },
+            new ParameterInfo(ParameterType.Value, ParameterAttributes.Required)
+            { ConvertEmptyValueToZero = false },
+            new ParameterInfo(ParameterType.Value, ParameterAttributes.Required)
+            { ConvertEmptyValueToZero = false },
+            new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional)
+            { ConvertEmptyValueToZero = false },
+            new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional)
+            { ConvertEmptyValueToZero = false },
+            new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional)
+            { ConvertEmptyValueToZero = false },
+        };
+
+    }
+
+    #region IFunction Members
+
+    string IFunction.GetName(CultureInfo culture)
+    {
+        return functionName;
+    }
+
+    #endregion
+
+    public string Name
+    {
+        get { return functionName; }
+    }
+
+    ParameterInfo[] IFunction.Parameters
+    {
+        get
+        {
+            return functionParameters;
+        }
+    }
+
+    ParameterType IFunction.ReturnType
+    {
+        get
+        {
+            return ParameterType.Value;
+        }
+    }
+
+    /// <summary>
+    /// The result depends only on the arguments.
+    /// </summary>
+    bool IFunction.Volatile
+    {
+        get { return false; }
+    }
+
+
+
+    //f(val1, p1, val2, p2, minimum, opt: value) 
+    ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+    {
+        // Function definition
+        string res_str = "LantarioLogLogisticAlt(";
+        string parameter_string = "";
+
+        // AddExtParams
+        CDistrExtendedParams pExtParams = null;
+
+
+        double d_val = 0;
+        // The first argument that fails coercion returns its error message as the cell value.
+        if (!Utils.coerce_to_double(parameters[0], ref d_val))
+            return "Error: value1 is not valid";
+        // Trailing zeros are dropped, so 1.50 is written as 1.5.
+        Utils.dbl_to_str_no_lastzeros(ref parameter_string, d_val, PARAM_VIEW_PRECISION);
+        parameter_string.Trim();
+        res_str += parameter_string;
+        res_str += Utils.list_delimiter;
+
+
+        double d_val2 = 0;
+        if (!Utils.coerce_to_double(parameters[1], ref d_val2))
+            return "Error: probability1 is not valid";
+        Utils.dbl_to_str_no_lastzeros(ref parameter_string, d_val2, PARAM_VIEW_PRECISION);
+        parameter_string.Trim();
+        res_str += parameter_string;
+        res_str += Utils.list_delimiter;
+
+
+        double d_val3 = 0;
+        if (!Utils.coerce_to_double(parameters[2], ref d_val3))
+            return "Error: value2 is not valid";
+        Utils.dbl_to_str_no_lastzeros(ref parameter_string, d_val3, PARAM_VIEW_PRECISION);
+        parameter_string.Trim();
+        res_str += parameter_string;
+        res_str += Utils.list_delimiter;
+
+
+        double d_val4 = 0;
+        if (!Utils.coerce_to_double(parameters[3], ref d_val4))
+            return "Error: probability2 is not valid";
+        Utils.dbl_to_str_no_lastzeros(ref parameter_string, d_val4, PARAM_VIEW_PRECISION);
+        parameter_string.Trim();
+        res_str += parameter_string;
+        res_str += Utils.list_delimiter;
+
+
+        double d_val6 = 0;
+        // The minimum is the fifth argument, at index 4.
+        if (!Utils.coerce_to_double(parameters[4], ref d_val6))
+            return "Error: minimum is not valid";
+        Utils.dbl_to_str_no_lastzeros(ref parameter_string, d_val6, PARAM_VIEW_PRECISION);
+        parameter_string.Trim();
+        // No delimiter follows the minimum, the last base argument.
+        res_str += parameter_string;
+
+        // check if extended parameters are here
+        if(parameters.Count > BaseParametersCount)
+        { 
+            // exp params
+            pExtParams = new CDistrExtendedParams(parameters, BaseParametersCount, true);
+
+            // Bounds are checked only when extended arguments exist. On failure the error text
+            // replaces the formula.
+            if (!pExtParams.ReflectDistribBounds())
+                return pExtParams.Error;
+
+            res_str += pExtParams.MakeString();
+        }	// if added
+
+
+        // The bracket is closed on both paths.
+        res_str += ")";
+
+
+        return res_str;
+    }
+
+
+
+}

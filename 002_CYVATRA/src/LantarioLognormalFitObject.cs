@@ -1,0 +1,141 @@
+using System;
+using System.Runtime.InteropServices;
+using DevExpress.Spreadsheet.Functions;
+using DevExpress.Spreadsheet;
+using System.Collections;
+using System.Globalization;
+using System.Collections.Generic;
+using System.Threading;
+
+namespace CyvaTra
+{
+    /// <summary>
+    /// Spreadsheet function that fits a two-parameter distribution to one data column and returns a
+    /// fit object to the single calling cell.
+    /// </summary>
+    public class LantarioLognormalFitObject : ICustomFunction
+    {
+        /// <summary>
+        /// The native core fills rc with rc_len parameters and returns 1 on success. The 1.0E+100
+        /// defaults are what is sent when no truncation bound is given.
+        /// </summary>
+        [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
+        public static extern Byte LantarioLognormalFitP_Core([In,Out] Double[] rc, Int32 rc_len, Double[] data, Int32 data_len, Int32[] uncertainty, Double cMin = 1.0E+100, Double cMax = 1.0E+100, Double[] Shift = null, Byte[] UseStartValues = null, Double[] StartVal = null, Byte bCahingFunction = 0);
+  
+        static byte[] error_buffer = new byte[400];
+        /// <summary>
+        /// Two fitted parameters. This value sizes both result arrays and sets the minimum data
+        /// length, so it must match the core.
+        /// </summary>
+        static public int rc_len = 2;
+        string functionName = "LantarioLognormalFitObject";
+        readonly ParameterInfo[] functionParameters;
+
+        public LantarioLognormalFitObject()
+        {
+            // Only the first two of the four declared arguments are read: the data and the
+            // uncertainty flag.
+            functionParameters = new ParameterInfo[] {
+                new ParameterInfo(ParameterType.Array, ParameterAttributes.None) { ConvertEmptyValueToZero = false},
+                new ParameterInfo(ParameterType.Logical, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false},
+                new ParameterInfo(ParameterType.Numeric, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false},
+                new ParameterInfo(ParameterType.Numeric, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false}
+            };
+        }
+
+        #region ICustomFunction Members
+
+        public string Name
+        {
+            get { return functionName; }
+        }
+
+        #endregion
+
+        #region IFunction Members
+
+        ParameterInfo[] IFunction.Parameters
+        {
+            get
+            {
+                return functionParameters;
+            }
+        }
+
+        ParameterType IFunction.ReturnType
+        {
+            get { return ParameterType.Numeric; }
+        }
+
+        /// <summary>
+        /// Volatile, so every recalculation runs the native fit again.
+        /// </summary>
+        bool IFunction.Volatile
+        {
+            get { return true; }
+        }
+
+        ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+        {
+            string current_address = "";
+            int current_sheet_index = 0;
+            int number_of_areas = 0;
+            // The result is tied to a single cell address, so any other selection fails before the
+            // data is read.
+            int number_of_cells = Utils.GetOutputCellsCount(out current_address, out current_sheet_index, out number_of_areas, ref context);
+            if (number_of_cells != 1) return "Error: Please select 1 cell";
+
+            if (!CDigitsArray.InitSingleDimArray(parameters[0], out double[] data, out int data_len))
+            {
+                return Utils.ReturnErrorStr("Error: data must be a valid array!");
+            }
+            // The data must hold at least as many values as there are parameters. For example, one
+            // value against two parameters is rejected.
+            if (data_len < rc_len) return "Error: The size of the input array should be more or equal to the number of estimated parameters.";
+
+            Double truncMin, truncMax;
+            // Truncation bounds come from shared state rather than cell arguments, and both calls
+            // share them.
+            Utils.CheckTruncData(out truncMin, out truncMax);
+
+            bool uncertainty_case = false;
+            if (parameters.Count > 1)
+            {
+                if (!Utils.GetDefaultArgBool(parameters[1], ref uncertainty_case)) return "Error: Uncertainty must boolean";
+            }
+
+            var rc = new Double[rc_len];
+            // A zero uncertainty flag requests the point estimate. Any return value other than 1
+            // yields the core's error text.
+            byte result = LantarioLognormalFitP_Core(rc, rc_len, data, data_len, new Int32[1], truncMin, truncMax);
+            if (result != 1)
+            {
+                 return Utils.GetFitCoreError();
+            }
+
+            Double[] rcSim = null;
+            if (uncertainty_case)
+            {
+                rcSim = new Double[rc_len];
+                // A flag of 1 fills rcSim with uncertainty parameters. If this call fails, the
+                // whole evaluation returns an error.
+                result = LantarioLognormalFitP_Core(rcSim, rc_len, data, data_len, new Int32[1] { 1 }, truncMin, truncMax);
+                if (result != 1)
+                {
+                    return Utils.GetFitCoreError();
+                }
+            }
+
+            // rcSim is null when uncertainty is off, and both sets go to the fit object with the
+            // data.
+            return Utils.ReturnDistributionFitObject(current_address, "LantarioLognormal", rc, rcSim , rc_len, data, data_len);
+        }
+
+        string IFunction.GetName(CultureInfo culture)
+        {
+            return functionName;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using DevExpress.Spreadsheet;
+using DevExpress.Spreadsheet.Functions;
+using System.Globalization;
+namespace CyvaTra
+{
+    public class LantarioLognormalObject : ICustomFunction
+    {
+
+        readonly ParameterInfo[] functionParameters;
+        string functionName = "LantarioLognormalObject";
+
+        public static int BaseParametersCount = 2; //remaining params are extended params
+        public static int PARAM_VIEW_PRECISION= 15;
+
+        public LantarioLognormalObject()
+        {
+            functionParameters = new ParameterInfo[]
+            {
+              new ParameterInfo(ParameterType.Number, ParameterAttributes.None) { ConvertEmptyValueToZero= false } //mu
+          , new ParameterInfo(ParameterType.Number, ParameterAttributes.None) { ConvertEmptyValueToZero= false } //sigma
+          , new ParameterInfo(ParameterType.Number, ParameterAttributes.IsOptional) { ConvertEmptyValueToZero= false } //minimum
+          , new ParameterInfo(ParameterType.Number, ParameterAttributes.IsOptional) { ConvertEmptyValueToZero= false } //maximum
+          , new ParameterInfo(ParameterType.Number, ParameterAttributes.IsOptional) { ConvertEmptyValueToZero= false } //shift
+            };
+
+
+        }
+
+
+        public string Name { get { return functionName; } }
+        ParameterInfo[] IFunction.Parameters { get { return functionParameters; } }
+
+        ParameterType IFunction.ReturnType { get { return ParameterType.Number; } }
+
+        bool IFunction.Volatile { get { return false; } }
+
+        private static byte[] error_buffer = new byte[400];
+
+        ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+        {
+
+            string s = "LantarioLognormal(";
+            string s1 = "";
+            CDistrExtendedParams extParams = null;
+
+            double par1 = 0.0;
+            if (!Utils.coerce_to_double(parameters[0], ref par1)) return "Error: mu is not valid";
+            Utils.dbl_to_str_no_lastzeros(ref s1, par1, PARAM_VIEW_PRECISION);
+            s1.Trim(); s += s1; s += Utils.list_delimiter;
+
+            double par2 = 0.0;
+            if (!Utils.coerce_to_double(parameters[1], ref par2)) return "Error: sigma is not valid";
+            Utils.dbl_to_str_no_lastzeros(ref s1, par2, PARAM_VIEW_PRECISION);
+            s1.Trim(); s += s1;
+
+            if (parameters.Count > BaseParametersCount)
+            {
+                extParams = new CDistrExtendedParams(parameters, BaseParametersCount, true);
+                if (!extParams.ReflectDistribBounds()) return extParams.Error;
+                s += extParams.MakeString();
+            }
+
+            s += ")";
+            return s;
+        }
+
+        string IFunction.GetName(CultureInfo culture)
+        {
+            return functionName;
+        }
+    }
+}

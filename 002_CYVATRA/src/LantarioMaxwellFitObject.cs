@@ -1,0 +1,94 @@
+using DevExpress.Spreadsheet;
+using DevExpress.Spreadsheet.Functions;
+using System.Runtime.InteropServices;
+using DevExpress.Office.Utils;
+
+namespace CyvaTra
+{
+    /// <summary>
+    /// Spreadsheet function that fits the LantarioMaxwell distribution to one column or row of data
+    /// and returns a fit object in a single cell.
+    /// </summary>
+    public class LantarioMaxwellFitObject : ICustomFunction
+    {
+        /// <summary>
+        /// One fitted parameter, so any non-empty valid array passes the length check.
+        /// </summary>
+        public static int rc_len = 1;
+
+        [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
+        public static extern Byte LantarioMaxwellFitP_Core(double[] rc, int rc_len, double[] data, int data_len, [In] int[] uncertainty, [In] double cMin = 1e+100, [In] double cMax = 1e+100, [In] double[] Shift = null, [In] Byte[] UseStartValues = null, [In] double[] StartVal = null, [In] Byte bCahingFunction = 0);
+
+        private static byte[] error_buffer = new byte[400];
+
+        private string functionName = "LantarioMaxwellFitObject";
+        private readonly ParameterInfo[] functionParameters;
+        public LantarioMaxwellFitObject()
+        {
+            functionParameters = new ParameterInfo[]
+         {
+            new ParameterInfo(ParameterType.Reference, ParameterAttributes.None) { ConvertEmptyValueToZero = false },
+            new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false },
+            new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false },
+            new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false }
+         };
+        }
+        public string Name { get { return functionName; } }
+        ParameterInfo[] IFunction.Parameters { get { return functionParameters; } }
+        ParameterType IFunction.ReturnType { get { return ParameterType.Value; } }
+        /// <summary>
+        /// Volatile, so the function is re-evaluated on every sheet recalculation.
+        /// </summary>
+        bool IFunction.Volatile { get { return true; } }
+        ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+        {
+            string strAddress;
+            int firstRow, firstCol;
+            // The fit object is returned into exactly one cell; anything else returns error text.
+            int nCells = Utils.GetOutputCellsCount(out strAddress, out firstRow, out firstCol, ref context);
+            if (nCells != 1)
+                return "Error: Please select 1 cell";
+
+            double[] data;
+            int data_len;
+            if (false == CDigitsArray.InitSingleDimArray(parameters[0], out data, out data_len))
+                return Utils.ReturnErrorStr("Error: data must be a valid array!");
+            // With rc_len 1, this check rejects only a data array of length zero.
+            if (data_len < rc_len)
+                return "Error: The size of the input array should be more or equal to the number of estimated parameters.";
+
+            double cMin, cMax;
+            // The bounds come from Utils and are shared by both passes.
+            Utils.CheckTruncData(out cMin, out cMax);
+
+            bool bUncertainty = false;
+            if (parameters.Count > 1)
+            {
+                // A non-boolean uncertainty argument stops evaluation before any native call.
+                if (false == Utils.GetDefaultArgBool(parameters[1], ref bUncertainty)) return "Error: Uncertainty must boolean";
+            }
+
+            double[] result1 = new double[rc_len];
+            // Uncertainty flag 0 gives the point estimate; only a return value of 1 counts as
+            // success.
+            if (1 != LantarioMaxwellFitP_Core(result1, rc_len, data, data_len, new int[1] { 0 }, cMin, cMax, null, null, null, 0))
+            {
+                return Utils.GetFitCoreError();
+            }
+
+            double[] result2 = null;
+            if (bUncertainty)
+            {
+                result2 = new double[rc_len];
+                // Flag 1 makes a second, separate fit into result2; result2 stays null when
+                // uncertainty is off.
+                if (1 != LantarioMaxwellFitP_Core(result2, rc_len, data, data_len, new int[1] { 1 }, cMin, cMax, null, null, null, 0))
+                {
+                    return Utils.GetFitCoreError();
+                }
+            }
+            return Utils.ReturnDistributionFitObject(strAddress, "LantarioMaxwell", result1, result2, rc_len, data, data_len);
+        }
+        string IFunction.GetName(System.Globalization.CultureInfo culture) { return functionName; }
+    }
+}

@@ -1,0 +1,95 @@
+using DevExpress.Spreadsheet;
+using DevExpress.Spreadsheet.Functions;
+using System.Runtime.InteropServices;
+using DevExpress.Office.Utils;
+
+namespace CyvaTra
+{
+    /// <summary>
+    /// Spreadsheet function that fits the LantarioNegBin distribution to one column or row of data
+    /// and returns a fit object in a single cell.
+    /// </summary>
+    public class LantarioNegBinFitObject : ICustomFunction
+    {
+        /// <summary>
+        /// Two fitted parameters; this is the minimum data length and the size of each result
+        /// array.
+        /// </summary>
+        public static int rc_len = 2;
+
+        [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
+        public static extern Byte LantarioNegBinFitP_Core(double[] rc, int rc_len, double[] data, int data_len, [In] int[] uncertainty, [In] double cMin = 1e+100, [In] double cMax = 1e+100, [In] double[] Shift = null, [In] Byte[] UseStartValues = null, [In] double[] StartVal = null, [In] Byte bCahingFunction = 0);
+
+        private static byte[] error_buffer = new byte[400];
+
+        private string functionName = "LantarioNegBinFitObject";
+        private readonly ParameterInfo[] functionParameters;
+        public LantarioNegBinFitObject()
+        {
+            functionParameters = new ParameterInfo[]
+         {
+            new ParameterInfo(ParameterType.Reference, ParameterAttributes.None) { ConvertEmptyValueToZero = false },
+            new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false },
+            new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false },
+            new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false }
+         };
+        }
+        public string Name { get { return functionName; } }
+        ParameterInfo[] IFunction.Parameters { get { return functionParameters; } }
+        ParameterType IFunction.ReturnType { get { return ParameterType.Value; } }
+        /// <summary>
+        /// Volatile, so the native fit runs on every recalculation.
+        /// </summary>
+        bool IFunction.Volatile { get { return true; } }
+        ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+        {
+            string strAddress;
+            int firstRow, firstCol;
+            // Exactly one output cell is required, because the result is a single object.
+            int nCells = Utils.GetOutputCellsCount(out strAddress, out firstRow, out firstCol, ref context);
+            if (nCells != 1)
+                return "Error: Please select 1 cell";
+
+            double[] data;
+            int data_len;
+            if (false == CDigitsArray.InitSingleDimArray(parameters[0], out data, out data_len))
+                return Utils.ReturnErrorStr("Error: data must be a valid array!");
+            // For example, one data value is rejected for two parameters.
+            if (data_len < rc_len)
+                return "Error: The size of the input array should be more or equal to the number of estimated parameters.";
+
+            double cMin, cMax;
+            // Truncation bounds come from Utils and are used by both native calls.
+            Utils.CheckTruncData(out cMin, out cMax);
+
+            bool bUncertainty = false;
+            if (parameters.Count > 1)
+            {
+                // A missing argument leaves uncertainty off; an invalid one returns error text.
+                if (false == Utils.GetDefaultArgBool(parameters[1], ref bUncertainty)) return "Error: Uncertainty must boolean";
+            }
+
+            double[] result1 = new double[rc_len];
+            // The point-estimate fit uses uncertainty flag 0; only a return value of 1 means
+            // success.
+            if (1 != LantarioNegBinFitP_Core(result1, rc_len, data, data_len, new int[1] { 0 }, cMin, cMax, null, null, null, 0))
+            {
+                return Utils.GetFitCoreError();
+            }
+
+            double[] result2 = null;
+            if (bUncertainty)
+            {
+                result2 = new double[rc_len];
+                // The uncertainty fit uses flag 1 into a separate array; if it fails, the
+                // successful first pass is discarded.
+                if (1 != LantarioNegBinFitP_Core(result2, rc_len, data, data_len, new int[1] { 1 }, cMin, cMax, null, null, null, 0))
+                {
+                    return Utils.GetFitCoreError();
+                }
+            }
+            return Utils.ReturnDistributionFitObject(strAddress, "LantarioNegBin", result1, result2, rc_len, data, data_len);
+        }
+        string IFunction.GetName(System.Globalization.CultureInfo culture) { return functionName; }
+    }
+}

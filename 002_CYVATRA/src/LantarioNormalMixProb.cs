@@ -1,0 +1,150 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Globalization;
+using System.Collections.Generic;
+using DevExpress.Spreadsheet.Functions;
+
+namespace CyvaTra
+{
+
+	/// <summary>
+	/// Spreadsheet function that returns the density, or cumulative probability, at x for a normal
+	/// mix defined by mu, sigma and excess kurtosis.
+	/// </summary>
+	public class LantarioNormalMixProb : ICustomFunction
+	{		
+		#region external functions
+
+		/// <summary>
+		/// Argument order must match the native export; mu, sigma and excesskurt follow x_count.
+		/// Optional arrays may be null.
+		/// </summary>
+		[DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, EntryPoint = "LantarioNormalMixProb_Core")]
+		public static extern byte LantarioNormalMixProb_Core(out double rc, [In] double[] x, int x_count, double mu, double sigma, double excesskurt,
+		 [In, Optional] int[] pCumulative, [In, Optional] int[] pBoundsMode, [In, Optional] double[] pMin, [In, Optional] double[] pMax,
+		 [In, Optional] double[] pShiftValue,
+		 [In, Optional, MarshalAs(UnmanagedType.LPArray)] byte[] error_bufer 
+	);
+
+		#endregion
+
+		/// <summary>
+		/// Holds the native error text when the call returns 0.
+		/// </summary>
+		private static byte[] error_buffer = new byte[400];
+		
+		private readonly ParameterInfo[] functionParameters;
+		/// <summary>
+		/// Four required arguments (x, mu, sigma, excesskurt). Cumulative is at index 4 and bounds
+		/// start at index 5, giving 7 entries.
+		/// </summary>
+		public static int BaseParametersCount = 4;
+
+		public LantarioNormalMixProb()
+		{
+			// Positions must match the indexes in Evaluate. Blank cells are not read as 0, so an
+			// empty sigma is not taken as 0.
+			functionParameters = new ParameterInfo[]
+			{
+				new ParameterInfo(ParameterType.Array, ParameterAttributes.Required) { ConvertEmptyValueToZero = false },
+				new ParameterInfo(ParameterType.Value, ParameterAttributes.Required) { ConvertEmptyValueToZero = false },
+				new ParameterInfo(ParameterType.Value, ParameterAttributes.Required) { ConvertEmptyValueToZero = false },
+				new ParameterInfo(ParameterType.Value, ParameterAttributes.Required) { ConvertEmptyValueToZero = false },
+				new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false },
+				new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false },
+				new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false }
+			};
+		}
+
+		string functionName = "LantarioNormalMixProb";
+		public string Name
+		{
+			get { return functionName; }
+		}
+
+		ParameterInfo[] IFunction.Parameters { get { return functionParameters; } }
+		ParameterType IFunction.ReturnType { get { return ParameterType.Value; } }
+		bool IFunction.Volatile { get { return false; } }
+
+		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+		{
+			CDistrExtendedParams distrParams = null;
+
+			double[] x_;
+			int x_count_;
+			// x may be a single value or a range, flattened into x_ with its count.
+			if (!CDigitsArray.InitSingleDimArray(parameters[0], out x_, out x_count_)) {
+				return "Error: x is not valid";
+			}
+
+			double mu_ = 0;
+			if (!Utils.coerce_to_double(parameters[1], ref mu_))
+				return "Error: mu is not valid";
+
+			double sigma_ = 0;
+			if (!Utils.coerce_to_double(parameters[2], ref sigma_))
+				return "Error: sigma is not valid";
+
+			double excesskurt_ = 0;
+			if (!Utils.coerce_to_double(parameters[3], ref excesskurt_))
+				return "Error: excesskurt is not valid";
+
+
+			//&Cumulative; provided?
+			bool Cumulative_ = false;
+			// With only the required arguments, the result is a density with no truncation or
+			// shift.
+			if (parameters.Count > BaseParametersCount)
+			{
+				if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref Cumulative_))
+					return "Error: Cumulative is not valid";
+
+				//Handle &Boundsmode;, &Min;, &Max; and &UseShiftvalue;, &Shiftvalue; (optional) parameters for truncated/dispaced distribution
+				//There is extra parameter; try to process ModelRisk bounds.
+				if (parameters.Count > BaseParametersCount + 1)
+				{
+					// Bound and shift arguments are parsed starting after Cumulative.
+					distrParams = new CDistrExtendedParams(parameters, BaseParametersCount, false);
+					if (!distrParams.ReflectDistribBounds())
+						return distrParams.Error;
+				}
+			}
+
+
+			// One-element array because the native side takes a pointer.
+			int[] pCumulative = new int[] { Cumulative_ ? 1 : 0 };
+
+			byte rc_val_;
+			double res_val_ = 0;
+			if (distrParams == null)
+			{
+				//no &BoundsMode; provided
+				rc_val_ = LantarioNormalMixProb_Core(out res_val_, x_, x_count_, mu_, sigma_, excesskurt_, pCumulative, null, null, null, null, error_buffer);
+			}
+			else
+			{
+				rc_val_ = LantarioNormalMixProb_Core(out res_val_, x_, x_count_, mu_, sigma_, excesskurt_, pCumulative,
+				  distrParams.pBoundsMode,
+				  distrParams.pMin, distrParams.pMax,
+				  distrParams.UseShiftValue ? distrParams.pShift : null,
+				  error_buffer
+				);
+
+				distrParams = null; //release distrParams
+			}
+
+			// 0 signals failure; the readable text comes from error_buffer.
+			if (rc_val_ == 0)
+			{
+				return Utils.ReturnErrorStr(ref error_buffer);
+			}
+			return res_val_;
+		}
+
+		string IFunction.GetName(CultureInfo culture)
+		{
+			return functionName;
+		}
+	}
+
+}

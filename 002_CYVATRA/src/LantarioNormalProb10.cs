@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Runtime.InteropServices;
+using DevExpress.Spreadsheet.Functions;
+using DevExpress.Spreadsheet;
+
+namespace CyvaTra
+{
+    /// <summary>
+    /// Worksheet function that passes an x array with mu and sigma to the native core and returns a
+    /// point or cumulative probability.
+    /// </summary>
+    public class LantarioNormalProb10 : ICustomFunction
+    {
+        const string _MRDLLname = "ModelRisk_CoreForLIB.dll";
+        /// <summary>
+        /// One 400-byte buffer shared by every call of this class; the native side fills it with
+        /// error text when it returns 0.
+        /// </summary>
+        private static byte[] error_buffer = new byte[400];
+
+        private readonly ParameterInfo[] functionParameters;
+
+        // Wrapper for LantarioNormalProb10 function
+
+        [DllImport(_MRDLLname, EntryPoint = "LantarioNormalProb10_Core", CharSet = CharSet.Unicode)]
+        public static extern byte LantarioNormalProb10_Core(
+            out double rc,
+            double[] x,
+            int x_count,
+            double mu,
+            double sigma,
+            int[] pCumulative = null,
+            int[] pBoundsMode = null,
+            double[] pMin = null,
+            double[] pMax = null,
+            double[] pShiftValue = null,
+            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1)]byte[] error_bufer = null
+        );
+
+        private string functionName = "LantarioNormalProb10";
+
+        /// <summary>
+        /// Parameter order is x, mu, sigma, then the optional Cumulative and the bound and shift
+        /// arguments. ConvertEmptyValueToZero is false, so empty cells are not read as 0.
+        /// </summary>
+        public LantarioNormalProb10()
+        {
+            // Define the function's parameter list
+            functionParameters = new ParameterInfo[]
+            {
+                new ParameterInfo(ParameterType.Array, ParameterAttributes.Required) { ConvertEmptyValueToZero = false },
+                new ParameterInfo(ParameterType.Value, ParameterAttributes.Required) { ConvertEmptyValueToZero = false },
+                new ParameterInfo(ParameterType.Value, ParameterAttributes.Required) { ConvertEmptyValueToZero = false },
+                new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false },
+                new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false },
+                new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false }
+            };
+        }
+
+        public string Name
+        {
+            get { return functionName; }
+        }
+
+        ParameterInfo[] IFunction.Parameters
+        {
+            get { return this.functionParameters; }
+        }
+
+        ParameterType IFunction.ReturnType
+        {
+            get { return ParameterType.Value; } 
+        }
+
+        bool IFunction.Volatile
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// Index of Cumulative in the parameter list. CDistrExtendedParams reads the bound
+        /// arguments starting here, so this must match the constructor.
+        /// </summary>
+        public static int BaseParametersCount = 3;
+
+        ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+        {
+            CDistrExtendedParams xtdParams = null;  // CDistrExtendedParams class does all major job of retrieving and converting arguments
+
+            if (!CDigitsArray.InitSingleDimArray(parameters[0], out double[] x, out int x_count))
+                return "Error: x is not valid";
+
+            double mu = 0.0;
+            if (!Utils.coerce_to_double(parameters[1], ref mu))
+                return "Error: mu is not valid";
+
+            double sigma = 0.0;
+            if (!Utils.coerce_to_double(parameters[2], ref sigma))
+                return "Error: sigma is not valid";
+
+            // calculating Cumulative from optional argument #3
+
+            bool Cumulative = false;
+            // If Cumulative is omitted it stays false, giving a point probability.
+            if (parameters.Count > BaseParametersCount)
+            {
+                if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref Cumulative))
+                    return "Error: Cumulative is not valid";
+
+                // calculating CDistrExtendedParams from parameter arguments 3,4 and 5
+
+                if (parameters.Count > BaseParametersCount+1)
+                {
+                    // Created only when an argument follows Cumulative; otherwise the bound
+                    // pointers are sent as null.
+                    xtdParams = new CDistrExtendedParams(parameters, BaseParametersCount, false);
+                    if (!xtdParams.ReflectDistribBounds())
+                        return xtdParams.Error;
+                }
+            }
+
+            // A one-element array is passed by pointer; 1 means cumulative.
+            int[] pCumulative = new int[1] { Cumulative ? 1 : 0 };
+
+            byte Result = 0;
+            double rc = 0.0;
+
+            // callng C++ library
+
+            if (xtdParams == null)
+            {
+                Result = LantarioNormalProb10_Core(out rc, x, x_count, mu, sigma, pCumulative, null, null, null, null, error_buffer);
+            }
+            else
+            {
+                // A null shift pointer tells the core that no shift is applied.
+                Result = LantarioNormalProb10_Core(out rc, x, x_count, mu, sigma, pCumulative, xtdParams.pBoundsMode, xtdParams.pMin, xtdParams.pMax, xtdParams.UseShiftValue ? xtdParams.pShift : null, error_buffer);
+                xtdParams = null;
+            }
+
+            // 0 signals failure, and the text in error_buffer becomes the cell value.
+            if (Result == 0)
+                return Utils.ReturnErrorStr(ref error_buffer);
+
+            // special case for zero return
+            if (rc == Utils.EVALUATE_RET_ZERO_PROB)
+                return Utils.szero;
+
+            return rc;
+        }
+
+        string IFunction.GetName(CultureInfo culture)
+        {
+            return functionName;
+        }
+    }
+
+}

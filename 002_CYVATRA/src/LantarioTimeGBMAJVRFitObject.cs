@@ -1,0 +1,158 @@
+using DevExpress.Spreadsheet.Functions;
+using System.Globalization;
+using System.Runtime.InteropServices;
+
+
+namespace CyvaTra
+{
+    /// <summary>
+    /// Spreadsheet function that fits the mean-reverting GBMAJ jump-diffusion model to one data
+    /// range; it takes no Log-Returns argument.
+    /// </summary>
+    public class LantarioTimeGBMAJVRFitObject : ICustomFunction
+    {
+        // ПАРАМЕТРЫ ТЕКУЩЕЙ ФУНКЦИИ
+        readonly ParameterInfo[] functionParameters;
+        /// <summary>
+        /// Static buffer shared by all calls, which the native core fills with error text.
+        /// </summary>
+        private static byte[] error_buffer = new byte[400];
+
+        /// <summary>
+        /// Unlike the other fits, there is no LogReturns argument; Uncertainty is followed directly
+        /// by idTwister.
+        /// </summary>
+        [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
+        public static extern byte LantarioTimeGBMAJVRFitP_LLH_Core(int bNotCalcLLH, out double LLH, out double Mu, out double Sigma, out double alpha, out double muj, out double sigmaj, out double Pjump, out double PjumpUp, double[] data, int data_len, int Uncertainty, int idTwister, byte[] error_buffer, double[] stats = null);
+
+        // ИМЯ ТЕКУЩЕЙ ФУНКЦИИ
+        string functionName = "LantarioTimeGBMAJVRFitObject";
+        // ИЗВЕСТ ЗАРАНЕЕ КОЛИЧЕСТВО ЗНАЧЕНИЙ РЕЗУЛЬТАТА
+        int params_cnt = 7;
+
+        // КОНСТРУКТОР
+        public LantarioTimeGBMAJVRFitObject()
+        {
+            // Only three parameters, so Init Value is index 2 here, not 3.
+            functionParameters = new ParameterInfo[3];
+            functionParameters[0] = new ParameterInfo(ParameterType.Reference, ParameterAttributes.None){ConvertEmptyValueToZero = false}; //data
+            functionParameters[1] = new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false }; //Uncertainty
+            functionParameters[2] = new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false }; //Init Value
+        }
+
+        // СВОЙСТВО ТЕКУЩЕЙ ФУНКЦИИ
+        public string Name
+        {
+            get { return functionName; }
+        }
+
+        // СВОЙСТВО ТЕКУЩЕЙ ФУНКЦИИ
+        ParameterInfo[] IFunction.Parameters
+        {
+            get { return functionParameters; }
+        }
+
+        // СВОЙСТВО ТЕКУЩЕЙ ФУНКЦИИ - выбрать из DEV обязательно PARAMETERTYPE.VARIANT
+        ParameterType IFunction.ReturnType
+        {
+            get { return ParameterType.Variant; }
+        }
+
+        // СВОЙСТВО ТЕКУЩЕЙ ФУНКЦИИ
+        bool IFunction.Volatile
+        {
+            get { return true; }
+        }
+
+        // ЛОГИКА ТЕКУЩЕЙ ФУНКЦИИ
+        ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+        {
+            // 1) считать переданные параметры из генератора в контексте ячеек
+            string range_name;
+            int rows = 0;
+            int cols = 0;
+            int cells_cnt = Utils.GetOutputCellsCount(out range_name, out rows, out cols, ref context);
+            if (cells_cnt != 1)
+            {
+                return "Error: Please select single cell";
+            }
+
+            double[] data;
+            int data_len;
+
+            if (!CDigitsArray.InitSingleDimArray(parameters[0], out data, out data_len))
+            {
+                return Utils.ReturnErrorStr("Error: data must be a valid array!");
+            }
+            bool Uncertainty = false;
+            if (parameters.Count > 1)
+            {
+                if (!Utils.GetDefaultArgBool(parameters[1], ref Uncertainty))
+                    return "Error: Uncertainty must be TRUE or FALSE(1 or 0)";
+            }
+            // With no log-returns mode, zeros are always rejected.
+            if (1 == Utils.in_array_CYVATRA(data, 0, data_len))
+            {
+                return "Error: Unable to fit - please remove any zeros from the data set";
+            }
+            // Init defaults to the last data value and is overridden only by a present, numeric
+            // third argument.
+            double init = data[data_len-1];
+            if (parameters.Count > 2 && !Utils.param_is_missing(parameters[2]) && !Utils.coerce_to_double(parameters[2], ref init))
+            {
+                return "Error: Init Value is not valid";
+            }
+
+            // 2) создать переменные-результаты
+            double LLH = double.NaN;
+            // Slots follow the core's out order: Mu, Sigma, alpha, muj, sigmaj, Pjump, PjumpUp;
+            // all seven are written.
+            double[] fitted_params = new double[params_cnt];
+            double[] stats = new double[4];
+
+
+            // 3)передать управление в ядро по указателю
+            if ((byte)1 != LantarioTimeGBMAJVRFitP_LLH_Core(0, out LLH, out fitted_params[0], out fitted_params[1], out fitted_params[2], out fitted_params[3],
+                out fitted_params[4], out fitted_params[5], out fitted_params[6], data, data_len, Uncertainty ? 1 : 0, -1, error_buffer, stats))
+            {
+                return Utils.ReturnErrorStr(ref error_buffer);
+            }
+            else
+            {
+                // 4) Получить из ядра результат и отформатровать как строку
+                string results = "LantarioTimeGBMAJVR(";
+                string temp_str = "";
+                for (int i = 0; i < params_cnt; ++i)
+                {
+                    Utils.dbl_to_str_no_lastzeros(ref temp_str, fitted_params[i], 15);
+                    results += temp_str + Utils.list_delimiter;
+                }
+
+                temp_str = "";
+                
+                // Init is set from the data, so it is NaN here only if the data or argument
+                // supplied NaN.
+                if (!Double.IsNaN(init))
+                {
+                    Utils.dbl_to_str_no_lastzeros(ref temp_str, init, 15);
+                }
+                results += temp_str;
+                results += ")";
+
+                // 5) Добавить общую для всех функций статистику
+                Utils.FitStatsCache_AddCommon_LIBCore(range_name, stats, results);
+
+                // 6) Вернуть результат
+                return Utils.ReturnFitObject(range_name, results, stats);
+            }
+
+        }
+
+
+        string ICustomFunction.GetName(CultureInfo culture)
+        {
+            return functionName;
+        }
+
+    }
+}

@@ -1,0 +1,122 @@
+using DevExpress.Spreadsheet.Functions;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+namespace CyvaTra
+{
+    /// <summary>
+    /// Spreadsheet function that fits a two-parameter Weibull distribution to one column and
+    /// returns the fit object to a single cell.
+    /// </summary>
+    public class LantarioWeibullFitObject : ICustomFunction
+    {
+        /// <summary>
+        /// Returns 1 on success and writes rc_len parameters into rc. The single-element
+        /// uncertainty array is 0 for the best fit and 1 for an uncertainty sample.
+        /// </summary>
+        [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
+        public static extern byte LantarioWeibullFitP_Core(double[] rc, int rc_len,
+                                                double[] data, int data_len,
+                                                int[] uncertainty,
+                                                double cMin = 1e+100, double cMax = 1e+100,
+                                                double[] Shift = null,
+                                                byte[] UseStartValues = null, double[] StartVal = null, byte bCahingFunction = 0);
+
+
+
+        static byte[] error_buffer = new byte[400];
+        /// <summary>
+        /// This sets both the minimum number of data values and the size of each result buffer.
+        /// </summary>
+        public static int rc_len = 2;
+        private string functionName = "LantarioWeibullFitObject";
+        private readonly ParameterInfo[] functionParameters;
+
+        public LantarioWeibullFitObject()
+        {
+            functionParameters = new ParameterInfo[] { new ParameterInfo(ParameterType.Matrix, ParameterAttributes.None) { ConvertEmptyValueToZero = false },
+                                        new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false },
+                                        new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false },
+                                        new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional) {  ConvertEmptyValueToZero = false } };
+        }
+
+        public string Name
+        {
+            get { return functionName; }
+        }
+
+        ParameterInfo[] IFunction.Parameters
+        {
+            get { return functionParameters; }
+        }
+
+        ParameterType IFunction.ReturnType
+        {
+            get { return ParameterType.Number; }
+        }
+        bool IFunction.Volatile { get { return true; } }
+
+        ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+        {
+            string output_address;
+            int tmp = 0;
+            int column_count = 0;
+            int output_count = Utils.GetOutputCellsCount(out output_address, out tmp, out column_count, ref context);
+
+            // The fit object is keyed to one output address, so exactly one cell must be selected.
+            if (output_count != 1)
+                return "Error: Please select 1 cell";
+
+
+
+            double[] data;
+            int data_len;
+            if (!CDigitsArray.InitSingleDimArray(parameters[0], out data, out data_len))
+            {
+                return Utils.ReturnErrorStr("Error: data must be a valid array!");
+            }
+
+            // With 2 parameters, a single value fails and two or more pass.
+            if (data_len < rc_len)
+                return "Error: The size of the input array should be more or equal to the number of estimated parameters.";
+
+            double max_val, min_val;
+
+            Utils.CheckTruncData(out max_val, out min_val);
+
+            bool uncertainty = false;
+            if (parameters.Count > 1)
+            {
+                if (!Utils.GetDefaultArgBool(parameters[1], ref uncertainty))
+                    return "Error: Uncertainty must boolean";
+            }
+
+            double[] rc_main = new double[rc_len];
+            // The best fit runs first. If the core does not return 1, its error text becomes the
+            // cell result.
+            if (1 != LantarioWeibullFitP_Core(rc_main, rc_len, data, data_len, new int[] { 0 }, max_val, min_val, null, null, null, 0))
+            {
+                return Utils.GetFitCoreError();
+            }
+
+            double[] rc_u = null;
+            if (uncertainty)
+            {
+                // This is run only when uncertainty was requested. Otherwise rc_u stays null.
+                rc_u = new double[rc_len];
+                if (1 != LantarioWeibullFitP_Core(rc_u, rc_len, data, data_len, new int[] { 1 }, max_val, min_val, null, null, null, 0))
+                {
+                    return Utils.GetFitCoreError();
+                }
+            }
+
+            return Utils.ReturnDistributionFitObject(output_address, "LantarioWeibull", rc_main, rc_u, rc_len, data, data_len);
+        }
+
+        string IFunction.GetName(System.Globalization.CultureInfo culture)
+        {
+            return functionName;
+        }
+
+    }
+}

@@ -1,0 +1,128 @@
+using DevExpress.Spreadsheet.Functions;
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using System.Runtime.Versioning;
+using DevExpress.Spreadsheet;
+using System.Globalization;
+
+namespace CyvaTra
+{
+    /// <summary>
+    /// Fits LantarioZIBetaBinomial function
+    /// </summary>
+    public class LantarioZIBetaBinomialFitP // fits a LantarioZIBetaBinomial Distribution
+        : ICustomFunction
+    {
+        private readonly ParameterInfo[] functionParameters;
+        private string functionName = "LantarioZIBetaBinomialFitP";
+
+        /// <summary>
+        /// Four slots are allocated here, and the whole array is handed to the core, which fills
+        /// it.
+        /// </summary>
+        public static int rc_len = 4; // alpha, beta, n, theta (theta is set to zero as the fit process cannot distinguish between structrual and non structal zeros)
+        private static byte[] error_buffer = new byte[400]; // we allocate memory for the possible error here
+
+        public LantarioZIBetaBinomialFitP()
+        {
+            functionParameters = new ParameterInfo[]
+            {
+                new ParameterInfo (ParameterType.Array, ParameterAttributes.Required) {ConvertEmptyValueToZero=false},                  // (0) data
+                new ParameterInfo (ParameterType.Reference, ParameterAttributes.Optional) {ConvertEmptyValueToZero=false},              // (1) Uncertainty
+                new ParameterInfo (ParameterType.Reference, ParameterAttributes.Optional) {ConvertEmptyValueToZero=false},              // (2) n
+                new ParameterInfo (ParameterType.Reference, ParameterAttributes.Optional) {ConvertEmptyValueToZero=false},
+                new ParameterInfo (ParameterType.Reference, ParameterAttributes.Optional) {ConvertEmptyValueToZero=false},
+            };
+        }
+        // --------------------
+        /// <summary>
+        ///  returns parameters of the LantarioZIBetaBinomial distribution
+        /// </summary>
+        [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
+        public static extern byte LantarioZIBetaBinomialFitP_Core(
+            double[] rc, int rc_len, double[] data, int data_len, int[] uncertainty, 
+            double cMin = 1e+100, double cMax = 1e+100, double[] Shift = null, double n = 1e+100, byte[] UseStartValues = null, double[] StartVal = null, byte bCahingFunction = 0);
+        // --------------------
+        [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
+        public static extern byte LantarioZIBetaBinomialFitP_Core(out double rc, double[] x, int x_count, double mu, double sigma,
+                                        int[] pCumulative = null, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
+
+        // -----------------
+        // IFunction
+
+        string IFunction.GetName(CultureInfo culture) => functionName;
+        public string Name => functionName;
+        ParameterInfo[] IFunction.Parameters => functionParameters;
+        ParameterType IFunction.ReturnType => ParameterType.Reference;
+        bool IFunction.Volatile => true;
+
+        /// <summary>
+        /// Runs on every recalculation, because Volatile is true, and each run calls the native fit
+        /// again.
+        /// </summary>
+        ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+        {
+            string errorMsg;
+            int outputRowCount = 0;
+            int outputColCount = 0;
+            int outputCellsCount = Utils.GetOutputCellsCount(out errorMsg, out outputRowCount, out outputColCount, ref context);
+            // Rejects only a range with more than one row and more than one column. A single cell
+            // passes, and then holds only the first fitted parameter.
+            if (outputColCount != 1 && outputRowCount != 1) return "Output CellRange must be one-dimensional";
+
+            // data
+            if (!CDigitsArray.InitSingleDimArray(parameters[0], out double[] data, out int data_len))
+            {
+                return Utils.ReturnErrorStr("Error: data must be a valid array!");
+            }
+
+            // Reset before each call, because the array below and the copy loop are both sized
+            // from this static field.
+            rc_len = 4;       
+            // The truncation bounds come from Utils rather than from a worksheet argument, and go
+            // to the core as cMin and cMax.
+            Utils.CheckTruncData(out double cMin, out double cMax);
+
+            bool Uncertainty = false;
+            if (parameters.Count > 1)
+            {
+                if (!Utils.GetDefaultArgBool(parameters[1], ref Uncertainty))
+                    return "Error: Uncertainty must boolean";
+            }
+
+            // When the third argument is absent, n stays at FITPARAM_INFINITY, and the core
+            // receives that value instead of a user-supplied n.
+            double n = Utils.FITPARAM_INFINITY;
+            if (parameters.Count > 2)
+            {
+                if (!Utils.GetDefaultArgDouble(parameters[2], ref n))
+                    return "Error: s must be valid value";
+            }
+
+            double[] rc = new double[rc_len];
+            // Shift is passed as null so that n lands in its positional slot. The uncertainty flag
+            // travels as a one-element array, and success is a return of exactly 1.
+            if (1 != LantarioZIBetaBinomialFitP_Core(rc, rc_len, data, data_len, new int[] {Uncertainty?1:0}, cMin, cMax, null, n)) 
+            {
+                return Utils.GetFitCoreError();
+            }
+
+            CellValue[,] res = new CellValue[outputRowCount, outputColCount];
+            int distr_count = 0;
+            // Copies values row by row until all four are written. A range shorter than four drops
+            // the trailing values, for example a two-cell range returns only alpha and beta.
+            for (int i = 0; i < outputRowCount; ++i)
+            {                
+                for (int j = 0; j < outputColCount; ++j)
+                {
+                    res[i, j] = rc[distr_count++];
+                    if (distr_count == rc_len)
+                        return res;
+                }
+            }
+
+            return res;
+        }
+    }
+}

@@ -1,0 +1,139 @@
+namespace CyvaTra
+{
+    using System;
+    using System.Globalization;
+    using System.Collections.Generic;
+    using DevExpress.Spreadsheet;
+    using DevExpress.Spreadsheet.Functions;
+    using System.Runtime.InteropServices;
+
+    /// <summary>
+    /// Spreadsheet function that fits the data column through the native core and fills the
+    /// caller's range with the results.
+    /// </summary>
+    public class LantarioZIPolyaFit : ICustomFunction
+    {
+        readonly ParameterInfo[] functionParameters;
+
+
+
+        /// <summary>
+        /// Arguments are positional and must keep this order to match the native export. A return
+        /// value of 1 means success.
+        /// </summary>
+        [DllImport("ModelRisk_CoreForLIB.dll", EntryPoint = "LantarioZIPolyaFit_Core",
+                CharSet = CharSet.Unicode)]
+        public static extern byte LantarioZIPolyaFit_Core(
+                                                int idTwister,
+                                                [Out] Double[] rc,
+                                                Double[] data, int data_len,
+                                                int[] uncertainty,
+                                                double cMin = 1e+100, double cMax = 1e+100,
+                                                double U = 1e+100,
+                                                int rc_len = 1, byte bCahingFunction = (byte)0);
+
+
+        string functionName = "LantarioZIPolyaFit";
+
+
+
+        public LantarioZIPolyaFit()
+        {
+            // There is one required data array and four optional references. Only the first three
+            // are read in Evaluate.
+            functionParameters = new ParameterInfo[] {
+                                                        new ParameterInfo(ParameterType.Array, ParameterAttributes.Required) { ConvertEmptyValueToZero = false},
+                                                        new ParameterInfo(ParameterType.Reference, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false},
+                                                        new ParameterInfo(ParameterType.Reference, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false},
+                                                        new ParameterInfo(ParameterType.Reference, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false},
+                                                        new ParameterInfo(ParameterType.Reference, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false},
+                                                     };
+        }
+
+
+        public string Name { get { return functionName; } }
+
+
+
+        ParameterInfo[] IFunction.Parameters
+        {
+            get { return functionParameters; }
+        }
+
+        ParameterType IFunction.ReturnType { get { return ParameterType.Reference; } }
+
+        /// <summary>
+        /// Because the function is volatile, every recalculation repeats the native fit.
+        /// </summary>
+        bool IFunction.Volatile { get { return true; } }
+
+
+
+        ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+        {
+            string outputName;
+            int dlgChoice = 0;
+            int outputType = 0;
+            // The context decides the output grid: dlgChoice rows by outputType columns, with at
+            // most outputCells values used.
+            int outputCells = Utils.GetOutputCellsCount(out outputName, out dlgChoice, out outputType, ref context);
+            if (!CDigitsArray.InitSingleDimArray(parameters[0], out double[] dataArray, out int dataCount))
+                return Utils.ReturnErrorStr("Error: data must be a valid array!");
+
+            // The truncation bounds are supplied by Utils and cannot be set from the formula.
+            Utils.CheckTruncData(out double cMin, out double cMax);
+
+            bool bUncertainty = false;
+            if (parameters.Count > 1)
+            {
+                if (!Utils.GetDefaultArgBool(parameters[1], ref bUncertainty))
+                    return "Error: Uncertainty must boolean";
+            }
+
+            // If U is not given, FITPARAM_INFINITY is forwarded as is.
+            double Umax = Utils.FITPARAM_INFINITY;
+            if (parameters.Count > 2)
+            {
+                if (!Utils.GetDefaultArgDouble(parameters[2], ref Umax))
+                    return "Error: U must be value in [0,1]";
+            }
+
+            // The buffer length equals outputCells, and the same value is sent as rc_len.
+            double[] res = new double[outputCells];
+            // The uncertainty flag is sent as a single int, 1 for true and 0 for false.
+            byte result = LantarioZIPolyaFit_Core(-1, res, dataArray, dataCount, new int[] { bUncertainty ? 1 : 0},
+                                             cMin, cMax, Umax, outputCells, (byte)0);
+            // Only 1 counts as success. Otherwise the core's error text is returned.
+            if (result!=(byte)1)
+            {
+                return Utils.GetFitCoreError();
+            }
+
+            CellValue[,] cv = new CellValue[dlgChoice, outputType];
+            int id = 0;
+            // Fill is row-major and stops after outputCells values. For example, 2×2 cells with 3
+            // results leave (1,1) at its default.
+            for (int r = 0; r < dlgChoice; r++)
+            {
+                for (int c = 0; c < outputType; c++)
+                {
+                    cv[r, c] = res[id++];
+                    if (id == outputCells)
+                        return cv;
+                }
+            }
+
+            return cv;
+        }
+
+
+        string IFunction.GetName(CultureInfo culture)
+        {
+            return functionName;
+        }
+
+
+        static byte[] error_buffer = new byte[400];
+
+    }
+}

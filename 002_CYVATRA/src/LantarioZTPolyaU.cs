@@ -1,0 +1,225 @@
+using DevExpress.Spreadsheet.Functions;
+using System.Runtime.InteropServices;
+using DevExpress.Spreadsheet;
+
+namespace CyvaTra
+{
+    /// <summary>
+    /// Worksheet function that samples a zero-truncated Polya value through the native core,
+    /// filling either one cell or the whole array range the formula occupies.
+    /// </summary>
+    public class LantarioZTPolyaU : ICustomFunction
+    {
+        private readonly ParameterInfo[] functionParameters;
+        
+        /// <summary>
+        /// Single-cell entry point; returns 0 on failure and then writes a message into the error
+        /// buffer.
+        /// </summary>
+        [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
+        public static extern byte LantarioZTPolya_Core( out double rc, double alpha, double beta, ref double U,
+            int[]? pBoundsMode = null, double[]? pMin = null, double[]? pMax = null, double[]? pShiftValue = null,
+            Int32 idTwister = -1,
+            [Out, MarshalAs(UnmanagedType.LPArray)] byte[]? error_bufer = null);
+
+        /// <summary>
+        /// Array entry point; fills rc_len values of rc in place, so rc must hold at least that
+        /// many elements.
+        /// </summary>
+        [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
+        public static extern byte LantarioZTPolyaArray_Core( [In, Out] double[] rc, int rc_len,
+            double alpha, double beta, ref double U, int[]? pBoundsMode = null, double[]? pMin = null, double[]? pMax = null, double[]? pShiftValue = null,
+            Int32 idTwister = -1,
+            [Out] byte[]? error_bufer = null);
+
+        private string functionName = "LantarioZTPolyaU";
+        
+        public LantarioZTPolyaU()
+        {
+            functionParameters = new ParameterInfo[]
+            {
+                new ParameterInfo(ParameterType.Value) { ConvertEmptyValueToZero = false }, // alpha
+                new ParameterInfo(ParameterType.Value) { ConvertEmptyValueToZero = false }, // beta
+                new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false }, // U
+                new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false }, // BoundsMode
+                new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false }, // Min
+                new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false }, // Max
+                new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false }, // ShiftValue
+            };
+        }
+        public string Name
+        {
+            get { return functionName; }
+        }
+
+
+        ParameterInfo[] IFunction.Parameters
+        {
+            get { return functionParameters; }
+        }
+
+        ParameterType IFunction.ReturnType
+        {
+            get { return ParameterType.Value;  }
+        }
+
+        /// <summary>
+        /// Unlike the other sampling functions here, this one reports itself as non-volatile, so
+        /// the spreadsheet recalculates it only when its inputs change.
+        /// </summary>
+        bool IFunction.Volatile
+        {
+            get { return false; }
+        }
+
+
+        ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+        {
+
+            CDistrExtendedParams cExParams = null;
+            double dAlpha = 0.0;
+            if (!Utils.coerce_to_double(parameters[0], ref dAlpha))
+                return "Error: alpha is not valid";
+
+            double dBeta = 0.0;
+            if (!Utils.coerce_to_double(parameters[1], ref dBeta))
+                return "Error: beta is not valid";
+
+
+            // -1 stands for "no U given"; it is passed by reference, so the native core can
+            // overwrite it.
+            double dU = -1;
+            // U sits right after the base parameters, at index 2 here; an empty U keeps the -1
+            // default.
+            if (parameters.Count >= BaseParametersCount + 1)
+            {
+                if (!Utils.param_is_missing(parameters[BaseParametersCount]))
+                {
+                    if (!Utils.coerce_to_double(parameters[BaseParametersCount], ref dU))
+                        return "Error: U is not valid";
+                }
+
+                // Bounds mode, min, max and shift are read only when at least one argument follows
+                // U.
+                if (parameters.Count > BaseParametersCount+1) // če so podani tudi shift, boundmode, min, max
+                {
+                    cExParams = new CDistrExtendedParams(parameters, BaseParametersCount, false);
+                    // Returns the helper's error text as the cell result when the bounds settings
+                    // are rejected.
+                    if (!cExParams.ReflectDistribBounds())
+                        return cExParams.Error;
+
+                    // With a fixed twister and a static value, the fixed value is returned and the
+                    // native core is never called.
+                    if (cExParams.IsAllowedFixedTwister())
+                    {
+                        if (cExParams.IsStaticValue())
+                        {
+                            return cExParams.GetStaticValue();
+                        }
+                    }
+                }
+            }
+
+
+            int numRows = 1;
+            int numColumns = 1;
+            // Array formulas report their range size here, e.g. 3 rows by 2 columns gives 6 cells;
+            // a plain formula gives 1.
+            int outputCellsCount = Utils.GetOutputCellsCount(out numRows, out numColumns, ref context);
+            byte res = 0;
+            if (outputCellsCount == 1)
+            {
+                double dRes = 0;
+                if (cExParams == null)
+                {
+                    res = LantarioZTPolya_Core(out dRes, dAlpha, dBeta, ref dU, null, null, null, null, -1, error_buffer);
+                }
+                else
+                {
+                    // The shift array is passed only when UseShiftValue is set, so a supplied but
+                    // disabled shift has no effect.
+                    res = LantarioZTPolya_Core(out dRes, dAlpha, dBeta, ref dU, cExParams.pBoundsMode, cExParams.pMin, cExParams.pMax,
+                        cExParams.UseShiftValue ? cExParams.pShift : null, -1, error_buffer);
+                    cExParams = null;
+                }
+
+                // A zero result means the message in error_buffer is the only outcome, and dRes is
+                // not used.
+                if (res == 0) // error
+                {
+                    return Utils.ReturnErrorStr(ref error_buffer);
+                }
+                else if (dRes == Double.MaxValue)
+                    return Utils.INFINITE_POSITIVE;
+                else if (dRes == Double.MinValue)
+                    return Utils.INFINITE_NEGATIVE;
+                else if (Utils.is_infinity(dRes))
+                    return Utils.INFINITE_ALL;
+
+
+                return dRes;
+            }
+            else
+            {
+                double[] rc = new double[outputCellsCount];
+
+                if (cExParams == null)
+                {
+                    res = LantarioZTPolyaArray_Core(rc, outputCellsCount, dAlpha, dBeta, ref dU, null, null, null, null, -1, error_buffer);
+                }
+                else
+                {
+                    res = LantarioZTPolyaArray_Core(rc, outputCellsCount, dAlpha, dBeta, ref dU,
+                        cExParams.pBoundsMode,
+                        cExParams.pMin,
+                        cExParams.pMax,
+                        cExParams.UseShiftValue ? cExParams.pShift : null, 
+                        -1, error_buffer);
+                    cExParams = null;
+                }
+
+
+                if (res == 0) // error
+                {
+                    return Utils.ReturnErrorStr(ref error_buffer);
+                }
+
+                // we successfuly got 'values' from the dll
+
+                CellValue[,] outputMatrix = new CellValue[numRows, numColumns];
+
+                int cnt = 0;
+                // rc is read row by row, e.g. in a 2x3 range, element 4 goes to row 1, column 1.
+                for (int r = 0; r < numRows; r++)
+                {
+                    for (int c = 0; c < numColumns; c++)
+                        outputMatrix[r, c] = Utils.return_distrib_value(rc[cnt++]);
+                }
+
+                return outputMatrix;
+            }
+        }
+
+        string IFunction.GetName(System.Globalization.CultureInfo culture)
+        {
+            return functionName;
+        }
+        
+
+        /// <summary>
+        /// One shared static buffer for every call of this function, reused by the single-cell and
+        /// array paths alike.
+        /// </summary>
+        private static byte[] error_buffer = new byte[400];
+
+
+      
+        /// <summary>
+        /// Count of required leading arguments, used to find U and the optional settings that
+        /// follow it.
+        /// </summary>
+        public static int BaseParametersCount = 2; //alpha, beta,
+
+    }
+}
