@@ -1,0 +1,8 @@
+// The usings that the code takes as implicit (C# 10 implicit usings).
+global using System;
+global using System.Collections.Generic;
+global using System.IO;
+global using System.Linq;
+global using System.Net.Http;
+global using System.Threading;
+global using System.Threading.Tasks;

@@ -1,0 +1,10 @@
+// The usings that the code of 002_CYVATRA and 004_CyvaTra takes as implicit (C# 10 implicit usings of a WinForms project).
+global using System;
+global using System.Collections.Generic;
+global using System.IO;
+global using System.Linq;
+global using System.Net.Http;
+global using System.Threading;
+global using System.Threading.Tasks;
+global using System.Drawing;
+global using System.Windows.Forms;
