@@ -8,3 +8,8 @@ global using System.Threading;
 global using System.Threading.Tasks;
 global using System.Drawing;
 global using System.Windows.Forms;
+global using DevExpress.Spreadsheet;
+global using ParameterInfo = DevExpress.Spreadsheet.Functions.ParameterInfo;
+global using ParameterAttributes = DevExpress.Spreadsheet.Functions.ParameterAttributes;
+// Local_Utils and Utils are one class (CyvaTra.Utils, in src/CyvaTra/Local_Utils.cs).
+global using Local_Utils = CyvaTra.Utils;

@@ -293,7 +293,7 @@ namespace XLReaderUtilEx
 
                 try
                 {
-                    DependenciesOptimization.RunOptimization2(mainExcelPath, ref results);
+                    DependenciesOptimization.RunOptimization2(mainExcelPath, out results);
                     return true;
                 }
                 catch

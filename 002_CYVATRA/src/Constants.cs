@@ -1,6 +1,6 @@
 namespace CyvaTra
 {
-    internal static class Constants
+    internal static partial class Constants
     {
         /// <summary>
         /// ERR_BYTES is twice ERR_CHARS, consistent with two bytes per UTF-16 character.

@@ -182,7 +182,7 @@ namespace CyvaTra
                 // area C:M is merged per row.
                 Merge(ws, r, 2, r, 2);
                 Merge(ws, r, 3, r, 13);
-                var cA = R(ws, r, 2, r, 2), cB = R(ws, r, 3, r, 13);
+                CellRange cA = R(ws, r, 2, r, 2), cB = R(ws, r, 3, r, 13);
                 Fill(cA, Color.FromArgb(191, 191, 191)); Fill(cB, Color.FromArgb(217, 217, 217));
                 Font(cA, FONT, 9, true, BLACK); Font(cB, FONT, 9, true, BLACK);
                 cA.Alignment.Horizontal = SpreadsheetHorizontalAlignment.Left;

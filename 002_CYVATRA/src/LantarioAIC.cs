@@ -69,7 +69,7 @@ namespace CyvaTra
 
             // An infinite log-likelihood marks the criteria as not meaningful, so text "N/A" is
             // returned instead of a number.
-            if (CyvaTra.Utils.is_infinity(outStat[3])) return  "N/A";
+            if (Utils.is_infinity(outStat[3])) return  "N/A";
 
 
             return outStat[1];

@@ -65,7 +65,7 @@ namespace CyvaTra
             double[] data_array;
             int data_len;
 
-            if (!CyvaTra.CDigitsArray.InitSingleDimArray(parameters[0], out data_array, out data_len))
+            if (!CDigitsArray.InitSingleDimArray(parameters[0], out data_array, out data_len))
             {
                 return Utils.ReturnErrorStr("Error: data must be a valid array!");
             }

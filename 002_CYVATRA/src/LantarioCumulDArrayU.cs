@@ -27,6 +27,7 @@ namespace CyvaTra
 		};
 
         string functionName = "LantarioCumulDArrayU";
+        private static byte[] error_buffer = new byte[400];
 
         public LantarioCumulDArrayU()
         {

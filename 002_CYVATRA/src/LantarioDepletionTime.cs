@@ -115,7 +115,7 @@ namespace CyvaTra
             // For each argument, when its flag is set the constant is wrapped in a one-element
             // array; otherwise null is passed. The string expression is always passed.
             // DepletionShortfall is received but not returned by this function.
-            byte ret = CyvaTra.LantarioDepletionTime.LantarioDepletionHelper_LIBCore(
+            byte ret = LantarioDepletionTime.LantarioDepletionHelper_LIBCore(
                 out rc, 
                 DistClaimInterval, 
                 ClaimInterval_param_is_distr ? new double[]{ClaimInterval_constDouble} : null, 

@@ -67,7 +67,7 @@ namespace CyvaTra
 
 
             // An infinite log-likelihood is returned as text "N/A" rather than as a number.
-            if (CyvaTra.Utils.is_infinity(outStat[3])) return  "N/A";
+            if (Utils.is_infinity(outStat[3])) return  "N/A";
 
 
             return outStat[3];

@@ -49,7 +49,7 @@ namespace CyvaTra
             string oneStr = "";
             CDistrExtendedParams dparams = null;
             double d = 0.0;
-            bool success = coerce_to_double(parameters[0], out d);
+            bool success = coerce_to_double(parameters[0], ref d);
             if (!success)
                 return "Error: min is not valid";
             // Each value is written with up to PARAM_VIEW_PRECISION significant digits and no
@@ -61,7 +61,7 @@ namespace CyvaTra
             result += list_delimiter;
 
             double d2 = 0.0;
-            success = coerce_to_double(parameters[1], out d2);
+            success = coerce_to_double(parameters[1], ref d2);
             if (!success)
                 return "Error: max is not valid";
             dbl_to_str_no_lastzeros(ref oneStr, d2, PARAM_VIEW_PRECISION);

@@ -83,7 +83,7 @@ namespace CyvaTra
 				// Bound and shift arguments are parsed only when at least one argument follows the
 				// cumulative flag.
 				if (parameters.Count>LantarioLogarithmicProb10.BaseParametersCount + 1) {
-					extendedParams = new CDistrExtendedParams (parameters, LantarioLogarithmicProb10.BaseParametersCount, isHistogramDistrib: false);
+					extendedParams = new CDistrExtendedParams (parameters, LantarioLogarithmicProb10.BaseParametersCount);
 					if (!extendedParams.ReflectDistribBounds ())
 						return extendedParams.Error;
 				}

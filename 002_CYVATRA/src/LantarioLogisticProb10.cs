@@ -88,7 +88,7 @@ namespace CyvaTra
 				// Bound and shift arguments are parsed only when at least one argument follows the
 				// cumulative flag.
 				if (parameters.Count>LantarioLogisticProb10.BaseParametersCount + 1) {
-					extendedParams = new CDistrExtendedParams (parameters, LantarioLogisticProb10.BaseParametersCount, isHistogramDistrib: false);
+					extendedParams = new CDistrExtendedParams (parameters, LantarioLogisticProb10.BaseParametersCount);
 					if (!extendedParams.ReflectDistribBounds ())
 						return extendedParams.Error;
 				}

@@ -44,7 +44,7 @@ namespace CyvaTra
             string oneStr = "";
             CDistrExtendedParams dparams = null;
             double d = 0.0;
-            bool success = coerce_to_double(parameters[0], out d);
+            bool success = coerce_to_double(parameters[0], ref d);
             if (!success)
                 return "Error: a is not valid";
             // For a = 2.5 with no optional arguments, the result is "LantarioMaxwell(2.5)". No

@@ -50,7 +50,7 @@ namespace CyvaTra
             string oneStr = "";
             CDistrExtendedParams dparams = null;
             double d = 0.0;
-            bool success = coerce_to_double(parameters[0], out d);
+            bool success = coerce_to_double(parameters[0], ref d);
             if (!success)
                 return "Error: minimum is not valid";
             // Values are written without trailing zeros at up to 15 significant digits. For
@@ -63,7 +63,7 @@ namespace CyvaTra
             result += list_delimiter;
 
             double d2 = 0.0;
-            success = coerce_to_double(parameters[1], out d2);
+            success = coerce_to_double(parameters[1], ref d2);
             if (!success)
                 return "Error: mode is not valid";
             dbl_to_str_no_lastzeros(ref oneStr, d2, PARAM_VIEW_PRECISION);
@@ -72,7 +72,7 @@ namespace CyvaTra
             result += list_delimiter;
 
             double d3 = 0.0;
-            success = coerce_to_double(parameters[2], out d3);
+            success = coerce_to_double(parameters[2], ref d3);
             if (!success)
                 return "Error: maximum is not valid";
             dbl_to_str_no_lastzeros(ref oneStr, d3, PARAM_VIEW_PRECISION);
@@ -81,7 +81,7 @@ namespace CyvaTra
             result += list_delimiter;
 
             double d4 = 0.0;
-            success = coerce_to_double(parameters[3], out d4);
+            success = coerce_to_double(parameters[3], ref d4);
             if (!success)
                 return "Error: gamma is not valid";
             dbl_to_str_no_lastzeros(ref oneStr, d4, PARAM_VIEW_PRECISION);

@@ -46,7 +46,7 @@ namespace CyvaTra
             string oneStr = "";
             CDistrExtendedParams dparams = null;
             double d = 0.0;
-            bool success = coerce_to_double(parameters[0], out d);
+            bool success = coerce_to_double(parameters[0], ref d);
             if (!success)
                 return "Error: s is not valid";
             // Each value is written without trailing zeros at up to 15 significant digits. For s 3
@@ -57,7 +57,7 @@ namespace CyvaTra
             result += list_delimiter;
 
             double d2 = 0.0;
-            success = coerce_to_double(parameters[1], out d2);
+            success = coerce_to_double(parameters[1], ref d2);
             if (!success)
                 return "Error: p is not valid";
             dbl_to_str_no_lastzeros(ref oneStr, d2, PARAM_VIEW_PRECISION);

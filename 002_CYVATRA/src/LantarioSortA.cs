@@ -62,14 +62,14 @@ namespace CyvaTra
             // not managed by the garbage collector.
             if (out_rws != rws_values || out_cls != cls_values)
             {
-                _ = Utils.LantarioValuesArray_Destroy(pValues);
+                Utils.LantarioValuesArray_Destroy(pValues);
                 return "Error: Source and output arrays must be of same size";
             }
 
             int Line = 0;
             if (!Utils.coerce_to_int(parameters[1], ref Line))
             {
-                _ = Utils.LantarioValuesArray_Destroy(pValues);
+                Utils.LantarioValuesArray_Destroy(pValues);
                 return "Error: Line must be an positive integer <= number of sorted columns/rows";
             }
 
@@ -78,7 +78,7 @@ namespace CyvaTra
             {
                 if (!Utils.GetDefaultArgBool(parameters[2], ref DataInRows))
                 {
-                    _ = Utils.LantarioValuesArray_Destroy(pValues);
+                    Utils.LantarioValuesArray_Destroy(pValues);
                     return "Error: DataInRows must be TRUE or FALSE (1 or 0)";
                 }
             }
@@ -92,8 +92,8 @@ namespace CyvaTra
             byte success = LantarioSortA_LIBCore(pResult, pValues, rws_values, cls_values, Line, DataInRows? 1 : 0, error_buffer, 200);
             if (success == 0)
             {
-                _ = Utils.LantarioValuesArray_Destroy(pValues);
-                _ = Utils.LantarioValuesArray_Destroy(pResult);
+                Utils.LantarioValuesArray_Destroy(pValues);
+                Utils.LantarioValuesArray_Destroy(pResult);
                 return Utils.ReturnErrorStr(ref error_buffer);
             }
 
@@ -137,8 +137,8 @@ namespace CyvaTra
 
             // Both native arrays are freed only after every element has been copied into managed
             // cell values.
-            _ = Utils.LantarioValuesArray_Destroy(pValues);
-            _ = Utils.LantarioValuesArray_Destroy(pResult);
+            Utils.LantarioValuesArray_Destroy(pValues);
+            Utils.LantarioValuesArray_Destroy(pResult);
 
             return returnValue;
         }

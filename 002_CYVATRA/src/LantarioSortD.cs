@@ -63,14 +63,14 @@ namespace CyvaTra
             // destroy it.
             if (out_rws != rws_values || out_cls != cls_values)
             {
-                _ = Utils.LantarioValuesArray_Destroy(pValues);
+                Utils.LantarioValuesArray_Destroy(pValues);
                 return "Error: Source and output arrays must be of same size";
             }
 
             int Line = 0;
             if (!Utils.coerce_to_int(parameters[1], ref Line))
             {
-                _ = Utils.LantarioValuesArray_Destroy(pValues);
+                Utils.LantarioValuesArray_Destroy(pValues);
                 return "Error: Line must be an positive integer <= number of sorted columns/rows";
             }
 
@@ -79,7 +79,7 @@ namespace CyvaTra
             {
                 if (!Utils.GetDefaultArgBool(parameters[2], ref DataInRows))
                 {
-                    _ = Utils.LantarioValuesArray_Destroy(pValues);
+                    Utils.LantarioValuesArray_Destroy(pValues);
                     return "Error: DataInRows must be TRUE or FALSE (1 or 0)";
                 }
             }
@@ -97,8 +97,8 @@ namespace CyvaTra
                                             error_buffer, 200);
             if (success == 0)
             {
-                _ = Utils.LantarioValuesArray_Destroy(pValues);
-                _ = Utils.LantarioValuesArray_Destroy(pResult);
+                Utils.LantarioValuesArray_Destroy(pValues);
+                Utils.LantarioValuesArray_Destroy(pResult);
                 return Utils.ReturnErrorStr(ref error_buffer);
             }
 
@@ -141,8 +141,8 @@ namespace CyvaTra
 
             // These calls free the source and result arrays after the copy is done; the result
             // must not be read after this point.
-            _ = Utils.LantarioValuesArray_Destroy(pValues);
-            _ = Utils.LantarioValuesArray_Destroy(pResult);
+            Utils.LantarioValuesArray_Destroy(pValues);
+            Utils.LantarioValuesArray_Destroy(pResult);
 
             return returnValue;
         }

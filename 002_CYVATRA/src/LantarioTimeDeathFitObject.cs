@@ -171,7 +171,7 @@ namespace CyvaTra
         }
 
 
-        string ICustomFunction.GetName(CultureInfo culture)
+        string IFunction.GetName(CultureInfo culture)
         {
             return functionName;
         }

@@ -166,7 +166,7 @@ namespace CyvaTra
         }
 
 
-        string ICustomFunction.GetName(CultureInfo culture)
+        string IFunction.GetName(CultureInfo culture)
         {
             return functionName;
         }

@@ -163,7 +163,7 @@ namespace CyvaTra
         }
 
 
-        string ICustomFunction.GetName(CultureInfo culture)
+        string IFunction.GetName(CultureInfo culture)
         {
             return functionName;
         }

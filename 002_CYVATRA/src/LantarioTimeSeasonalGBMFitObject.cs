@@ -303,14 +303,14 @@ namespace CyvaTra
             Utils.dbl_to_str_no_lastzeros(ref arg_str_j, new_sigma);
             arg_str += arg_str_j + Utils.list_delimiter;
 
-            if (!Utils.array_to_str(out arg_str_j, s1, count_s1))
+            if (!Utils.array_to_str(out arg_str_j, s1, count_s1, 1))
                 return "N/A";
             arg_str += arg_str_j + Utils.list_delimiter;
 
             Utils.dbl_to_str_no_lastzeros(ref arg_str_j, p1);
             arg_str += arg_str_j + Utils.list_delimiter;
 
-            if (!Utils.array_to_str(out arg_str_j, s2, count_s2))
+            if (!Utils.array_to_str(out arg_str_j, s2, count_s2, 1))
                 return "N/A";
             arg_str += arg_str_j + Utils.list_delimiter;
 

@@ -182,7 +182,7 @@ namespace CyvaTra
             // Each required argument goes in as its expression plus either a one-element constant
             // array or null, chosen by its flag. The final fixed arguments are 0 and -1, in the
             // order the signature expects.
-            byte ret = CyvaTra.LantarioRuin.LantarioRuinHelper_LIBCore(DistClaimInterval, 
+            byte ret = LantarioRuin.LantarioRuinHelper_LIBCore(DistClaimInterval, 
                                                              ClaimInterval_param_is_distr ? new double[] { ClaimInterval_constDouble } : null,
                                                              DistClaimSize,
                                                              ClaimSize_param_is_distr ? new double[] { ClaimSize_constDouble } : null,
@@ -390,7 +390,7 @@ namespace CyvaTra
             double RuinTime, RuinFlag, RuinSeverity, RuinMaxSeverity, RuinNPV;
             // The call is identical to LantarioRuin, including the fixed 0 and -1, so a given
             // input resolves the same way in both functions.
-            byte ret = CyvaTra.LantarioRuinFlag.LantarioRuinHelper_LIBCore(DistClaimInterval,
+            byte ret = LantarioRuinFlag.LantarioRuinHelper_LIBCore(DistClaimInterval,
                                                              ClaimInterval_param_is_distr ? new double[] { ClaimInterval_constDouble } : null,
                                                              DistClaimSize,
                                                              ClaimSize_param_is_distr ? new double[] { ClaimSize_constDouble } : null,
@@ -581,7 +581,7 @@ namespace CyvaTra
             double RuinTime, RuinFlag, RuinSeverity, RuinMaxSeverity, RuinNPV;
             // The same inputs and fixed values as the other ruin functions, so only the returned
             // field differs.
-            byte ret = CyvaTra.LantarioRuinMaxSeverity.LantarioRuinHelper_LIBCore(DistClaimInterval,
+            byte ret = LantarioRuinMaxSeverity.LantarioRuinHelper_LIBCore(DistClaimInterval,
                                                              ClaimInterval_param_is_distr ? new double[] { ClaimInterval_constDouble } : null,
                                                              DistClaimSize,
                                                              ClaimSize_param_is_distr ? new double[] { ClaimSize_constDouble } : null,

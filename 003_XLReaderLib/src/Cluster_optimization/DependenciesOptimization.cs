@@ -550,7 +550,7 @@ namespace XLReaderLib.Cluster_optimization
         /// Например, "B3" вернёт (2, 1) и "B3:C6" вернёт (2, 1, 5, 2).
         /// Индексы начинаются с 0.
         /// </summary>
-        private static bool TryParseCellRange(string cellRef, out int row1, out int col1, out int row2, out int col2)
+        internal static bool TryParseCellRange(string cellRef, out int row1, out int col1, out int row2, out int col2)
         {
             row2 = col2 = row1 = col1 = -1;
             // Разбиваем строку по символу ':' (для диапазонов)

@@ -845,7 +845,7 @@ namespace CyvaTra
         private void itemStart_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
             // Tell the simulation results display that a new simulation is starting
-            if (hWndSimulationResults != 0)   // (hWndSimulationResults is IntPtr)
+            if (hWndSimulationResults != IntPtr.Zero)   // (hWndSimulationResults is IntPtr)
                 if (IsWindow(hWndSimulationResults))
                     SendMessage(hWndSimulationResults, WM_USER + 162, 0, 0);
             

@@ -107,7 +107,7 @@ namespace CyvaTra
          spreadsheetControl1.BeginUpdate();
 
          string Error = "";
-         if (!Program.m_Session.StartSimulation(SessionOptions.m_Simulations, SessionOptions.m_Samples, SessionOptions.m_bUseFixedSeed, SessionOptions.m_SeedMode, SessionOptions.m_seeds, ref Error))
+         if (!Program.m_Session.StartSimulation(SessionOptions.m_Simulations, SessionOptions.m_Samples, SessionOptions.m_bUseFixedSeed, SessionOptions.m_SeedMode, SessionOptions.m_seeds, out Error))
          {
             LangUI_Handler.SwitchToLocale();
             MessageBox.Show(Error);

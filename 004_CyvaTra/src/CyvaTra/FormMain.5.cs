@@ -40,6 +40,7 @@ namespace CyvaTra
       this.spreadsheetControl1.Text = "spreadsheetControl1";
       this.spreadsheetControl1.SelectionChanged += new System.EventHandler(this.spreadsheetControl1_SelectionChanged);
       this.spreadsheetControl1.CellEndEdit += new DevExpress.XtraSpreadsheet.CellEndEditEventHandler(this.spreadsheetControl1_CellEndEdit);
+      this.spreadsheetControl1.DocumentClosing += new System.ComponentModel.CancelEventHandler(this.spreadsheetControl1_DocumentClosing);
       // 
       // label_Simulation_Status
       // 

@@ -38,7 +38,6 @@ namespace CyvaTra
             ourService.Control = spreadsheetControl1;
         }
 
-        private System.ComponentModel.IContainer components = null;
         public static ExpressionEvaluatorForGUI m_EvaluatorOptions;     // Evaluator options - static so it's available throughout the session (e.g. embedded reports and simulation printing)
         public static WorkbookPathReaderGUI m_WorkbookPathReader;        // cell path that is currently being processed
 

@@ -140,7 +140,7 @@ namespace CyvaTra
                     DevExpress.Spreadsheet.CellRange cr = Utils.get_range(frm.m_Ref);
                     // cell_to_str rewrites m_Ref into the form returned for cr, so the stored
                     // reference is that form and not the text as typed.
-                    if (!Utils.cell_to_str(ref frm.m_Ref, ref cr))
+                    if (!Utils.cell_to_str(out frm.m_Ref, ref cr))
                     {
                         MessageBox.Show("The Reference is not valid!");
                     }
@@ -366,7 +366,7 @@ namespace CyvaTra
             else
             {
                 DevExpress.Spreadsheet.CellRange cr = Utils.get_range(m_Ref);
-                if (!Utils.cell_to_str(ref m_Ref, ref cr))
+                if (!Utils.cell_to_str(out m_Ref, ref cr))
                 {
                     MessageBox.Show("The Reference is not valid!");
                 }

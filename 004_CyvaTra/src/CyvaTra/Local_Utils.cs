@@ -26,7 +26,7 @@ using DevExpress.Office.NumberConverters;
 
 namespace CyvaTra
 {
-    class Local_Utils
+    static partial class Utils
     {
         #region Declarations
         #region Constants
@@ -1226,7 +1226,7 @@ namespace CyvaTra
                 if (xlValue.TextValue == null)
                     return false;
 
-                return (1 == Utils.str_is_number_LIBCore(xlValue.TextValue, ref val));
+                return (1 == Utils.str_is_number_LIBCore(xlValue.TextValue, out val));
             }
             else if (xlValue.IsArray)
             {
@@ -1266,7 +1266,7 @@ namespace CyvaTra
                 if (xlValue.TextValue == null)
                     return false;
 
-                return (1 == Utils.str_is_number_LIBCore(xlValue.TextValue, ref val));
+                return (1 == Utils.str_is_number_LIBCore(xlValue.TextValue, out val));
             }
             else
                 return false;
@@ -2902,7 +2902,7 @@ namespace CyvaTra
             double val = 0.0;
             foreach (string single in lst)
             {
-                if (Utils.str_is_number_LIBCore(single, ref val) == 0)
+                if (Utils.str_is_number_LIBCore(single, out val) == 0)
                     return false;
                 list_vals.Add(val);
             }
@@ -2932,7 +2932,7 @@ namespace CyvaTra
                 double val = 0.0;
                 foreach (string single in lst)
                 {
-                    if (Utils.str_is_number_LIBCore(single, ref val) == 0)
+                    if (Utils.str_is_number_LIBCore(single, out val) == 0)
                         return false;
                     else
                         list_vals.Add((uint)val);

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace CyvaTra
 {
-    static class Constants
+    static partial class Constants
     {
         public const int ERR_LEN = 200;
     }

@@ -1,0 +1,87 @@
+namespace CyvaTra
+{
+    using System;
+    using System.Runtime.InteropServices;
+    using System.Collections.Generic;
+    using DevExpress.Spreadsheet.Functions;
+    using DevExpress.Spreadsheet;
+
+    /// <summary>
+    /// Worksheet function that reads the formula of a referenced cell and returns the parameters of the
+    /// distribution the core extracts from it.
+    /// </summary>
+    public class LantarioParameters : ICustomFunction
+    {
+        readonly ParameterInfo[] functionParameters;
+        const string functionName = "LantarioParameters";
+
+        #region  #LantarioParameters
+        /* 
+		 =====================================================================================================
+		 '   #LantarioParameters
+		 '   DESCRIPTION   : Extracts the parameters of the distribution within a text string.
+		 =====================================================================================================
+		*/
+        [DllImport("ModelRisk_CoreForLIB.dll", EntryPoint = "LantarioParameters_LIBCore", CharSet = CharSet.Unicode)]
+        public static extern IntPtr LantarioParameters_LIBCore( string Expression);
+        #endregion
+        #region error buffer
+        static byte[] error_buffer = new byte[400];
+		#endregion
+
+        public LantarioParameters()
+        {
+            functionParameters = new ParameterInfo[]
+            {
+                new ParameterInfo(ParameterType.String) {ConvertEmptyValueToZero = false }
+            };
+        }
+
+        public string Name { get { return functionName; } }
+
+        ParameterInfo[] IFunction.Parameters { get { return functionParameters; } }
+
+        ParameterType IFunction.ReturnType { get { return ParameterType.Number; } }
+
+        bool IFunction.Volatile { get { return false; } }
+
+        ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
+        {
+            string ref_out;
+            // The argument must be a cell reference, not a value, since the formula text is read
+            // from the range.
+            if (!Utils.makeStringReference(out ref_out, parameters[0]))
+            {
+                return "Error: Reference must be a valid Excel CellRange";
+            }
+
+            // get reference
+            string str;
+            // Reading the formula can throw for arguments that are not a usable range; that is
+            // reported as the same reference error.
+            try
+            {
+                // get value without address of sheet
+                str = parameters[0].RangeValue.Formula;
+            }
+            catch
+            {
+                return "Error: Reference must be a valid Excel CellRange";
+            }
+
+            IntPtr res;
+            res = LantarioParameters_LIBCore(str);
+            // The core returns a native string pointer, which is turned into a managed string
+            // here.
+            string res_out = CMRString.IntPtrToString(res);
+
+            return res_out;
+        }
+
+        string IFunction.GetName(System.Globalization.CultureInfo culture)
+        {
+            // return a name of our custom function
+            return functionName;
+        }
+    }
+}

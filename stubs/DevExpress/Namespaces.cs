@@ -1,0 +1,34 @@
+// Stand-in for DevExpress: namespaces the callers name in `using` lines but take nothing from.
+// A namespace only exists in a referenced assembly when it holds a type, so each holds one internal marker.
+namespace DevExpress { internal static class NamespaceMarker { } }
+namespace DevExpress.ClipboardSource.SpreadsheetML { internal static class NamespaceMarker { } }
+namespace DevExpress.Compression { internal static class NamespaceMarker { } }
+namespace DevExpress.Data { internal static class NamespaceMarker { } }
+namespace DevExpress.Data.Filtering { internal static class NamespaceMarker { } }
+namespace DevExpress.Data.Linq { internal static class NamespaceMarker { } }
+namespace DevExpress.Data.Mask { internal static class NamespaceMarker { } }
+namespace DevExpress.Data.Spreadsheet { internal static class NamespaceMarker { } }
+namespace DevExpress.Data.Utils { internal static class NamespaceMarker { } }
+namespace DevExpress.Docs { internal static class NamespaceMarker { } }
+namespace DevExpress.Export.Xl { internal static class NamespaceMarker { } }
+namespace DevExpress.Internal { internal static class NamespaceMarker { } }
+namespace DevExpress.LookAndFeel { internal static class NamespaceMarker { } }
+namespace DevExpress.Office.Export { internal static class NamespaceMarker { } }
+namespace DevExpress.Office.History { internal static class NamespaceMarker { } }
+namespace DevExpress.Office.NumberConverters { internal static class NamespaceMarker { } }
+namespace DevExpress.Office.PInvoke { internal static class NamespaceMarker { } }
+namespace DevExpress.Office.Services { internal static class NamespaceMarker { } }
+namespace DevExpress.Office.Services.Implementation { internal static class NamespaceMarker { } }
+namespace DevExpress.Office.Utils { internal static class NamespaceMarker { } }
+namespace DevExpress.Skins { internal static class NamespaceMarker { } }
+namespace DevExpress.Spreadsheet.Mathml { internal static class NamespaceMarker { } }
+namespace DevExpress.Utils.DragDrop { internal static class NamespaceMarker { } }
+namespace DevExpress.Utils.Extensions { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraBars.Ribbon.ViewInfo { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraPrinting { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraSplashScreen { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraSpreadsheet.Formulas { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraSpreadsheet.Import.Txt { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraSpreadsheet.Localization { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraSpreadsheet.Model { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraSpreadsheet.Model.DataValidation { internal static class NamespaceMarker { } }
