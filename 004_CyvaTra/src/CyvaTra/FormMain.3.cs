@@ -19,6 +19,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using DevExpress.Utils.Drawing.Helpers;
+using static CyvaTra.SelectedRC_Data;
+using static ModelRisk_StandAlone.LibForm;
 
 namespace CyvaTra
 {

@@ -106,7 +106,7 @@ namespace CyvaTra
 
                 // Entries that fail to read are skipped, so list positions can stop matching array
                 // indices after such a gap.
-                if (1 != CyvaTra.CYVATRA_ReadStatisticsRangeOptions(m_StatisticsRanges, i, ref pBufRef, ref pBufName))
+                if (1 != CyvaTra.CYVATRA_ReadStatisticsRangeOptions(m_StatisticsRanges, i, out pBufRef, out pBufName))
                 {
                 }
                 else

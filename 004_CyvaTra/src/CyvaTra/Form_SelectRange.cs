@@ -111,7 +111,7 @@ namespace CyvaTra
             }
             else
             {
-                if (!Utils.cell_to_str(ref m_strRef, ref sel))
+                if (!Utils.cell_to_str(out m_strRef, ref sel))
                 {
                     m_strRef = "";
                 }
@@ -136,7 +136,7 @@ namespace CyvaTra
             }
             else
             {
-                if (!Utils.cell_to_str(ref m_strRef, ref sel))
+                if (!Utils.cell_to_str(out m_strRef, ref sel))
                 {
                     m_strRef = "";
                 }

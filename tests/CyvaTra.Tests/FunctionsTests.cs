@@ -1,0 +1,112 @@
+using System.Globalization;
+using CyvaTra;
+using DevExpress.Spreadsheet;
+using Xunit;
+
+namespace CyvaTra.Tests
+{
+    // The spreadsheet functions of 002_CYVATRA as the program registers them (SessionOptions.Init),
+    // calculated in a stand-in workbook. The native engine stand-in refuses every statistical
+    // call, so a call that passes the function's own checks shows the engine's message.
+    public class FunctionsTests
+    {
+        private const string EngineRefusal = "native engine not available";
+
+        private static Worksheet Calculate(string[,] cells)
+        {
+            var book = new Workbook();
+            SessionOptions.Init(book);
+            Worksheet ws = book.Worksheets[0];
+            for (int i = 0; i < cells.GetLength(0); i++)
+            {
+                double number;
+                if (cells[i, 1].StartsWith("="))
+                    ws.Cells[cells[i, 0]].Formula = cells[i, 1];
+                else if (double.TryParse(cells[i, 1], NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+                    ws.Cells[cells[i, 0]].Value = number;
+                else
+                    ws.Cells[cells[i, 0]].Value = cells[i, 1];
+            }
+            book.Calculate();
+            return ws;
+        }
+
+        private static string Text(Worksheet ws, string cell)
+        {
+            return ws.Cells[cell].Value.TextValue;
+        }
+
+        // Object: the distribution text, with its bound and shift options written back as functions.
+        [Fact]
+        public void NormalObject_GivesTheDistributionTextWithItsOptions()
+        {
+            Worksheet ws = Calculate(new[,] {
+                { "A1", "=LantarioNormalObject(0,1)" },
+                { "A2", "=LantarioNormalObject(0,1,LantarioPBounds(0.1,0.9),LantarioShift(5))" },
+                { "A3", "=LantarioNormalObject(0,1,LantarioPBounds(0.1,0.9),LantarioXBounds(-1,1))" },
+                { "A4", "=LantarioNormalObject(,1)" },
+            });
+
+            Assert.Equal("LantarioNormal(0,1)", Text(ws, "A1"));
+            Assert.Equal("LantarioNormal(0,1,LantarioPBounds(0.1,0.9),LantarioShift(5))", Text(ws, "A2"));
+            Assert.Equal("Error: Duplicating bounds is not allowed", Text(ws, "A3"));
+            Assert.Equal("Error: mu is not valid", Text(ws, "A4"));
+        }
+
+        // Prob: each argument is checked in turn before the engine is asked; x must be one row or
+        // column (CDigitsArray.InitSingleDimArray).
+        [Fact]
+        public void NormalProb_ChecksItsArgumentsBeforeTheEngine()
+        {
+            Worksheet ws = Calculate(new[,] {
+                { "A1", "=LantarioNormalProb(1,0,1)" },
+                { "A2", "=LantarioNormalProb(,0,1)" },
+                { "A3", "=LantarioNormalProb({1,2;3,4},0,1)" },
+                { "A4", "=LantarioNormalProb(1,0,\"s\")" },
+                { "A5", "=LantarioNormalProb(1,0,1,2)" },
+            });
+
+            Assert.Contains(EngineRefusal, Text(ws, "A1"));
+            Assert.Equal("Error: x is not valid", Text(ws, "A2"));
+            Assert.Equal("Error: x is not valid", Text(ws, "A3"));
+            Assert.Equal("Error: sigma is not valid", Text(ws, "A4"));
+            Assert.Equal("Error: Cumulative is not valid", Text(ws, "A5"));
+        }
+
+        // Fit: the data range is read into numbers through CDigitsArray; text in it, or a block of
+        // several rows and columns, is refused before the engine is asked.
+        [Fact]
+        public void NormalFit_ReadsItsDataThroughCDigitsArray()
+        {
+            Worksheet ws = Calculate(new[,] {
+                { "B1", "1" }, { "B2", "2.5" }, { "B3", "4" },
+                { "C1", "1" }, { "C2", "abc" }, { "C3", "4" },
+                { "A1", "=LantarioNormalFit(B1:B3)" },
+                { "A2", "=LantarioNormalFit(C1:C3)" },
+                { "A3", "=LantarioNormalFit(B1:C3)" },
+            });
+
+            Assert.Contains(EngineRefusal, Text(ws, "A1"));
+            Assert.Equal("Error: data must be a valid array!", Text(ws, "A2"));
+            Assert.Equal("Error: data must be a valid array!", Text(ws, "A3"));
+        }
+
+        // Time series: the forecast-periods argument sets the length of the series, so the time
+        // stamps must match it rather than the one calling cell; a period count below 1 is refused.
+        [Fact]
+        public void TimeGBM_TakesItsLengthFromTheForecastPeriods()
+        {
+            Worksheet ws = Calculate(new[,] {
+                { "A1", "=LantarioTimeGBM(0.1,0.2,100,{1,2,3},,3)" },
+                { "A2", "=LantarioTimeGBM(0.1,0.2,100,{1,2,3})" },
+                { "A3", "=LantarioTimeGBM(0.1,0.2,100,,,0)" },
+                { "A4", "=LantarioTimeGBM(,0.2,100)" },
+            });
+
+            Assert.Contains(EngineRefusal, Text(ws, "A1"));
+            Assert.Equal("Error: {Time Stamps} array size must be equal to output array size", Text(ws, "A2"));
+            Assert.Equal("Error: Forecast periods must be an integer >= 1", Text(ws, "A3"));
+            Assert.Equal("Error: Mu is missing", Text(ws, "A4"));
+        }
+    }
+}
