@@ -36,7 +36,8 @@ namespace CyvaTra.Tests
             return ws.Cells[cell].Value.TextValue;
         }
 
-        // Object: the distribution text, with its bound and shift options written back as functions.
+        // Object: the distribution text, with its bound and shift options written back as functions
+        // after the empty U argument of the distribution call.
         [Fact]
         public void NormalObject_GivesTheDistributionTextWithItsOptions()
         {
@@ -48,7 +49,7 @@ namespace CyvaTra.Tests
             });
 
             Assert.Equal("LantarioNormal(0,1)", Text(ws, "A1"));
-            Assert.Equal("LantarioNormal(0,1,LantarioPBounds(0.1,0.9),LantarioShift(5))", Text(ws, "A2"));
+            Assert.Equal("LantarioNormal(0,1,,LantarioPBounds(0.1,0.9),LantarioShift(5))", Text(ws, "A2"));
             Assert.Equal("Error: Duplicating bounds is not allowed", Text(ws, "A3"));
             Assert.Equal("Error: mu is not valid", Text(ws, "A4"));
         }
