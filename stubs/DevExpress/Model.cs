@@ -41,6 +41,7 @@ namespace DevExpress.Spreadsheet
         private int updateLevel;
         private bool dirty;
         internal bool Calculating;
+        private bool calculatingOneCell;
         internal int CalcPass;
 
         /// <summary>Raised when cells change or sheets are added, removed or activated.</summary>
@@ -92,7 +93,7 @@ namespace DevExpress.Spreadsheet
         {
             if (Calculating)
             {
-                if (data.Pass != CalcPass && !data.Busy) Calculation.EvaluateCell(sheet, row, column, data);
+                if (!calculatingOneCell && data.Pass != CalcPass && !data.Busy) Calculation.EvaluateCell(sheet, row, column, data);
             }
             else if (dirty && AutomaticCalculation)
             {
@@ -122,6 +123,25 @@ namespace DevExpress.Spreadsheet
 
         public void CalculateFullRebuild() { Calculate(); }
 
+        /// <summary>Calculates one cell from the current values of the others, as a formula entered in manual mode is.</summary>
+        internal void CalculateCell(WorksheetImpl sheet, int row, int column)
+        {
+            CellData data = sheet.GetData(row, column);
+            if (Calculating || data == null || data.Formula == null) return;
+            Calculating = true;
+            calculatingOneCell = true;
+            CalcPass++;
+            try
+            {
+                Calculation.EvaluateCell(sheet, row, column, data);
+            }
+            finally
+            {
+                Calculating = false;
+                calculatingOneCell = false;
+            }
+        }
+
         public CustomXmlPartCollection CustomXmlParts { get { return new CustomXmlPartCollectionImpl(this); } }
         public DocumentProperties DocumentProperties { get { return properties; } }
         public DocumentSettings DocumentSettings { get { return settings; } }
@@ -132,26 +152,47 @@ namespace DevExpress.Spreadsheet
         public SheetCollection Sheets { get { return new SheetCollectionImpl(this); } }
         public WorksheetCollection Worksheets { get { return new SheetCollectionImpl(this); } }
 
-        /// <summary>The stand-in draws nothing, so it writes no PDF.</summary>
+        /// <summary>Writes the visible sheets' cell texts, row by row, as a plain PDF (no formatting, charts or pictures).</summary>
         public void ExportToPdf(string fileName)
         {
-            throw new NotSupportedException("PDF export is not available in this build.");
+            List<string> lines = new List<string>();
+            foreach (WorksheetImpl sheet in SheetList.Where(s => s.Visible))
+            {
+                lines.Add(sheet.Name);
+                CellRange used = sheet.GetUsedRange();
+                for (int row = used.TopRowIndex; row <= used.BottomRowIndex; row++)
+                {
+                    List<string> texts = new List<string>();
+                    for (int column = used.LeftColumnIndex; column <= used.RightColumnIndex; column++)
+                        texts.Add(sheet.GetValue(row, column).ToString());
+                    lines.Add(string.Join("    ", texts).TrimEnd());
+                }
+                lines.Add(string.Empty);
+            }
+            PdfFile.Write(fileName, lines);
         }
 
+        /// <summary>Reads an .xlsx file into the workbook; false when the file can't be read as one.</summary>
         public bool LoadDocument(string fileName, DocumentFormat format)
         {
-            using (FileStream stream = File.OpenRead(fileName))
-                LoadDocument(stream, format);
+            try
+            {
+                using (FileStream stream = File.OpenRead(fileName))
+                    LoadDocument(stream, format);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
             Path = fileName;
             Modified = false;
             return true;
         }
 
-        public bool LoadDocument(string fileName) { return LoadDocument(fileName, DocumentFormat.Xlsx); }
-
         public void LoadDocument(Stream stream, DocumentFormat format)
         {
             XlsxFile.Load(this, stream);
+            ResetSettings();
             ActiveIndex = 0;
             dirty = true;
             if (settings.Calculation.FullCalculationOnLoad && AutomaticCalculation) Calculate();
@@ -204,6 +245,25 @@ namespace DevExpress.Spreadsheet
             dirty = true;
             RaiseChanged();
             return sheet;
+        }
+
+        /// <summary>Makes the workbook an empty new document with one sheet.</summary>
+        internal void New()
+        {
+            Clear();
+            SheetList.Add(new WorksheetImpl(this, "Sheet1"));
+            ResetSettings();
+            Path = string.Empty;
+            Modified = false;
+            dirty = false;
+            RaiseChanged();
+        }
+
+        internal void ResetSettings()
+        {
+            CalculationOptions calculation = settings.Calculation;
+            calculation.Mode = CalculationMode.Automatic;
+            calculation.FullCalculationOnLoad = false;
         }
 
         /// <summary>Drops all sheets and parts (before a file is read into the workbook).</summary>

@@ -89,7 +89,9 @@ namespace DevExpress.XtraBars.Ribbon
             rebuildPending = false;
             RibbonPage keep = selectedPage;
             tabs.SuspendLayout();
+            List<TabPage> old = tabs.TabPages.Cast<TabPage>().ToList();
             tabs.TabPages.Clear();
+            foreach (TabPage tab in old) tab.Dispose();
             foreach (RibbonPage page in Pages.Pages)
             {
                 WatchPage(page);

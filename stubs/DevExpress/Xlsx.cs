@@ -35,24 +35,30 @@ namespace DevExpress.Spreadsheet
                     foreach (S.SharedStringItem item in workbookPart.SharedStringTablePart.SharedStringTable.Elements<S.SharedStringItem>())
                         shared.Add(item.InnerText);
 
-                book.Clear();
+                // Everything is read before the workbook's own sheets are replaced, so a file that fails half way
+                // leaves the workbook as it was.
+                List<WorksheetImpl> sheets = new List<WorksheetImpl>();
+                List<CustomXmlPartImpl> xmlParts = new List<CustomXmlPartImpl>();
                 foreach (S.Sheet sheetEntry in workbookPart.Workbook.Descendants<S.Sheet>())
                 {
                     P.WorksheetPart part = workbookPart.GetPartById(sheetEntry.Id) as P.WorksheetPart;
                     if (part == null) continue;
                     WorksheetImpl sheet = new WorksheetImpl(book, sheetEntry.Name);
                     if (sheetEntry.State != null && sheetEntry.State.Value != S.SheetStateValues.Visible) sheet.Visible = false;
-                    book.SheetList.Add(sheet);
+                    sheets.Add(sheet);
                     LoadCells(sheet, part, shared);
                 }
-                if (book.SheetList.Count == 0) book.SheetList.Add(new WorksheetImpl(book, "Sheet1"));
+                if (sheets.Count == 0) sheets.Add(new WorksheetImpl(book, "Sheet1"));
 
                 foreach (P.CustomXmlPart xmlPart in workbookPart.CustomXmlParts)
                 {
                     System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
                     using (Stream data = xmlPart.GetStream()) xml.Load(data);
-                    book.XmlParts.Add(new CustomXmlPartImpl(xml));
+                    xmlParts.Add(new CustomXmlPartImpl(xml));
                 }
+                book.Clear();
+                book.SheetList.AddRange(sheets);
+                book.XmlParts.AddRange(xmlParts);
                 if (document.PackageProperties.Creator != null) book.DocumentProperties.Author = document.PackageProperties.Creator;
             }
         }

@@ -83,6 +83,12 @@ namespace DevExpress.XtraSpreadsheet
             grid.EditingControlShowing += Grid_EditingControlShowing;
             grid.SelectionChanged += Grid_SelectionChanged;
             grid.RowPostPaint += Grid_RowPostPaint;
+            grid.KeyDown += (s, e) =>
+            {
+                if (e.KeyCode != Keys.F9) return;
+                document.Calculate();
+                e.Handled = true;
+            };
             services[typeof(ISpreadsheetCommandFactoryService)] = new SpreadsheetCommandFactoryService(this);
             SetDocument(new Workbook());
         }
@@ -118,10 +124,11 @@ namespace DevExpress.XtraSpreadsheet
             return !e.Cancel;
         }
 
+        /// <summary>Empties the document; the control keeps the same IWorkbook, as the callers hold on to it.</summary>
         public bool CreateNewDocument()
         {
             if (!CloseDocument()) return false;
-            SetDocument(new Workbook());
+            document.New();
             return true;
         }
 
@@ -133,12 +140,10 @@ namespace DevExpress.XtraSpreadsheet
         public bool LoadDocument(string fileName, Spreadsheet.DocumentFormat format)
         {
             if (!CloseDocument()) return false;
+            if (format == Spreadsheet.DocumentFormat.Xlsx) return document.LoadDocument(fileName, format);
             try
             {
-                Workbook book = new Workbook();
-                if (format == Spreadsheet.DocumentFormat.Xlsx) book.LoadDocument(fileName, format);
-                else LoadCsv(book, fileName);
-                SetDocument(book);
+                LoadCsv(document, fileName);
                 return true;
             }
             catch (Exception)
@@ -150,15 +155,17 @@ namespace DevExpress.XtraSpreadsheet
         /// <summary>Reads a comma separated file into one sheet named by Options.Import.Csv.Worksheet.</summary>
         private void LoadCsv(Workbook book, string fileName)
         {
+            string[] lines = File.ReadAllLines(fileName);
+            book.New();
             Worksheet sheet = book.Worksheets[0];
             if (!string.IsNullOrEmpty(Options.Import.Csv.Worksheet)) sheet.Name = Options.Import.Csv.Worksheet;
-            string[] lines = File.ReadAllLines(fileName);
             for (int r = 0; r < lines.Length; r++)
             {
                 List<string> fields = SplitCsv(lines[r]);
                 for (int c = 0; c < fields.Count; c++)
                     sheet.Cells[r, c].SetValue(Calculation.ParseTypedValue(fields[c]));
             }
+            book.Path = fileName;
             book.Modified = false;
         }
 
@@ -282,8 +289,8 @@ namespace DevExpress.XtraSpreadsheet
         private void Grid_RowPostPaint(object sender, DataGridViewRowPostPaintEventArgs e)
         {
             TextRenderer.DrawText(e.Graphics, (e.RowIndex + 1).ToString(CultureInfo.InvariantCulture), grid.Font,
-                new Rectangle(e.RowBounds.Left + 4, e.RowBounds.Top, grid.RowHeadersWidth - 16, e.RowBounds.Height),
-                grid.RowHeadersDefaultCellStyle.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.Left);
+                new Rectangle(e.RowBounds.Left + 16, e.RowBounds.Top, grid.RowHeadersWidth - 20, e.RowBounds.Height),
+                grid.RowHeadersDefaultCellStyle.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.Right);
         }
 
         private void Document_SelectionSet(object sender, EventArgs e) { RunOnUiThread(ShowSelection); }
@@ -392,6 +399,7 @@ namespace DevExpress.XtraSpreadsheet
             if (text.StartsWith("=") && text.Length > 1) cell.Formula = text;
             else cell.SetValue(Calculation.ParseTypedValue(text));
             if (document.AutomaticCalculation) document.Calculate();
+            else document.CalculateCell(document.ActiveSheet, row, column);
             CellEndEditEventHandler handler = CellEndEdit;
             if (handler != null) handler(this, new SpreadsheetCellValidatingEventArgs(cell));
             grid.Invalidate();

@@ -40,6 +40,17 @@ void RV_GetSimErrorString(unsigned long long *ErrorStringPtr)
     if (ErrorStringPtr) *ErrorStringPtr = (unsigned long long)(uintptr_t)na_wstr();
 }
 
+/* ---- model variables ----
+ * Without a simulation model (ModelPtr 0: the impact analysis recalculates the workbook with no
+ * model, LantarioInput/LantarioOutput register their cells, ImpactAnalysis.ReadOutputsFromModel
+ * then falls back to the captured references) there is nothing to add to and the cell counts as
+ * registered. A model the engine would own is refused like the rest of the engine. */
+int RV_AddModelVariable_ExcelStyleW(unsigned long long ModelPtr, int bInput, uint16_t *csRef, uint16_t *name, uint16_t *units, uint16_t *range_name, int position_in_range, long long PosInSheet, uint16_t *cswCellFormat)
+{
+    (void)bInput; (void)csRef; (void)name; (void)units; (void)range_name; (void)position_in_range; (void)PosInSheet; (void)cswCellFormat;
+    return ModelPtr == 0;
+}
+
 /* ---- CArray of doubles, CStringW / CStringA arrays ---- */
 typedef struct { int size; double *data; } mr_double_carray;
 typedef struct { int size; void **data; int wide; } mr_string_carray;
@@ -233,7 +244,8 @@ static void *standalone_symbol(const char *name)
 /* Nonzero when the fixed seed is chosen (static values of distributions are then allowed). */
 int CyvaTra_GetAllowFixedTwister(void)
 {
-    int (*get)(void) = (int (*)(void))standalone_symbol("CYVATRA_StandIn_GetFixedTwister");
+    static int (*get)(void);
+    if (!get) get = (int (*)(void))standalone_symbol("CYVATRA_StandIn_GetFixedTwister");
     return get ? get() : 0;
 }
 
@@ -2702,8 +2714,6 @@ int MRVarsUnlockExpressionVariables(unsigned long long idProfile, int idExpressi
 void OnEndCellEdit_LIBCore(uint16_t *strCell)
 { }
 int RV_AddModelVariable(unsigned long long ModelPtr, int bInput, uint16_t *name, uint16_t *units, uint16_t *range_name, int position_in_range, uint16_t *Category)
-{ return 0; }
-int RV_AddModelVariable_ExcelStyleW(unsigned long long ModelPtr, int bInput, uint16_t *csRef, uint16_t *name, uint16_t *units, uint16_t *range_name, int position_in_range, long long PosInSheet, uint16_t *cswCellFormat)
 { return 0; }
 void RV_AddSpecialEmbeddedReportsRange(uint16_t *ModelRiskRef, uint16_t *Name)
 { }

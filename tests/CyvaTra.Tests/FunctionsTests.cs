@@ -109,5 +109,23 @@ namespace CyvaTra.Tests
             Assert.Equal("Error: Forecast periods must be an integer >= 1", Text(ws, "A3"));
             Assert.Equal("Error: Mu is missing", Text(ws, "A4"));
         }
+
+        // Distribution dialogs: the Lantario calls of a formula, nested ones too, with their
+        // arguments split at the top level only; an edited call is written back in place.
+        [Fact]
+        public void ParsedFormula_FindsNestedCallsAndWritesAnEditBack()
+        {
+            var formula = new UserInterface.ParsedFormula();
+            Assert.True(formula.Parse("=2*LantarioNormal(0,{1,2},,LantarioPBounds(0.1,0.9))+1"));
+            Assert.Equal(2, formula.GetFunctionsCount());
+            Assert.True(formula.GetFunction(0, out UserInterface.ParsedFunction normal));
+            Assert.Equal(new[] { "0", "{1,2}", "", "LantarioPBounds(0.1,0.9)" }, normal.m_Parameters);
+            Assert.True(formula.GetFunction(1, out UserInterface.ParsedFunction bounds));
+            Assert.Equal("LantarioPBounds", bounds.m_strName);
+
+            Assert.True(formula.UpdateFunction(1, "LantarioPBounds", new[] { "0.2", "0.8" }));
+            Assert.Equal("=2*LantarioNormal(0,{1,2},,LantarioPBounds(0.2,0.8))+1", formula.GetFormula());
+            Assert.False(formula.Parse("=LantarioNormal(0,1"));
+        }
     }
 }

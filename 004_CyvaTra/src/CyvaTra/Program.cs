@@ -77,7 +77,15 @@ namespace CyvaTra
             else
             {
                 m_GlobalForm = m_MainWnd;
-                Application.Run(m_MainWnd);
+                try
+                {
+                    Application.Run(m_MainWnd);
+                }
+                catch (ObjectDisposedException) when (m_MainWnd.IsDisposed)
+                {
+                    // Auto-run: Form1_Load ends the program (Application.Exit) while the window is
+                    // being shown, and Mono goes on showing the disposed window.
+                }
             }
         }
     }

@@ -1,0 +1,247 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using CyvaTra;
+using DevExpress.Spreadsheet;
+using Xunit;
+
+namespace CyvaTra.Tests
+{
+    /// <summary>
+    /// The desktop program's jobs, with FormMain made the way Program.Main makes it. The forms need
+    /// an X display (run the tests under xvfb-run). Paths that open a modal dialog or a message box
+    /// are left to the runs under Xvfb: the simulation's refusal (FormMain.StartSimulation shows it
+    /// in a MessageBox), the settings dialog and the report ranges manager (ShowDialog).
+    /// </summary>
+    public class ProgramTests : IDisposable
+    {
+        private readonly string m_dir;
+
+        public ProgramTests()
+        {
+            m_dir = Path.Combine(Path.GetTempPath(), "cyvatra_app_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(m_dir);
+        }
+
+        public void Dispose()
+        {
+            if (Program.m_MainWnd != null)
+            {
+                Program.m_MainWnd.Dispose();
+                Program.m_MainWnd = null;
+            }
+            SessionOptions.m_WorkbookPath = "";
+            SessionOptions.m_bAutoRun = false;
+            try { Directory.Delete(m_dir, true); } catch { }
+        }
+
+        /// <summary>A model: a number, an Object function, an engine function and a plain formula.</summary>
+        private string MakeModel(string name = "model.xlsx")
+        {
+            string path = Path.Combine(m_dir, name);
+            Workbook wb = new Workbook();
+            Worksheet ws = wb.Worksheets[0];
+            ws.Cells["A1"].Value = 5;
+            ws.Cells["B1"].Formula = "=LantarioNormalObject(0,1)";
+            ws.Cells["C1"].Formula = "=LantarioNormal(0,1)";
+            ws.Cells["D1"].Formula = "=A1*2+LantarioOutput()";
+            wb.SaveDocument(path, DocumentFormat.Xlsx);
+            return path;
+        }
+
+        /// <summary>As Program.Main: session, bridges, FormMain (which opens SessionOptions.m_WorkbookPath).</summary>
+        private static FormMain Start(string workbookPath)
+        {
+            Program.m_bForTam = false;
+            SessionOptions.m_WorkbookPath = workbookPath;
+            Program.m_Session = new SessionOptions();
+            GoalSeekBridge.RegisterDelegates();
+            ImpactAnalysisBridge.RegisterDelegates();
+            ExtremeScenarioBridge.RegisterDelegates();
+            Program.m_MainWnd = new FormMain();
+            Program.m_GlobalForm = Program.m_MainWnd;
+            return Program.m_MainWnd;
+        }
+
+        /// <summary>Runs a ribbon item's click handler.</summary>
+        private static void Click(FormMain form, string handler)
+        {
+            MethodInfo m = typeof(FormMain).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            Assert.NotNull(m);
+            m.Invoke(form, new object[] { form, null });
+        }
+
+        private static T Field<T>(object obj, string name)
+        {
+            return (T)obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(obj);
+        }
+
+        private static string Text(string reference)
+        {
+            return SessionOptions.m_Workbook.Worksheets[0].Cells[reference].Value.ToString();
+        }
+
+        // Jobs 1 and 3: started with a workbook path, the program opens it; an Object function shows
+        // its text, an engine function the engine stand-in's message.
+        [Fact]
+        public void Start_OpensWorkbook_FunctionsShowTheirText()
+        {
+            FormMain form = Start(MakeModel());
+
+            Assert.Same(Field<DevExpress.XtraSpreadsheet.SpreadsheetControl>(form, "spreadsheetControl1").Document, SessionOptions.m_Workbook);
+            Assert.Equal("LantarioNormal(0,1)", Text("B1"));
+            Assert.Contains("native engine not available", Text("C1"));
+            Assert.Equal(10.0, SessionOptions.m_Workbook.Worksheets[0].Cells["D1"].Value.NumericValue);
+        }
+
+        // Job 1 without a path: an empty workbook.
+        [Fact]
+        public void Start_WithoutPath_EmptyWorkbook()
+        {
+            Start("");
+
+            Assert.True(SessionOptions.m_Workbook.Worksheets[0].Cells["A1"].Value.IsEmpty);
+        }
+
+        // Job 2: Save (the control's command, replaced by CustomService) keeps the chart options in
+        // the workbook's custom XML.
+        [Fact]
+        public void Save_KeepsChartOptionsInCustomXml()
+        {
+            string path = MakeModel();
+            FormMain form = Start(path);
+            string optionsFile;
+            Assert.True(WorkbookHiddenPageData.MakeChartOptionsFileName(out optionsFile));
+            File.WriteAllText(optionsFile, "<CHARTS>options</CHARTS>");
+
+            var control = Field<DevExpress.XtraSpreadsheet.SpreadsheetControl>(form, "spreadsheetControl1");
+            var service = (DevExpress.XtraSpreadsheet.Services.ISpreadsheetCommandFactoryService)
+                control.GetService(typeof(DevExpress.XtraSpreadsheet.Services.ISpreadsheetCommandFactoryService));
+            var command = service.CreateCommand(DevExpress.XtraSpreadsheet.Commands.SpreadsheetCommandId.FileSave);
+            Assert.IsType<CustomSaveCommand>(command);
+            command.Execute();
+
+            Workbook saved = new Workbook();
+            saved.LoadDocument(path, DocumentFormat.Xlsx);
+            string restored = Path.Combine(m_dir, "restored");
+            Assert.True(ModelRisk_CustomXMLStorage.LoadFile_fromCustomXML(saved, "Charts", restored));
+            Assert.Equal("<CHARTS>options</CHARTS>", File.ReadAllText(restored));
+        }
+
+        // Job 4: Highlight adds the conditional formats on the model's cells, a second click removes them.
+        [Fact]
+        public void Highlight_TogglesConditionalFormats()
+        {
+            FormMain form = Start(MakeModel());
+            Worksheet ws = SessionOptions.m_Workbook.Worksheets[0];
+            int before = ws.ConditionalFormattings.Count();
+
+            Click(form, "itemHighlight_ItemClick");
+            Assert.True(ws.ConditionalFormattings.Count() > before);
+
+            Click(form, "itemHighlight_ItemClick");
+            Assert.Equal(before, ws.ConditionalFormattings.Count());
+        }
+
+        // Job 5: the simulation of the reloaded workbook ends with the engine stand-in's refusal
+        // (FormMain.StartSimulation shows this text); randomize and precision-stop run their native calls.
+        [Fact]
+        public void Simulation_EndsWithEngineRefusal()
+        {
+            string path = MakeModel();
+            FormMain form = Start(path);
+            Assert.True(form.LoadFile(path));
+
+            string error;
+            Assert.False(Program.m_Session.StartSimulation(out error));
+            Assert.Contains("native engine not available", error);
+
+            Click(form, "itemRandomize_ItemClick");
+            Click(form, "itemPrecisionStopControl_ItemClick");
+        }
+
+        // Job 6: adding a report range goes from the range selector to the add-range window, which
+        // closes and frees itself on OK.
+        [Fact]
+        public void EmbeddedReport_SelectRangeThenAddRange()
+        {
+            FormMain form = Start(MakeModel());
+            form.GoToRef("Sheet1!A1:B2");
+
+            form.AddEmbeddedReport();
+            Form_SelectRange select = Field<Form_SelectRange>(form, "m_frmSelectRange");
+            Assert.NotNull(select);
+            typeof(Form_SelectRange).GetMethod("btnOK_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(select, new object[] { null, EventArgs.Empty });
+
+            Form_AddReportRange add = form.m_frmAddReportRange;
+            Assert.NotNull(add);
+            Assert.Null(Field<Form_SelectRange>(form, "m_frmSelectRange"));
+            Assert.Contains("A1:B2", add.m_Ref);
+            Field<System.Windows.Forms.TextBox>(add, "txtName").Text = "Report 1";
+            typeof(Form_AddReportRange).GetMethod("btnOK_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(add, new object[] { null, EventArgs.Empty });
+
+            Assert.Null(form.m_frmAddReportRange);
+            Assert.Equal("Report 1", add.m_Name);
+        }
+
+        // Job 7: impact analysis, goal seek and extreme-scenario analysis from their ribbon buttons
+        // reach the bridges through the native dialog stand-in, on the cells selected in the grid.
+        [Fact]
+        public void Analyses_RunFromRibbonThroughBridges()
+        {
+            FormMain form = Start(MakeModel());
+            form.GoToRef("Sheet1!A1:D1");
+            typeof(FormMain).GetMethod("spreadsheetControl1_SelectionChanged", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+
+            Click(form, "itemImpactAnalysis_ItemClick");
+            Click(form, "itemGoalSeek_ItemClick");
+            Click(form, "itemExtremeScenario_ItemClick");
+            // impact analysis wrote its report; goal seek (the engine refuses its simulations) left the input as it was
+            Assert.Contains(SessionOptions.m_Workbook.Worksheets, w => w.Name == "Impact Analysis");
+            Assert.Equal(5.0, SessionOptions.m_Workbook.Worksheets[0].Cells["A1"].Value.NumericValue);
+        }
+
+        // Job 9: the other ribbon buttons reach their handlers and native calls without an exception
+        // (those that open a modal dialog or a message box are run under Xvfb instead).
+        [Fact]
+        public void RibbonButtons_ReachTheirNativeCalls()
+        {
+            FormMain form = Start(MakeModel());
+            form.GoToRef("Sheet1!B1");
+            foreach (string handler in ("itemHighlightSettings_ItemClick itemSelDistr_ItemClick itemSplicing_ItemClick itemCombined_ItemClick " +
+                "itemRiskEvent_ItemClick itemDeduct_ItemClick itemOgive_ItemClick itemCopulaMultivariate_ItemClick itemCopulaBivariate_ItemClick " +
+                "itemCorrelation_Click itemPanjer_ItemClick itemFFT_ItemClick itemMultiFFT_ItemClick itemMC_ItemClick itemMultiMC_ItemClick " +
+                "itemDePril_ItemClick itemAggDiscrete_ItemClick itemSumProduct_ItemClick itemStopSum_ItemClick itemTS_ItemClick itemMultiTS_ItemClick " +
+                "itemSME_ItemClick itemInterpolate_ItemClick itemFitDistr_ItemClick itemFitMultiCopula_ItemClick itemFitBiCopula_ItemClick " +
+                "itemFitEmpirical_ItemClick itemFitTS_ItemClick itemFitMultiTS_ItemClick itemFDensity_ItemClick itemFCumul_ItemClick itemFU_ItemClick " +
+                "itemExpert_ItemClick itemExtremes_ItemClick itemDataObject_ItemClick itemDataViewer_ItemClick itemODE_ItemClick itemPortfolio_ItemClick " +
+                "itemRuin_ItemClick itemDepletion_ItemClick itemCorrMatrix_ItemClick itemIntegrate_ItemClick itemFind_ItemClick itemPKPDLibrary_ItemClick " +
+                "itemPKPDCreate_ItemClick itemPKPDConvert_ItemClick itemModel_ItemClick itemViewFunction_ItemClick itemAddOutput_ItemClick " +
+                "itemDelOutput_ItemClick itemSIDs_ItemClick itemHelp_ItemClick itemCheckForUpdates_ItemClick itemLanguageEnglish_ItemClick " +
+                "itemAbout_ItemClick itemVideos_ItemClick itemModels_ItemClick itemPapers_ItemClick itemSearch_ItemClick itemELearning_ItemClick " +
+                "itemSupport_ItemClick itemSupportReportBug_ItemClick itemSupportGetLicense_ItemClick itemSupportNeedConsultancy_ItemClick " +
+                "itemTamara_ItemClick itemPelican_ItemClick").Split(' '))
+            {
+                Click(form, handler);
+            }
+        }
+
+        // Job 8: an options file as SessionOptions.RunSimulation writes it opens its workbook hidden,
+        // in auto-run mode.
+        [Fact]
+        public void OptionsFile_OpensWorkbookForAutoRun()
+        {
+            string path = MakeModel();
+            string options = Path.Combine(m_dir, "model.xlsx_options");
+            Assert.True(SessionOptions.CreateOptionsFile(options, path, 1, 100, false, 0, null, "", true, false, false));
+            Assert.True(SessionOptions.ReadOptionsFile(options));
+
+            FormMain form = Start(SessionOptions.m_WorkbookPath);
+
+            Assert.True(SessionOptions.m_bAutoRun);
+            Assert.False(form.Visible);
+            Assert.Equal("LantarioNormal(0,1)", Text("B1"));
+        }
+    }
+}
