@@ -3,8 +3,9 @@
  * had. Built by native.targets into libModelRisk_CoreForLIB.so (Mono maps the DllImport name
  * X.dll to libX.so). It exports every entry point the C# DllImports name from this library:
  *  - the general helpers do their real work: number/string conversion, the CArray / CStringArray
- *    containers, library strings, base64 to and from files, the folder getters and setters
- *    (folders under the temp directory unless the program sets its own), the fixed-twister
+ *    containers, the embedded-report ranges, library strings, base64 to and from files, the
+ *    folder getters and setters (folders under the temp directory unless the program sets its
+ *    own), the fixed-twister
  *    setting shared with ModelRisk_StandAlone (native_common.h holds the helpers both export);
  *  - the licence call always refuses;
  *  - every statistical-engine entry point (sampling, probabilities, fitting, copulas, time
@@ -249,6 +250,112 @@ int CyvaTra_GetAllowFixedTwister(void)
     return get ? get() : 0;
 }
 
+/* ---- the embedded-report ranges (Form_ReportRanges_Manage): (name, reference) pairs, saved as
+ * UTF-16LE text, one range a line: name TAB reference ---- */
+typedef struct { uint16_t *name, *ref; } stat_range;
+typedef struct { int size; stat_range *data; } stat_ranges;
+
+void *CYVATRA_CreateStatisticsRangesArray(void) { return calloc(1, sizeof(stat_ranges)); }
+
+int CYVATRA_ReadStatisticsRangesCount(void *StatisticsRanges)
+{
+    stat_ranges *a = StatisticsRanges;
+    return a ? a->size : 0;
+}
+
+unsigned char CYVATRA_AddStatisticsRange(void *StatisticsRanges, uint16_t *Name, uint16_t *Ref)
+{
+    stat_ranges *a = StatisticsRanges;
+    stat_range *d;
+    if (!a || (d = realloc(a->data, (a->size + 1) * sizeof *d)) == NULL) return 0;
+    a->data = d;
+    d[a->size].name = wdup(Name);
+    d[a->size++].ref = wdup(Ref);
+    return 1;
+}
+
+unsigned char CYVATRA_DeleteStatisticsRange(void *StatisticsRanges, int Index)
+{
+    stat_ranges *a = StatisticsRanges;
+    if (!a || Index < 0 || Index >= a->size) return 0;
+    free(a->data[Index].name);
+    free(a->data[Index].ref);
+    memmove(a->data + Index, a->data + Index + 1, (size_t)(a->size - Index - 1) * sizeof *a->data);
+    a->size--;
+    return 1;
+}
+
+void CYVATRA_DeleteStatisticsRangesArray(void *StatisticsRanges)
+{
+    stat_ranges *a = StatisticsRanges;
+    if (!a) return;
+    while (CYVATRA_DeleteStatisticsRange(a, a->size - 1)) ;
+    free(a->data);
+    free(a);
+}
+
+/* Copies: the C# reads each through CMRString.IntPtrToString, which frees it. */
+unsigned char CYVATRA_ReadStatisticsRangeOptions(void *StatisticsRanges, int Index, void **ptrName, void **ptrRef)
+{
+    stat_ranges *a = StatisticsRanges;
+    if (!a || Index < 0 || Index >= a->size || !ptrName || !ptrRef) return 0;
+    *ptrName = wdup(a->data[Index].name);
+    *ptrRef = wdup(a->data[Index].ref);
+    return 1;
+}
+
+static FILE *fopen_w(const uint16_t *FilePath, const char *mode)
+{
+    char *p = wtoutf8(FilePath);
+    FILE *f = p ? fopen(p, mode) : NULL;
+    free(p);
+    return f;
+}
+
+unsigned char CYVATRA_SaveStatisticsRangesArray_To_File(void *StatisticsRanges, uint16_t *FilePath)
+{
+    static const uint16_t tab = '\t', nl = '\n';
+    stat_ranges *a = StatisticsRanges;
+    FILE *f = a ? fopen_w(FilePath, "wb") : NULL;
+    int i, ok;
+    if (!f) return 0;
+    for (i = 0; i < a->size; i++) {
+        fwrite(a->data[i].name, sizeof tab, wlen(a->data[i].name), f);
+        fwrite(&tab, sizeof tab, 1, f);
+        fwrite(a->data[i].ref, sizeof tab, wlen(a->data[i].ref), f);
+        fwrite(&nl, sizeof nl, 1, f);
+    }
+    ok = !ferror(f);
+    return fclose(f) == 0 && ok;
+}
+
+/* Replaces the array's ranges with the file's; a line without a TAB is skipped. */
+unsigned char CYVATRA_ReadStatisticsRangesArray_From_File(void *StatisticsRanges, uint16_t *FilePath)
+{
+    stat_ranges *a = StatisticsRanges;
+    FILE *f = a ? fopen_w(FilePath, "rb") : NULL;
+    uint16_t *buf = NULL, *line, *end, *tab;
+    long n = 0;
+    if (f && fseek(f, 0, SEEK_END) == 0 && (n = ftell(f) / 2) >= 0 && fseek(f, 0, SEEK_SET) == 0
+        && (buf = malloc((size_t)(n + 1) * sizeof *buf)) != NULL && fread(buf, sizeof *buf, (size_t)n, f) != (size_t)n) {
+        free(buf);
+        buf = NULL;
+    }
+    if (f) fclose(f);
+    if (!buf) return 0;
+    while (CYVATRA_DeleteStatisticsRange(a, a->size - 1)) ;
+    for (line = buf; line < buf + n; line = end + 1) {
+        for (end = line; end < buf + n && *end != '\n'; end++) ;
+        *end = 0;
+        for (tab = line; *tab && *tab != '\t'; tab++) ;
+        if (!*tab) continue;
+        *tab = 0;
+        CYVATRA_AddStatisticsRange(a, line, tab + 1);
+    }
+    free(buf);
+    return 1;
+}
+
 /* ==== generated: engine entry points, each a plain refusal ==== */
 
 void AddPrecisionFuncInfo_LIBCore(uint16_t *strFncRef, int nFuncType, int idSimul)
@@ -269,18 +376,10 @@ unsigned char CopulaMultiFit_CalcParamsAndStatistics(int CopulaType, double *Par
 { NA_OUT_D(Param); return 0; }
 unsigned char CumulDArrayU_Core(double *rc, int rc_len, double min, double max, double *values, int values_count, double *probabilities, int probabilities_count, double *U, int pArrayU_count, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, int idTwister, unsigned char *error_bufer)
 { NA_ERR(error_bufer, -1); return 0; }
-unsigned char CYVATRA_AddStatisticsRange(void *StatisticsRanges, uint16_t *Name, uint16_t *Ref)
-{ return 0; }
 int CYVATRA_CopyNativeClipboardData_ToFile(uint16_t *FolderName, uint16_t *pszFileName, int bUseNormalSize)
 { return 0; }
-void *CYVATRA_CreateStatisticsRangesArray(void)
-{ return NULL; }
 int CYVATRA_DecodeBase64_To_StdVector(uint16_t *data, void *pData)
 { return 0; }
-unsigned char CYVATRA_DeleteStatisticsRange(void *StatisticsRanges, int Index)
-{ return 0; }
-void CYVATRA_DeleteStatisticsRangesArray(void *StatisticsRanges)
-{ }
 void *CYVATRA_GetFunctionDescriptionCache(void)
 { return NULL; }
 void *CYVATRA_GetFunctionParamDescription_FromCache(int Param)
@@ -301,15 +400,7 @@ int CYVATRA_InitDefaultRandGeneratorBySID(unsigned int s)
 { return 0; }
 void CYVATRA_PrepareLantarioFnc_Description_ByID(int idFnc)
 { }
-unsigned char CYVATRA_ReadStatisticsRangeOptions(void *StatisticsRanges, int Index, void **ptrName, void **ptrRef)
-{ if (ptrName) *ptrName = 0; if (ptrRef) *ptrRef = 0; return 0; }
-unsigned char CYVATRA_ReadStatisticsRangesArray_From_File(void *StatisticsRanges, uint16_t *FilePath)
-{ return 0; }
-int CYVATRA_ReadStatisticsRangesCount(void *StatisticsRanges)
-{ return 0; }
 int CyvaTra_SaveListDSNFilesToWorkbook(void *ptrListFileNames, void *ptrListFileData)
-{ return 0; }
-unsigned char CYVATRA_SaveStatisticsRangesArray_To_File(void *StatisticsRanges, uint16_t *FilePath)
 { return 0; }
 int EndSample_UsingStopControl(unsigned long long ModelPtr)
 { return 0; }

@@ -8,7 +8,8 @@
  *  - the delegate setters keep the pointers the C# bridges register;
  *  - the native dialogs open nothing; ShowImpactAnalysis, ShowStressAnalysis and ShowTargetFinder
  *    do the dialog's part in the plainest way through the registered bridge delegates, on the
- *    selection last reported by CYVATRA_OnSheetSelectionChanged;
+ *    selection last reported by CYVATRA_OnSheetSelectionChanged, and write what the bridges hand
+ *    back (a failed step, an error code, the goal seek's solution) as one line to stderr;
  *  - the licence call always refuses;
  *  - every statistical-engine entry point is a plain refusal (0 / NULL / NaN, and the message
  *    "native engine not available" in its error buffer), generated below the marker.
@@ -669,11 +670,11 @@ static int selection_corners(uint16_t **first, uint16_t **last)
 
 /* Impact analysis: every numeric constant in the selection is an input (the name the bridge
  * makes up for it, the default vary options), the model's outputs are the outputs; the analysis
- * runs and its tornado report is written. */
+ * runs and its tornado report is written; a failed step is written to stderr. */
 void ShowImpactAnalysis(void)
 {
     uint16_t *cells, *names, *c, *nm;
-    int h, n;
+    int h, n, e;
     if (!g_selection || !g_ia_create || !g_ia_find_inputs || !g_ia_add_input || !g_ia_start || !g_ia_create_report || !g_ia_destroy) return;
     if ((h = ((ia_create_fn)g_ia_create)()) == 0) return;
     cells = calloc(LIST_CHARS, sizeof *cells);
@@ -695,16 +696,20 @@ void ShowImpactAnalysis(void)
             nm = *ne ? ne + 1 : ne;
         }
         if (g_ia_screen) ((screen_fn)g_ia_screen)(0);
-        if (((ia_start_fn)g_ia_start)(h) == 0)        /* 0: started without error */
-            ((ia_report_fn)g_ia_create_report)(h, sheet_name, 0, 0x000000, 0xFFFFFF, 0xB48246, 0x5050C0);
+        if ((e = ((ia_start_fn)g_ia_start)(h)) != 0)  /* 0: started without error, else an AnalysisStartError */
+            fprintf(stderr, "Impact analysis: start failed (error %d)\n", e);
+        else if (!((ia_report_fn)g_ia_create_report)(h, sheet_name, 0, 0x000000, 0xFFFFFF, 0xB48246, 0x5050C0))
+            fprintf(stderr, "Impact analysis: report failed\n");
         if (g_ia_screen) ((screen_fn)g_ia_screen)(1);
     }
+    else if (cells && names) fprintf(stderr, "Impact analysis: no inputs found in the selection\n");
     free(cells); free(names);
     ((ia_destroy_fn)g_ia_destroy)(h);
 }
 
 /* Extreme-scenario (stress) analysis: the distributions in the selection are the inputs, its
- * last cell the output; the analysis runs and its report is written. */
+ * last cell the output; the analysis runs and its report is written; a failed step is written to
+ * stderr. */
 void ShowStressAnalysis(void)
 {
     uint16_t *first, *last;
@@ -712,11 +717,16 @@ void ShowStressAnalysis(void)
     if (!g_selection || !g_esa_create || !g_esa_find_inputs || !g_esa_set_output || !g_esa_start || !g_esa_create_report || !g_esa_destroy) return;
     if (!selection_corners(&first, &last)) return;
     if ((h = ((ia_create_fn)g_esa_create)()) != 0) {
-        if (((esa_find_fn)g_esa_find_inputs)(h, g_selection) > 0 && ((esa_set_output_fn)g_esa_set_output)(h, last) == 1) {
+        if (((esa_find_fn)g_esa_find_inputs)(h, g_selection) <= 0)
+            fprintf(stderr, "Extreme scenario analysis: no distributions found in the selection\n");
+        else if (((esa_set_output_fn)g_esa_set_output)(h, last) != 1)
+            fprintf(stderr, "Extreme scenario analysis: the output cell was not accepted\n");
+        else {
             if (g_esa_screen) ((screen_fn)g_esa_screen)(0);
             ok = ((ia_start_fn)g_esa_start)(h) == 1;
             if (g_esa_screen) ((screen_fn)g_esa_screen)(1);
-            if (ok) ((ia_start_fn)g_esa_create_report)(h);
+            if (!ok) fprintf(stderr, "Extreme scenario analysis: start failed\n");
+            else if (((ia_start_fn)g_esa_create_report)(h) != 1) fprintf(stderr, "Extreme scenario analysis: report failed\n");
         }
         ((ia_destroy_fn)g_esa_destroy)(h);
     }
@@ -725,7 +735,7 @@ void ShowStressAnalysis(void)
 
 /* Target finder (goal seek): the selection's first cell is the input, its last cell the target;
  * the search runs with the goal seek's own defaults (mean = 0, 100 simulations, 1 % precision)
- * and the best input found is left in the input cell. */
+ * and the best input found is left in the input cell; the outcome is written to stderr. */
 void ShowTargetFinder(void)
 {
     uint16_t *first, *last;
@@ -734,14 +744,16 @@ void ShowTargetFinder(void)
     if (!selection_corners(&first, &last)) return;
     if (wlen(first) != wlen(last) || memcmp(first, last, wlen(first) * sizeof *first)) {
         if ((h = ((ia_create_fn)g_gs_create)()) != 0) {
-            int solved = 0, sims = 0;
+            int solved = 0, sims = 0, started;
             double best = NAN, metric = NAN, err = NAN, original = NAN;
             ((gs_set_problem_fn)g_gs_set_problem)(h, last, first, 0, 50, 0.0, 0.0, 0, 0.0, 0, 0.0, 100, 0, 1.0, 1);
             if (g_gs_screen) ((screen_fn)g_gs_screen)(0);
-            ((ia_start_fn)g_gs_start)(h);
+            started = ((ia_start_fn)g_gs_start)(h);
             ((gs_get_solution_fn)g_gs_get_solution)(h, &solved, &best, &metric, &err, &sims, &original);
             ((gs_apply_fn)g_gs_apply)(h, solved ? best : original);
             if (g_gs_screen) ((screen_fn)g_gs_screen)(1);
+            if (!started) fprintf(stderr, "Goal seek: start failed\n");
+            else fprintf(stderr, "Goal seek: %s after %d simulations, input %.15g\n", solved ? "solved" : "not solved", sims, solved ? best : original);
             ((ia_destroy_fn)g_gs_destroy)(h);
         }
     }

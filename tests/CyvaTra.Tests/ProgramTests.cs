@@ -162,7 +162,8 @@ namespace CyvaTra.Tests
         }
 
         // Job 6: adding a report range goes from the range selector to the add-range window, which
-        // closes and frees itself on OK.
+        // closes and frees itself on OK; the manage window then lists the saved range under its
+        // columns, used range then name.
         [Fact]
         public void EmbeddedReport_SelectRangeThenAddRange()
         {
@@ -183,6 +184,13 @@ namespace CyvaTra.Tests
 
             Assert.Null(form.m_frmAddReportRange);
             Assert.Equal("Report 1", add.m_Name);
+
+            var manage = new Form_ReportRanges_Manage();
+            typeof(Form_ReportRanges_Manage).GetMethod("Form_ReportRanges_Manage_Load", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(manage, new object[] { null, EventArgs.Empty });
+            System.Windows.Forms.ListViewItem item = Assert.Single(Field<System.Windows.Forms.ListView>(manage, "listReportsRanges").Items.Cast<System.Windows.Forms.ListViewItem>());
+            Assert.Equal(add.m_Ref, item.Text);
+            Assert.Equal("Report 1", item.SubItems[1].Text);
+            manage.Dispose();
         }
 
         // Job 7: impact analysis, goal seek and extreme-scenario analysis from their ribbon buttons
