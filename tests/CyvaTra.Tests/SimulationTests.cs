@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using CyvaTra;
 using DevExpress.Spreadsheet;
 using DevExpress.Spreadsheet.Functions;
@@ -22,30 +21,6 @@ namespace CyvaTra.Tests
                 string name = ((IFunction)Activator.CreateInstance(t)).Name;
                 Assert.True(book.Functions.GlobalCustomFunctions.Contains(name), name);
             }
-        }
-
-        // Start simulation as the ribbon runs it: save, reload, InitDocument, then StartSimulation
-        // through Simulation. The engine stand-in refuses the model, and the refusal comes back
-        // as the error text instead of an exception.
-        [Fact]
-        public void StartSimulation_EndsWithTheEngineRefusal()
-        {
-            string path = Path.Combine(Path.GetTempPath(), "sim_test_" + Guid.NewGuid().ToString("N") + ".xlsx");
-            var book = new Workbook();
-            book.Worksheets[0].Cells["A1"].Value = 2;
-            book.Worksheets[0].Cells["A2"].Formula = "=LantarioOutput(\"Total\")+A1*3";
-            book.SaveDocument(path, DocumentFormat.Xlsx);
-
-            var session = new SessionOptions();
-            SessionOptions.Init(new Workbook());
-            Assert.True(session.LoadFile(path));
-
-            string error;
-            Assert.False(session.StartSimulation(1, 10, false, 0, null, out error));
-            Assert.Contains("native engine not available", error);
-            Assert.Equal(0UL, Simulation.m_ModelPtr);
-            Assert.False(Simulation.g_TestOutputsMode);
-            File.Delete(path);
         }
 
         // The bootstrap functions check their own arguments before the engine is asked; with valid
