@@ -48,19 +48,18 @@ namespace CyvaTra.Tests
             ui.Start();
             ready.Wait();
             Assert.Null(uiError);
+            // The host's first call comes once the UI thread's message loop runs.
+            Program.m_GlobalForm.Invoke(new MethodInvoker(() => { }));
 
             var channel = new Channel(ConfigUtils.GRPCHost, ConfigUtils.GRPCPort, ChannelCredentials.Insecure);
             try
             {
-                GrpcEnvironment.SetLogger(new Grpc.Core.Logging.TextWriterLogger(new System.IO.StreamWriter("/tmp/embed/grpclog.txt"){AutoFlush=true}));
                 SpreadsheetServiceHelper.GRPCServerStart();
                 var client = new TamaraSpreadsheet.TamaraSpreadsheetClient(channel);
                 var request = new RequestWithParams { Path = path, Simulations = 3, Samples = 250, ShowWnd = true, SimulationVisible = true };
                 request.Names.Add("Base");
 
-                Reply reply;
-                try { reply = client.WindowOpenParam(request, deadline: DateTime.UtcNow.AddSeconds(60)); }
-                catch (RpcException) { try { new SpreadsheetService().WindowOpenParam(request, null); } catch (Exception e2) { throw new Exception("INNER: " + e2); } throw; }
+                Reply reply = client.WindowOpenParam(request, deadline: DateTime.UtcNow.AddSeconds(60));
 
                 Assert.Equal("Done", reply.Message);
                 Assert.Equal(path, SessionOptions.m_WorkbookPath);
