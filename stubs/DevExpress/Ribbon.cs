@@ -14,6 +14,13 @@ namespace DevExpress.XtraBars.Ribbon
     public class RibbonForm : XtraForm
     {
         public RibbonControl Ribbon { get; internal set; }
+
+        // Windows keeps a form within the screen; Mono does not, so a form designed larger puts the ribbon's right part off screen.
+        protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+        {
+            Rectangle screen = Screen.PrimaryScreen.WorkingArea;
+            base.SetBoundsCore(x, y, Math.Min(width, screen.Width), Math.Min(height, screen.Height), specified);
+        }
     }
 
     public class RibbonControl : Control
@@ -176,6 +183,8 @@ namespace DevExpress.XtraBars.Ribbon
                 TextEdit text = editor as TextEdit;
                 if (text != null) text.ValueEdited += (s, e) => edit.SetEditValueFromEditor(text.EditValue);
                 tool = new ToolStripControlHost(editor) { AutoSize = false, Width = edit.EditWidth };
+                // Mono's finalizer of an undisposed host disposes the editor at process exit, after its fonts are gone.
+                GC.SuppressFinalize(tool);
             }
             else
             {
@@ -194,6 +203,8 @@ namespace DevExpress.XtraBars.Ribbon
             tool.Enabled = item.Enabled;
             tool.ToolTipText = item.Hint;
             Image image = GetImage(item);
+            // An item shown by its icon alone keeps its hint as text while the icon is missing.
+            if (image == null && string.IsNullOrEmpty(item.Caption)) tool.Text = item.Hint;
             if (image != null && !(tool is ToolStripControlHost))
             {
                 tool.Image = image;
