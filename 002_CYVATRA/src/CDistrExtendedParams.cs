@@ -37,9 +37,10 @@ namespace CyvaTra
         /// Optional settings occupy up to four slots after the base parameters; a non-object call
         /// skips one extra slot, so with 2 base parameters they are read from indices 3 to 6.
         /// </summary>
-        public CDistrExtendedParams(IList<ParameterValue> parameters, int BaseParametersCount, bool IsObject = false)
+        public CDistrExtendedParams(IList<ParameterValue> parameters, int BaseParametersCount, bool IsObject = false, bool allow_truncations = true)
         {
             m_parameters = parameters;                              
+            m_allow_truncations = allow_truncations;
             m_BaseParametersCount = BaseParametersCount;
             m_ind1 = m_BaseParametersCount + ((IsObject) ? 0 : 1); 
             m_ind2 = m_ind1 + 1;                                       
@@ -48,6 +49,7 @@ namespace CyvaTra
         }
 
         public IList<ParameterValue> m_parameters { get; set; } = null;       //modifiable
+        private bool m_allow_truncations = true;                    //false: XBounds/PBounds are refused
 
         /// <summary>
         /// Decodes every optional slot present; stops at the first invalid or duplicated setting
@@ -81,6 +83,11 @@ namespace CyvaTra
             double x, y;
             if (CEncodeBoundsAndShift.decode_bounds(out b, out x, out y, s))
             {
+                if (!m_allow_truncations)
+                {
+                    Error = "Error: Truncations are not allowed for this distribution";
+                    return false;
+                }
                 // Any bounds mode other than -1 means XBounds or PBounds were already set, so a
                 // second bounds slot of either kind is rejected.
                 if (pBoundsMode[0] != -1)

@@ -101,7 +101,7 @@ namespace CyvaTra
                 {
                     // Truncations are disallowed for this distribution; the object is created only
                     // when arguments follow U.
-                    Dextended = new CDistrExtendedParams(parameters, BaseParametersCount);
+                    Dextended = new CDistrExtendedParams(parameters, BaseParametersCount, allow_truncations: false);
                     // Bounds are validated first so the core never receives an inconsistent bounds
                     // set.
                     if (!Dextended.ReflectDistribBounds()) return Dextended.Error;

@@ -43,8 +43,7 @@ namespace CyvaTra
         private static List<Type> m_TemporaryFunctions = new List<Type>();
 
         /// <summary>
-        /// Progress counters of the running simulation (1-based), read by the progress window
-        /// from another thread.
+        /// Progress counters of the running simulation (1-based), read by the progress window.
         /// </summary>
         public int CurrentSimulation { get; private set; }
         public int CurrentSample { get; private set; }

@@ -326,11 +326,6 @@ namespace DevExpress.Spreadsheet
 
             public override object Evaluate(Context context)
             {
-                switch (name.ToUpperInvariant())
-                {
-                    case "SUM": return Sum(context);
-                    case "IF": return If(context);
-                }
                 ICustomFunction function = WorkbookFunctionsImpl.Instance.Find(name);
                 if (function == null) return CellValue.Error("#NAME?");
 
@@ -379,54 +374,6 @@ namespace DevExpress.Spreadsheet
                     return new ParameterValue(ToArray(range));
                 }
                 return ToParameterValue(value);
-            }
-
-            private object Sum(Context context)
-            {
-                double total = 0;
-                foreach (Node argument in arguments)
-                {
-                    object value = argument.Evaluate(context);
-                    if (value is Missing) continue;
-                    bool fromCells = value is RangeImpl || value is CellValue[,];
-                    value = Dereference(value);
-                    IEnumerable<CellValue> items = value is CellValue[,] ? ((CellValue[,])value).Cast<CellValue>() : new[] { (CellValue)value };
-                    foreach (CellValue item in items)
-                    {
-                        if (item == null) continue;
-                        if (item.IsError) return item;
-                        if (fromCells)
-                        {
-                            if (item.IsNumeric) total += item.NumericValue;
-                            continue;
-                        }
-                        double number;
-                        CellValue error;
-                        if (!TryNumber(item, out number, out error)) return error;
-                        total += number;
-                    }
-                }
-                return (CellValue)total;
-            }
-
-            private object If(Context context)
-            {
-                if (arguments.Count < 2 || arguments.Count > 3) return CellValue.Error("#VALUE!");
-                object condition = Dereference(arguments[0].Evaluate(context));
-                CellValue test = condition is CellValue[,] ? Element((CellValue[,])condition, 0, 0) : (CellValue)condition;
-                if (test.IsError) return test;
-                bool isTrue;
-                if (test.IsBoolean) isTrue = test.BooleanValue;
-                else if (test.IsText)
-                {
-                    if (string.Equals(test.TextValue, "TRUE", StringComparison.OrdinalIgnoreCase)) isTrue = true;
-                    else if (string.Equals(test.TextValue, "FALSE", StringComparison.OrdinalIgnoreCase)) isTrue = false;
-                    else return CellValue.Error("#VALUE!");
-                }
-                else isTrue = test.NumericValue != 0;
-                if (isTrue) return arguments[1].Evaluate(context);
-                if (arguments.Count == 3) return arguments[2].Evaluate(context);
-                return (CellValue)false;
             }
         }
 

@@ -74,6 +74,19 @@ namespace CyvaTra.Tests
             Assert.Equal("Error: Cumulative is not valid", Text(ws, "A5"));
         }
 
+        // U: a distribution that allows no truncation refuses bounds, but still takes a shift.
+        [Fact]
+        public void PolyaU_RefusesBoundsButTakesAShift()
+        {
+            Worksheet ws = Calculate(new[,] {
+                { "A1", "=LantarioPolyaU(2,0.5,0.3,LantarioXBounds(0,5))" },
+                { "A2", "=LantarioPolyaU(2,0.5,0.3,LantarioShift(1))" },
+            });
+
+            Assert.Equal("Error: Truncations are not allowed for this distribution", Text(ws, "A1"));
+            Assert.Contains(EngineRefusal, Text(ws, "A2"));
+        }
+
         // Fit: the data range is read into numbers through CDigitsArray; text in it, or a block of
         // several rows and columns, is refused before the engine is asked.
         [Fact]

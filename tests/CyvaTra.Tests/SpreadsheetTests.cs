@@ -23,7 +23,6 @@ namespace CyvaTra.Tests
             sheet.Cells["A1"].Formula = "=LantarioNormalObject(0,1)";
             sheet.Cells["A2"].Formula = "=B1*2+1";
             sheet.Cells["A3"].Formula = "=LantarioDataRowCount(B1:B3)";
-            sheet.Cells["A4"].Formula = "=SUM(B1:B3)";
             book.Calculate();
             return book;
         }
@@ -40,7 +39,6 @@ namespace CyvaTra.Tests
             Assert.Equal(expected.TextValue, sheet.Cells["A1"].Value.TextValue);
             Assert.Equal(7, sheet.Cells["A2"].Value.NumericValue);
             Assert.Equal(3, sheet.Cells["A3"].Value.NumericValue);
-            Assert.Equal(12, sheet.Cells["A4"].Value.NumericValue);
         }
 
         [Fact]
@@ -54,7 +52,7 @@ namespace CyvaTra.Tests
                 IWorkbook loaded = new Workbook();
                 Assert.True(loaded.LoadDocument(path, DocumentFormat.Xlsx));
 
-                foreach (string cell in new[] { "A1", "A2", "A3", "A4", "B1" })
+                foreach (string cell in new[] { "A1", "A2", "A3", "B1" })
                 {
                     CellRange before = book.Worksheets[0].Cells[cell], after = loaded.Worksheets[0].Cells[cell];
                     Assert.Equal(before.Formula, after.Formula);

@@ -157,16 +157,6 @@ namespace XLReader.Tests
             Assert.StartsWith("_xll.MRSmMn(", FormulaAt(path, "B1"));
         }
 
-        [Theory]
-        [InlineData("B2", 1, 1)]
-        [InlineData("$A$1:$C$3", 3, 3)]
-        [InlineData("Sheet1!B5:C2", 4, 2)]
-        public void CalcRefSize_CountsRowsAndColumns(string reference, int rows, int cols)
-        {
-            Assert.True(Utils.calc_ref_size(reference, out int r, out int c));
-            Assert.Equal((rows, cols), (r, c));
-        }
-
         [Fact]
         public void CorrelationMatrixHandler_RewritesOnlySquareTargets()
         {

@@ -8,7 +8,7 @@ namespace CyvaTra
     /// <summary>
     /// Window shown while the simulation runs (FormMain.RunSimulationProgress / CloseSimulationProgress):
     /// the number of simulations and samples of the run and the counters of the session's
-    /// simulation, read again whenever the window repaints.
+    /// simulation, read when the window starts and stops.
     /// </summary>
     public class Form_SimulationProgress : System.Windows.Forms.Form
     {
