@@ -281,7 +281,7 @@ namespace CyvaTra
             sb.Append("</c:valAx>");
         }
 
-        private static void AppendTitle(StringBuilder sb, string title, System.Drawing.Color color)
+        internal static void AppendTitle(StringBuilder sb, string title, System.Drawing.Color color)
         {
             sb.Append("<c:title><c:tx><c:rich><a:bodyPr/><a:p><a:pPr><a:defRPr sz=\"1400\" b=\"0\">");
             sb.Append("<a:solidFill><a:srgbClr val=\"" + Hex(color) + "\"/></a:solidFill></a:defRPr></a:pPr>");
@@ -290,7 +290,7 @@ namespace CyvaTra
         }
 
         // ------------------------------------------------------------------
-        private static string NumLit(List<double> vals)
+        internal static string NumLit(List<double> vals)
         {
             var sb = new StringBuilder();
             sb.Append("<c:numLit><c:formatCode>General</c:formatCode><c:ptCount val=\"" + vals.Count + "\"/>");
@@ -340,20 +340,20 @@ namespace CyvaTra
             return w;
         }
 
-        private static string Num(double v)
+        internal static string Num(double v)
         {
             // NaN and infinity are written as 0 so the part stays valid numeric XML.
             if (double.IsNaN(v) || double.IsInfinity(v)) return "0";
             return v.ToString("R", CultureInfo.InvariantCulture);
         }
 
-        private static string Hex(System.Drawing.Color c)
+        internal static string Hex(System.Drawing.Color c)
         {
             // Alpha is dropped, since srgbClr takes only RRGGBB.
             return c.R.ToString("X2") + c.G.ToString("X2") + c.B.ToString("X2");
         }
 
-        private static string Esc(string s)
+        internal static string Esc(string s)
         {
             if (string.IsNullOrEmpty(s)) return "";
             // Quotes are escaped too because the result is also placed inside attribute values.

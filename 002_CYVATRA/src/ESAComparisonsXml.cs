@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
+using static CyvaTra.ESABoxplotXml;
 
 namespace CyvaTra
 {
@@ -123,26 +124,6 @@ namespace CyvaTra
                 sb.Append("<c:pt idx=\"" + i + "\"><c:v>" + Num(vals[i]) + "</c:v></c:pt>");
             sb.Append("</c:numLit>");
             return sb.ToString();
-        }
-
-        private static string Num(double v)
-        {
-            // NaN and infinity are written as 0 so the part stays valid numeric XML.
-            if (double.IsNaN(v) || double.IsInfinity(v)) return "0";
-            return v.ToString("R", CultureInfo.InvariantCulture);
-        }
-
-        private static string Hex(System.Drawing.Color c)
-        {
-            // Alpha is dropped, since srgbClr takes only RRGGBB.
-            return c.R.ToString("X2") + c.G.ToString("X2") + c.B.ToString("X2");
-        }
-
-        private static string Esc(string s)
-        {
-            if (string.IsNullOrEmpty(s)) return "";
-            // Quotes are escaped too because the result is also placed inside attribute values.
-            return s.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;");
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
+using static CyvaTra.ESABoxplotXml;
 
 namespace CyvaTra
 {
@@ -152,45 +153,6 @@ namespace CyvaTra
             if (major > 0)
                 sb.Append("<c:majorUnit val=\"" + Num(major) + "\"/>");
             sb.Append("</c:valAx>");
-        }
-
-        private static void AppendTitle(StringBuilder sb, string title, System.Drawing.Color color)
-        {
-            sb.Append("<c:title><c:tx><c:rich><a:bodyPr/><a:p><a:pPr><a:defRPr sz=\"1400\" b=\"0\">");
-            sb.Append("<a:solidFill><a:srgbClr val=\"" + Hex(color) + "\"/></a:solidFill></a:defRPr></a:pPr>");
-            sb.Append("<a:r><a:rPr lang=\"en-US\" sz=\"1400\" b=\"0\"/><a:t>" + Esc(title) + "</a:t></a:r>");
-            sb.Append("</a:p></c:rich></c:tx><c:overlay val=\"0\"/></c:title>");
-        }
-
-        // ------------------------------------------------------------------
-        private static string NumLit(List<double> vals)
-        {
-            var sb = new StringBuilder();
-            sb.Append("<c:numLit><c:formatCode>General</c:formatCode><c:ptCount val=\"" + vals.Count + "\"/>");
-            for (int i = 0; i < vals.Count; i++)
-                sb.Append("<c:pt idx=\"" + i + "\"><c:v>" + Num(vals[i]) + "</c:v></c:pt>");
-            sb.Append("</c:numLit>");
-            return sb.ToString();
-        }
-
-        private static string Num(double v)
-        {
-            // NaN and infinity are written as 0 so the part stays valid numeric XML.
-            if (double.IsNaN(v) || double.IsInfinity(v)) return "0";
-            return v.ToString("R", CultureInfo.InvariantCulture);
-        }
-
-        private static string Hex(System.Drawing.Color c)
-        {
-            // Alpha is dropped, since srgbClr takes only RRGGBB.
-            return c.R.ToString("X2") + c.G.ToString("X2") + c.B.ToString("X2");
-        }
-
-        private static string Esc(string s)
-        {
-            if (string.IsNullOrEmpty(s)) return "";
-            // Quotes are escaped too because the result is also placed inside attribute values.
-            return s.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;");
         }
     }
 }

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using static CyvaTra.ReportChartXml;
 
 namespace CyvaTra
 {
@@ -50,17 +49,7 @@ namespace CyvaTra
                 XElement root = XDocument.Parse("<ROOT>\n" + strChartData + "\n</ROOT>").Root;
 
                 PercentilesCount = (int)Number(Text(root, "PERCENTILES_COUNT"), 0);
-                PercentilesDefinition = new List<double>();
-                string defs = Text(root, "PERCENTILES");
-                if (!string.IsNullOrWhiteSpace(defs))
-                {
-                    foreach (string tok in Regex.Split(defs, @"[\s;]+"))
-                    {
-                        double val;
-                        if (double.TryParse(tok, NumberStyles.Float, CultureInfo.InvariantCulture, out val))
-                            PercentilesDefinition.Add(val);
-                    }
-                }
+                PercentilesDefinition = Numbers(Text(root, "PERCENTILES"));
 
                 Variables.Clear();
                 foreach (XElement varEl in root.Elements().Where(x => Is(x, "VAR")))
@@ -91,22 +80,6 @@ namespace CyvaTra
             {
                 return false;
             }
-        }
-
-        private static bool Is(XElement el, string name)
-        {
-            return string.Equals(el.Name.LocalName, name, StringComparison.OrdinalIgnoreCase);
-        }
-
-        private static string Text(XElement el, string name)
-        {
-            return el.Elements().FirstOrDefault(x => Is(x, name))?.Value.Trim();
-        }
-
-        private static double Number(string s, double defaultValue)
-        {
-            double val;
-            return s != null && double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out val) ? val : defaultValue;
         }
     }
 }

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
+using static CyvaTra.ReportChartXml;
 
 namespace CyvaTra
 {
@@ -71,22 +71,6 @@ namespace CyvaTra
             {
                 return false;
             }
-        }
-
-        private static bool Is(XElement el, string name)
-        {
-            return string.Equals(el.Name.LocalName, name, StringComparison.OrdinalIgnoreCase);
-        }
-
-        private static string Text(XElement el, string name)
-        {
-            return el.Elements().FirstOrDefault(x => Is(x, name))?.Value.Trim();
-        }
-
-        private static double Number(string s, double defaultValue)
-        {
-            double val;
-            return s != null && double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out val) ? val : defaultValue;
         }
     }
 }

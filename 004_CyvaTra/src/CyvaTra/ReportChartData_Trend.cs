@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using static CyvaTra.ReportChartXml;
 
 namespace CyvaTra
 {
@@ -58,34 +57,6 @@ namespace CyvaTra
             {
                 return false;
             }
-        }
-
-        private static bool Is(XElement el, string name)
-        {
-            return string.Equals(el.Name.LocalName, name, StringComparison.OrdinalIgnoreCase);
-        }
-
-        private static string Text(XElement el, string name)
-        {
-            return el.Elements().FirstOrDefault(x => Is(x, name))?.Value.Trim();
-        }
-
-        /// <summary>
-        /// Values separated by white space or ';'. "NaN" (the mean column) is kept, other text is
-        /// skipped.
-        /// </summary>
-        private static List<double> Numbers(string s)
-        {
-            List<double> vals = new List<double>();
-            if (string.IsNullOrWhiteSpace(s))
-                return vals;
-            foreach (string tok in Regex.Split(s.Trim(), @"[\s;]+"))
-            {
-                double val;
-                if (double.TryParse(tok, NumberStyles.Float, CultureInfo.InvariantCulture, out val))
-                    vals.Add(val);
-            }
-            return vals;
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
+using static CyvaTra.ReportChartXml;
 
 namespace CyvaTra
 {
@@ -59,16 +60,6 @@ namespace CyvaTra
             {
                 return false;
             }
-        }
-
-        private static bool Is(XElement el, string name)
-        {
-            return string.Equals(el.Name.LocalName, name, StringComparison.OrdinalIgnoreCase);
-        }
-
-        private static string Text(XElement el, string name)
-        {
-            return el.Elements().FirstOrDefault(x => Is(x, name))?.Value.Trim();
         }
     }
 }
