@@ -1,8 +1,8 @@
 // Stand-in for the DevExpress spreadsheet calculation engine, which no registry serves.
 // Written from the callers in 002_CYVATRA and 004_CyvaTra only. It reads a formula (numbers, strings, booleans, errors,
 // A1 references with or without a sheet, array constants, + - * / ^ & %, comparisons, nested calls) and calls the
-// functions registered in WorkbookFunctions.GlobalCustomFunctions through IFunction.Evaluate. Of Excel's own functions
-// it knows SUM and IF only. A formula it cannot read or a function that throws gives an error value, never an exception.
+// functions registered in WorkbookFunctions.GlobalCustomFunctions through IFunction.Evaluate; none of Excel's own
+// functions. A formula it cannot read or a function that throws gives an error value, never an exception.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -72,12 +72,13 @@ namespace DevExpress.Spreadsheet
             return values[r, c] ?? CellValue.Empty;
         }
 
-        internal static ParameterValue EvaluateExpression(string expression, WorksheetImpl sheet, int row, int column)
+        /// <summary>Evaluates an expression for a cell; relative references move by rowShift and columnShift (a conditional format's rule).</summary>
+        internal static ParameterValue EvaluateExpression(string expression, WorksheetImpl sheet, int row, int column, int rowShift = 0, int columnShift = 0)
         {
             string text = expression == null ? string.Empty : expression.Trim();
             if (text.StartsWith("=")) text = text.Substring(1);
             object result;
-            try { result = Evaluate(text, sheet, row, column); }
+            try { result = Evaluate(text, sheet, row, column, rowShift, columnShift); }
             catch (Exception) { result = CellValue.Error("#VALUE!"); }
             return ToParameterValue(result);
         }
@@ -95,7 +96,7 @@ namespace DevExpress.Spreadsheet
             return text;
         }
 
-        private static object Evaluate(string formula, WorksheetImpl sheet, int row, int column)
+        private static object Evaluate(string formula, WorksheetImpl sheet, int row, int column, int rowShift = 0, int columnShift = 0)
         {
             Node node;
             lock (parsed)
@@ -107,7 +108,7 @@ namespace DevExpress.Spreadsheet
                     parsed[formula] = node;
                 }
             }
-            return node.Evaluate(new Context(sheet, row, column));
+            return node.Evaluate(new Context(sheet, row, column, rowShift, columnShift));
         }
 
         #endregion
@@ -117,8 +118,11 @@ namespace DevExpress.Spreadsheet
         private sealed class Context
         {
             public readonly WorksheetImpl Sheet;
-            public readonly int Row, Column;
-            public Context(WorksheetImpl sheet, int row, int column) { Sheet = sheet; Row = row; Column = column; }
+            public readonly int Row, Column, RowShift, ColumnShift;
+            public Context(WorksheetImpl sheet, int row, int column, int rowShift, int columnShift)
+            {
+                Sheet = sheet; Row = row; Column = column; RowShift = rowShift; ColumnShift = columnShift;
+            }
         }
 
         /// <summary>A cell's value from an evaluation result: a range shows its first cell, an array its first element.</summary>
@@ -267,15 +271,21 @@ namespace DevExpress.Spreadsheet
         {
             private readonly string sheetName;
             private readonly int top, left, bottom, right;
-            public Reference(string sheetName, int top, int left, int bottom, int right)
+            private readonly bool fixedTop, fixedLeft, fixedBottom, fixedRight;
+            /// <summary>first and second are the reference's text ("$A1", "B$2"): a '$' keeps its row or column from moving.</summary>
+            public Reference(string sheetName, int top, int left, int bottom, int right, string first, string second)
             {
                 this.sheetName = sheetName; this.top = top; this.left = left; this.bottom = bottom; this.right = right;
+                fixedLeft = first.StartsWith("$"); fixedTop = first.LastIndexOf('$') > 0;
+                fixedRight = second.StartsWith("$"); fixedBottom = second.LastIndexOf('$') > 0;
             }
             public override object Evaluate(Context context)
             {
                 WorksheetImpl sheet = sheetName == null ? context.Sheet : context.Sheet.Book.FindSheet(sheetName);
                 if (sheet == null) return CellValue.Error("#REF!");
-                return new RangeImpl(sheet, top, left, bottom, right);
+                int dr = context.RowShift, dc = context.ColumnShift;
+                return new RangeImpl(sheet, fixedTop ? top : top + dr, fixedLeft ? left : left + dc,
+                    fixedBottom ? bottom : bottom + dr, fixedRight ? right : right + dc);
             }
         }
 
@@ -532,10 +542,10 @@ namespace DevExpress.Spreadsheet
                 {
                     SkipSpaces();
                     string second = ReadWord();
-                    if (A1.TryParseCell(second, out r2, out c2)) return new Reference(sheet, r1, c1, r2, c2);
+                    if (A1.TryParseCell(second, out r2, out c2)) return new Reference(sheet, r1, c1, r2, c2, first, second);
                     pos = save;
                 }
-                return new Reference(sheet, r1, c1, r1, c1);
+                return new Reference(sheet, r1, c1, r1, c1, first, first);
             }
 
             private string ReadWord()

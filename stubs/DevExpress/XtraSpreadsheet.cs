@@ -1,6 +1,7 @@
 // Stand-in for the DevExpress spreadsheet control (DevExpress.XtraSpreadsheet), which no registry serves.
 // Written from the callers in 004_CyvaTra only. The control shows the active sheet of its workbook as an editable
 // DataGridView: typing a value or an =formula into a cell sets it and recalculates; SelectionChanged and CellEndEdit fire.
+// A cell is painted with the fill and font of each conditional format whose expression is TRUE for it.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -55,6 +56,7 @@ namespace DevExpress.XtraSpreadsheet
         private int updateLevel;
         private bool settingSelection;
         private bool refreshPending;
+        private Font boldFont;
 
         public event EventHandler SelectionChanged;
         public event CellEndEditEventHandler CellEndEdit;
@@ -83,6 +85,7 @@ namespace DevExpress.XtraSpreadsheet
             grid.EditingControlShowing += Grid_EditingControlShowing;
             grid.SelectionChanged += Grid_SelectionChanged;
             grid.RowPostPaint += Grid_RowPostPaint;
+            grid.CellFormatting += Grid_CellFormatting;
             grid.KeyDown += (s, e) =>
             {
                 if (e.KeyCode != Keys.F9) return;
@@ -291,6 +294,25 @@ namespace DevExpress.XtraSpreadsheet
             TextRenderer.DrawText(e.Graphics, (e.RowIndex + 1).ToString(CultureInfo.InvariantCulture), grid.Font,
                 new Rectangle(e.RowBounds.Left + 16, e.RowBounds.Top, grid.RowHeadersWidth - 20, e.RowBounds.Height),
                 grid.RowHeadersDefaultCellStyle.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.Right);
+        }
+
+        /// <summary>
+        /// Paints a cell with the formatting of the conditional formats whose expression is TRUE for it; relative references
+        /// in the expression move with the cell, counted from the top-left cell of the rule's range.
+        /// </summary>
+        private void Grid_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
+        {
+            WorksheetImpl sheet = document.ActiveSheet;
+            foreach (FormulaConditionalFormattingImpl rule in sheet.ConditionalFormatList.Items)
+            {
+                RangeImpl range = RangeImpl.From(rule.Range);
+                if (range == null || !range.Contains(e.RowIndex, e.ColumnIndex)) continue;
+                var result = Calculation.EvaluateExpression(rule.Expression, sheet, e.RowIndex, e.ColumnIndex, e.RowIndex - range.Top, e.ColumnIndex - range.Left);
+                if (!result.IsBoolean || !result.BooleanValue) continue;
+                if (!rule.Formatting.Fill.BackgroundColor.IsEmpty) e.CellStyle.BackColor = rule.Formatting.Fill.BackgroundColor;
+                e.CellStyle.ForeColor = rule.Formatting.Font.Color;
+                if (rule.Formatting.Font.Bold) e.CellStyle.Font = boldFont ?? (boldFont = new Font(grid.Font, FontStyle.Bold));
+            }
         }
 
         private void Document_SelectionSet(object sender, EventArgs e) { RunOnUiThread(ShowSelection); }

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Drawing;
+using System.Windows.Forms;
 using CyvaTra;
 using DevExpress.Spreadsheet;
 using Xunit;
@@ -28,6 +30,10 @@ namespace CyvaTra.Tests
         {
             if (Program.m_MainWnd != null)
             {
+                // What the program keeps for this model.xlsx in the simulations folder would go into any later model.xlsx.
+                string file;
+                if (WorkbookHiddenPageData.MakeChartOptionsFileName(out file)) File.Delete(file);
+                if (WorkbookHiddenPageData.MakeEmbeddedReportsFileName(out file)) File.Delete(file);
                 Program.m_MainWnd.Dispose();
                 Program.m_MainWnd = null;
             }
@@ -129,19 +135,40 @@ namespace CyvaTra.Tests
             Assert.Equal("<CHARTS>options</CHARTS>", File.ReadAllText(restored));
         }
 
-        // Job 4: Highlight adds the conditional formats on the model's cells, a second click removes them.
+        // Job 4: Highlight paints the model's cells by category through their conditional formats (the grid's
+        // CellFormatting gives the style a cell is drawn with); a second click removes them.
         [Fact]
-        public void Highlight_TogglesConditionalFormats()
+        public void Highlight_PaintsTheOutputCell()
         {
             FormMain form = Start(MakeModel());
-            Worksheet ws = SessionOptions.m_Workbook.Worksheets[0];
-            int before = ws.ConditionalFormattings.Count();
+            var grid = Field<DevExpress.XtraSpreadsheet.SpreadsheetControl>(form, "spreadsheetControl1").Controls.OfType<DataGridView>().Single();
+            Func<int, DataGridViewCellStyle> painted = column =>
+            {
+                DataGridViewCellStyle style = null;
+                DataGridViewCellFormattingEventHandler capture = (s, e) => style = e.CellStyle;
+                grid.CellFormatting += capture;
+                _ = grid[column, 0].FormattedValue;
+                grid.CellFormatting -= capture;
+                return style;
+            };
+            int outputs = Color.FromArgb(0xF4, 0xCC, 0xCC).ToArgb(), plain = painted(0).BackColor.ToArgb();
+            Assert.NotEqual(outputs, plain);
 
             Click(form, "itemHighlight_ItemClick");
-            Assert.True(ws.ConditionalFormattings.Count() > before);
+            Assert.Equal(outputs, painted(3).BackColor.ToArgb());   // D1: =A1*2+LantarioOutput()
+            Assert.True(painted(3).Font.Bold);
+            Assert.Equal(plain, painted(0).BackColor.ToArgb());     // A1: 5
+            Assert.False(painted(0).Font?.Bold ?? false);
+            using (Bitmap screen = new Bitmap(grid.Width, grid.Height))
+            {
+                grid.DrawToBitmap(screen, new Rectangle(0, 0, grid.Width, grid.Height));
+                Rectangle d1 = grid.GetCellDisplayRectangle(3, 0, false);
+                Assert.Equal(outputs, screen.GetPixel(d1.X + 3, d1.Y + 3).ToArgb());
+            }
 
             Click(form, "itemHighlight_ItemClick");
-            Assert.Equal(before, ws.ConditionalFormattings.Count());
+            Assert.Equal(plain, painted(3).BackColor.ToArgb());
+            Assert.False(painted(3).Font?.Bold ?? false);
         }
 
         // Job 5: the simulation of the reloaded workbook ends with the engine stand-in's refusal

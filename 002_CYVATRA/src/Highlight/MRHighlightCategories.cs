@@ -157,7 +157,7 @@ namespace CyvaTra.Highlight {
                         if (wordBefore) {
                             char k = '\0';
                             int suffixStart = -1;
-                            if (StartsWithI(formula, i, "Lantario")) { suffixStart = i + 4; k = 'V'; }
+                            if (StartsWithI(formula, i, "Lantario")) { suffixStart = i + 8; k = 'V'; }
                             else if (StartsWithI(formula, i, "MR")) { suffixStart = i + 2; k = 'M'; }
 
                             if (suffixStart >= 0) {
