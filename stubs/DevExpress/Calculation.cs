@@ -147,7 +147,7 @@ namespace DevExpress.Spreadsheet
             return new ParameterValue(value as CellValue ?? CellValue.Empty);
         }
 
-        private static object FromParameterValue(ParameterValue value)
+        internal static object FromParameterValue(ParameterValue value)
         {
             if (value == null) return CellValue.Error("#VALUE!");
             if (value.IsRange) return RangeImpl.From(value.RangeValue) ?? (object)CellValue.Error("#REF!");
