@@ -451,7 +451,7 @@ namespace CyvaTra
 
             // Overwrites any existing file. I/O exceptions are not caught here, so the method
             // returns true only when the write succeeded.
-            File.WriteAllText(OptionsFilePath, G);
+            File.WriteAllText(OptionsFilePath.Trim('"'), G);
             return true;
         }
         /// <summary>
