@@ -135,17 +135,17 @@ namespace CyvaTra
 
             // A range taller than wide is filled down the first column, anything else along the
             // first row. A two-dimensional range therefore only gets its first row or column
-            // filled, and count must not exceed that line's length.
+            // filled.
             CellValue[,] output = new CellValue[out_rows, out_cols];
             
             //IF it is a vertical array enter it this way
             if (out_rows > out_cols)
             {
-                for (int i = 0; i < count; i++) output[i, 0] = res[i];
+                for (int i = 0; i < out_rows; i++) output[i, 0] = res[i];
             }
             else
             {
-                for (int i = 0; i < count; i++) output[0, i] = res[i];
+                for (int i = 0; i < out_cols; i++) output[0, i] = res[i];
             }
             return output;
         }
@@ -277,11 +277,11 @@ namespace CyvaTra
             //IF it is a vertical array enter it this way
             if (out_rows > out_cols)
             {
-                for (int i = 0; i < count; i++) output[i, 0] = res[i];
+                for (int i = 0; i < out_rows; i++) output[i, 0] = res[i];
             }
             else
             {
-                for (int i = 0; i < count; i++) output[0, i] = res[i];
+                for (int i = 0; i < out_cols; i++) output[0, i] = res[i];
             }
             return output;
         }
