@@ -435,15 +435,15 @@ double[] data, int rows, int cols, int Data_In_Rows, int Uncertainty, int idTwis
 
 			CellValue[,] outMat = new CellValue[rows, cols];
 			// The samples fill a single column when the selection is taller than wide, and a
-			// single row otherwise. The selection is expected to be one row or one column with
-			// exactly count cells.
+			// single row otherwise. A selection of several rows and columns only gets its first
+			// column or row filled.
 			if (rows > cols)
 			{
-				for (int i = 0; i < count; i++)
+				for (int i = 0; i < rows; i++)
 					outMat[i, 0] = cop_data[i];
 			} else 
 			{
-				for (int j = 0; j < count; j++)
+				for (int j = 0; j < cols; j++)
 					outMat[0, j] = cop_data[j];
 			}
 
@@ -547,11 +547,11 @@ double[] data, int rows, int cols, int Data_In_Rows, int Uncertainty, int idTwis
 			CellValue[,] outMat = new CellValue[rows, cols];
 			if (rows > cols)
 			{
-				for (int i = 0; i < count; i++)
+				for (int i = 0; i < rows; i++)
 					outMat[i, 0] = cop_data[i];
 			} else 
 			{
-				for (int j = 0; j < count; j++)
+				for (int j = 0; j < cols; j++)
 					outMat[0, j] = cop_data[j];
 			}
 
@@ -655,11 +655,11 @@ double[] data, int rows, int cols, int Data_In_Rows, int Uncertainty, int idTwis
 			CellValue[,] outMat = new CellValue[rows, cols];
 			if (rows > cols)
 			{
-				for (int i = 0; i < count; i++)
+				for (int i = 0; i < rows; i++)
 					outMat[i, 0] = cop_data[i];
 			} else 
 			{
-				for (int j = 0; j < count; j++)
+				for (int j = 0; j < cols; j++)
 					outMat[0, j] = cop_data[j];
 			}
 
