@@ -130,7 +130,7 @@ namespace CyvaTra
             if (!Utils.ApplyForecastPeriodsMulti(parameters, 5, ref n, ref m, output_size, is_data_in_rows, ref error_msg)) return error_msg;
             // With explicit forecast periods the buffer is sized from the adjusted n and m rather
             // than from the calling range.
-            if (!Utils.param_is_missing(parameters[5])) output_items_count = n * m;
+            if (parameters.Count > 5 && !Utils.param_is_missing(parameters[5])) output_items_count = n * m;
             // Columns are the default layout: each series fills one column and each forecast
             // period one row.
             bool rotate = !is_data_in_rows;
@@ -315,7 +315,7 @@ namespace CyvaTra
             string error_msg = "";
             // Forecast periods are argument 7 here because Theta and E[0] come before the flags.
             if (!Utils.ApplyForecastPeriodsMulti(parameters, 7, ref n, ref m, output_size, is_data_in_rows, ref error_msg)) return error_msg;
-            if (!Utils.param_is_missing(parameters[7])) output_items_count = n * m;
+            if (parameters.Count > 7 && !Utils.param_is_missing(parameters[7])) output_items_count = n * m;
             bool rotate = !is_data_in_rows;
      #endregion
 
@@ -508,7 +508,7 @@ namespace CyvaTra
             string error_msg = "";
             // Forecast periods are argument 9 in this signature.
             if (!Utils.ApplyForecastPeriodsMulti(parameters, 9, ref n, ref m, output_size, is_data_in_rows, ref error_msg)) return error_msg;
-            if (!Utils.param_is_missing(parameters[9])) output_items_count = n * m;
+            if (parameters.Count > 9 && !Utils.param_is_missing(parameters[9])) output_items_count = n * m;
             bool rotate = !is_data_in_rows;
      #endregion
 
