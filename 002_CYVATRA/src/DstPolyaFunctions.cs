@@ -206,7 +206,7 @@ namespace CyvaTra
             string[] namess;
             // This value is used only when no names argument is passed. When names are given, it
             // is replaced by the count of names.
-            int rows_names = 2;
+            int rows_names = distrib_count;
             if (parameters.Count > 2)
             {
                 if (!Utils.coerce_to_string_array(parameters[2], out namess)) { return "Error: Namess array is not valid"; }
@@ -406,7 +406,7 @@ namespace CyvaTra
             arg_buff = "";
             // Empty names leave an empty slot after the second delimiter, so the names position
             // keeps its place in the built text.
-            if (!parameters[2].IsEmpty)
+            if (parameters.Count > 2 && !parameters[2].IsEmpty)
             {
                 if (parameters[2].IsRange)
                 {
@@ -495,7 +495,7 @@ namespace CyvaTra
         private readonly ParameterInfo[] functionParameters;
         /// <summary>
         /// The first four arguments are x, the distributions, the weights and the names. Names is
-        /// marked optional in the parameter list, but it is still coerced and counted. Index 4 is
+        /// marked optional in the parameter list, and it is coerced and counted when given. Index 4 is
         /// Cumulative.
         /// </summary>
         public static int BaseParametersCount = 4;
@@ -552,9 +552,13 @@ namespace CyvaTra
             if (!CDigitsArray.InitArray(parameters[2], out weights, out rows_weights, false)) { return "Error: {Weights} array not valid"; }
 
             string[] namess;
-            if (!Utils.coerce_to_string_array(parameters[3], out namess)) { return "Error: Namess array is not valid"; }
-            if (namess == null) { return "Error: Namess array is not valid"; }
-            int rows_names = namess.Length;
+            int rows_names = distrib_count;
+            if (parameters.Count > 3)
+            {
+                if (!Utils.coerce_to_string_array(parameters[3], out namess)) { return "Error: Namess array is not valid"; }
+                if (namess == null) { return "Error: Namess array is not valid"; }
+                rows_names = namess.Length;
+            }
             // All three lists must have the same length, because only distrib_count is passed as
             // the length of both the distribution array and the weight array.
             if (distrib_count != rows_names || distrib_count != rows_weights || rows_weights != rows_names) { return "Error: Arrays Distribution, Weights and Names must be of same size"; }
