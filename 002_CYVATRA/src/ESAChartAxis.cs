@@ -144,9 +144,9 @@ namespace CyvaTra
                 double span = majorUnit * (labels - 1);
                 axisMin = Math.Floor(low / majorUnit) * majorUnit;
                 axisMax = axisMin + span;
-                // Shifts the window down one step at a time until its top covers up; the 1e-9
+                // Shifts the window up one step at a time until its top covers up; the 1e-9
                 // slack absorbs rounding error.
-                while (axisMax + majorUnit * 1e-9 < up) { axisMin -= majorUnit; axisMax = axisMin + span; }
+                while (axisMax + majorUnit * 1e-9 < up) { axisMin += majorUnit; axisMax = axisMin + span; }
             }
 
             // Snap values that are zero up to rounding noise.
