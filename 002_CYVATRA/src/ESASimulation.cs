@@ -169,6 +169,8 @@ namespace CyvaTra
                 }
 
                 int sampleIdx = 0;
+                try
+                {
                 while (RV_StartSample(Simulation.m_ModelPtr) != 0)
                 {
                     ESASimProgress.SetSample(++sampleIdx);
@@ -194,8 +196,12 @@ namespace CyvaTra
                         break;
                 }
 
-                if (activeDist != null)
-                    RestoreScenarioFormula(wb, activeDist);
+                }
+                finally
+                {
+                    if (activeDist != null)
+                        RestoreScenarioFormula(wb, activeDist);
+                }
 
                 RV_EndSimulation(Simulation.m_ModelPtr);
                 simulationIndex++;
