@@ -17,18 +17,18 @@ namespace CyvaTra
 
             double mid = (LeftX + RightX) / 2.0;
             // Example with LeftX 0, RightX 10 and Steps 5: halfSteps is 2 and mid is 5. Steps 0
-            // and 1 give 0 and 2, and steps 2, 3 and 4 give 5, 7 and 9, so RightX is never
+            // and 1 give 0 and 2.5, and steps 2, 3 and 4 give 5, 7.5 and 10, so RightX is
             // reached.
             int halfSteps = (int)(Steps / 2.0);
             if (step < halfSteps)
             {
-                double p = (mid - LeftX) / (Steps / 2.0);
+                double p = (RightX - LeftX) / (Steps - 1);
                 x = LeftX + p * step;
             }
             else
             {
-                double p = (RightX - mid) / (Steps - (Steps / 2.0));
-                x = mid + p * (step - halfSteps);
+                double p = (RightX - LeftX) / (Steps - 1);
+                x = LeftX + p * step;
             }
             return true;
         }
