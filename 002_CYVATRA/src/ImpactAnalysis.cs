@@ -450,7 +450,7 @@ namespace CyvaTra
             int nI = Inputs.Count;
             if (idOutput < 0 || idOutput >= nO) return false;
             if (nO <= 0 || nI <= 0) return false;
-            if (Results is null) return false;
+            if (Results is null || Results.GetLength(0) != nI || Results.GetLength(1) != nO) return false;
 
             var list = new List<KeyValuePair<int, double>>();
             for (int idI = 0; idI < nI; idI++)
