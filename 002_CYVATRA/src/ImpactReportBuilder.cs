@@ -88,8 +88,10 @@ namespace CyvaTra
                     // Hidden data sheet shared by all chart blocks (created once).
                     Worksheet helper = GetOrCreateChartDataSheet(wb);
                     // Each chart claims its own rows on the shared helper sheet; the returned
-                    // value is the next free row.
-                    int helperRow = 0;
+                    // value is the next free row. Rows left by earlier reports are kept (their
+                    // charts still read them): a used sheet is continued one blank row below.
+                    CellRange helperUsed = helper.GetUsedRange();
+                    int helperRow = helperUsed.BottomRowIndex > 0 ? helperUsed.BottomRowIndex + 2 : 0;
 
                     for (int ii = 0; ii < outputsCount; ii++)
                     {
