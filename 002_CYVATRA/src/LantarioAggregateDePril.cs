@@ -156,9 +156,9 @@ namespace CyvaTra
             // ARRAY FUNCTON
             double[] values = new double[outputCellsCount];
 
-            // Only the address of values[0] is passed, so the out parameter gives the core a
-            // single double and the remaining cells stay 0.
-            result = LantarioAggregateDePril_Core(out values[0], prob, digits, prob_count, digits_col, Base_Val, K, pU, -1, error_buffer);
+            // The array core receives the whole buffer and its length, and fills every output
+            // cell.
+            result = LantarioAggregateDePrilArray_Core(values, outputCellsCount, prob, digits, prob_count, digits_col, Base_Val, K, pU, -1, error_buffer);
             pU = null;
 
             if (result == 0)
