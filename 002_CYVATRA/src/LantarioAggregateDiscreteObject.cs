@@ -142,7 +142,7 @@ namespace CyvaTra
             // Reset so a missing Step appends nothing between its delimiters.
             myDistrib = "";
 
-            if (!Utils.param_is_missing(parameters[3]))
+            if (parameters.Count > 3 && !Utils.param_is_missing(parameters[3]))
             {
                 if (!Utils.coerce_to_double(parameters[3], ref step))
                     return "Error: Step must be a value";
@@ -161,7 +161,7 @@ namespace CyvaTra
             // expression ends here unless extended parameters follow.
             double maxp = 0;
             myDistrib = "";
-            if (!Utils.param_is_missing(parameters[4]))
+            if (parameters.Count > 4 && !Utils.param_is_missing(parameters[4]))
             {
                 if (!Utils.coerce_to_double(parameters[4], ref maxp))
                     return "Error: MaxP must be a value";
