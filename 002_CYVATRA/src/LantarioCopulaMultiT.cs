@@ -99,11 +99,11 @@ namespace CyvaTra
             //IF it is a vertical array enter it this way
             if (out_r > out_c)
             {
-                for (int i = 0; i < count; i++) output[i, 0] = res[i];
+                for (int i = 0; i < out_r; i++) output[i, 0] = res[i];
             }
             else
             {
-                for (int i = 0; i < count; i++) output[0, i] = res[i];
+                for (int i = 0; i < out_c; i++) output[0, i] = res[i];
             }
             return output;
         }
