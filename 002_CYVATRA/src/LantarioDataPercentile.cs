@@ -88,9 +88,9 @@ namespace CyvaTra
 
             //Cumulative                    
             bool arrayFormula = false;
-            if (parameters.Count > 1)
+            if (parameters.Count > 2)
             {
-                if (!Utils.GetDefaultArgBool(parameters[1], ref arrayFormula))
+                if (!Utils.GetDefaultArgBool(parameters[2], ref arrayFormula))
                     arrayFormula = false;
             }
 
