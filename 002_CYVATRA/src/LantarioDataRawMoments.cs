@@ -77,17 +77,17 @@ namespace CyvaTra
             /*                          MAIN CALCULATIONS                    */
             /* The input matrix will be calculated VERTICALLY. the output value
 			for EACH row will be written to the output cells EACH col! */
-            double[] Raw1 = new double[nRowsData];
-            double[] Raw2 = new double[nRowsData];
-            double[] Raw3 = new double[nRowsData];
-            double[] Raw4 = new double[nRowsData];
+            double[] Raw1 = new double[nColsData];
+            double[] Raw2 = new double[nColsData];
+            double[] Raw3 = new double[nColsData];
+            double[] Raw4 = new double[nColsData];
 
             //itback 4.0 these C++ code returns one value at a time, not the whole
             // array, so we wont to do our work as they intended!
-            double[] Means = new double[nRowsData];
-            double[] Variances = new double[nRowsData];
-            double[] Skews = new double[nRowsData];
-            double[] Kurtoses = new double[nRowsData];
+            double[] Means = new double[nColsData];
+            double[] Variances = new double[nColsData];
+            double[] Skews = new double[nColsData];
+            double[] Kurtoses = new double[nColsData];
             //1. first get the array of Means, Variances, Skews and Kurtoses        
             LantarioDataMean.LantarioDataMean_LIBCore(Means, arrData, nRowsData, nColsData, null);
             LantarioDataVariance.LantarioDataVariance_LIBCore(Variances, arrData, nRowsData, nColsData, null);
