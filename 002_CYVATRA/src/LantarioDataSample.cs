@@ -75,9 +75,9 @@ namespace CyvaTra
             for (int c = 0; c < nColsData; c++)
             {
                 dR = Utils.Twister(-1);
-                // Scales the draw to a 0-based row index, rounded to the nearest row. For example,
-                // 5 rows and a draw of 0.6 give 4*0.6+0.5 = 2.9, which is row index 2.
-                nRow = (int)((nRowsData - 1) * dR + 0.5);
+                // Scales the draw to a 0-based row index, truncated so every row is equally likely. For example,
+                // 5 rows and a draw of 0.6 give 5*0.6 = 3.0, which is row index 3.
+                nRow = Math.Min((int)(nRowsData * dR), nRowsData - 1);
                 // The data is row-major, so the element is found at row*nColsData+column.
                 nElementToReturn = nRow * nColsData + c;
                 d = arrData[nElementToReturn];
