@@ -87,7 +87,7 @@ namespace CyvaTra
 
             double deductible = 0d;
             part = "";
-            if (!Utils.param_is_missing(parameters[1]))
+            if (parameters.Count > 1 && !Utils.param_is_missing(parameters[1]))
             {
                 if (!Utils.coerce_to_double(parameters[1], ref deductible))
                     return "Error: Deductible must be a value";
@@ -101,7 +101,7 @@ namespace CyvaTra
 
             double maxLimit = 0d;
             part = "";
-            if (!Utils.param_is_missing(parameters[2]))
+            if (parameters.Count > 2 && !Utils.param_is_missing(parameters[2]))
             {
                 if (!Utils.coerce_to_double(parameters[2], ref maxLimit))
                     return "Error: MaxLimit must be a value";
@@ -115,7 +115,7 @@ namespace CyvaTra
             part = "";
             // Zeros is always written as 1 or 0, so this slot is never empty, unlike Deductible
             // and MaxLimit.
-            if (!Utils.GetDefaultArgBool(parameters[3], ref zeros))
+            if (parameters.Count > 3 && !Utils.GetDefaultArgBool(parameters[3], ref zeros))
                 return "Error: Zeros must be a value";
             result += zeros ? "1" : "0";
 
