@@ -73,11 +73,11 @@ namespace CyvaTra
             // 0 returns a single sample even in a multi-cell range, and 1 fills the whole output
             // range. Any other value is rejected.
             int OutputMode = 0;
-            if (parameters.Count > BaseParametersCount + 1)
+            if (parameters.Count >= functionParameters.Length)
             {
-                if (!Utils.param_is_missing(parameters[BaseParametersCount + 1]))
+                if (!Utils.param_is_missing(parameters[functionParameters.Length - 1]))
                 {
-                    if (!Utils.coerce_to_int32(parameters[BaseParametersCount + 1], ref OutputMode))
+                    if (!Utils.coerce_to_int32(parameters[functionParameters.Length - 1], ref OutputMode))
                     {
                         return "Error: pOutputMode is not valid."; //к сожалению нет доступа к имени параметра
                     }
