@@ -10,7 +10,7 @@ namespace CyvaTra
 {
     /// <summary>
     /// Spreadsheet function returning a descending cumulative frequency table: "All" first, then
-    /// each sorted bin labelled "&gt;bin".
+    /// each sorted bin labelled "&gt;=bin".
     /// </summary>
     public class LantarioFrequencyCumulD : ICustomFunction
     {
@@ -201,7 +201,7 @@ namespace CyvaTra
 
             for (int r = 0; r < bins_num; r++)
             {
-                string txt_bin = string.Format(">{0}", Ordered[r]);
+                string txt_bin = string.Format(">={0}", Ordered[r]);
 
                 if (ordered)
                 {
