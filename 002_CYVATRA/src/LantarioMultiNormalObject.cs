@@ -41,7 +41,7 @@ namespace CyvaTra
 
         ParameterType IFunction.ReturnType
         {
-            get { return ParameterType.Number; }
+            get { return ParameterType.Value; }
         }
 
         bool IFunction.Volatile { get { return false; } }
