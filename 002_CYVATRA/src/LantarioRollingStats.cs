@@ -132,10 +132,10 @@ new ParameterInfo(ParameterType.Value) { ConvertEmptyValueToZero = false }};
                 // loop through data, one at a time
                 for (int i = 0; i < out_cells; i++)
                 {
-                    // Output cells are placed row by row using the input's column count, so the
-                    // output is assumed to have the same width as the input.
-                    int r = (int)(i / (double)cols);
-                    int c = i % cols;
+                    // Output cells are placed row by row using the output's column count, so the
+                    // output may have a different shape from the input.
+                    int r = (int)(i / (double)c1);
+                    int c = i % c1;
                     // The prefix is copied again on every pass because the sort below reorders
                     // quantile_data in place.
                     for (int j = 0; j < i + 1; j++)
@@ -166,8 +166,8 @@ new ParameterInfo(ParameterType.Value) { ConvertEmptyValueToZero = false }};
 
             for (int i = 0; i < out_cells; i++)
             {
-                int r = (int)(i / (double)cols);
-                int c = i % cols;
+                int r = (int)(i / (double)c1);
+                int c = i % c1;
 
                 // Raw power sums are carried forward so that each cell costs constant time instead
                 // of rescanning the prefix.
