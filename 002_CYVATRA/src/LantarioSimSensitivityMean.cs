@@ -161,11 +161,11 @@ namespace CyvaTra
                 catch { }
             }
 
-            if (parameters.Count > 4)
+            if (parameters.Count > 3)
             {
                 try
                 {
-                    Utils.GetDefaultArgBool(parameters[4], ref retRanges);
+                    Utils.GetDefaultArgBool(parameters[3], ref retRanges);
                 }
                 catch { }
             }
@@ -196,7 +196,7 @@ namespace CyvaTra
 
                 // The array is sized to the calling range. Cells not filled below are returned
                 // empty, including when d_rows_count is 0.
-                CellValue[,] dummy_values = new CellValue[rows, cols];
+                CellValue[,] dummy_values = new CellValue[rows, Math.Max(cols, 4)];
                 if (d_rows_count > 0)
                 {
                         IntPtr pSC;
