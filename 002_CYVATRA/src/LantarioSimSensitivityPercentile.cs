@@ -198,9 +198,9 @@ namespace CyvaTra
 
                     if (bArrayOption)
                     {
-                        // Caption writes four columns into row 0, so the output area needs to be
-                        // at least four columns wide here.
-                        for (int i = 0; i < 4; i++)
+                        // Caption writes up to four columns into row 0, as many as the output area
+                        // is wide.
+                        for (int i = 0; i < Math.Min(4, width); i++)
                             returnvalue[0, i] = Caption[i];
                     }
 
@@ -217,10 +217,10 @@ namespace CyvaTra
                             var_name = CMRString.IntPtrToString(pVarName);
                         }
                         returnvalue[i + (bArrayOption ? 1 : 0), 0] = (CellValue)var_name;
-                        returnvalue[i + (bArrayOption ? 1 : 0), 1] = OutputList[i * 3 + 1];
-                        returnvalue[i + (bArrayOption ? 1 : 0), 2] = OutputList[i * 3 + 2];
+                        if (width > 1) returnvalue[i + (bArrayOption ? 1 : 0), 1] = OutputList[i * 3 + 1];
+                        if (width > 2) returnvalue[i + (bArrayOption ? 1 : 0), 2] = OutputList[i * 3 + 2];
                         // Rank is the row order returned by the core, starting at 1.
-                        returnvalue[i + (bArrayOption ? 1 : 0), 3] = i + 1;
+                        if (width > 3) returnvalue[i + (bArrayOption ? 1 : 0), 3] = i + 1;
                     }
                 }
                 return returnvalue;
