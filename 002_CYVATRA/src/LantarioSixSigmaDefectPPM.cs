@@ -26,7 +26,7 @@ namespace CyvaTra
         /// Any argument at this index or beyond is read as the simulation ID, so this value must
         /// match the slot where that optional argument sits.
         /// </summary>
-        public static int BaseParametersCount = 4;
+        public static int BaseParametersCount = 3;
         /// <summary>
         /// StdCall with Unicode strings, so both cell references reach the engine as UTF-16. A
         /// return value of 1 means success and the result is in rc.
