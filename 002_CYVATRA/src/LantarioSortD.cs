@@ -37,7 +37,7 @@ namespace CyvaTra
 
         ParameterInfo[] IFunction.Parameters { get { return functionParameters; } }
 
-        ParameterType IFunction.ReturnType { get { return ParameterType.Value; } }
+        ParameterType IFunction.ReturnType { get { return ParameterType.Array; } }
 
         bool IFunction.Volatile { get { return false/*isVolatile*/; } }
 
