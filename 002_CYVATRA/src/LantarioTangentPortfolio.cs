@@ -120,10 +120,10 @@ namespace CyvaTra
 			// A column range is filled down column 0, and a row range is filled across row 0; a
 			// single cell takes the row branch.
 			if (rows_count > colls_count)
-				for (int i = 0; i < tmp; i++)
+				for (int i = 0; i < rows_count; i++)
 					returnedArray[i, 0] = fullResult[i];
 			else
-				for (int i = 0; i < tmp; i++)
+				for (int i = 0; i < colls_count; i++)
 					returnedArray[0, i] = fullResult[i];
 
 			return returnedArray;
