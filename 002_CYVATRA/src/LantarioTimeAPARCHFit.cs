@@ -49,7 +49,9 @@ namespace CyvaTra
                 new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional)
                 {  ConvertEmptyValueToZero = false}, // CREATE PARAMETER #2
                 new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional)
-                {  ConvertEmptyValueToZero = false}  // CREATE PARAMETER #3
+                {  ConvertEmptyValueToZero = false}, // CREATE PARAMETER #3
+                new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional)
+                {  ConvertEmptyValueToZero = false}  // CREATE PARAMETER #4
             }; // CREATE FUNCTION PARAMETERS ARRAY
         }
 
@@ -98,9 +100,9 @@ namespace CyvaTra
             int totalCount = Utils.GetOutputCellsCount(out resStr, out rowCnt, out colCnt, ref context);
             //Cel count could be different from returned value if there are stochastic functions
             string err_str = "";
-            // Argument 3 can replace the range size with an explicit forecast length; on failure
+            // Argument 4 can replace the range size with an explicit forecast length; on failure
             // the message is returned as the cell value.
-            if (!Utils.ApplyForecastPeriods(parameters, 3, ref rowCnt, ref colCnt, ref err_str))
+            if (!Utils.ApplyForecastPeriods(parameters, 4, ref rowCnt, ref colCnt, ref err_str))
                 return err_str;
 
             int step_row = 0;
