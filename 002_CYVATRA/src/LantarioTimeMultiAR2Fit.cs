@@ -130,7 +130,7 @@ namespace CyvaTra
                 return errString;
             // When forecast periods are given the output size comes from it rather than from the
             // selected range.
-            if(!Utils.param_is_missing(parameters[6]))
+            if(parameters.Count > 6 && !Utils.param_is_missing(parameters[6]))
                 outputCellsCount = nRows * nCols;
 
             // Rotation must happen before the last-row lookup below, which assumes series are
