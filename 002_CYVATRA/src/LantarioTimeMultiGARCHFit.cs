@@ -129,7 +129,7 @@ namespace CyvaTra
                 return errString;
             // A supplied forecast-periods argument replaces the formula range size as the output
             // count.
-            if(!Utils.param_is_missing(parameters[6]))
+            if(parameters.Count > 6 && !Utils.param_is_missing(parameters[6]))
                 outputCellsCount = nRows * nCols;
 
             // Converted to row-major so that the last series_num entries are the final
