@@ -125,7 +125,7 @@ namespace CyvaTra
             if (!Utils.ApplyForecastPeriodsMulti(parameters, 6, ref nRows, ref nCols, series_num, isFutureDataInRows, ref errString))
                 return errString;
             // An explicit forecast-periods argument overrides the caller range size.
-            if(!Utils.param_is_missing(parameters[6]))
+            if(parameters.Count > 6 && !Utils.param_is_missing(parameters[6]))
                 outputCellsCount = nRows * nCols;
 
             // Must run before the last-value default, which reads the row-major tail.
