@@ -167,7 +167,7 @@ namespace CyvaTra
 
             // An explicit ForecastPeriods value resizes the output, so outCount is recomputed from
             // the adjusted shape.
-            if (!Utils.param_is_missing(parameters[6]))
+            if (parameters.Count > 6 && !Utils.param_is_missing(parameters[6]))
                 outCount = FutureDataRows * FutureDataCols;
 
 
