@@ -160,7 +160,7 @@ namespace CyvaTra
                 return msg;
 
             // Recompute the cell count because ForecastPeriods may have resized the output.
-            if (!Utils.param_is_missing(parameters[6]))
+            if (parameters.Count > 6 && !Utils.param_is_missing(parameters[6]))
                 outCount = FutureDataRows * FutureDataCols;
 
 
