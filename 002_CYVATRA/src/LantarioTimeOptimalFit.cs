@@ -101,7 +101,7 @@ namespace CyvaTra
 
 			int IC = 0;
 
-			if (!Utils.coerce_to_int(parameters[1], ref IC))
+			if (parameters.Count < 2 || !Utils.coerce_to_int(parameters[1], ref IC))
 				return "Error: IC must be a valid integer in [1..3]" ;
 
 			int nCountOfFitObjects = formulaRngs == null ? 0 :  formulaRngs.Count() ;
