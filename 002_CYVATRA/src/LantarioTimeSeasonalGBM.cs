@@ -127,7 +127,7 @@ namespace CyvaTra
             int n_rows_2 = 0;
             int n_cols_2 = 0;
             // S2 is optional. When it is given, p2 at index 5 becomes required.
-            if (Utils.param_is_missing(parameters[4]) == false)
+            if (parameters.Count > 4 && Utils.param_is_missing(parameters[4]) == false)
             {
                 if (parameters.Count < 6)
                     return "Error: p2 is missing";
