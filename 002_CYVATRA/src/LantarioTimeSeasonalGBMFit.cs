@@ -283,8 +283,20 @@ namespace CyvaTra
                 }
             }
 
-            // The historical positions must lie within their cycles. Nothing here checks the lower
-            // bound of zero or below.
+            // The cycle counts must be positive and the historical positions must lie within
+            // their cycles.
+            if (countS1 < 1)
+                return "Error: CountS1 must be integer > 0";
+
+            if (countS2 < 1)
+                return "Error: CountS2 must be be integer > 0";
+
+            if (hist_p1 < 1)
+                return "Error: Historical P1 must be integer > 0";
+
+            if (hist_p2 < 1)
+                return "Error: Historical P2 must be be integer > 0";
+
             if (hist_p1 > countS1)
                 return "Error: Historical P1 must be <= CountS1";
 
