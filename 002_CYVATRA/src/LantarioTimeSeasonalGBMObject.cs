@@ -87,7 +87,8 @@ namespace CyvaTra
                 }
                 else
                 {
-                    if (!Utils.coerce_to_double(parameters[i], ref values))
+                    // An omitted argument (p1 is declared optional) is not valid, the same as a blank one.
+                    if (i >= parameters.Count || !Utils.coerce_to_double(parameters[i], ref values))
                         return "Error: " + names[i] + " is not valid";
                     Utils.dbl_to_str_no_lastzeros(ref temp_str, values, 15);
                     formula += temp_str + Utils.list_delimiter;
