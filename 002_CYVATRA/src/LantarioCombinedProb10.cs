@@ -105,11 +105,15 @@ namespace CyvaTra
                 return "Error: {Weights} array not valid";
 
             string[] names;
-            if (!Utils.coerce_to_string_array(parameters[3], out names))
-                return "Error: Namess array is not valid";
-            if (names == null)
-                return "Error: Namess array is not valid";
-            int namesCount = names.Length;
+            int namesCount = distributionsCount;
+            if (parameters.Count > 3)
+            {
+                if (!Utils.coerce_to_string_array(parameters[3], out names))
+                    return "Error: Namess array is not valid";
+                if (names == null)
+                    return "Error: Namess array is not valid";
+                namesCount = names.Length;
+            }
 
             // Distributions, weights and names must line up one to one, so three of each pass and
             // 3/3/2 is rejected. The names are checked here but never sent to the native core.
