@@ -33,7 +33,7 @@ namespace CyvaTra
         {
             functionParameters = new ParameterInfo[]
             {
-                new ParameterInfo(ParameterType.String) {ConvertEmptyValueToZero = false }
+                new ParameterInfo(ParameterType.Reference) {ConvertEmptyValueToZero = false }
             };
         }
 
