@@ -477,7 +477,7 @@ namespace CyvaTra
             int IC = 0;
             // IC selects the information criterion for ranking the fit objects. The value is
             // passed to the native core unchecked on this side.
-            if (!Utils.coerce_to_int(parameters[1], ref IC)) return "Error: IC must be a valid integer in [1..3]";
+            if (parameters.Count < 2 || !Utils.coerce_to_int(parameters[1], ref IC)) return "Error: IC must be a valid integer in [1..3]";
             // IC:  1 is Akaike information criterion (AIC);  2 is Schwarz criterion (BIC); 3 is  Hannan-Quinn criterion (HQC)
 
             int Temp_OptimalFitObjectIndex;
@@ -689,7 +689,7 @@ namespace CyvaTra
             }
 
             int IC = 0;
-            if (!Utils.coerce_to_int(parameters[1], ref IC)) return "Error: IC must be a valid integer in [1..3]";
+            if (parameters.Count < 2 || !Utils.coerce_to_int(parameters[1], ref IC)) return "Error: IC must be a valid integer in [1..3]";
             // IC:  1 is Akaike information criterion (AIC);  2 is Schwarz criterion (BIC); 3 is  Hannan-Quinn criterion (HQC)
 
             int Temp_OptimalFitObjectIndex;
