@@ -152,7 +152,7 @@ namespace CyvaTra
             // When forecast periods are given explicitly, the output shape comes from them rather
             // than from the selected range, so the cell count is recomputed to match the adjusted
             // rows and columns.
-            if (!Utils.param_is_missing(parameters[7]))
+            if (parameters.Count > 7 && !Utils.param_is_missing(parameters[7]))
                 outputCells = outputRows * outputCols;
 
             bool bIsOutputInColumn = !bIsDataInTime;
@@ -362,7 +362,7 @@ namespace CyvaTra
                 return errorH;
             // Same rule as the selection size: an explicit period count overrides the range, and
             // outputCells must follow the adjusted shape or the buffer and copy loop disagree.
-            if (!Utils.param_is_missing(parameters[9]))
+            if (parameters.Count > 9 && !Utils.param_is_missing(parameters[9]))
                 outputCells = outputRows * outputCols;
 
             bool bIsOutputInColumn = !bIsDataInTime;
@@ -574,7 +574,7 @@ namespace CyvaTra
                 return errorH;
             // An explicit period count replaces the selected range's size, so outputCells is
             // recomputed from the adjusted shape.
-            if (!Utils.param_is_missing(parameters[9]))
+            if (parameters.Count > 9 && !Utils.param_is_missing(parameters[9]))
                 outputCells = outputRows * outputCols;
 
             bool bIsOutputInColumn = !bIsDataInTime;
