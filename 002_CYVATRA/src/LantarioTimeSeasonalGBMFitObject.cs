@@ -130,8 +130,8 @@ namespace CyvaTra
             {
                 if (!Utils.param_is_missing(parameters[3]))
                 {
-                    // Read as a double and then truncated, so 3.7 becomes 3; there is no check
-                    // here that the value is above zero.
+                    // Read as a double and then truncated, so 3.7 becomes 3; the value is checked
+                    // to be above zero below.
                     if (!Utils.coerce_to_double(parameters[3], ref count_s2val))
                         return "Error: CountS2 must be be integer > 0";
                     else
@@ -149,6 +149,18 @@ namespace CyvaTra
                         hist_p2 = (int)hist_p2val;
                 }
             }
+
+            if (count_s1 < 1)
+                return "Error: CountS1 must be integer > 0";
+
+            if (count_s2 < 1)
+                return "Error: CountS2 must be be integer > 0";
+
+            if (hist_p1 < 1)
+                return "Error: Historical P1 must be integer > 0";
+
+            if (hist_p2 < 1)
+                return "Error: Historical P2 must be be integer > 0";
 
             if (hist_p1 > count_s1)
                 return "Error: Historical P1 must be <= CountS1";

@@ -165,6 +165,14 @@ namespace CyvaTra
                     }
                 }
             }
+            if (count_s1 < 1)
+                return "Error: CountS1 must be integer > 0";
+            if (count_s2 < 1)
+                return "Error: CountS2 must be be integer > 0";
+            if (historical_p1 < 1)
+                return "Error: Historical P1 must be integer > 0";
+            if (historical_p2 < 1)
+                return "Error: Historical P2 must be be integer > 0";
             /* get the Uncertainty argument */
             bool bUncert = false;
             if (parameters.Count > 5)
