@@ -105,6 +105,86 @@ namespace CyvaTra.Tests
             Assert.Equal("Error: data must be a valid array!", Text(ws, "A3"));
         }
 
+        // Combined: the names argument is optional; without it any number of distributions is
+        // taken, and the checks pass on to the engine (or build the object text).
+        [Fact]
+        public void Combined_TakesThreeDistributionsWithoutNames()
+        {
+            Worksheet ws = Calculate(new[,] {
+                { "B1", "=LantarioNormalObject(0,1)" },
+                { "B2", "=LantarioNormalObject(1,1)" },
+                { "B3", "=LantarioNormalObject(2,1)" },
+                { "A1", "=LantarioCombined(B1:B3,{0.2;0.3;0.5})" },
+                { "A2", "=LantarioCombinedObject(B1:B3,{0.2;0.3;0.5})" },
+                { "A3", "=LantarioCombinedProb(1,B1:B3,{0.2;0.3;0.5})" },
+                { "A4", "=LantarioCombinedProb10(1,B1:B3,{0.2;0.3;0.5})" },
+            });
+
+            Assert.Contains(EngineRefusal, Text(ws, "A1"));
+            Assert.StartsWith("LantarioCombined(", Text(ws, "A2"));
+            Assert.Contains(EngineRefusal, Text(ws, "A3"));
+            Assert.Contains(EngineRefusal, Text(ws, "A4"));
+        }
+
+        // Array functions: the calling range may have another shape than the data (a column of
+        // data shown as a row, data wider than tall), and each cumulative count agrees with its
+        // bin label (a value equal to the edge counts, as in LantarioFrequency's ">=" top bin).
+        [Fact]
+        public void ArrayFunctions_FillRangesOfAnotherShape()
+        {
+            var book = new Workbook();
+            SessionOptions.Init(book);
+            Worksheet ws = book.Worksheets[0];
+            for (int i = 0; i < 6; i++) ws.Cells[i, 7].Value = i + 1;
+            ws.Cells["J1"].Value = 1; ws.Cells["K1"].Value = 2; ws.Cells["L1"].Value = 3;
+            ws.Cells["J2"].Value = 4; ws.Cells["K2"].Value = 5; ws.Cells["L2"].Value = 7;
+            ws.Range["A1:E1"].ArrayFormula = "=LantarioRollingStats(H1:H6,\"Mean\")";
+            ws.Range["A3:D6"].ArrayFormula = "=LantarioDataRawMoments(J1:L2)";
+            ws.Range["A8:B9"].ArrayFormula = "=LantarioFrequencyCumulD(H1:H3,{2})";
+            book.Calculate();
+
+            Assert.Equal(1.0, ws.Cells["A1"].Value.NumericValue);
+            Assert.Equal(3.0, ws.Cells["E1"].Value.NumericValue);
+            Assert.Equal("Raw1", Text(ws, "A3"));
+            Assert.Equal("Raw4", Text(ws, "A6"));
+            Assert.Equal(3, ws.Cells["A9"].Value.NumericValue);
+            Assert.Equal(">=2", Text(ws, "B8"));
+            Assert.Equal(2, ws.Cells["B9"].Value.NumericValue);
+        }
+
+        // Multivariate time series: leaving out the optional trailing forecast-periods argument
+        // keeps the calling range's size; APARCH's fourth argument is the initial value.
+        [Fact]
+        public void TimeMulti_WithoutForecastPeriodsUseTheCallingRange()
+        {
+            Worksheet ws = Calculate(new[,] {
+                { "A1", "=LantarioTimeMultiGBM({0.1,0.2},{1,0;0,1},,{1,2})" },
+                { "A2", "=LantarioTimeMultiAR1({0.1,0.2},{0.5,0;0,0.5},{1,0;0,1},{1,2},,{1,2})" },
+                { "A3", "=LantarioTimeMultiMA1Fit({1,2;3,4;5,6})" },
+                { "A4", "=LantarioTimeAPARCHFit({1;2;3},,,0.5)" },
+            });
+
+            Assert.Equal("Error: Number of output columns must be equal to covariance matrix size", Text(ws, "A1"));
+            Assert.Equal("Error: Number of output columns must be equal to covariance matrix size", Text(ws, "A2"));
+            Assert.Equal("Error: Number of output columns must be equal to number of historical series", Text(ws, "A3"));
+            Assert.Contains(EngineRefusal, Text(ws, "A4"));
+        }
+
+        // LantarioSixSigmaDefectPPM's fourth argument is the simulation ID; LantarioDescription
+        // reads the formula of the cell its argument refers to (the engine stand-in describes none).
+        [Fact]
+        public void SixSigmaDefectPPM_ReadsTheSimulationId_Description_ReadsTheReferencedFormula()
+        {
+            Worksheet ws = Calculate(new[,] {
+                { "B1", "=LantarioNormal(0,1)" },
+                { "A1", "=LantarioSixSigmaDefectPPM(1,0,2,0)" },
+                { "A2", "=LantarioDescription(B1)" },
+            });
+
+            Assert.Equal("Error: Simulation ID must be a valid integer >0", Text(ws, "A1"));
+            Assert.DoesNotContain("Error", Text(ws, "A2"));
+        }
+
         // Time series: the forecast-periods argument sets the length of the series, so the time
         // stamps must match it rather than the one calling cell; a period count below 1 is refused.
         [Fact]

@@ -278,5 +278,45 @@ namespace CyvaTra.Tests
             Assert.False(form.Visible);
             Assert.Equal("LantarioNormal(0,1)", Text("B1"));
         }
+
+        // Job 8 with the default options path of SessionOptions.RunSimulation: for a workbook name
+        // with a space it is quoted for the command line, and the file is written without the quotes.
+        [Fact]
+        public void OptionsFile_DefaultPathOfNameWithSpace()
+        {
+            string path = MakeModel("my model.xlsx");
+            string options = SessionOptions.CreateDefaultOptionsFilePath(path);
+            try
+            {
+                Assert.True(SessionOptions.CreateOptionsFile(options, path, 1, 100, false, 0, null, "", true, false, false));
+                Assert.True(SessionOptions.ReadOptionsFile(options.Trim('"')));
+                Assert.Equal(path, SessionOptions.m_WorkbookPath);
+            }
+            finally { File.Delete(options.Trim('"')); }
+        }
+
+        // Impact analysis: a triangle variation steps evenly from the left limit to the right one,
+        // and a second report keeps the first report's chart data on the shared hidden sheet.
+        [Fact]
+        public void ImpactAnalysis_TriangleStepsAndSecondReport()
+        {
+            FormMain form = Start(MakeModel());
+            var ia = new ImpactAnalysis();
+            Assert.True(ia.SetDefaultOptions(-10, 10, IAVaryLimitsType.PDelta, IAVaryType.Triangle, 5));
+            Assert.True(ia.AddInput("'Sheet1'!A1", "A"));
+            Assert.True(ia.StartAnalysis());
+            double[] expected = { 4.5, 4.75, 5.0, 5.25, 5.5 };
+            for (int i = 0; i < expected.Length; i++)
+                Assert.Equal(expected[i], ia.Results[0, 0].X[i], 9);
+
+            form.GoToRef("Sheet1!A1:D1");
+            typeof(FormMain).GetMethod("spreadsheetControl1_SelectionChanged", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+            Click(form, "itemImpactAnalysis_ItemClick");
+            SessionOptions.m_Workbook.Worksheets[0].Cells["D1"].Formula = "=A1*3+LantarioOutput()";
+            Click(form, "itemImpactAnalysis_ItemClick");
+            Worksheet data = SessionOptions.m_Workbook.Worksheets.First(w => w.Name == "_ImpactChartData");
+            Assert.Equal(10.0, data.Cells["H1"].Value.NumericValue);
+            Assert.Equal(15.0, data.Cells["H4"].Value.NumericValue);
+        }
     }
 }
