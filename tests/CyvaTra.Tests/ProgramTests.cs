@@ -78,6 +78,13 @@ namespace CyvaTra.Tests
             m.Invoke(form, new object[] { form, null });
         }
 
+        /// <summary>Selects a range as the user does: the grid's selection, then its SelectionChanged handler.</summary>
+        private static void Select(FormMain form, string reference)
+        {
+            form.GoToRef(reference);
+            typeof(FormMain).GetMethod("spreadsheetControl1_SelectionChanged", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+        }
+
         private static T Field<T>(object obj, string name)
         {
             return (T)obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(obj);
@@ -226,8 +233,7 @@ namespace CyvaTra.Tests
         public void Analyses_RunFromRibbonThroughBridges()
         {
             FormMain form = Start(MakeModel());
-            form.GoToRef("Sheet1!A1:D1");
-            typeof(FormMain).GetMethod("spreadsheetControl1_SelectionChanged", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+            Select(form, "Sheet1!A1:D1");
 
             Click(form, "itemImpactAnalysis_ItemClick");
             Click(form, "itemGoalSeek_ItemClick");
@@ -309,8 +315,7 @@ namespace CyvaTra.Tests
             for (int i = 0; i < expected.Length; i++)
                 Assert.Equal(expected[i], ia.Results[0, 0].X[i], 9);
 
-            form.GoToRef("Sheet1!A1:D1");
-            typeof(FormMain).GetMethod("spreadsheetControl1_SelectionChanged", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+            Select(form, "Sheet1!A1:D1");
             Click(form, "itemImpactAnalysis_ItemClick");
             SessionOptions.m_Workbook.Worksheets[0].Cells["D1"].Formula = "=A1*3+LantarioOutput()";
             Click(form, "itemImpactAnalysis_ItemClick");
