@@ -495,6 +495,8 @@ namespace CyvaTra
             double[] MuArray;
             if (!CDigitsArray.InitSingleDimArray(parameters[0], out MuArray, out Mu_rows))
                 return "Error: {mu} must be a valid array";
+            if (Mu_rows != NumberOfSeries)
+                return "Error: {mu} array length must be equal to number of series";
 
             int A_rows, A_cols, A_rows_4;
             double[] AArray;
@@ -557,9 +559,8 @@ namespace CyvaTra
                     {
                         return "Error: {Init Values} must be a valid array";
                     }
-                    // The initial values are compared with the {mu} length, not the series count
-                    // from {C}, so a {mu} of a different length changes what this check accepts.
-                    if (desiredInitialValuesSize != Mu_rows)
+                    // The initial values are compared with the series count from {C}.
+                    if (desiredInitialValuesSize != NumberOfSeries)
                         return "Error: {Init Values} array length must be equal to covariance matrix size";
                 }
             }
