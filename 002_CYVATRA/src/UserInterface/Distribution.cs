@@ -141,7 +141,7 @@ namespace UserInterface
             // Extended parameters defined after all. In most distributions
             // it starts from [4]: shift and then boundTo. In others also
             // [5]: boundTo. for Pert's static value is at [5]
-            for(int i = MaxParams+1 ; i < NumParams ; i++)
+            for(int i = MaxParams ; i < NumParams ; i++)
             {
                 distr.GetExtendedParameter(Func.m_Parameters[i]);
             }
