@@ -353,9 +353,9 @@ namespace CyvaTra
             string SimulationFileName = WBName + "_StatisticsRanges";
             EmbeddedReportsOptionsFilePath = Path.Combine(AppSimBasePath, SimulationFileName);
 
-            // Decoding targets the bare file name, while the core is given the full path in the
-            // simulations folder.
-            if (LoadFileFromRow(MROPTIONS_SHEET_NAME1 + "!F3", SimulationFileName)) {
+            // Decoding targets the full path in the simulations folder, which the core is also
+            // given.
+            if (LoadFileFromRow(MROPTIONS_SHEET_NAME1 + "!F3", EmbeddedReportsOptionsFilePath)) {
                 CyvaTra.RV_SetEmbeddedReportsOptionsFile(EmbeddedReportsOptionsFilePath);
             }
 
