@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 
 namespace XLReaderLib
 {
@@ -190,6 +191,11 @@ namespace XLReaderLib
             g_SimPercentile_cnt_funcs = 0;
         }
 
+        private static string ReplaceIgnoreCase(string text, string oldValue, string newValue)
+        {
+            return Regex.Replace(text, Regex.Escape(oldValue), m => newValue, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
+        }
+
         /// <summary>
         /// One-line dump of the counter values for diagnostics. It does not show the per-kind
         /// counters for MeanDeviation or SemiStdev, because those kinds draw from Pct and SemiVar.
@@ -214,7 +220,7 @@ namespace XLReaderLib
                 // Post-increment: the call receives the current value and the counter moves on by
                 // one. For example, with the counter at 4, "LantarioSimPercentile(A1,0.9)" becomes
                 // "MRSmP(4,A1,0.9)" and the counter becomes 5.
-                newFormula = strFormula.Replace(sLantarioSimPercentile, "MRSmP(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimPercentile, "MRSmP(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -227,7 +233,7 @@ namespace XLReaderLib
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimProbability;
                 // Draws from the same counter as SimPercentile, so percentile and probability
                 // calls never share a slot.
-                newFormula = strFormula.Replace(sLantarioSimProbability, "MRSmPr(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimProbability, "MRSmPr(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -241,7 +247,7 @@ namespace XLReaderLib
                 // Emits two indices: the shared slot and the correlation cache index. For example,
                 // with the shared counter at 6 and the correlation counter at 1, the name becomes
                 // "MRSmCr(6,1," and the counters move to 8 and 2.
-                newFormula = strFormula.Replace(sLantarioSimCorrelation, "MRSmCr(" + g_SimPercentile_cnt_funcs + "," + g_CoreCacheSimCorrelation_cnt_fnc + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimCorrelation, "MRSmCr(" + g_SimPercentile_cnt_funcs + "," + g_CoreCacheSimCorrelation_cnt_fnc + ",");
                 // A correlation call occupies two consecutive shared slots, one for each series
                 // compared. Advancing by one would give the next call an overlapping slot.
                 g_SimPercentile_cnt_funcs = g_SimPercentile_cnt_funcs + 2; 
@@ -270,7 +276,7 @@ namespace XLReaderLib
                     // index. For example, with the shared counter at 5, a 3x3 range and the matrix
                     // counter at 0, the name becomes "MRSmCrM(5,3,0," and the shared counter moves
                     // to 8.
-                    newFormula = strFormula.Replace(sLantarioSimCorrelationMatrix, "MRSmCrM(" + g_SimPercentile_cnt_funcs + "," + iCols + "," + g_CoreCacheSimCorrelationMatrix_cnt_fnc + ",");
+                    newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimCorrelationMatrix, "MRSmCrM(" + g_SimPercentile_cnt_funcs + "," + iCols + "," + g_CoreCacheSimCorrelationMatrix_cnt_fnc + ",");
                     // One shared slot is reserved per column, so slots 5, 6 and 7 belong to this
                     // matrix in the example above.
                     g_SimPercentile_cnt_funcs += iCols;
@@ -290,7 +296,7 @@ namespace XLReaderLib
                 // CofV, Kurtosis, Min, Max, MSE, Mean, Stdev, Skewness, Table, Variance and Value
                 // each number their calls from a counter of their own. A Mean slot and a Stdev
                 // slot may therefore hold the same number.
-                newFormula = strFormula.Replace(sLantarioSimCofV, "MRSmCfv(" + g_SimCofVec_Refs_map_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimCofV, "MRSmCfv(" + g_SimCofVec_Refs_map_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -301,7 +307,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSimCVARp, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimCVARp;
-                newFormula = strFormula.Replace(sLantarioSimCVARp, "MRSmCVp(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimCVARp, "MRSmCVp(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -312,7 +318,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSimCVARx, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimCVARx;
-                newFormula = strFormula.Replace(sLantarioSimCVARx, "MRSmCVx(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimCVARx, "MRSmCVx(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -323,7 +329,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSimTVARp, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimTVARp;
-                newFormula = strFormula.Replace(sLantarioSimTVARp, "MRSmTVp(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimTVARp, "MRSmTVp(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -334,7 +340,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSimTVARx, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimTVARx;
-                newFormula = strFormula.Replace(sLantarioSimTVARx, "MRSmTVx(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimTVARx, "MRSmTVx(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;	
@@ -345,7 +351,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSimKurtosis, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimKurtosis;
-                newFormula = strFormula.Replace(sLantarioSimKurtosis, "MRSmKr(" + g_SimKurtosisVec_Refs_map_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimKurtosis, "MRSmKr(" + g_SimKurtosisVec_Refs_map_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -356,7 +362,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSimMin, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimMin;
-                newFormula = strFormula.Replace(sLantarioSimMin, "MRSmMi(" + g_SimMinVec_Refs_map_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimMin, "MRSmMi(" + g_SimMinVec_Refs_map_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -367,7 +373,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSimMax, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimMax;
-                newFormula = strFormula.Replace(sLantarioSimMax, "MRSmMa(" + g_SimMaxVec_Refs_map_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimMax, "MRSmMa(" + g_SimMaxVec_Refs_map_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -378,7 +384,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSimMSE, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimMSE;
-                newFormula = strFormula.Replace(sLantarioSimMSE, "MRSmMs(" + g_SimMSEVec_Refs_map_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimMSE, "MRSmMs(" + g_SimMSEVec_Refs_map_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -389,7 +395,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSimMean, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimMean;
-                newFormula = strFormula.Replace(sLantarioSimMean, "MRSmMn(" + g_SimMeanVec_Refs_map_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimMean, "MRSmMn(" + g_SimMeanVec_Refs_map_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -402,7 +408,7 @@ namespace XLReaderLib
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimMeanDeviation;
                 // Unlike the other mean-family kinds, mean deviation draws from the shared
                 // percentile counter.
-                newFormula = strFormula.Replace(sLantarioSimMeanDeviation, "MRSmMD(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimMeanDeviation, "MRSmMD(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -413,7 +419,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSimStdev, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimStdev;
-                newFormula = strFormula.Replace(sLantarioSimStdev, "MRSmStd(" + g_SimStdevVec_Refs_map_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimStdev, "MRSmStd(" + g_SimStdevVec_Refs_map_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -424,7 +430,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSimSkewness, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimSkewness;
-                newFormula = strFormula.Replace(sLantarioSimSkewness, "MRSmSk(" + g_SimSkewnessVec_Refs_map_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimSkewness, "MRSmSk(" + g_SimSkewnessVec_Refs_map_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -435,7 +441,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSimSemiVariance, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimSemiVariance;
-                newFormula = strFormula.Replace(sLantarioSimSemiVariance, "MRSmSeVr(" + g_SimSemiVarianceVec_Refs_map_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimSemiVariance, "MRSmSeVr(" + g_SimSemiVarianceVec_Refs_map_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -448,7 +454,7 @@ namespace XLReaderLib
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimSemiStdev;
                 // SemiStdev draws from the semi-variance counter, so semi-variance and semi-stdev
                 // calls share one numbering sequence.
-                newFormula = strFormula.Replace(sLantarioSimSemiStdev, "MRSmSeSt(" + g_SimSemiVarianceVec_Refs_map_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimSemiStdev, "MRSmSeSt(" + g_SimSemiVarianceVec_Refs_map_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -459,7 +465,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSimTable, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimTable;
-                newFormula = strFormula.Replace(sLantarioSimTable, "MRSmTb(" + g_SimTableVec_Refs_map_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimTable, "MRSmTb(" + g_SimTableVec_Refs_map_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -470,7 +476,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSimVariance, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimVariance;
-                newFormula = strFormula.Replace(sLantarioSimVariance, "MRSmVr(" + g_SimVarianceVec_Refs_map_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimVariance, "MRSmVr(" + g_SimVarianceVec_Refs_map_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -481,7 +487,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSimValue, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimValue;
-                newFormula = strFormula.Replace(sLantarioSimValue, "MRSmVl(" + g_SimValueVec_Refs_map_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimValue, "MRSmVl(" + g_SimValueVec_Refs_map_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -499,7 +505,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSimMoments, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimMoments;
-                newFormula = strFormula.Replace(sLantarioSimMoments, "MRSmMoments(" + g_SimMeanVec_Refs_map_cnt_funcs++ + "," + g_SimVarianceVec_Refs_map_cnt_funcs++ + "," + g_SimSkewnessVec_Refs_map_cnt_funcs++ + "," + g_SimKurtosisVec_Refs_map_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimMoments, "MRSmMoments(" + g_SimMeanVec_Refs_map_cnt_funcs++ + "," + g_SimVarianceVec_Refs_map_cnt_funcs++ + "," + g_SimSkewnessVec_Refs_map_cnt_funcs++ + "," + g_SimKurtosisVec_Refs_map_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -568,7 +574,7 @@ namespace XLReaderLib
                 // Precision, sensitivity and every six-sigma kind below draw from the shared
                 // percentile counter, so their slots never collide with percentile or probability
                 // slots.
-                newFormula = strFormula.Replace(sLantarioPrecisionProbability, "MRSmPrecPr(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioPrecisionProbability, "MRSmPrecPr(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -579,7 +585,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioPrecisionPercentile, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_PrecisionPercentile;
-                newFormula = strFormula.Replace(sLantarioPrecisionPercentile, "MRSmPrecP(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioPrecisionPercentile, "MRSmPrecP(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -590,7 +596,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSimSensitivityMean, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimSensitivityMean;
-                newFormula = strFormula.Replace(sLantarioSimSensitivityMean, "MRSmSnsMn(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimSensitivityMean, "MRSmSnsMn(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -601,7 +607,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSimSensitivityPercentile, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimSensitivityPercentile;
-                newFormula = strFormula.Replace(sLantarioSimSensitivityPercentile, "MRSmSnsP(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimSensitivityPercentile, "MRSmSnsP(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -612,7 +618,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSixSigmaDefectPPM, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SixSigmaDefectPPM;
-                newFormula = strFormula.Replace(sLantarioSixSigmaDefectPPM, "MRSxSgDPPM(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSixSigmaDefectPPM, "MRSxSgDPPM(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -623,7 +629,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSixSigmaProbDefectShift, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SixSigmaProbDefectShift;
-                newFormula = strFormula.Replace(sLantarioSixSigmaProbDefectShift, "MRSxSgPrDSh(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSixSigmaProbDefectShift, "MRSxSgPrDSh(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -634,7 +640,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSixSigmaProbDefectShiftLower, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SixSigmaProbDefectShiftLower;
-                newFormula = strFormula.Replace(sLantarioSixSigmaProbDefectShiftLower, "MRSxSgPrDShL(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSixSigmaProbDefectShiftLower, "MRSxSgPrDShL(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -645,7 +651,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSixSigmaProbDefectShiftUpper, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SixSigmaProbDefectShiftUpper;
-                newFormula = strFormula.Replace(sLantarioSixSigmaProbDefectShiftUpper, "MRSxSgPrDShU(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSixSigmaProbDefectShiftUpper, "MRSxSgPrDShU(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -656,7 +662,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSixSigmaDefectShiftPPMLower, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SixSigmaDefectShiftPPMLower;
-                newFormula = strFormula.Replace(sLantarioSixSigmaDefectShiftPPMLower, "MRSxSgDShPPML(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSixSigmaDefectShiftPPMLower, "MRSxSgDShPPML(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -667,7 +673,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSixSigmaDefectShiftPPMUpper, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SixSigmaDefectShiftPPMUpper;
-                newFormula = strFormula.Replace(sLantarioSixSigmaDefectShiftPPMUpper, "MRSxSgDShPPMU(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSixSigmaDefectShiftPPMUpper, "MRSxSgDShPPMU(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -678,7 +684,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSixSigmaSigmaLevel, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SixSigmaSigmaLevel;
-                newFormula = strFormula.Replace(sLantarioSixSigmaSigmaLevel, "MRSxSgLv(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSixSigmaSigmaLevel, "MRSxSgLv(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -689,7 +695,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSixSigmaYield, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SixSigmaYield;
-                newFormula = strFormula.Replace(sLantarioSixSigmaYield, "MRSxSgY(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSixSigmaYield, "MRSxSgY(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -702,7 +708,7 @@ namespace XLReaderLib
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SixSigmaDefectShiftPPM;
                 // "LantarioSixSigmaDefectShiftPPM(" ends at "(". It therefore does not match the
                 // ...PPMLower( or ...PPMUpper( names, which are handled by their own entries.
-                newFormula = strFormula.Replace(sLantarioSixSigmaDefectShiftPPM, "MRSxSgDShPPM(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSixSigmaDefectShiftPPM, "MRSxSgDShPPM(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -716,7 +722,7 @@ namespace XLReaderLib
                 // Has its own type and internal name but shares the percentile counter.
                 // "LantarioSimPercentileD(" is not matched by the plain percentile handler,
                 // because of the "D(" suffix.
-                newFormula = strFormula.Replace(sLantarioSimPercentileD, "MRSmPD(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimPercentileD, "MRSmPD(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;
@@ -727,7 +733,7 @@ namespace XLReaderLib
             if (strFormula.IndexOf(sLantarioSimProbabilityD, StringComparison.OrdinalIgnoreCase) > -1)
             {
                 TypeOfProcessedFunction = (int)XLSheetMathExpr.TypeOfFunction.ft_SimProbabilityD;
-                newFormula = strFormula.Replace(sLantarioSimProbabilityD, "MRSmPrD(" + g_SimPercentile_cnt_funcs++ + ",");
+                newFormula = ReplaceIgnoreCase(strFormula, sLantarioSimProbabilityD, "MRSmPrD(" + g_SimPercentile_cnt_funcs++ + ",");
                 return true;
             }
             return false;

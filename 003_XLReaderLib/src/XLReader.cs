@@ -265,8 +265,8 @@ namespace XLReaderLib
                 {
                     string newFormula = null;
                     int type = -1;
-                    // A handler that matches the name in another letter case reports true but
-                    // replaces nothing; that counts as not applied, or the loop would not end.
+                    // A handler that reports true but leaves the formula unchanged counts as not
+                    // applied, or the loop would not end.
                     if (processor(ref strRef, ref formula, ref newFormula, ref type) && newFormula != formula)
                     {
                         if (!bRewritten)
