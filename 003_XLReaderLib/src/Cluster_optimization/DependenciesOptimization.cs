@@ -137,8 +137,10 @@ namespace XLReaderLib.Cluster_optimization
             int colOffset = targetRef.Column - originalRef.Column;
             // The pattern only sees uppercase columns of 1 to 3 letters followed by a 1 to 7 digit
             // row, so lowercase text and whole-row or whole-column references are left unchanged.
-            return Regex.Replace(formula, @"\$?[A-Z]{1,3}\$?[0-9]{1,7}", match =>
+            return Regex.Replace(formula, @"""[^""]*""|(?<![A-Za-z0-9_])\$?[A-Z]{1,3}\$?[0-9]{1,7}(?![A-Za-z0-9_(])", match =>
             {
+                if (match.Value.StartsWith("\""))
+                    return match.Value;
                 var displayRef = CellReferenceHelper.Parse(match.Value);
 
                 int newRow = displayRef.RowAbsolute ? displayRef.Row : displayRef.Row + rowOffset;
@@ -999,23 +1001,23 @@ namespace XLReaderLib.Cluster_optimization
 
         /// <summary>
         /// Sweep version: per sheet, events are sorted by coordinate, and a reference matches
-        /// functions whose rows overlap and whose columns overlap. The row arrays hold x values and
-        /// the column arrays hold y values, while they are queried with row and column numbers.
+        /// functions whose rows overlap and whose columns overlap. The row arrays hold y (row) values
+        /// and the column arrays hold x (column) values, the numbers they are queried with.
         /// </summary>
         public static void FindRelationshipsFast(List<CellFunc> funcs, Dictionary<string, int> sheetMap)
         {
             // 1) Подготовка событий по координатам
-            var rowStarts = funcs.Select((f, id) => (sheet: f.m_Location.m_sheet_ind, val: f.m_Location.m_x1, id))
+            var rowStarts = funcs.Select((f, id) => (sheet: f.m_Location.m_sheet_ind, val: f.m_Location.m_y1, id))
                      .OrderBy(t => (t.sheet, t.val))
                      .ToArray();
-            var rowEnds = funcs.Select((f, id) => (sheet: f.m_Location.m_sheet_ind, val: f.m_Location.m_x2, id))
+            var rowEnds = funcs.Select((f, id) => (sheet: f.m_Location.m_sheet_ind, val: f.m_Location.m_y2, id))
                      .OrderBy(t => (t.sheet, t.val))
                      .ToArray();
 
-            var colStarts = funcs.Select((f, id) => (sheet: f.m_Location.m_sheet_ind, val: f.m_Location.m_y1, id))
+            var colStarts = funcs.Select((f, id) => (sheet: f.m_Location.m_sheet_ind, val: f.m_Location.m_x1, id))
                      .OrderBy(t => (t.sheet, t.val))
                      .ToArray();
-            var colEnds = funcs.Select((f, id) => (sheet: f.m_Location.m_sheet_ind, val: f.m_Location.m_y2, id))
+            var colEnds = funcs.Select((f, id) => (sheet: f.m_Location.m_sheet_ind, val: f.m_Location.m_x2, id))
                      .OrderBy(t => (t.sheet, t.val))
                      .ToArray();
 
@@ -1109,10 +1111,9 @@ namespace XLReaderLib.Cluster_optimization
         }
 
         /// <summary>
-        /// Returns ids on the given sheet whose start is at most endVal, among entries from the
-        /// first end at or above startVal onward. The ids come from the start array but are sliced
-        /// with positions found in the end array, so the result depends on both arrays having the
-        /// same id order.
+        /// Returns ids on the given sheet whose start is at most endVal and whose end is at least
+        /// startVal. Ids are taken from both arrays and matched by id, so the arrays need not
+        /// share an order.
         /// </summary>
         private static HashSet<int> FindOverlappingRange(
             (int sheet, int val, int id)[] starts,
@@ -1125,9 +1126,12 @@ namespace XLReaderLib.Cluster_optimization
             // endVal + 1 overflows when endVal is int.MaxValue.
             int endIdx = LowerBound(starts, sheetIndex, endVal + 1);
             int startIdx = LowerBound(ends, sheetIndex, startVal);
-            for (int k = startIdx; k < endIdx; k++)
+            var endedAfter = new HashSet<int>();
+            for (int k = startIdx; k < ends.Length && ends[k].sheet == sheetIndex; k++)
+                endedAfter.Add(ends[k].id);
+            for (int k = LowerBound(starts, sheetIndex, int.MinValue); k < endIdx; k++)
             {
-                if (k >= 0 && k < starts.Length && starts[k].sheet == sheetIndex)
+                if (k >= 0 && k < starts.Length && starts[k].sheet == sheetIndex && endedAfter.Contains(starts[k].id))
                     set.Add(starts[k].id);
             }
             return set;
