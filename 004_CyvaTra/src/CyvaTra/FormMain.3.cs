@@ -931,7 +931,7 @@ namespace CyvaTra
             {
                m.Result = (IntPtr)m_report.GetNextWorksheet();
             }
-            break;
+            return;
 
             case 2047:
             {
