@@ -154,8 +154,9 @@ namespace CyvaTra
                             {
                                 System.Windows.Forms.MessageBox.Show("Save Error!");
                             }
-                            // A failed save shows the error and ends the handler without setting
-                            // e.Cancel, so the document still closes.
+                            // A failed save shows the error and cancels the close, so the
+                            // document stays open with its changes.
+                            e.Cancel = true;
                             return;
                         }
                     }
