@@ -1776,7 +1776,7 @@ namespace CyvaTra
                                 }
                             }
 
-                            if (!Utils.coerce_to_double(cv, ref data[ind++]))
+                            else if (!Utils.coerce_to_double(cv, ref data[ind++]))
                             {
                                 string val = "";
                                 if (Utils.coerce_to_string(cv, ref val))
@@ -1784,11 +1784,11 @@ namespace CyvaTra
                                     int inf = is_infinity(val);
                                     if (inf != 0)
                                     {
-                                        data[ind++] = inf * Double.MaxValue;
+                                        data[ind - 1] = inf * Double.MaxValue;
                                     }
                                     else
                                     {
-                                        if (str_is_number_LIBCore(val, out data[ind++]) == 0)
+                                        if (str_is_number_LIBCore(val, out data[ind - 1]) == 0)
                                         {
                                             continue;
                                         }
@@ -1943,7 +1943,7 @@ namespace CyvaTra
                                 }
                             }
 
-                            if (!Utils.coerce_to_double(cv, ref data[ind]))
+                            else if (!Utils.coerce_to_double(cv, ref data[ind]))
                             {
                                 string val = "";
                                 if (!Utils.coerce_to_string(cv, ref val))
@@ -2035,14 +2035,15 @@ namespace CyvaTra
                             }
                             else
                             {
-                                if (str_is_number_LIBCore(cv.TextValue, out data[ind++]) == 0)
+                                if (str_is_number_LIBCore(cv.TextValue, out data[ind]) != 0)
                                 {
-                                    continue;
+                                    ind++;
                                 }
+                                continue;
                             }
                         }
 
-                        if (!Utils.coerce_to_double(cv, ref data[ind++]))
+                        if (!Utils.coerce_to_double(cv, ref data[ind]))
                         {
                             string val = "";
                             if (Utils.coerce_to_string(cv, ref val))
@@ -2054,13 +2055,15 @@ namespace CyvaTra
                                 }
                                 else
                                 {
-                                    if (str_is_number_LIBCore(val, out data[ind++]) == 0)
+                                    if (str_is_number_LIBCore(val, out data[ind]) != 0)
                                     {
-                                        continue;
+                                        ind++;
                                     }
                                 }
                             }
                         }
+                        else
+                            ind++;
                     }
                 }
                 data_len = ind;
@@ -2124,14 +2127,15 @@ namespace CyvaTra
                             }
                             else
                             {
-                                if (str_is_number_LIBCore(cv.TextValue, out data[ind++]) == 0)
+                                if (str_is_number_LIBCore(cv.TextValue, out data[ind]) != 0)
                                 {
-                                    continue;
+                                    ind++;
                                 }
+                                continue;
                             }
                         }
 
-                        if (!Utils.coerce_to_double(cv, ref data[ind++]))
+                        if (!Utils.coerce_to_double(cv, ref data[ind]))
                         {
                             string val = "";
                             if (Utils.coerce_to_string(cv, ref val))
@@ -2143,13 +2147,15 @@ namespace CyvaTra
                                 }
                                 else
                                 {
-                                    if (str_is_number_LIBCore(val, out data[ind++]) == 0)
+                                    if (str_is_number_LIBCore(val, out data[ind]) != 0)
                                     {
-                                        continue;
+                                        ind++;
                                     }
                                 }
                             }
                         }
+                        else
+                            ind++;
                     }
                 data_len = ind;
             }
@@ -3009,7 +3015,7 @@ namespace CyvaTra
                     else
                     {
                         double val = 0;
-                        if (!Utils.coerce_to_double(r[i].Value, ref val))
+                        if (Utils.coerce_to_double(r[i].Value, ref val))
                         {
                             LantarioValuesArray_SetElementDouble(arr, i, val);
                         }
@@ -3075,7 +3081,7 @@ namespace CyvaTra
                         else
                         {
                             double val = 0;
-                            if (!Utils.coerce_to_double(cv, ref val))
+                            if (Utils.coerce_to_double(cv, ref val))
                             {
                                 LantarioValuesArray_SetElementDouble(arr, ind, val);
                             }
@@ -3191,7 +3197,7 @@ namespace CyvaTra
                     else
                     {
                         double val = 0;
-                        if (!Utils.coerce_to_double(r[i].Value, ref val))
+                        if (Utils.coerce_to_double(r[i].Value, ref val))
                         {
                             LantarioValuesArray_SetElementDouble(arr, i, val);
                         }
@@ -3255,7 +3261,7 @@ namespace CyvaTra
                         else
                         {
                             double val = 0;
-                            if (!Utils.coerce_to_double(cv, ref val))
+                            if (Utils.coerce_to_double(cv, ref val))
                             {
                                 LantarioValuesArray_SetElementDouble(arr, ind, val);
                             }
@@ -3681,7 +3687,7 @@ namespace CyvaTra
             else
             {
                 // now we need to check the formula -> in case its distribution fit then we simulate and grab the value -> CORE writes it into the cache
-                if (strFormulaLow.Contains("FitObject"))
+                if (strFormulaLow.Contains("fitobject"))
                 {
                     // The context goes to native code as a GCHandle; it must stay allocated until
                     // the evaluator returns, and is freed right after.
