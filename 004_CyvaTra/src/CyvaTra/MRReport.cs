@@ -730,9 +730,9 @@ namespace CyvaTra
                 int chart_col_cnt = 9;                 //5-3+1 - 14.05.2018
                 if (m_report_options.m_bUnderlyingChartData != 0)
                 {
-                    chart_col_cnt = Math.Max(data.Variables.Count, chart_col_cnt);
+                    chart_col_cnt = Math.Max(data.Variables.Count + 1, chart_col_cnt);
                 }
-                m_nReportAll_ChartStartCol_Next += 2 + chart_col_cnt;
+                m_nReportAll_ChartStartCol_Next = table_C + 2 + chart_col_cnt;
             }
             //Add the image of the chart if it exists
             if (!string.IsNullOrEmpty(data.ImagePath) && File.Exists(data.ImagePath))
