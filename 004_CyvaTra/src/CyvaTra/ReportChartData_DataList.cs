@@ -176,7 +176,7 @@ namespace CyvaTra
                         }
                         else
                         {
-                            if (double.TryParse(raw, NumberStyles.Any, CultureInfo.InvariantCulture, out double d))
+                            if (double.TryParse(raw, NumberStyles.Float, CultureInfo.InvariantCulture, out double d))
                                 Variables[vi].Data.Add(d);
                             else
                             {
