@@ -31,7 +31,7 @@ namespace CyvaTra
             ChartOptionFile = "";
             EmbeddedReportsOptionsFile = "";
 
-            Excel.Application thisApplication;
+            Excel.Application thisApplication = null;
             Excel.Workbook thisWb;
 
             try
@@ -41,6 +41,11 @@ namespace CyvaTra
             }
             catch
             {
+                if (thisApplication != null)
+                {
+                    try { thisApplication.Quit(); } catch { }
+                    Marshal.ReleaseComObject(thisApplication);
+                }
                 return false;
             }
 
@@ -73,8 +78,8 @@ namespace CyvaTra
             {
                 // Alerts are turned off so closing and quitting do not wait on a dialog.
                 thisApplication.Application.DisplayAlerts = false;
-                // Saves back to the same file name while closing.
-                thisWb.Close(true, thisFileName, false);
+                // Closes without saving, since the workbook is only read.
+                thisWb.Close(false, Type.Missing, false);
                 thisApplication.Quit();
             }
             catch { }
