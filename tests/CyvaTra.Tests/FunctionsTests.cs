@@ -105,6 +105,18 @@ namespace CyvaTra.Tests
             Assert.Equal("Error: data must be a valid array!", Text(ws, "A3"));
         }
 
+        // An array constant's empty text element counts as missing, like an empty cell
+        // (Utils.coerce_to_array with data_len), so the data reach the engine.
+        [Fact]
+        public void NormalFit_TakesAnEmptyTextElementOfAnArrayAsMissing()
+        {
+            Worksheet ws = Calculate(new[,] {
+                { "A1", "=LantarioNormalFit({1,\"\",3})" },
+            });
+
+            Assert.Contains(EngineRefusal, Text(ws, "A1"));
+        }
+
         // Combined: the names argument is optional; without it any number of distributions is
         // taken, and the checks pass on to the engine (or build the object text).
         [Fact]

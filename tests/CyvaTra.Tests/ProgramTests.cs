@@ -227,6 +227,25 @@ namespace CyvaTra.Tests
             manage.Dispose();
         }
 
+        // Job 6 on reopening: the report ranges kept in the workbook (ModelRiskSYS1!F3) come back as
+        // the simulations-folder file that the manage window reads, also when that file is gone.
+        [Fact]
+        public void EmbeddedReport_RangesFileComesBackFromTheWorkbook()
+        {
+            Start(MakeModel());
+            string file;
+            Assert.True(WorkbookHiddenPageData.MakeEmbeddedReportsFileName(out file));
+            File.WriteAllText(file, "ranges");
+            Assert.True(WorkbookHiddenPageData.InitHiddenPage_ForCommonOptions(true));
+            Assert.True(WorkbookHiddenPageData.SaveEmbeddedReportsToWorkbook());
+            File.Delete(file);
+
+            string loaded;
+            Assert.True(WorkbookHiddenPageData.LoadEmbeddedReports(out loaded));
+            Assert.Equal(file, loaded);
+            Assert.Equal("ranges", File.ReadAllText(loaded));
+        }
+
         // Job 7: impact analysis, goal seek and extreme-scenario analysis from their ribbon buttons
         // reach the bridges through the native dialog stand-in, on the cells selected in the grid.
         [Fact]
@@ -322,6 +341,52 @@ namespace CyvaTra.Tests
             Worksheet data = SessionOptions.m_Workbook.Worksheets.First(w => w.Name == "_ImpactChartData");
             Assert.Equal(10.0, data.Cells["H1"].Value.NumericValue);
             Assert.Equal(15.0, data.Cells["H4"].Value.NumericValue);
+        }
+
+        // The results viewer asks for the next report sheet with message 2046 and reads the answer
+        // from the message result.
+        [Fact]
+        public void NextWorksheetMessage_ReturnsTheSheetIndex()
+        {
+            FormMain form = Start(MakeModel());
+            Message m = Message.Create(form.Handle, 2046, IntPtr.Zero, IntPtr.Zero);
+            object[] args = { m };
+            typeof(FormMain).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
+            Assert.Equal(1, ((Message)args[0]).Result.ToInt32());
+        }
+
+        // Report-all: two histograms with their data side by side, ten variables each; the second
+        // keeps clear of the first table's last column.
+        [Fact]
+        public void ReportAll_SecondHistogramLeavesTheFirstTable()
+        {
+            var report = new MRReport { m_wb = new Workbook() };
+            report.m_report_options.m_bReportAll = 1;
+            report.m_report_options.m_bUnderlyingChartData = 1;
+            report.ResetReportAll_ChartIndex(0);
+            string vars = string.Concat(Enumerable.Range(1, 10).Select(i => $"<VAR><NAME>v{i}</NAME><REF>A{i}</REF><TYPE>Output</TYPE><Y>0.5</Y></VAR>"));
+            string chart = vars + "<X>1</X><PAGE_TYPE>2</PAGE_TYPE>";
+            Assert.True(report.InsertChart_Histogram(ref chart));
+            report.IncrementReportAll_ChartIndex(0);
+            Assert.True(report.InsertChart_Histogram(ref chart));
+            Assert.Equal("10. v10", report.m_wb.Worksheets[0].Cells[4, 12].Value.ToString());   // first table: columns 2..12
+        }
+
+        // A data listing exported under a comma-decimal locale is read with that locale.
+        [Fact]
+        public void DataList_CommaDecimalValueReadInItsCulture()
+        {
+            string file = Path.Combine(m_dir, "datalist.txt");
+            File.WriteAllText(file, "1\t1,5\n");
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var data = new ReportChartData_DataList();
+                Assert.True(data.ParseIncomingData(file));
+                Assert.Equal(1.5, data.Variables[0].Data[0]);
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
         }
     }
 }

@@ -173,5 +173,21 @@ namespace XLReader.Tests
             Assert.Matches(@"^_xll\.MRSmCrM\(\d+,3,\d+,A1:A9,B1:B9\)$", newFormula);
             Assert.Equal((int)XLSheetMathExpr.TypeOfFunction.ft_SSimCorrelationMatrix, type);
         }
+
+        [Fact]
+        public void SimMeanHandler_RewritesNameWrittenInAnotherCase()
+        {
+            string cell = "B1", formula = "_xll.lantarioSimMean(A1)", newFormula = null;
+            int type = -1;
+
+            Assert.True(CSimFunctionsProcessor.Process_SimMean(ref cell, ref formula, ref newFormula, ref type));
+            Assert.Matches(@"^_xll\.MRSmMn\(\d+,A1\)$", newFormula);
+        }
+
+        [Fact]
+        public void SharedFormula_KeepsFunctionNamesAndTextsWithDigits()
+        {
+            Assert.Equal("LOG10(A3)&\"AB12\"", DependenciesOptimization.AdaptFormula("LOG10(A1)&\"AB12\"", "B1", "B3"));
+        }
     }
 }
