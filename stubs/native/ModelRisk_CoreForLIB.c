@@ -761,7 +761,7 @@ int LantarioDataObject_GetFieldNames_LIBCore(uint16_t *DataRef, void **pNames)
 int LantarioDataObject_Read_LIBCore(uint16_t *strConnectionString, void **pErrorString)
 { if (pErrorString) *pErrorString = na_wstr(); return 0; }
 int LantarioDataObject_ReadDataArray_LIBCore(double *data, int rows, int cols, void **pKeyStr, uint16_t *CallerRef, int bIsExcelLink)
-{ if (pKeyStr) *pKeyStr = 0; NA_ERRW(CallerRef, -1); return 0; }
+{ if (pKeyStr) *pKeyStr = 0; return 0; }
 double LantarioDataProbability_LIBCore(double *pX, int nCountX, double *Data, int nCount, unsigned char bCumulative)
 { return NAN; }
 unsigned char LantarioDataSkewness_LIBCore(double *rc, double *data, int rows, int cols, unsigned char *error_bufer)
