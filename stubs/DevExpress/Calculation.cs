@@ -1,5 +1,5 @@
 // Stand-in for the DevExpress spreadsheet calculation engine, which no registry serves.
-// Written from the callers in 002_CYVATRA and 004_CyvaTra only. It reads a formula (numbers, strings, booleans, errors,
+// Written from the callers in CyvaTra only. It reads a formula (numbers, strings, booleans, errors,
 // A1 references with or without a sheet, array constants, + - * / ^ & %, comparisons, nested calls) and calls the
 // functions registered in WorkbookFunctions.GlobalCustomFunctions through IFunction.Evaluate; none of Excel's own
 // functions. A formula it cannot read or a function that throws gives an error value, never an exception.

@@ -1,5 +1,5 @@
 // Stand-in for the DevExpress spreadsheet chart API (DevExpress.Spreadsheet.Charts), which no registry serves.
-// Written from the callers in 002_CYVATRA only. Charts keep the values set on them and draw nothing.
+// Written from the callers in CyvaTra (its function library) only. Charts keep the values set on them and draw nothing.
 using System.Collections.Generic;
 using System.Drawing;
 

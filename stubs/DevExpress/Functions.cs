@@ -1,5 +1,5 @@
 // Stand-in for the DevExpress custom spreadsheet function API (DevExpress.Spreadsheet.Functions), which no registry serves.
-// Written from the callers in 002_CYVATRA and 004_CyvaTra only. The enum values are the ones the callers name;
+// Written from the callers in CyvaTra only. The enum values are the ones the callers name;
 // they are distinct bit flags because the callers OR them (ParameterType.Reference | ParameterType.Array).
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for the DevExpress spreadsheet document (DevExpress.Spreadsheet.Workbook and what it hands out), which no registry serves.
-// Written from the callers in 002_CYVATRA and 004_CyvaTra only: a plain in-memory workbook. Cells keep values and formulas;
+// Written from the callers in CyvaTra only: a plain in-memory workbook. Cells keep values and formulas;
 // formatting, charts, pictures, comments, conditional formats, validations and hyperlinks keep what is set on them and draw nothing.
 using System;
 using System.Collections;

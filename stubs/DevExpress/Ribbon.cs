@@ -1,5 +1,5 @@
 // Stand-in for the DevExpress ribbon control and ribbon form (DevExpress.XtraBars.Ribbon), which no registry serves.
-// Written from the callers in 004_CyvaTra only. The ribbon is a TabControl: one tab per page, holding a ToolStrip
+// Written from the callers in CyvaTra only. The ribbon is a TabControl: one tab per page, holding a ToolStrip
 // where each visible group shows its caption and its visible items; clicking an item raises its ItemClick.
 using System;
 using System.Collections.Generic;

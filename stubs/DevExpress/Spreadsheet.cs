@@ -1,5 +1,5 @@
 // Stand-in for the DevExpress spreadsheet document API (DevExpress.Spreadsheet), which no registry serves.
-// Written from the callers in 002_CYVATRA and 004_CyvaTra only: the interfaces, enums and values they use.
+// Written from the callers in CyvaTra only: the interfaces, enums and values they use.
 // The working model behind these interfaces is in Model.cs, the calculation in Calculation.cs, the files in Xlsx.cs.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for DevExpress.Utils (image collections, DefaultBoolean, native structures), which no registry serves.
-// Written from the callers in 004_CyvaTra only. Images are looked up by file name next to the program or taken as given.
+// Written from the callers in CyvaTra only. Images are looked up by file name next to the program or taken as given.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

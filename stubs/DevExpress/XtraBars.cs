@@ -1,5 +1,5 @@
 // Stand-in for the DevExpress ribbon and bar items (DevExpress.XtraBars, DevExpress.XtraBars.Ribbon), which no registry serves.
-// Written from the callers in 004_CyvaTra only. The ribbon is shown as a TabControl with one ToolStrip per page;
+// Written from the callers in CyvaTra only. The ribbon is shown as a TabControl with one ToolStrip per page;
 // each group is a run of ToolStrip items and clicking an item raises its ItemClick.
 using System;
 using System.Collections.Generic;

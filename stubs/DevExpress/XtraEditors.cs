@@ -1,5 +1,5 @@
 // Stand-in for DevExpress.XtraEditors (editors, forms, message box), which no registry serves.
-// Written from the callers in 004_CyvaTra only: each editor is its WinForms counterpart.
+// Written from the callers in CyvaTra only: each editor is its WinForms counterpart.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

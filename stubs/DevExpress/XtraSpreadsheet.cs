@@ -1,5 +1,5 @@
 // Stand-in for the DevExpress spreadsheet control (DevExpress.XtraSpreadsheet), which no registry serves.
-// Written from the callers in 004_CyvaTra only. The control shows the active sheet of its workbook as an editable
+// Written from the callers in CyvaTra only. The control shows the active sheet of its workbook as an editable
 // DataGridView: typing a value or an =formula into a cell sets it and recalculates; SelectionChanged and CellEndEdit fire.
 // A cell is painted with the fill and font of each conditional format whose expression is TRUE for it.
 using System;

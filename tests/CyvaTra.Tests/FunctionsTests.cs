@@ -5,7 +5,7 @@ using Xunit;
 
 namespace CyvaTra.Tests
 {
-    // The spreadsheet functions of 002_CYVATRA as the program registers them (SessionOptions.Init),
+    // The spreadsheet functions of the library as the program registers them (SessionOptions.Init),
     // calculated in a stand-in workbook. The native engine stand-in refuses every statistical
     // call, so a call that passes the function's own checks shows the engine's message.
     public class FunctionsTests

@@ -1,4 +1,4 @@
-// The usings that the code of 002_CYVATRA and 004_CyvaTra takes as implicit (C# 10 implicit usings of a WinForms project).
+// The usings that the program and its function library take as implicit (C# 10 implicit usings of a WinForms project).
 global using System;
 global using System.Collections.Generic;
 global using System.IO;
