@@ -13,5 +13,5 @@ global using ParameterInfo = DevExpress.Spreadsheet.Functions.ParameterInfo;
 global using ParameterAttributes = DevExpress.Spreadsheet.Functions.ParameterAttributes;
 // Local_Utils and Utils are one class (CyvaTra.Utils, in src/CyvaTra/Local_Utils.cs).
 global using Local_Utils = CyvaTra.Utils;
-// FormMain.3.cs calls the native dialogs unqualified, as FormMain.2.cs imports them.
+// FormMain.DocumentAndSimulation.cs calls the native dialogs unqualified, as FormMain.RibbonCommands.cs imports them.
 global using static ModelRisk_StandAlone.LibForm;

@@ -2,7 +2,7 @@ namespace CyvaTra
 {
     public partial class FormMain : DevExpress.XtraBars.Ribbon.RibbonForm
     {
-        // Controls made in InitializeComponent (FormMain.5.cs)
+        // Controls made in InitializeComponent (FormMain.InitializeComponent.cs)
         private System.Windows.Forms.Label label_Simulation_Status;
         private DevExpress.Utils.DPIAwareImageCollection dpiAwareImageCollectionLarge;
         private DevExpress.Utils.DPIAwareImageCollection dpiAwareImageCollectionSmall;
@@ -22,7 +22,7 @@ namespace CyvaTra
         private Form_SimulationOptions m_frmSimOptions;
         private Form_SimulationProgress m_frmSimulationProgress;
 
-        // Progress poller of the extreme-scenario and goal-seek runs (FormMain.3.cs)
+        // Progress poller of the extreme-scenario and goal-seek runs (FormMain.DocumentAndSimulation.cs)
         private System.Threading.CancellationTokenSource m_esaProgressCts;
         private System.Threading.Tasks.Task m_esaProgressTask;
     }

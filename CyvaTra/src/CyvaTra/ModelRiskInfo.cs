@@ -4,7 +4,7 @@ namespace CyvaTra
 {
     /// <summary>
     /// Help, product information, support, related software and interface language of
-    /// ModelRisk_StandAlone.dll (imported with "using static CyvaTra.ModelRiskInfo" in FormMain.2.cs).
+    /// ModelRisk_StandAlone.dll (imported with "using static CyvaTra.ModelRiskInfo" in FormMain.RibbonCommands.cs).
     /// </summary>
     public static class ModelRiskInfo
     {

@@ -4,7 +4,7 @@ namespace CyvaTra
 {
     /// <summary>
     /// Tells ModelRisk_StandAlone.dll which cells are selected, so its dialogs open on them
-    /// (imported with "using static CyvaTra.SelectedRC_Data" in FormMain.2.cs).
+    /// (imported with "using static CyvaTra.SelectedRC_Data" in FormMain.RibbonCommands.cs).
     /// </summary>
     public static class SelectedRC_Data
     {

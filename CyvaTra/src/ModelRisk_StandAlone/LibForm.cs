@@ -5,7 +5,7 @@ namespace ModelRisk_StandAlone
 {
     /// <summary>
     /// The native dialogs and window helpers of ModelRisk_StandAlone.dll that the main window calls
-    /// (imported with "using static ModelRisk_StandAlone.LibForm" in FormMain.2.cs).
+    /// (imported with "using static ModelRisk_StandAlone.LibForm" in FormMain.RibbonCommands.cs).
     /// </summary>
     public static class LibForm
     {
