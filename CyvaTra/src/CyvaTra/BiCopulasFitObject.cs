@@ -19,7 +19,7 @@ namespace CyvaTra
         /// One buffer shared by every call of this class. The native routine writes its error
         /// message here, and ReturnErrorStr reads the message back from it.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// The native fit returns 1 on success. Any other value means error_buffer holds the
@@ -163,7 +163,7 @@ namespace CyvaTra
     public class LantarioCopulaBiGumbelFitObject : ICustomFunction
     {
         private readonly ParameterInfo[] functionParameters;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioCopulaBiGumbelFitP_Core(out double rc, out int Direction, double[] data, int PairsCount, int uncertainty, int idTwister = -1, byte[] error_buffer = null);
@@ -287,7 +287,7 @@ namespace CyvaTra
     public class LantarioCopulaBiNormalFitObject : ICustomFunction
     {
         private readonly ParameterInfo[] functionParameters;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioCopulaBiNormalFitP_Core(out double rc, double[] data, int PairsCount, int uncertainty, int idTwister = -1, byte[] error_buffer = null);
@@ -407,7 +407,7 @@ namespace CyvaTra
     public class LantarioCopulaBiTFitObject : ICustomFunction
     {
         private readonly ParameterInfo[] functionParameters;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioCopulaBiTFitP_Core(out double Nu, out double Covariance, double[] data, int PairsCount, int uncertainty, int idTwister = -1, byte[] error_buffer = null);

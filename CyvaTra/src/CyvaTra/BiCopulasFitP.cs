@@ -15,7 +15,7 @@ namespace CyvaTra
     public class LantarioCopulaBiClaytonFitP : ICustomFunction
     {
         private readonly ParameterInfo[] functionParameters;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioCopulaBiClaytonFitP_Core(out double rc, out int Direction, double[] data, int PairsCount, int uncertainty, int idTwister = -1, byte[] error_buffer = null);
@@ -140,7 +140,7 @@ namespace CyvaTra
     public class LantarioCopulaBiFrankFitP : ICustomFunction
     {
         private readonly ParameterInfo[] functionParameters;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioCopulaBiFrankFitP_Core(out double rc, out int Direction, double[] data, int PairsCount, int uncertainty, int idTwister = -1, byte[] error_buffer = null);

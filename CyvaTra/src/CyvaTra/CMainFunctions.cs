@@ -10,7 +10,7 @@ namespace CyvaTra
     {
         readonly ParameterInfo[] functionParameters;
         string functionName = "LantarioHSObject";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// This is the number of required leading arguments. It marks where Evaluate stops reading
@@ -120,7 +120,7 @@ namespace CyvaTra
     {
         readonly ParameterInfo[] functionParameters;
         string functionName = "LantarioGTUObject";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public static int BaseParametersCount = 6;
         public static int PARAM_VIEW_PRECISION = 15;
@@ -242,7 +242,7 @@ namespace CyvaTra
     {
         readonly ParameterInfo[] functionParameters;
         string functionName = "LantarioHypergeoObject";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public static int BaseParametersCount = 3;
         public static int PARAM_VIEW_PRECISION = 15;
@@ -329,7 +329,7 @@ namespace CyvaTra
     {
         readonly ParameterInfo[] functionParameters;
         string functionName = "LantarioHypergeoDObject";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public static int BaseParametersCount = 3;
         public static int PARAM_VIEW_PRECISION = 15;
@@ -416,7 +416,7 @@ namespace CyvaTra
     {
         readonly ParameterInfo[] functionParameters;
         string functionName = "LantarioHypergeoMObject";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public static int BaseParametersCount = 4;
         public static int PARAM_VIEW_PRECISION = 15;
@@ -514,7 +514,7 @@ namespace CyvaTra
     {
         readonly ParameterInfo[] functionParameters;
         string functionName = "LantarioHistogramObject";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public static int BaseParametersCount = 3;
 

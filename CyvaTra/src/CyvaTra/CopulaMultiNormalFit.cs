@@ -30,7 +30,7 @@ namespace CyvaTra
         /// Shared by every call of this function, so the native engine's error text is read back
         /// from the same buffer it was written into.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioCopulaMultiNormalFit";
 
@@ -171,7 +171,7 @@ namespace CyvaTra
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioCopulaMultiT_Core(double[] rc, int rc_len, double nu, double[] covariance, int matrix_size, int samples, int idTwister = -1, byte[] error_bufer = null);
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioCopulaMultiTFit";
 

@@ -22,7 +22,7 @@ double[] data, int rows, int cols, int Data_In_Rows, int Uncertainty, int idTwis
 		/// This single buffer is shared by every evaluation of this function. The core writes its
 		/// error text into it, and ReturnErrorStr turns that text into the cell result.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		private readonly ParameterInfo[] functionParameters;
 		private string functionName = "LantarioCopulaMultiGumbelFitP";
 
@@ -127,7 +127,7 @@ double[] data, int rows, int cols, int Data_In_Rows, int Uncertainty, int idTwis
 		[DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
 		public extern static byte LantarioCopulaMultiNormalFitP_Core(double[] rc, int rc_len, double[] data, int rows, int cols, int Data_In_Rows, int Uncertainty, int idTwister = -1, byte[] error_buffer = null);
 
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		private readonly ParameterInfo[] functionParameters;
 		private string functionName = "LantarioCopulaMultiNormalFitP";
 
@@ -242,7 +242,7 @@ double[] data, int rows, int cols, int Data_In_Rows, int Uncertainty, int idTwis
 		[DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
 		public extern static byte LantarioCopulaMultiTFitP_Core(out double Nu, double[] rc, int rc_len, double[] data, int rows, int cols, int Data_In_Rows, int Uncertainty, int idTwister = -1, byte[] error_buffer = null);
 
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		private readonly ParameterInfo[] functionParameters;
 		private string functionName = "LantarioCopulaMultiTFitP";
 
@@ -356,7 +356,7 @@ double[] data, int rows, int cols, int Data_In_Rows, int Uncertainty, int idTwis
 			int idTwister = -1, byte[] error_bufer = null);
 
 
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		private readonly ParameterInfo[] functionParameters;
 		private string functionName = "LantarioCopulaMultiClaytonFit";
 
@@ -474,7 +474,7 @@ double[] data, int rows, int cols, int Data_In_Rows, int Uncertainty, int idTwis
 			int idTwister = -1, byte[] error_bufer = null);
 
 
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		private readonly ParameterInfo[] functionParameters;
 		private string functionName = "LantarioCopulaMultiFrankFit";
 
@@ -580,7 +580,7 @@ double[] data, int rows, int cols, int Data_In_Rows, int Uncertainty, int idTwis
 			int idTwister = -1, byte[] error_bufer = null);
 
 
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		private readonly ParameterInfo[] functionParameters;
 		private string functionName = "LantarioCopulaMultiGumbelFit";
 

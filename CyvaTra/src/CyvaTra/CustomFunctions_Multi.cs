@@ -20,7 +20,7 @@ namespace CyvaTra
         /// Shared by all calls of this function, so concurrent evaluations write into the same
         /// message buffer.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioTimeMultiGBMFitP_LLH_Core(int bNotCalcLLH, out double LLH, double[] Means, double[] CovMatrix, double[] data, int data_len, int series_count, int Uncertainty, int LogReturns, int idTwister, byte[] error_buffer, double[] stats = null);
@@ -155,7 +155,7 @@ namespace CyvaTra
     {
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioTimeMultiMA1FitP";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioTimeMultiMA1FitP_LLH_Core (int bNotCalcLLH, out double LLH, double[] Means, double[] Phi, double[] CovMatrix, double[] y0, double[] data, int data_len, int series_count, int Uncertainty, int LogReturns, int idTwister, byte[] error_buffer, double[] stats = null);
@@ -276,7 +276,7 @@ namespace CyvaTra
     {
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioTimeMultiMA2FitP";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioTimeMultiMA2FitP_LLH_Core (int bNotCalcLLH, out double LLH, double[] Means, double[] Phi1, double[] Phi2, double[] CovMatrix, double[] y0, double[] y_1, double[] data, int data_len, int series_count, int Uncertainty, int LogReturns, int idTwister, byte[] error_buffer, double[] stats = null);
@@ -399,7 +399,7 @@ namespace CyvaTra
     {
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioTimeMultiAR1Fit";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioTimeMultiAR1FitP_LLH_Core (int bNotCalcLLH, out double LLH, double[] Means, double[] Phi, double[] CovMatrix, double[] y0, double[] data, int data_len, int series_count, int Uncertainty, int LogReturns, int idTwister, byte[] error_buffer, double[] stats = null);

@@ -88,7 +88,7 @@ namespace CyvaTra
         /// Shared by every evaluation of this class. Each native call gets it as its error buffer,
         /// and ReturnErrorStr reads it back when the call reports failure. It holds 400 bytes.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Implements the <see cref="IFunction.Evaluate"/> method.
@@ -295,7 +295,7 @@ namespace CyvaTra
         /// Shared by all evaluations of this class. The native core writes its failure text here,
         /// and ReturnErrorStr reads it back.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Implements the <see cref="IFunction.Evaluate"/> method.
@@ -487,7 +487,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared by all evaluations of this class. It receives the core's failure text.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Implements the <see cref="IFunction.Evaluate"/> method.

@@ -34,7 +34,7 @@ namespace CyvaTra
             );
             #endregion
 
-            private static byte[] error_buffer = new byte[400];
+            private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
             /// <summary>
             /// Number of parameters the Polya fit estimates. It sizes both output arrays and sets
             /// the minimum data length, so it must match what the native routine writes.
@@ -171,7 +171,7 @@ namespace CyvaTra
             );
             #endregion
 
-            private static byte[] error_buffer = new byte[400];
+            private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
             /// <summary>
             /// The Skellam fit estimates three parameters, so at least three data values are
             /// required.
@@ -283,7 +283,7 @@ namespace CyvaTra
             byte bCahingFunction = 0/*indicate if the function is called from the Caching Worker Thread!*/
             );
             #endregion
-            private static byte[] error_buffer = new byte[400];
+            private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
             /// <summary>
             /// Three estimated parameters. This sizes rc and rp_uncert and sets the minimum data
             /// length.
@@ -394,7 +394,7 @@ namespace CyvaTra
             );
             #endregion
 
-            private static byte[] error_buffer = new byte[400];
+            private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
             /// <summary>
             /// Only two parameters are estimated here, so two data values are enough. This is lower
             /// than for the three-parameter fits in this file.
@@ -508,7 +508,7 @@ namespace CyvaTra
             );
             #endregion
 
-            private static byte[] error_buffer = new byte[400];
+            private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
             /// <summary>
             /// Three estimated parameters, so three or more data values are required.
             /// </summary>
@@ -617,7 +617,7 @@ namespace CyvaTra
             );
             #endregion
 
-            private static byte[] error_buffer = new byte[400];
+            private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
             /// <summary>
             /// Two estimated parameters, so two data values are the minimum.
             /// </summary>

@@ -141,7 +141,7 @@ namespace CyvaTra
             return functionName;
         }
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// This is the number of parameters the native engine estimates for this distribution. It
@@ -245,7 +245,7 @@ namespace CyvaTra
             return functionName;
         }
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// With one parameter, a single data point passes the minimum-length check.
@@ -348,7 +348,7 @@ namespace CyvaTra
             return functionName;
         }
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Two parameters are estimated here, so at least two data points are required.
@@ -451,7 +451,7 @@ namespace CyvaTra
             return functionName;
         }
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public static int rc_len = 1;
     }
@@ -551,7 +551,7 @@ namespace CyvaTra
             return functionName;
         }
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Two parameters are estimated here, so at least two data points are required.
@@ -677,7 +677,7 @@ namespace CyvaTra
             return functionName;
         }
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public static int rc_len = 1;
     }

@@ -182,7 +182,7 @@ namespace CyvaTra
         /// One buffer is shared by every instance and every evaluation of this function, so native
         /// error text from one call can be overwritten by another before it is read.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     /// <summary>
@@ -357,7 +357,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared by all evaluations of this function, like the buffer of the GBM function.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
 
@@ -548,7 +548,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared across evaluations, as in the other functions.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     /// <summary>
@@ -617,7 +617,7 @@ namespace CyvaTra
         /// <summary>
         /// Never read by this function.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
 }

@@ -16,7 +16,7 @@ namespace CyvaTra
              {
                      private readonly ParameterInfo[] functionParameters;
                      private string functionName = "LantarioStudent3Object";
-                     static private byte[] error_buffer = new byte[400];
+                     static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
                      /// <summary>
                      /// Number of leading required arguments. It must match the Required entries
                      /// declared in the constructor and the indexes read in Evaluate.
@@ -153,7 +153,7 @@ namespace CyvaTra
              {
                      private readonly ParameterInfo[] functionParameters;
                      private string functionName = "LantarioStudentObject";
-                     static private byte[] error_buffer = new byte[400];
+                     static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
                      /// <summary>
                      /// Only nu is required, so optional arguments start at index 1.
                      /// </summary>
@@ -228,7 +228,7 @@ namespace CyvaTra
              {
                      private readonly ParameterInfo[] functionParameters;
                      private string functionName = "LantarioThreePercentilesObject";
-                     static private byte[] error_buffer = new byte[400];
+                     static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
                      /// <summary>
                      /// Optional arguments begin at index 7, right after p3.
                      /// </summary>
@@ -369,7 +369,7 @@ namespace CyvaTra
              {
                      private readonly ParameterInfo[] functionParameters;
                      private string functionName = "LantarioThreePointEstimateObject";
-                     static private byte[] error_buffer = new byte[400];
+                     static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
                      /// <summary>
                      /// Optional arguments begin at index 4, after P.
                      /// </summary>
@@ -476,7 +476,7 @@ namespace CyvaTra
              {
                      private readonly ParameterInfo[] functionParameters;
                      private string functionName = "LantarioThreePointLNObject";
-                     static private byte[] error_buffer = new byte[400];
+                     static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
                      /// <summary>
                      /// Optional arguments begin at index 4, after maximum.
                      /// </summary>

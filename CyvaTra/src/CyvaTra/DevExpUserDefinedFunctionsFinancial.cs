@@ -27,7 +27,7 @@ namespace CyvaTra
         /// text here, and ReturnErrorStr reads it back only when the core returns 0. Concurrent
         /// evaluations would write into the same buffer.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         readonly ParameterInfo[] functionParameters;
         string functionName = "LantarioErrorU";
@@ -211,7 +211,7 @@ namespace CyvaTra
         /// Shared across all calls of this function. The core fills it with error text when it
         /// returns 0, and it is read back only in that case.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         readonly ParameterInfo[] functionParameters;
         string functionName = "LantarioExponU";
@@ -370,7 +370,7 @@ namespace CyvaTra
         /// One buffer for every call of this function. It is written by the core on failure and
         /// read only when the core returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         readonly ParameterInfo[] functionParameters;
         string functionName = "LantarioExtValueMaxU";
@@ -529,7 +529,7 @@ namespace CyvaTra
         /// Shared buffer for this function's native error text. It is meaningful only right after
         /// the core returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         readonly ParameterInfo[] functionParameters;
         string functionName = "LantarioExtValueMinU";

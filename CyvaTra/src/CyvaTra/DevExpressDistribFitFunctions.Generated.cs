@@ -13,7 +13,7 @@ namespace CyvaTra
 	public class LantarioBeta4Fit : ICustomFunction
 	{
 		readonly ParameterInfo[] functionParameters;
-	    private static byte[] error_buffer = new byte[400];
+	    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
 		/// <summary>
@@ -133,7 +133,7 @@ namespace CyvaTra
 	public class LantarioBetaBinomialFit : ICustomFunction
 	{
 		readonly ParameterInfo[] functionParameters;
-	    private static byte[] error_buffer = new byte[400];
+	    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
 		/// <summary>
@@ -229,7 +229,7 @@ namespace CyvaTra
 	public class LantarioBetaFit : ICustomFunction
 	{
 		readonly ParameterInfo[] functionParameters;
-	    private static byte[] error_buffer = new byte[400];
+	    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
 		/// <summary>
@@ -319,7 +319,7 @@ namespace CyvaTra
 	public class LantarioBetaGeometricFit : ICustomFunction
 	{
 		readonly ParameterInfo[] functionParameters;
-	    private static byte[] error_buffer = new byte[400];
+	    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
 		/// <summary>
@@ -408,7 +408,7 @@ namespace CyvaTra
 	public class LantarioBetaNegBinFit : ICustomFunction
 	{
 		readonly ParameterInfo[] functionParameters;
-	    private static byte[] error_buffer = new byte[400];
+	    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
 		/// <summary>

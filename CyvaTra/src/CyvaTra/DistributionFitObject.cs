@@ -59,7 +59,7 @@ namespace CyvaTra
         /// instance, so it must stay equal to what the core fills.
         /// </summary>
         public static int rc_len = 2;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         // Define the type that's returned by the function.
         DevExpress.Spreadsheet.Functions.ParameterType DevExpress.Spreadsheet.Functions.IFunction.ReturnType
@@ -205,7 +205,7 @@ namespace CyvaTra
         /// check.
         /// </summary>
         public static int rc_len = 1;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         // Define the type that's returned by the function.
         DevExpress.Spreadsheet.Functions.ParameterType DevExpress.Spreadsheet.Functions.IFunction.ReturnType
@@ -341,7 +341,7 @@ namespace CyvaTra
         /// rejected and three are accepted.
         /// </summary>
         public static int rc_len = 3;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         // Define the type that's returned by the function.
         DevExpress.Spreadsheet.Functions.ParameterType DevExpress.Spreadsheet.Functions.IFunction.ReturnType
@@ -475,7 +475,7 @@ namespace CyvaTra
         /// Three values are estimated, so at least 3 data points are required.
         /// </summary>
         public static int rc_len = 3;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         // Define the type that's returned by the function.
         DevExpress.Spreadsheet.Functions.ParameterType DevExpress.Spreadsheet.Functions.IFunction.ReturnType
@@ -610,7 +610,7 @@ namespace CyvaTra
         /// Three values are estimated, so at least 3 data points are required.
         /// </summary>
         public static int rc_len = 3;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         // Define the type that's returned by the function.
         DevExpress.Spreadsheet.Functions.ParameterType DevExpress.Spreadsheet.Functions.IFunction.ReturnType
@@ -781,7 +781,7 @@ namespace CyvaTra
         /// Two estimated values means at least 2 data points are required.
         /// </summary>
         public static int rc_len = 2;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         // Define the type that's returned by the function.
         DevExpress.Spreadsheet.Functions.ParameterType DevExpress.Spreadsheet.Functions.IFunction.ReturnType

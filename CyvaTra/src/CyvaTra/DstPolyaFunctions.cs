@@ -66,7 +66,7 @@ namespace CyvaTra
         /// This buffer is static, so every evaluation of this function shares it. It is passed to
         /// the native call on each evaluation and read back only when that call returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
@@ -187,7 +187,7 @@ namespace CyvaTra
         /// </summary>
         bool IFunction.Volatile { get { return true; } }
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
@@ -530,7 +530,7 @@ namespace CyvaTra
         /// Like the other functions in this file, this class has its own static 400-byte buffer,
         /// which is shared by every evaluation of this function.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {

@@ -329,7 +329,7 @@ namespace CyvaTra
         /// <summary>
         /// A fresh 400-byte buffer is passed to each library call for its error text.
         /// </summary>
-        static byte[] ErrBuf() { return new byte[400]; }
+        static byte[] ErrBuf() { return new byte[Utils.ERROR_BUFFERS_SIZE]; }
 
         static double CoreMean(double[] d) { double[] r = new double[1]; LantarioDataMean.LantarioDataMean_LIBCore(r, d, d.Length, 1, ErrBuf()); return r[0]; }
         static double CoreMin(double[] d) { double[] r = new double[1]; LantarioDataMin.LantarioDataMin_LIBCore(r, d, d.Length, 1); return r[0]; }

@@ -29,7 +29,7 @@ namespace CyvaTra
         /// into the same 400 bytes; ReturnErrorStr reads it back only when the native call returns
         /// 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
         public LantarioZIPoissonProb10()
@@ -167,7 +167,7 @@ namespace CyvaTra
         /// Shared by every call of this function; the native call writes its error text here and it
         /// is read back only when the result is 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
         public LantarioZIPolyaProb10()
@@ -291,7 +291,7 @@ namespace CyvaTra
         /// Shared by every call of this function; holds native error text read back only on a 0
         /// result.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
         public LantarioZISkellamProb10()
@@ -416,7 +416,7 @@ namespace CyvaTra
         /// Shared by every call of this function; holds native error text read back only on a 0
         /// result.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
         public LantarioZTBetaBinomialProb10()
@@ -540,7 +540,7 @@ namespace CyvaTra
         /// Shared by every call of this function; holds native error text read back only on a 0
         /// result.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
         public LantarioZTBetaGeometricProb10()

@@ -13,7 +13,7 @@ namespace CyvaTra
 	{
 		private string functionName = "LantarioTimeDeathObject";
 
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		/// <summary>
 		/// Built once in the constructor and handed to the spreadsheet engine through Parameters.
@@ -147,7 +147,7 @@ namespace CyvaTra
 	{
 		private string functionName = "LantarioTimeEGARCHObject";
 
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		private readonly ParameterInfo[] functionParameters;
 
@@ -287,7 +287,7 @@ namespace CyvaTra
 	{
 		private string functionName = "LantarioTimeGARCHObject";
 
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		private readonly ParameterInfo[] functionParameters;
 
@@ -415,7 +415,7 @@ namespace CyvaTra
 	{
 		private string functionName = "LantarioTimeGBMAJObject";
 
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		private readonly ParameterInfo[] functionParameters;
 
@@ -543,7 +543,7 @@ namespace CyvaTra
 	{
 		private string functionName = "LantarioTimeGBMAJVRObject";
 
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		private readonly ParameterInfo[] functionParameters;
 
@@ -656,7 +656,7 @@ namespace CyvaTra
 	{
 		private string functionName = "LantarioTimeGBMObject";
 
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		private readonly ParameterInfo[] functionParameters;
 
@@ -796,7 +796,7 @@ namespace CyvaTra
 	{
 		private string functionName = "LantarioTimeGBMVRObject";
 
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		private readonly ParameterInfo[] functionParameters;
 

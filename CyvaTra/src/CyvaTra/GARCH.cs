@@ -78,7 +78,7 @@ namespace CyvaTra
 			get { return true; }
 		}
 		//-----------
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		/// <summary>
 		/// This is the number of fitted values the core writes out: mu, omega, a, b, sigma1,
 		/// sigma_last and r_last. The output range must hold exactly this many cells.
@@ -210,7 +210,7 @@ public class LantarioTimeGBMAJFitP : ICustomFunction
 		get { return true; }
 	}
 	//-----------
-	static byte[] error_buffer = new byte[400];
+	static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 	ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 	{
 		string sError;
@@ -326,7 +326,7 @@ public class LantarioTimeGBMAJVRFitP : ICustomFunction
 		get { return true; }
 	}
 	//-----------
-	static byte[] error_buffer = new byte[400];
+	static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 	ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 	{
 		string sError;

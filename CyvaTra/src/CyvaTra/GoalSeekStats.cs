@@ -17,7 +17,7 @@ namespace CyvaTra
         {
             // A fresh 400-byte buffer is created for each call, so concurrent calls never share
             // error text.
-            return new byte[400];
+            return new byte[Utils.ERROR_BUFFERS_SIZE];
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace CyvaTra
     {
         readonly DevExpress.Spreadsheet.Functions.ParameterInfo[] functionParameters;
         string functionName = "LantarioInvGaussObject";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This must equal the number of required (None) entries in the parameter table.
         /// CDistrExtendedParams starts reading at this index, so a wrong value would treat a
@@ -123,7 +123,7 @@ namespace CyvaTra
     {
         readonly DevExpress.Spreadsheet.Functions.ParameterInfo[] functionParameters;
         string functionName = "LantarioInvHypergeoObject";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This must match the three required entries, because extra arguments are read from this
         /// index on.
@@ -226,7 +226,7 @@ namespace CyvaTra
     {
         readonly DevExpress.Spreadsheet.Functions.ParameterInfo[] functionParameters;
         string functionName = "LantarioJohnsonBObject";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This must equal the four required entries. It is where CDistrExtendedParams begins.
         /// </summary>
@@ -336,7 +336,7 @@ namespace CyvaTra
     {
         readonly DevExpress.Spreadsheet.Functions.ParameterInfo[] functionParameters;
         string functionName = "LantarioJohnsonUObject";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This must match the four required entries, because the extended arguments start at this
         /// index.
@@ -447,7 +447,7 @@ namespace CyvaTra
     {
         readonly DevExpress.Spreadsheet.Functions.ParameterInfo[] functionParameters;
         string functionName = "LantarioKernelCUObject";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         public static int BaseParametersCount = 1;
         public static int PARAM_VIEW_PRECISION = 15;
 
@@ -522,7 +522,7 @@ namespace CyvaTra
     {
         readonly DevExpress.Spreadsheet.Functions.ParameterInfo[] functionParameters;
         string functionName = "LantarioKumaraswamy4Object";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This must equal the four required entries. It marks where the extended arguments begin.
         /// </summary>
@@ -633,7 +633,7 @@ namespace CyvaTra
     {
         readonly DevExpress.Spreadsheet.Functions.ParameterInfo[] functionParameters;
         string functionName = "LantarioKumaraswamyObject";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This must match the two required entries, because extended arguments are read from index
         /// 2.

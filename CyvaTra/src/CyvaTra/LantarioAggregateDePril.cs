@@ -16,7 +16,7 @@ namespace CyvaTra
         /// Shared buffer that receives the core's error text. Because it is static, concurrent
         /// evaluations share it.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public static int BaseParametersCount = 4;
         private readonly ParameterInfo[] functionParameters;

@@ -22,7 +22,7 @@ namespace CyvaTra {
         /// Shared by every call. The native side writes error text here when it returns 0, so calls
         /// running at the same time can overwrite each other's message.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         #region Interop
         

@@ -22,7 +22,7 @@ namespace CyvaTra {
         /// One static buffer for all instances and calls. A zero return code from the core means
         /// this buffer holds the error text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         #region Interop
         

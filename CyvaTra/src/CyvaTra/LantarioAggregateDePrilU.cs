@@ -21,7 +21,7 @@ namespace CyvaTra {
         /// Static and shared across calls. The native routines write error text into it when they
         /// return 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         #region Interop
         

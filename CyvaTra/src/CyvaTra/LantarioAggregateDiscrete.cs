@@ -20,7 +20,7 @@ namespace CyvaTra {
         /// <summary>
         /// Static error text buffer shared by all calls. It is read only when the core returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         #region Interop
         [DllImport("ModelRisk_CoreForLIB.dll", EntryPoint = "LantarioAggregateDiscrete_LIBCore", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Winapi, BestFitMapping = false)]

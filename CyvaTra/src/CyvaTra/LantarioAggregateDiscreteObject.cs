@@ -11,7 +11,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioAggregateDiscreteObject : ICustomFunction
     {
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Index of the first extended parameter; arguments 0 to 4 are frequency, {x}, {p}, Step
         /// and MaxP.

@@ -12,7 +12,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioAggregateDiscreteProb : ICustomFunction
     {
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Arguments 0 to 5 are x, frequency, {x}, {p}, Step and MaxP; index 6 is Cumulative and
         /// extended parameters follow it.

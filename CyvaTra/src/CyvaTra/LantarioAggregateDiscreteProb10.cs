@@ -12,7 +12,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioAggregateDiscreteProb10 : ICustomFunction
     {
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         public static int BaseParametersCount = 6;
         readonly private DevExpress.Spreadsheet.Functions.ParameterInfo[] functionParameters;
 

@@ -12,7 +12,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioAggregateDiscreteU : ICustomFunction
     {
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Arguments 0 to 4 are frequency, {x}, {p}, Step and MaxP; index 5 is U and extended
         /// parameters follow it.

@@ -12,7 +12,7 @@ namespace CyvaTra
     /// One buffer shared by every call of this function; the native engine writes its error text
     /// here, which is read back only when the return code is 0.
     /// </summary>
-    static private byte[] error_buffer = new byte[400];
+    static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
     private readonly ParameterInfo[] functionParameters;
     private string functionName = "LantarioAggregateFFT";

@@ -12,7 +12,7 @@ namespace CyvaTra
   /// </summary>
   public class LantarioAggregateFFTProb : ICustomFunction
   {
-    static private byte[] error_buffer = new byte[400];
+    static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     private readonly ParameterInfo[] functionParameters;
     private string functionName = "LantarioAggregateFFTProb";
 

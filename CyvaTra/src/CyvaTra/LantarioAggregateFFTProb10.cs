@@ -11,7 +11,7 @@ namespace CyvaTra
   /// </summary>
   public class LantarioAggregateFFTProb10 : ICustomFunction
   {
-    static private byte[] error_buffer = new byte[400];
+    static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     private readonly ParameterInfo[] functionParameters;
     private string functionName = "LantarioAggregateFFTProb10";
 

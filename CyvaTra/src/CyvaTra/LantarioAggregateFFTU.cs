@@ -84,7 +84,7 @@ namespace CyvaTra
         // 'AGGREGATE DISTRIBUTIONS OPTIMIZED CODE
         // '#####################################################################################
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         #region IFunction Members
 

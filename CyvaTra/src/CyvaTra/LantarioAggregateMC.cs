@@ -57,7 +57,7 @@ namespace CyvaTra
 
         #endregion
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         #region IFunction Members
 

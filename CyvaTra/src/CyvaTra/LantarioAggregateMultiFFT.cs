@@ -178,7 +178,7 @@ namespace CyvaTra
 
         string IFunction.GetName(CultureInfo culture) { return functionName; }
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
 
@@ -438,7 +438,7 @@ namespace CyvaTra
 
         string IFunction.GetName(CultureInfo culture) { return functionName; }
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
 }

@@ -18,7 +18,7 @@ namespace CyvaTra
         /// Shared by every call of this function; the native routine writes its error text here,
         /// and it is read back only when the call returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, EntryPoint = "LantarioAggregateMultiFFTProb_LIBCore")]
         public static extern byte LantarioAggregateMultiFFTProb_LIBCore(out double rc, double[] x, int x_count,
@@ -180,7 +180,7 @@ namespace CyvaTra
     {
         private readonly ParameterInfo[] functionParameters;
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, EntryPoint = "LantarioAggregateMultiFFT_LIBCore")]
         public static extern byte LantarioAggregateMultiFFT_LIBCore(out double rc,
@@ -404,7 +404,7 @@ namespace CyvaTra
     {
         private readonly ParameterInfo[] functionParameters;
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, EntryPoint = "LantarioAggregatePanjer_LIBCore")]
         public static extern byte LantarioAggregatePanjer_LIBCore(out double rc,

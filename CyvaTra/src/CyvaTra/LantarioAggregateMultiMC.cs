@@ -51,7 +51,7 @@ namespace CyvaTra
 
         #endregion others
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         #region IFunction Members
 

@@ -199,6 +199,6 @@ namespace CyvaTra
 
         string IFunction.GetName(CultureInfo culture) { return functionName; }
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 }

@@ -156,7 +156,7 @@ namespace CyvaTra
         /// A single static buffer is shared by every instance and every call, so one evaluation's
         /// error text can overwrite another's.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Sets the index of the cumulative flag; the extended parameters begin at the same index.
         /// </summary>

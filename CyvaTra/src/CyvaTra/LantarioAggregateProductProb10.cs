@@ -52,7 +52,7 @@ namespace CyvaTra
         /// One buffer shared by every call of this class, because it is static. The native call
         /// writes its error text into it when it returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName = "LantarioAggregateProductProb10";
 
         public LantarioAggregateProductProb10()

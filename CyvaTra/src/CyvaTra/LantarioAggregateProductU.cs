@@ -54,7 +54,7 @@ namespace CyvaTra
         /// Static, so it is shared by all calls. It holds the error text when a native call returns
         /// 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName = "LantarioAggregateProductU";
 
         public LantarioAggregateProductU()

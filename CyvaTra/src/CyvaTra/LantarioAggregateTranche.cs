@@ -36,7 +36,7 @@ namespace CyvaTra
         /// Static buffer shared by all calls. It receives the error text when the native call
         /// returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName = "LantarioAggregateTranche";
 
         public LantarioAggregateTranche()

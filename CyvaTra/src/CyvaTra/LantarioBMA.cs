@@ -183,7 +183,7 @@ namespace CyvaTra
         }
 
         ////////////////////////////////////////////////////
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         //base parameter count
         public static int BaseParametersCount = 2;
     }

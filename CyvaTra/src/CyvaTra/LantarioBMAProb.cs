@@ -66,7 +66,7 @@ namespace CyvaTra
         /// Shared by every call of this function, so concurrent evaluations can overwrite each
         /// other's message; 400 bytes caps the text the engine can write back.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
 

@@ -59,7 +59,7 @@ namespace CyvaTra
         /// Static buffer shared across calls, so concurrent evaluations can overwrite each other's
         /// message.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
 

@@ -63,7 +63,7 @@ namespace CyvaTra
             get { return false; }
         }
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Index of U in the parameter list, after FitObjects and Priors.

@@ -15,7 +15,7 @@ namespace CyvaTra {
 
         string functionName = "LantarioBernoulliFitObject";
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Number of estimated parameters, which is only p; it also sets the smallest allowed data
         /// size.

@@ -16,7 +16,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioBernoulliObject : ICustomFunction
     {
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Must equal the number of required entries in functionParameters. Arguments from this

@@ -16,7 +16,7 @@ namespace CyvaTra
         /// <summary>
         /// Static message buffer shared by all calls and overwritten by each failure in the core.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
 

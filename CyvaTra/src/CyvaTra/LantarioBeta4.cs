@@ -220,7 +220,7 @@ namespace CyvaTra
         /// <summary>
         /// One shared static buffer for all calls of this function.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
       

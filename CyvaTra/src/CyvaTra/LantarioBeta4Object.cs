@@ -16,7 +16,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioBeta4Object : ICustomFunction
     {
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Four required arguments. This value is both the index of the first bound argument and

@@ -30,7 +30,7 @@ namespace CyvaTra
         /// Static, so every call of this function shares one 400-byte buffer that the core fills
         /// with error text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName = "LantarioBeta4Prob";
 
         public LantarioBeta4Prob()

@@ -13,7 +13,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioBetaBinomialFitObject : ICustomFunction
     {
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
 
         /// <summary>

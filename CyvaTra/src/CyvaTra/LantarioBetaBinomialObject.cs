@@ -16,7 +16,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioBetaBinomialObject : ICustomFunction
     {
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Three required arguments. Indices 3 to 5 hold the optional bounds that

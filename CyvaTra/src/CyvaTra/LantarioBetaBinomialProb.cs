@@ -28,7 +28,7 @@ namespace CyvaTra
         /// One static buffer, shared by all calls of this class, that receives the core's error
         /// text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName = "LantarioBetaBinomialProb";
 
         public LantarioBetaBinomialProb()

@@ -82,7 +82,7 @@ namespace CyvaTra
         }
         public static int rc_len = 4;
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Order matters here. The output shape is checked first, then the data, then the optional
         /// arguments. The native fit runs only after every argument has been accepted, so a bad
@@ -242,7 +242,7 @@ namespace CyvaTra
         }
         public static int rc_len = 3;
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             string functionCallsource;
@@ -370,7 +370,7 @@ namespace CyvaTra
         }
         public static int rc_len = 2;
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             string functionCallsource;
@@ -487,7 +487,7 @@ namespace CyvaTra
         }
         public static int rc_len = 2;
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             string functionCallsource;
@@ -606,7 +606,7 @@ namespace CyvaTra
         }
         public static int rc_len = 3;
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             string functionCallsource;

@@ -16,7 +16,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioBetaGeometricObject : ICustomFunction
     {
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Two required arguments, so any third to fifth argument is passed on as a bound.

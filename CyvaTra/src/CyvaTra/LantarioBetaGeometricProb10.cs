@@ -25,7 +25,7 @@ namespace CyvaTra
         /// Static, so one buffer is shared by every instance and call; the native side writes its
         /// error text here and the same buffer is read back after a failed call.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         #endregion
 
         #region Private routines

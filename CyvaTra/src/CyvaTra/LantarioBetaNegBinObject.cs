@@ -15,7 +15,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioBetaNegBinObject : ICustomFunction
     {
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Three required arguments. This index is where CDistrExtendedParams starts reading

@@ -27,7 +27,7 @@ namespace CyvaTra
         /// <summary>
         /// A static buffer shared by all calls of this class, which receives the core's error text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName = "LantarioBetaNegBinProb";
 
         public LantarioBetaNegBinProb()

@@ -27,7 +27,7 @@ namespace CyvaTra
         /// Shared by every call of this function; concurrent evaluations would write error text
         /// into the same 400 bytes.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         public static int BaseParametersCount = 3;
 
         private readonly ParameterInfo[] functionParameters;

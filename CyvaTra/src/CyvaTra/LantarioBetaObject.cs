@@ -16,7 +16,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioBetaObject : ICustomFunction
     {
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Two required arguments. Arguments 3 to 5, at indices 2 to 4, are handed to

@@ -28,7 +28,7 @@ namespace CyvaTra
         /// A static buffer shared by all calls of this class, into which the core writes error
         /// text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName = "LantarioBetaProb";
 
         public LantarioBetaProb()

@@ -22,7 +22,7 @@ namespace CyvaTra
         /// Shared by every call of this function; the native engine writes its error text here and
         /// a failed call is read back from it before the next call overwrites it.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioBetaSubj()
         {

@@ -27,7 +27,7 @@ namespace CyvaTra
 		/// <summary>
 		/// Declared static, so one buffer is shared by every instance of this function.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
 

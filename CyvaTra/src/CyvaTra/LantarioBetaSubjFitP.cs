@@ -15,7 +15,7 @@ namespace CyvaTra
     public class LantarioBetaSubjFitP : ICustomFunction
     {
         private readonly ParameterInfo[] functionParameters;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// The native entry point fills rc with rc_len values and returns 1 on success; any other

@@ -16,7 +16,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioBetaSubjObject : ICustomFunction
     {
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Four required arguments. Indices 4 to 6 are the optional bounds that

@@ -42,7 +42,7 @@ namespace CyvaTra
         /// One buffer shared by every instance and every call of this function. The core writes its
         /// error text here, and Evaluate reads it back right after a failed call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Index of the first optional argument (Cumulative) in the parameter list. For example,
         /// with x, mode, mean, minimum and maximum at 0 to 4, Cumulative is at index 5, and

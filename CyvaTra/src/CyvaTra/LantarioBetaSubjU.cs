@@ -27,7 +27,7 @@ namespace CyvaTra
         /// <summary>
         /// Static, so every evaluation of this function shares this buffer for native error text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         public static int BaseParametersCount = 4;
 
         private readonly ParameterInfo[] functionParameters;

@@ -25,7 +25,7 @@ namespace CyvaTra
         /// <summary>
         /// One static buffer shared by all calls of this function receives native error text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         public static int BaseParametersCount = 2;
 
         private readonly ParameterInfo[] functionParameters;

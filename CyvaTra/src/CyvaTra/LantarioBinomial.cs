@@ -22,7 +22,7 @@ namespace CyvaTra
         /// Static and shared by all calls of this function; the engine writes its failure message
         /// here and it is read back right after a failed call.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioBinomial()
         {

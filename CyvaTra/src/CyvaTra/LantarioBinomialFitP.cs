@@ -15,7 +15,7 @@ namespace CyvaTra
     public class LantarioBinomialFitP : ICustomFunction
     {
         private readonly ParameterInfo[] functionParameters;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// This is the overload that Evaluate calls. It fills rc with rc_len values and returns 1

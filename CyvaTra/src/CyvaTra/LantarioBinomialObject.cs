@@ -10,7 +10,7 @@ namespace CyvaTra
     /// input.
     /// </summary>
     public class LantarioBinomialObject : ICustomFunction {
-        private static byte[] error_buffer=new byte[400];
+        private static byte[] error_buffer=new byte[Utils.ERROR_BUFFERS_SIZE];
         public static int BaseParametersCount=2;
         public static int PARAM_VIEW_PRECISION=15;
         readonly ParameterInfo[] functionParameters;

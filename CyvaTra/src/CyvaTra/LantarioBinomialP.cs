@@ -30,7 +30,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared by all instances and evaluations, like the other error buffers.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         string functionName = "LantarioBinomialP";
          /// <summary>Constructor</summary>
         public LantarioBinomialP() 

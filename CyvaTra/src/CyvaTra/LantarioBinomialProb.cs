@@ -39,7 +39,7 @@ namespace CyvaTra
         /// This buffer is shared by all instances and calls. The core fills it with the error text,
         /// which is read back immediately after a failed call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Index of the Cumulative argument. Here x, n and p occupy 0 to 2, so Cumulative is at 3
         /// and extended settings start at 4.

@@ -27,7 +27,7 @@ namespace CyvaTra
         /// <summary>
         /// Static buffer for native error text, shared across all evaluations of this function.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         public static int BaseParametersCount = 2;
 
         private readonly ParameterInfo[] functionParameters;

@@ -22,7 +22,7 @@ namespace CyvaTra
         /// Static and shared across calls; holds the engine's error text, which is read immediately
         /// after a failed call.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioBradford()
         {

@@ -23,7 +23,7 @@ namespace CyvaTra
 
 
 		string functionName = "LantarioBradfordFit";
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
 

@@ -20,7 +20,7 @@ namespace CyvaTra
         /// </summary>
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, EntryPoint = "LantarioBradfordFitP_Core")]
         public static extern byte LantarioBradfordFitP_Core(double[] rc, int rc_len, double[] data, int data_len, int[] uncertainty, double cMin = 1e+100, double cMax = 1e+100, double[] Shift = null, byte[] UseStartValues = null, double[] StartVal = null, byte bCahingFunction = 0);
-        static byte[] error_buffer= new byte[400] ;
+        static byte[] error_buffer= new byte[Utils.ERROR_BUFFERS_SIZE] ;
         /// <summary>
         /// There are three fitted values, so at least three data points are required.
         /// </summary>

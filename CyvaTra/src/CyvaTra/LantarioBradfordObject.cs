@@ -10,7 +10,7 @@ namespace CyvaTra
     /// optional truncation lower bound, upper bound and flag.
     /// </summary>
     public class LantarioBradfordObject : ICustomFunction {
-        private static byte[] error_buffer=new byte[400];
+        private static byte[] error_buffer=new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This must match the three required entries in functionParameters, because the truncation
         /// arguments are read from this index onward.

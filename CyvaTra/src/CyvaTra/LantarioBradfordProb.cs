@@ -41,7 +41,7 @@ namespace CyvaTra
         /// A single static buffer used by every call of this function. It is read right after a
         /// failing call to recover the core's error text.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Position of Cumulative in the argument list. With x, theta, minimum and maximum at 0 to
         /// 3, Cumulative is index 4 and extended settings begin at index 5.

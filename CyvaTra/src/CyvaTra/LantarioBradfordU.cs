@@ -19,7 +19,7 @@ namespace CyvaTra
         /// Shared by every call of this function, so all evaluations write native error text into
         /// the same 400 bytes; it is read only right after a call returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioBradfordU()
         {

@@ -22,7 +22,7 @@ namespace CyvaTra
         /// Shared by every instance and every evaluation; the native call writes its message here
         /// when it returns 0, so concurrent evaluations can overwrite each other's text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         [DllImport("ModelRisk_CoreForLIB.dll",  EntryPoint = "LantarioBurntFingerPoisson_Core", CharSet = CharSet.Unicode)]
         public extern static byte LantarioBurntFingerPoisson_Core(out double rc, double Lambda1, double Lambda2,
             ref double U, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null,

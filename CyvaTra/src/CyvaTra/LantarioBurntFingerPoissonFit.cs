@@ -24,7 +24,7 @@ namespace CyvaTra
 
 
 		string functionName = "LantarioBurntFingerPoissonFit";
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
 

@@ -40,7 +40,7 @@ namespace CyvaTra
         /// Shared by every instance and call. The core writes its error message here, and it is
         /// read straight after a failed call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Index of Cumulative. x, Lambda1 and Lambda2 occupy 0 to 2, so Cumulative is at 3 and
         /// extended settings start at 4.

@@ -19,7 +19,7 @@ namespace CyvaTra
         /// One buffer for all calls of this function. Native error text is written here and read
         /// only when a call returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioBurntFingerPoissonU()
         {

@@ -13,7 +13,7 @@ namespace CyvaTra
     {
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioBurr";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Unicode charset with a 400-byte shared error buffer, matching the other distribution
         /// wrappers.

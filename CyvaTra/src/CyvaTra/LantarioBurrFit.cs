@@ -23,7 +23,7 @@ namespace CyvaTra
 
 
 		string functionName = "LantarioBurrFit";
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
 

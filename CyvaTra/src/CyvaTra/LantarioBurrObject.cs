@@ -9,7 +9,7 @@ namespace CyvaTra
     /// lower and upper bounds and a truncated flag.
     /// </summary>
     public class LantarioBurrObject : ICustomFunction {
-        private static byte[] error_buffer=new byte[400];
+        private static byte[] error_buffer=new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// The required count is 4, so the truncation arguments sit at indices 4 to 6, matching the
         /// seven-entry parameter list.

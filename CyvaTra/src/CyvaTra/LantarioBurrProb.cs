@@ -42,7 +42,7 @@ namespace CyvaTra
         /// A static buffer shared by all instances and calls. It holds the core's error text, which
         /// is read immediately after a failed call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Index of Cumulative. x and a to d fill 0 to 4, so Cumulative is index 5 and extended
         /// settings begin at 6.

@@ -27,7 +27,7 @@ namespace CyvaTra
         /// One buffer is shared by every call of this function, so concurrent evaluations can
         /// overwrite each other's error text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Count of the required arguments (x, a, b, c, d); the optional Cumulative flag sits at
         /// this index and the bounds and shift arguments come after it.

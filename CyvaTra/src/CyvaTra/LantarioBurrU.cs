@@ -18,7 +18,7 @@ namespace CyvaTra
         /// A single static buffer for native error text, shared by every evaluation of this
         /// function and read only after a failed call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioBurrU()
         {

@@ -29,7 +29,7 @@ namespace CyvaTra
         /// Shared by every call of this function; it receives the native error text when the core
         /// returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		#endregion
 
         public LantarioCLTSum()

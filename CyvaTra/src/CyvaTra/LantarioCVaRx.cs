@@ -28,7 +28,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared by every call; the native code writes its error message here.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioCVARx";
 

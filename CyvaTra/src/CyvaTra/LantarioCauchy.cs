@@ -17,7 +17,7 @@ namespace CyvaTra
     {
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioCauchy";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         [DllImport("ModelRisk_CoreForLIB.dll",  EntryPoint = "LantarioCauchy_Core", CharSet = CharSet.Unicode)]
         public extern static byte LantarioCauchy_Core(out double rc, double a, double b,
             ref double U, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null,

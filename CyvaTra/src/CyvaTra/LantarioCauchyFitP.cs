@@ -14,7 +14,7 @@ namespace CyvaTra
         readonly ParameterInfo[] functionParameters;       
         string functionName = "LantarioCauchyFitP";
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Number of values the native fit returns and the copy loop writes. Evaluate resets it to

@@ -8,7 +8,7 @@ namespace CyvaTra
     /// Cauchy function taking a and b, with optional truncation bounds and a truncated flag.
     /// </summary>
     public class LantarioCauchyObject : ICustomFunction {
-        private static byte[] error_buffer=new byte[400];
+        private static byte[] error_buffer=new byte[Utils.ERROR_BUFFERS_SIZE];
         public static int BaseParametersCount=2;
         public static int PARAM_VIEW_PRECISION=15;
         readonly ParameterInfo[] functionParameters;

@@ -118,7 +118,7 @@ namespace CyvaTra
         /// This 400-byte buffer is shared by every call of this class and receives the native error
         /// message.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This is the count of required arguments and also the index of the first optional one.
         /// </summary>

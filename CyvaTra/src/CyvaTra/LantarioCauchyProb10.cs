@@ -27,7 +27,7 @@ namespace CyvaTra
         /// Shared by all calls of this function, so concurrent evaluations can overwrite each
         /// other's error text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Required arguments are x, a and b; index 3 is the optional Cumulative flag, and the
         /// bounds and shift arguments follow it.

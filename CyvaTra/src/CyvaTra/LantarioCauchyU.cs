@@ -15,7 +15,7 @@ public class LantarioCauchyU : ICustomFunction
     /// One shared buffer for every call of this function. The native call writes its error text
     /// here, and it is read back only when that call returns 0.
     /// </summary>
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     /// <summary>
     /// The count of distribution arguments (a, b). The argument at this index is U, and any
     /// arguments after it are the bounds and shift options.

@@ -16,7 +16,7 @@ namespace CyvaTra
     {
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioChi";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         [DllImport("ModelRisk_CoreForLIB.dll", EntryPoint = "LantarioChi_Core", CharSet = CharSet.Unicode)]
         public extern static byte LantarioChi_Core(out double rc, double alpha, double beta, double nu, 
             ref double U, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null,

@@ -38,7 +38,7 @@ namespace CyvaTra
             Double[] StartVal = null, Byte bCahingFunction = 0
         );
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         #region "Main"
 

@@ -9,7 +9,7 @@ namespace CyvaTra
     /// bound and flag.
     /// </summary>
     public class LantarioChiObject : ICustomFunction {
-        private static byte[] error_buffer=new byte[400];
+        private static byte[] error_buffer=new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// With one required parameter, index 1 onward is passed to the truncation parser.
         /// </summary>

@@ -49,7 +49,7 @@ namespace CyvaTra
         bool IFunction.Volatile { get { return true; } }
 
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {

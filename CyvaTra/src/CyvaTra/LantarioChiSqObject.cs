@@ -9,7 +9,7 @@ namespace CyvaTra
     /// flag.
     /// </summary>
     public class LantarioChiSqObject : ICustomFunction {
-        private static byte[] error_buffer=new byte[400];
+        private static byte[] error_buffer=new byte[Utils.ERROR_BUFFERS_SIZE];
         public static int BaseParametersCount=1;
         public static int PARAM_VIEW_PRECISION=15;
         readonly ParameterInfo[] functionParameters;

@@ -26,7 +26,7 @@ namespace CyvaTra
         /// Shared by every call of this function; concurrent evaluations can overwrite the error
         /// text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Required arguments are x and nu; index 2 is the optional Cumulative flag, then the
         /// bounds and shift arguments.

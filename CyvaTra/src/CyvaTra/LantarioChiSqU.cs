@@ -14,7 +14,7 @@ public class LantarioChiSqU : ICustomFunction
     /// <summary>
     /// One shared error buffer for every call. It is read only after a native call returns 0.
     /// </summary>
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     /// <summary>
     /// Only nu precedes U, so the argument at index 1 is U and any arguments after it are the
     /// bounds and shift options.

@@ -14,7 +14,7 @@ public class LantarioChiU : ICustomFunction
     /// <summary>
     /// One error buffer shared by all calls. It is read only after a native call returns 0.
     /// </summary>
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     /// <summary>
     /// Only nu precedes U. The argument at index 1 is U, and the bounds and shift options follow
     /// it.

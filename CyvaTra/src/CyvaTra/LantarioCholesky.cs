@@ -30,7 +30,7 @@ namespace CyvaTra
         /// Shared by every call of this function; the native core writes its error text here when
         /// it returns a value other than 1.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         #endregion
 
         public LantarioCholesky()

@@ -24,7 +24,7 @@ namespace CyvaTra
                         int idTwister,
                         byte[] error_buffer);
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioCofV";
 

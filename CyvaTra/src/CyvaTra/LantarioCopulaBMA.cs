@@ -78,7 +78,7 @@ namespace CyvaTra
             get { return ParameterType.Value; }
         }
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public static int BaseParametersCount = 2;
         /// <summary>

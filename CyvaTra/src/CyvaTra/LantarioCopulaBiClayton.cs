@@ -103,5 +103,5 @@ public class LantarioCopulaBiClayton: ICustomFunction
 	/// <summary>
 	/// This buffer is shared across all calls of this function and is overwritten on each failure.
 	/// </summary>
-	private static byte[] error_buffer = new byte[400];
+	private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 }

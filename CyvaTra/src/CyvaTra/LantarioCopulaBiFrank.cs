@@ -105,5 +105,5 @@ public class LantarioCopulaBiFrank: ICustomFunction
 	/// <summary>
 	/// This single static buffer is reused by every evaluation of this function.
 	/// </summary>
-	private static byte[] error_buffer = new byte[400];
+	private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 }

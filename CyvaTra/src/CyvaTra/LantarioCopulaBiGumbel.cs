@@ -104,5 +104,5 @@ public class LantarioCopulaBiGumbel: ICustomFunction
 	/// This buffer is shared by every call of this function, so a message is valid only until the
 	/// next evaluation.
 	/// </summary>
-	private static byte[] error_buffer = new byte[400];
+	private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 }

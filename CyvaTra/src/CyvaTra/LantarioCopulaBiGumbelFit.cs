@@ -155,5 +155,5 @@ public class LantarioCopulaBiGumbelFit : ICustomFunction
 	/// This buffer is a single static shared by every evaluation of this function, so concurrent
 	/// evaluations can overwrite each other's message.
 	/// </summary>
-	private static byte[] error_buffer = new byte[400];
+	private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 }

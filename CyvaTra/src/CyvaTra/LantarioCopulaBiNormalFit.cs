@@ -148,5 +148,5 @@ public class LantarioCopulaBiNormalFit : ICustomFunction
 	/// This static buffer is shared across calls and receives error text from either native
 	/// function.
 	/// </summary>
-	private static byte[] error_buffer = new byte[400];
+	private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 }

@@ -148,5 +148,5 @@ public class LantarioCopulaBiTFit : ICustomFunction
 	/// <summary>
 	/// This static error buffer is shared by all evaluations of this function.
 	/// </summary>
-	private static byte[] error_buffer = new byte[400];
+	private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 }

@@ -97,7 +97,7 @@ namespace CyvaTra
 
         #endregion
 
-        static private byte[] error_buffer = new byte[400];
+        static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     public class LantarioCopulaBiT : ICustomFunction
@@ -186,7 +186,7 @@ namespace CyvaTra
 
         #endregion
 
-        static private byte[] error_buffer = new byte[400];
+        static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     public class LantarioCopulaBiClaytonObject : ICustomFunction
@@ -258,7 +258,7 @@ namespace CyvaTra
 
         #endregion
 
-        static private byte[] error_buffer = new byte[400];
+        static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     public class LantarioCopulaBiFrankObject : ICustomFunction
@@ -320,7 +320,7 @@ namespace CyvaTra
 
         #endregion
 
-        static private byte[] error_buffer = new byte[400];
+        static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     public class LantarioCopulaBiGumbelObject : ICustomFunction
@@ -382,7 +382,7 @@ namespace CyvaTra
 
         #endregion
 
-        static private byte[] error_buffer = new byte[400];
+        static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     public class LantarioCopulaBiNormalObject : ICustomFunction
@@ -442,7 +442,7 @@ namespace CyvaTra
 
         #endregion
 
-        static private byte[] error_buffer = new byte[400];
+        static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     public class LantarioCopulaBiTObject : ICustomFunction
@@ -508,7 +508,7 @@ namespace CyvaTra
 
         #endregion
 
-        static private byte[] error_buffer = new byte[400];
+        static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     public class LantarioCopulaData : ICustomFunction
@@ -648,7 +648,7 @@ namespace CyvaTra
 
         #endregion
 
-        static private byte[] error_buffer = new byte[400];
+        static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     public class LantarioCopulaDataSeries : ICustomFunction
@@ -740,6 +740,6 @@ namespace CyvaTra
 
         #endregion
 
-        static private byte[] error_buffer = new byte[400];
+        static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 }

@@ -26,7 +26,7 @@ namespace CyvaTra
         /// Static, so all calls share it; error text is read from it right after a failed native
         /// call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioCopulaMultiClayton";
 

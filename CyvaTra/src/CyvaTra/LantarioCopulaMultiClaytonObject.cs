@@ -18,7 +18,7 @@ namespace CyvaTra
         private readonly ParameterInfo[] functionParameters;
 
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioCopulaMultiClaytonObject";
 

@@ -25,7 +25,7 @@ namespace CyvaTra
         /// <summary>
         /// Static and shared by all calls of this function.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioCopulaMultiGumbel";
 

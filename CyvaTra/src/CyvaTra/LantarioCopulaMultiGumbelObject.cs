@@ -14,7 +14,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioCopulaMultiGumbelObject : ICustomFunction
     {
-        static byte[] error_buffer = new byte[400]; 
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE]; 
         readonly ParameterInfo[] functionParameters;
         string functionName = "LantarioCopulaMultiGumbelObject";
 

@@ -26,7 +26,7 @@ namespace CyvaTra
         public static extern byte LantarioCopulaMultiNormal_LIBCore(double[] rc, int rc_len, string strFncRef, int OutRows, int OutCols, double[] covariance, int matrix_size, int samples, int idTwister = -1, byte[] error_bufer = null);
 
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioCopulaMultiNormal";
 

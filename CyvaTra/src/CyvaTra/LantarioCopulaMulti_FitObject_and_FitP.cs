@@ -37,7 +37,7 @@ namespace CyvaTra
         /// This buffer is static, so every call of this function shares it. Each native failure
         /// overwrites it before it is read back in the same Evaluate call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         public LantarioCopulaMultiClaytonFitObject()
@@ -166,7 +166,7 @@ namespace CyvaTra
         /// Shared static error text for this function. The native call fills it only when it does
         /// not return 1.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         public LantarioCopulaMultiFrankFitObject()
         {
 
@@ -274,7 +274,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared static error text, filled by the native call on failure.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioCopulaMultiGumbelFitObject()
         {
@@ -383,7 +383,7 @@ namespace CyvaTra
 
         private string functionName = "LantarioCopulaMultiNormalFitObject";
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioCopulaMultiNormalFitObject()
         {
@@ -498,7 +498,7 @@ namespace CyvaTra
 
         private string functionName = "LantarioCopulaMultiTFitObject";
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioCopulaMultiTFitObject()
         {
@@ -616,7 +616,7 @@ namespace CyvaTra
         /// <summary>
         /// Static error text shared by all calls of this function.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         public LantarioCopulaMultiClaytonFitP()
@@ -707,7 +707,7 @@ namespace CyvaTra
         /// <summary>
         /// Static error text shared by all calls of this function.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         public LantarioCopulaMultiFrankFitP()
         {
 

@@ -32,7 +32,7 @@ namespace CyvaTra
          /// Shared by every call of this function; the native core writes its error text here when
          /// it returns anything other than 1.
          /// </summary>
-         static byte[] error_buffer = new byte[400];
+         static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         string functionName = "LantarioCovToCorr";
         public string Name
         {

@@ -17,7 +17,7 @@ namespace CyvaTra
         /// must match the count of required entries in functionParameters.
         /// </summary>
         public static int BaseParametersCount = 4;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioCumulAObject";
 

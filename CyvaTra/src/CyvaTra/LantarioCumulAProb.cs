@@ -129,7 +129,7 @@ namespace CyvaTra
         /// <summary>
         /// This is a static native error buffer shared by all calls of this class.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This is the count of required arguments and the index of the Cumulative argument.
         /// </summary>

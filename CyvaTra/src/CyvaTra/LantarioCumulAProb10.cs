@@ -27,7 +27,7 @@ namespace CyvaTra
         /// Shared by every call of this function; concurrent evaluations can overwrite the error
         /// text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Required arguments are x, min, max, values and probabilities; index 5 is the optional
         /// Cumulative flag.

@@ -15,7 +15,7 @@ public class LantarioCumulAU : ICustomFunction
     /// One error buffer shared by all calls. It is filled by the engine and read only when a call
     /// returns 0.
     /// </summary>
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     /// <summary>
     /// The four distribution arguments are min, max, values and probabilities. The argument at
     /// index 4 is U, and the options follow it.

@@ -17,7 +17,7 @@ namespace CyvaTra
         /// Static buffer shared by every call and every instance. The native core writes its error
         /// message here, and that text is only read when the core returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Count of the required arguments (x, min, max, values, probabilities). The optional
         /// cumulative flag sits at this index, and the bounds/shift arguments come after it.

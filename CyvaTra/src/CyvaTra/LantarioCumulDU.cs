@@ -62,7 +62,7 @@ namespace CyvaTra
         /// Receives the native error text when a core call returns 0. It is static, so every
         /// instance of this class shares the one buffer.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         #region DLL Import Functions
         /// <summary>

@@ -47,7 +47,7 @@ namespace CyvaTra
 		/// <summary>
 		/// A static error buffer shared across every evaluation of this function.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		private readonly ParameterInfo[] functionParameters;
 		private string functionName = "LantarioDUniform";

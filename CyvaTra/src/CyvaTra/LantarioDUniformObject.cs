@@ -15,7 +15,7 @@ public class LantarioDUniformObject : ICustomFunction
     /// Only the values list is required; optional arguments start at index 1.
     /// </summary>
     public static int BaseParametersCount = 1;
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     private readonly ParameterInfo[] functionParameters;
     private string functionName = "LantarioDUniformObject";
 

@@ -27,7 +27,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared by all calls, and each failure overwrites it.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Two required arguments, so the flag is at index 2 and the bound arguments start at index

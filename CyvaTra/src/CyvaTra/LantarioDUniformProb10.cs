@@ -16,7 +16,7 @@ namespace CyvaTra
         /// <summary>
         /// Static buffer shared by all calls. It is filled by the core and read only on a 0 return.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Two required arguments: x and values. The flag is at index 2, and bounds/shift start at
         /// index 3.

@@ -111,7 +111,7 @@ namespace CyvaTra
         /// Shared by all calls of this function type; the native call writes its message here, and
         /// it is read only when the call returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];     //if previous error message was too long don't forget to update this value
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];     //if previous error message was too long don't forget to update this value
 
         /// <summary>
         /// Reads the values array and U, applies the optional bounds and shift, and samples one

@@ -59,7 +59,7 @@ namespace CyvaTra
 		/// One static buffer is shared by every call of this function. Overlapping evaluations
 		/// would write over each other's messages.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		private readonly ParameterInfo[] functionParameters;
 		private string functionName = "LantarioDagum";

@@ -14,7 +14,7 @@ namespace CyvaTra
         readonly ParameterInfo[] functionParameters;       
         string functionName = "LantarioDagumFitP";
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// The fit yields three values. Evaluate resets this public static to 3 before sizing the

@@ -15,7 +15,7 @@ public class LantarioDagumObject : ICustomFunction
     /// Three required numbers, so optional arguments start at index 3.
     /// </summary>
     public static int BaseParametersCount = 3;
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     /// <summary>
     /// Precision is set on this class and not taken from Utils, so changing it affects only Dagum
     /// output.

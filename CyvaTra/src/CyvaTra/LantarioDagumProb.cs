@@ -28,7 +28,7 @@ namespace CyvaTra
         /// Shared by every call of this function, so a failing evaluation's message lives in this
         /// one buffer until the next call overwrites it.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Index of the first optional argument (Cumulative). The bounds arguments begin one slot

@@ -17,7 +17,7 @@ namespace CyvaTra
         /// Static buffer shared across calls and instances. It is filled by the core and read only
         /// after a 0 return.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Four required arguments: x, a, b, p. The cumulative flag is at index 4, and bounds/shift
         /// start at index 5.

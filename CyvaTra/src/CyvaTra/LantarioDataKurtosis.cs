@@ -43,7 +43,7 @@ namespace CyvaTra
 
 		bool IFunction.Volatile { get { return false; } }
 
-		static byte[] error_buffer = new byte[400]; //allow plenty of room for adding text to the 100-byte error message return
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE]; //allow plenty of room for adding text to the 100-byte error message return
 
 		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 		{

@@ -16,7 +16,7 @@ namespace CyvaTra
         /// Shared by all calls. The native core writes its error text here, and ReturnErrorStr
         /// reads it back whenever the core returns anything other than 1.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioPercentile_Core(out double rc, double[] Data, int data_len, double p, byte CopyToSort, byte[] error_buffer);

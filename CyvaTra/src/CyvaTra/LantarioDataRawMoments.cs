@@ -12,7 +12,7 @@ namespace CyvaTra
 	/// </summary>
 	public class LantarioDataRawMoments : ICustomFunction
 	{
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern void Calc_Raw_Moments_LIBCore(double[] moments, double[] stats);

@@ -11,7 +11,7 @@ namespace CyvaTra
 	/// </summary>
 	public class LantarioDataSample : ICustomFunction
 	{
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		readonly ParameterInfo[] functionParameters;
 		string functionName = "LantarioDataSample";

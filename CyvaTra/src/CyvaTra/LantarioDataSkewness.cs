@@ -31,7 +31,7 @@ namespace CyvaTra
         /// One buffer shared by every instance and call; the native library writes its error text
         /// here, so concurrent evaluations can overwrite each other's message.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioDataSkewness";
 

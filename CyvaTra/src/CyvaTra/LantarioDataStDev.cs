@@ -27,7 +27,7 @@ namespace CyvaTra
                             byte[] error_bufer = null
                             );
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioDataStDev";
 

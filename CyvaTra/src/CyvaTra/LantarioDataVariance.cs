@@ -30,7 +30,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared across all instances and calls; the native library writes its error text into it.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioDataVariance";
 

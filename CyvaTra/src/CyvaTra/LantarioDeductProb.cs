@@ -50,7 +50,7 @@ public class LantarioDeductProb : ICustomFunction
         /// Shared by every call of this function, so concurrent evaluations write error text into
         /// the same buffer.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// The core writes into rc and, when it returns 0, leaves an error message in error_bufer;
         /// the argument order must match the native export exactly.

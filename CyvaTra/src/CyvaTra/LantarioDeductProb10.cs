@@ -44,7 +44,7 @@ namespace CyvaTra
         /// One buffer shared by all calls of this class, separate from the one in
         /// LantarioDeductProb.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         [DllImport("ModelRisk_CoreForLIB.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode, SetLastError = false)]
         public static extern byte LantarioDeductProb_LIBCore(out double rc, double[] x, int x_count, string Distr, double[] Deductible, double[] MaxLimit, int[] Zeros,
             int[] pCumulative = null, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null, int UseLog10 = 1);

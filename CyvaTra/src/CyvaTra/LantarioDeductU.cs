@@ -42,7 +42,7 @@ namespace CyvaTra
             };
         }
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         [DllImport("ModelRisk_CoreForLIB.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode, SetLastError = false)]
         public static extern byte LantarioDeduct_LIBCore(out double rc, string Distr, double[] Deductible, double[] MaxLimit, int[] Zeros, 
             double[] pU = null, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, int idTwister = -1, byte[] error_bufer = null);

@@ -56,7 +56,7 @@ namespace CyvaTra
 		/// A static buffer shared by every evaluation of this function, so concurrent calls share
 		/// one message area.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		private readonly ParameterInfo[] functionParameters;
 		private string functionName = "LantarioDelaporte";

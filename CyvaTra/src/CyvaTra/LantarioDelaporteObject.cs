@@ -16,7 +16,7 @@ public class LantarioDelaporteObject : ICustomFunction
     /// Optional arguments begin after alpha, beta and lambda.
     /// </summary>
     public static int BaseParametersCount = 3;
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     /// <summary>
     /// Class-local precision used in place of Utils.PARAM_VIEW_PRECISION for all three numbers.
     /// </summary>

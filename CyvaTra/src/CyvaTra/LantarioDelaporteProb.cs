@@ -27,7 +27,7 @@ namespace CyvaTra
         /// <summary>
         /// One buffer is shared across all calls, and the core overwrites it on each failure.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Position of the Cumulative argument. The bound arguments start at BaseParametersCount +

@@ -17,7 +17,7 @@ namespace CyvaTra
         /// One static buffer serves all calls and instances. Its text is read only when the core
         /// returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Four required arguments: x, alpha, beta, lambda. Index 4 is the cumulative flag, and
         /// indexes 5 and later feed CDistrExtendedParams.

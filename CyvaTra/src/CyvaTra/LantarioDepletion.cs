@@ -18,7 +18,7 @@ namespace CyvaTra
 		/// <summary>
 		/// Shared error buffer, read only after a failed native call.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		readonly ParameterInfo[] functionParameters;
 

@@ -18,7 +18,7 @@ namespace CyvaTra
 		/// <summary>
 		/// Shared error buffer, overwritten by every failing call of this function.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		readonly ParameterInfo[] functionParameters;
 

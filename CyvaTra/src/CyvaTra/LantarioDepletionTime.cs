@@ -145,6 +145,6 @@ namespace CyvaTra
         /// A single 400-byte buffer shared by every instance of this class and reused on each call.
         /// It is read only right after a call that returned 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 }

@@ -15,7 +15,7 @@ namespace CyvaTra
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioDirichlet_Core(double[] rc, int rc_len, double[] alpha, int w, int idTwister, byte[] error_buffer);
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioDirichlet";
 

@@ -15,7 +15,7 @@ namespace CyvaTra
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioDirichletProb10_Core(out double rc, double[] x, int x_count, double[] alpha, int alpha_count, byte[] error_buffer);
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioDirichletProb10";
 

@@ -51,7 +51,7 @@ namespace CyvaTra
 		/// <summary>
 		/// A static error buffer shared by every call of this function.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		private readonly ParameterInfo[] functionParameters;
 		private string functionName = "LantarioDiscrete";

@@ -41,7 +41,7 @@ namespace CyvaTra
         /// Shared by every call of this class. The core writes its error text here and
         /// ReturnErrorStr reads it straight after a failed call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// This is the zero-based index of U, the seventh argument. Every argument from this index

@@ -42,7 +42,7 @@ namespace CyvaTra
         /// Shared by every call of this class. It is filled by the core and read only when the core
         /// returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// This is the zero-based index of Cumulative, the eighth argument. Extended bound

@@ -33,7 +33,7 @@ namespace CyvaTra
 
         ParameterInfo[] functionParameters;
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// This is the zero-based index of the Cumulative argument.

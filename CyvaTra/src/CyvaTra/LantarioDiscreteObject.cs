@@ -16,7 +16,7 @@ namespace CyvaTra
         /// Two required lists, so CDistrExtendedParams reads optional arguments from index 2.
         /// </summary>
         public static int BaseParametersCount = 2;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioDiscreteObject";
 

@@ -28,7 +28,7 @@ namespace CyvaTra
         /// <summary>
         /// A single buffer is shared by all calls. It holds the last failure message from the core.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Three required arguments, so the flag sits at index 3 and bounds start at index 4.

@@ -16,7 +16,7 @@ namespace CyvaTra
         /// <summary>
         /// Static error buffer shared by all calls. It is read only after the core returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Three required arguments: x, values, probabilities. The flag is at index 3, and
         /// bounds/shift come after it.

@@ -120,7 +120,7 @@ namespace CyvaTra
         /// Static, so every call of this function type writes into the same 400-byte buffer;
         /// ReturnErrorStr reads it only after a native call has returned 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];     //if previous error message was too long don't forget to update this value
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];     //if previous error message was too long don't forget to update this value
 
         /// <summary>
         /// Validates the arrays and U, takes the optional bounds and shift, then calls the

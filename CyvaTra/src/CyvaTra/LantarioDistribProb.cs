@@ -40,7 +40,7 @@ namespace CyvaTra
         /// This buffer is static, so every instance and every evaluation of this function shares
         /// it; the engine writes its error text here and ReturnErrorStr reads it back.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioBetaBinomial()
         {
@@ -237,7 +237,7 @@ namespace CyvaTra
         /// with the two Default entries in the constructor.
         /// </summary>
         public static int BaseParametersCount = 2;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioBetaGeometric()
         {
@@ -406,7 +406,7 @@ namespace CyvaTra
         /// Index of U, following the three required arguments s, alpha and beta.
         /// </summary>
         public static int BaseParametersCount = 3;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioBetaNegBin()
         {

@@ -27,7 +27,7 @@ namespace CyvaTra
         /// Shared by every call of this function; it receives the native error text when the core
         /// does not return 1.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		#endregion
 
         public LantarioEigenValues()

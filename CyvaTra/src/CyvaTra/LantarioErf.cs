@@ -28,7 +28,7 @@ namespace CyvaTra
         /// Shared by every call of this function, so concurrent evaluations write native error text
         /// into the same 400 bytes.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
 

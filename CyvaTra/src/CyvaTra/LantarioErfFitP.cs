@@ -14,7 +14,7 @@ namespace CyvaTra
         readonly ParameterInfo[] functionParameters;       
         string functionName = "LantarioErfFitP";
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// The fit yields one value. Evaluate resets this public static to 1 before sizing the

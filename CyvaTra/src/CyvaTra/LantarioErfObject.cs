@@ -15,7 +15,7 @@ public class LantarioErfObject : ICustomFunction
     /// One required number, so optional arguments begin at index 1.
     /// </summary>
     public static int BaseParametersCount = 1;
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     public static int PARAM_VIEW_PRECISION = 15;
     private readonly ParameterInfo[] functionParameters;
     private string functionName = "LantarioErfObject";

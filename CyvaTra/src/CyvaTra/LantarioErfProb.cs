@@ -26,7 +26,7 @@ namespace CyvaTra
         /// <summary>
         /// One buffer is shared across all calls, and the core overwrites it.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// x and h are required, so Cumulative is at index 2 and bounds start at index 3.

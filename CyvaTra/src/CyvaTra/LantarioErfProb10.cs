@@ -16,7 +16,7 @@ namespace CyvaTra
         /// Shared by every call of this function, so concurrent evaluations could overwrite each
         /// other's error text; the native side gets its 400 bytes to write into.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Count of arguments before Cumulative: x and h. Cumulative sits at this index and the
         /// bound arguments start one past it.

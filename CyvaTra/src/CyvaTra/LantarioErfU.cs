@@ -108,7 +108,7 @@ namespace CyvaTra
         /// One buffer shared by all calls of this function; it is read only after a native call
         /// returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];     //if previous error message was too long don't forget to update this value
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];     //if previous error message was too long don't forget to update this value
 
         /// <summary>
         /// Coerces h and U, applies the optional bounds and shift, then samples one value or fills

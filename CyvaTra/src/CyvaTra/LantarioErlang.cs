@@ -27,7 +27,7 @@ namespace CyvaTra
         /// <summary>
         /// Static and shared across all calls, so simultaneous evaluations share one error buffer.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Returns 0 on failure with error text in error_bufer; U is passed by reference so the

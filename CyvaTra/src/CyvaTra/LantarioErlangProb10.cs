@@ -16,7 +16,7 @@ namespace CyvaTra
         /// Static, so one buffer is shared by all evaluations of this function; concurrent calls
         /// can overwrite each other's error text. The native side writes into these 400 bytes.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// x, m and beta come first; Cumulative is at index 3 and bounds begin at index 4.
         /// </summary>

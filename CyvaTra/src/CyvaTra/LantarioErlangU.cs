@@ -110,7 +110,7 @@ namespace CyvaTra
         /// Shared by all calls of this function type; it holds the native error text and is read
         /// only when a native call returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];     //if previous error message was too long don't forget to update this value
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];     //if previous error message was too long don't forget to update this value
 
         /// <summary>
         /// Coerces m, beta and U, applies the optional bounds and shift, and samples one value or

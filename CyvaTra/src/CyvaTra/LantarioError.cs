@@ -27,7 +27,7 @@ namespace CyvaTra
         /// <summary>
         /// One static buffer for all calls, overwritten by each failing native call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         /// <summary>

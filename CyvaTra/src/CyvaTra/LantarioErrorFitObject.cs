@@ -17,7 +17,7 @@ namespace CyvaTra
     /// </example>
     public class LantarioErrorFitObject : ICustomFunction
     {
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Number of fitted parameters (median, shape and complexity). It sets the size of each
         /// result buffer and the smallest number of data values accepted.

@@ -89,7 +89,7 @@ namespace CyvaTra
         #region Errors
 
         // to be used to return error
-        private static byte[]? error_buffer = new byte[400];
+        private static byte[]? error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         #endregion
 

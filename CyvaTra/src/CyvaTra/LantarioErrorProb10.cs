@@ -16,7 +16,7 @@ namespace CyvaTra
         /// A static buffer shared by all calls of this function, so simultaneous evaluations can
         /// clobber each other's message. The core writes into these 400 bytes on failure.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Four leading arguments: x, mu, sigma, nu. Cumulative is index 4 and bounds start at
         /// index 5; change this if a parameter is added.

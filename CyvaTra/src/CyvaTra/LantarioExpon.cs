@@ -26,7 +26,7 @@ namespace CyvaTra
         /// <summary>
         /// Static and shared by every evaluation of this function.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Returns 0 on failure with text in error_bufer; idTwister -1 is the value always passed

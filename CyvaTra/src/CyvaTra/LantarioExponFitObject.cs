@@ -15,7 +15,7 @@ namespace CyvaTra
     /// </example>
     public class LantarioExponFitObject : ICustomFunction
     {
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// One fitted parameter (the mean). It sizes the result buffers and sets the minimum data
         /// count.

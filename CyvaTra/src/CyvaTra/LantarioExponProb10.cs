@@ -16,7 +16,7 @@ namespace CyvaTra
         /// Shared static buffer for the native error text; concurrent evaluations of this function
         /// can overwrite it. Holds 400 bytes.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// x and beta precede Cumulative, which is therefore at index 2; bounds follow at index 3.
         /// </summary>

@@ -17,7 +17,7 @@ namespace CyvaTra
     /// </example>
     public class LantarioExtValueMaxFitObject : ICustomFunction
     {
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Two fitted parameters, given in the order shape then scale. This is also the minimum
         /// number of data values.

@@ -16,7 +16,7 @@ namespace CyvaTra
         /// The 400-byte buffer the core fills with error text. It is static, so all evaluations of
         /// this function share it and parallel calls may overwrite it.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// x, a and b are the leading arguments; Cumulative is at index 3 and bound arguments start
         /// at index 4.

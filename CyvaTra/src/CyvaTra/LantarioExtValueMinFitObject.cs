@@ -17,7 +17,7 @@ namespace CyvaTra
     /// </example>
     public class LantarioExtValueMinFitObject : ICustomFunction
     {
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Two fitted parameters, shape then scale. This is also the least number of data values
         /// accepted.

@@ -20,7 +20,7 @@ namespace CyvaTra
         /// Shared by every instance and every call, so concurrent evaluations write the core's
         /// error text into the same 400 bytes.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName = "LantarioExtValueMinProb10";
         /// <summary>
         /// Index of the first optional argument; Cumulative sits here and the bound arguments

@@ -30,7 +30,7 @@ namespace CyvaTra
 
         }
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         string functionName = "LantarioExtremeRange";
         public string Name
         {

@@ -136,6 +136,6 @@ namespace CyvaTra
             return functionName;
         }
 
-        static private byte[] error_buffer = new byte[400];
+        static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 }

@@ -16,7 +16,7 @@ namespace CyvaTra
     /// </example>
     public class LantarioFFitObject : ICustomFunction
     {
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Two fitted parameters, xi then zeta. This is also the minimum number of data values.
         /// </summary>

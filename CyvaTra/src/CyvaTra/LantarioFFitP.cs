@@ -56,7 +56,7 @@ public class LantarioFFitP : ICustomFunction
                                              double[]? pShiftValue = null,
                                              byte[]? error_bufer = null);
     public static int rc_len = 2;
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
     {
         int data_rows = 0, data_cols = 0;

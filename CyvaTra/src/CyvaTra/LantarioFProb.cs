@@ -20,7 +20,7 @@ namespace CyvaTra
         /// Spreadsheet function LantarioFProb. Its 400-byte error buffer is shared by all instances
         /// and is filled by the native call. The text is read back only after that call returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This is the number of required arguments (x, nu1, nu2) and also the index of the
         /// optional cumulative flag. With 3, a call with 4 arguments sets only cumulative, and 5 or

@@ -20,7 +20,7 @@ namespace CyvaTra
         /// One static buffer for all instances and calls, which the core fills with its error
         /// message.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName = "LantarioFProb10";
         /// <summary>
         /// Cumulative is read at this index; bound arguments follow it.

@@ -88,7 +88,7 @@ namespace CyvaTra
         /// One buffer is shared by every call of this function, so concurrent evaluations could
         /// overwrite each other's message.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {

@@ -16,7 +16,7 @@ namespace CyvaTra
     /// </example>
     public class LantarioFatigueFitObject : ICustomFunction
     {
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Three fitted parameters: alpha, beta and shift. This also sets the minimum number of
         /// data values.

@@ -25,7 +25,7 @@ namespace CyvaTra
         /// One 400-byte buffer is shared by all instances. The native call writes its error text
         /// here, and ReturnErrorStr reads it back only when the call returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This is the number of required arguments and also the index of the cumulative flag. With
         /// 4, a call with 5 arguments sets only cumulative, and a call with 6 or more also builds

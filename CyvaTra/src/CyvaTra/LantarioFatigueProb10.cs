@@ -20,7 +20,7 @@ namespace CyvaTra
         /// Static, so all instances and calls share one 400-byte error area that the core writes
         /// into.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName = "LantarioFatigueProb10";
         /// <summary>
         /// Four required arguments, so Cumulative is the fifth argument and the bound arguments

@@ -20,7 +20,7 @@ using System.Globalization;
         /// This buffer is static, so every evaluation of this function shares the same 400 bytes
         /// for native error messages; it is overwritten on each failing call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Three required distribution parameters come first, so U sits at index 3 and the optional
@@ -216,7 +216,7 @@ using System.Globalization;
         /// This buffer is shared by all evaluations of this function and is overwritten on each
         /// failing native call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Two required degrees of freedom come first, so U sits at index 2 and the optional Min,
@@ -379,7 +379,7 @@ using System.Globalization;
         /// This buffer is shared by all evaluations of this function and is overwritten on each
         /// failing native call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Three value and probability pairs make six required parameters, so U sits at index 6 and

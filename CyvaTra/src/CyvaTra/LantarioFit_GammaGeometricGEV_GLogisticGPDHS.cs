@@ -124,7 +124,7 @@ namespace CyvaTra
             return functionName;
         }
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     /// <summary>
@@ -223,7 +223,7 @@ namespace CyvaTra
             return functionName;
         }
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     /// <summary>
@@ -319,7 +319,7 @@ namespace CyvaTra
             return functionName;
         }
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     /// <summary>
@@ -415,7 +415,7 @@ namespace CyvaTra
             return functionName;
         }
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     /// <summary>
@@ -550,7 +550,7 @@ namespace CyvaTra
             return functionName;
         }
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     /// <summary>
@@ -647,6 +647,6 @@ namespace CyvaTra
             return functionName;
         }
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 }

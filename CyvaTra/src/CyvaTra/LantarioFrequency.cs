@@ -17,7 +17,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared by every call of this function.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		#endregion
 
         public LantarioFrequency()

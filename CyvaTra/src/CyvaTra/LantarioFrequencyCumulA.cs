@@ -15,7 +15,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioFrequencyCumulA : ICustomFunction
     {
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         string functionName = "LantarioFrequencyCumulA";
         readonly ParameterInfo[] functionParameters;

@@ -66,7 +66,7 @@ namespace CyvaTra
         /// This buffer is static, so every evaluation of this function shares it; the native call
         /// writes its error text here and ReturnErrorStr reads it back after a failed call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name { get { return this.functionName; } }
         ParameterInfo[] IFunction.Parameters { get { return this.functionParameters; } }
@@ -241,7 +241,7 @@ namespace CyvaTra
                 new ParameterInfo(ParameterType.Number, ParameterAttributes.OptionalValue) { ConvertEmptyValueToZero = false }
             };
         }
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name { get { return this.functionName; } }
         ParameterInfo[] IFunction.Parameters { get { return this.functionParameters; } }
@@ -381,7 +381,7 @@ namespace CyvaTra
                 new ParameterInfo(ParameterType.Number, ParameterAttributes.OptionalValue) { ConvertEmptyValueToZero = false }
             };
         }
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name { get { return this.functionName; } }
         ParameterInfo[] IFunction.Parameters { get { return this.functionParameters; } }
@@ -523,7 +523,7 @@ namespace CyvaTra
                 new ParameterInfo(ParameterType.Number, ParameterAttributes.OptionalValue) { ConvertEmptyValueToZero = false }
             };
         }
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name { get { return this.functionName; } }
         ParameterInfo[] IFunction.Parameters { get { return this.functionParameters; } }
@@ -663,7 +663,7 @@ namespace CyvaTra
                 new ParameterInfo(ParameterType.Number, ParameterAttributes.OptionalValue) { ConvertEmptyValueToZero = false }
             };
         }
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name { get { return this.functionName; } }
         ParameterInfo[] IFunction.Parameters { get { return this.functionParameters; } }

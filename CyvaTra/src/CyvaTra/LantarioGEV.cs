@@ -33,7 +33,7 @@ namespace CyvaTra
         /// Shared by every instance and every evaluation, so concurrent evaluations can overwrite
         /// each other's error text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Index of the first optional parameter: U sits at this position and the extended

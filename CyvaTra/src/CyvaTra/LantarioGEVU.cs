@@ -72,7 +72,7 @@ namespace CyvaTra
         /// This buffer is shared by every evaluation of this class. It is meaningful only after a
         /// call that returned 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// U is read at index 3 and the extended arguments from index 4 onward. Changing the base
         /// parameter list means changing this value too.

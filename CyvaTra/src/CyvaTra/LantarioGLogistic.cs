@@ -33,7 +33,7 @@ namespace CyvaTra
         /// A single static buffer for all instances, so an error message can be overwritten by
         /// another evaluation before it is read.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Position of U in the argument list; extended parameters start right after it.

@@ -72,7 +72,7 @@ namespace CyvaTra
         /// The error buffer is shared by all evaluations of this class. It is read only after a
         /// native call returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// U is taken from index 3, and CDistrExtendedParams reads its arguments starting after
         /// that index.

@@ -30,7 +30,7 @@ namespace CyvaTra
         /// <summary>
         /// Static and shared by all evaluations, so error text from concurrent calls can mix.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Index of the optional U argument; everything after it is treated as extended parameters.

@@ -15,7 +15,7 @@ namespace CyvaTra
     {
         #region "Varables & Constants definition"
 
-        private static byte[] error_buffer = new byte[400]; // byte array filled with zeros
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE]; // byte array filled with zeros
         /// <summary>
         /// Shared across all instances and reset to 3 at the start of every evaluation, so the
         /// output loop always stops after three values.

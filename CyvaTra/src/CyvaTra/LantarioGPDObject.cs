@@ -51,7 +51,7 @@ public class LantarioGPDObject : ICustomFunction
     /// </summary>
     public static int BaseParametersCount = 3;
     public static int PARAM_VIEW_PRECISION = 15;
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     #region ICustomFunction Members
     public string Name
     {

@@ -30,7 +30,7 @@ namespace CyvaTra
         /// Shared by all calls of this class. It is passed to the core and read back only when the
         /// core returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         // ----------- Custom function overriden end
 
 

@@ -17,7 +17,7 @@ namespace CyvaTra
 		/// One 400-byte buffer shared by every call of this class; the native engine writes its
 		/// error text here and it is read right after a failed call, so calls must not overlap.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		/// <summary>
 		/// Single-value entry point. A zero return byte means failure with the reason in

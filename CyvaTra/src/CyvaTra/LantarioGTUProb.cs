@@ -38,7 +38,7 @@ namespace CyvaTra
 		/// Static, so every instance and every concurrent evaluation shares this buffer for the
 		/// native error text.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		/// <summary>
 		/// This must match the number of required entries above; for example, 7 places Cumulative
 		/// at index 7 and the bounds arguments from index 8.

@@ -31,7 +31,7 @@ namespace CyvaTra
         /// One buffer for every call of this class. It is read by ReturnErrorStr only after the
         /// core returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         // ----------- Custom function overriden end
 
 

@@ -17,7 +17,7 @@ namespace CyvaTra
 		/// One 400-byte error buffer shared by all calls of this class, read right after a failed
 		/// native call, so calls must not overlap.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		/// <summary>
 		/// Single-value entry point. A zero return byte means failure with its text in error_bufer;

@@ -51,7 +51,7 @@ namespace CyvaTra
         /// Static, so every instance and every evaluation shares one message buffer, and the
         /// message is read back only right after the failing call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         string functionName = "LantarioGamma";
         //--------------------
         public static int BaseParametersCount = 2;

@@ -58,7 +58,7 @@ namespace CyvaTra
         /// Shared across all instances and evaluations, and read only right after a failing call
         /// returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         string functionName = "LantarioGammaAlt";
         //--------------------
         public static int BaseParametersCount = 6;

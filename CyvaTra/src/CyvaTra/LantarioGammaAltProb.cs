@@ -25,7 +25,7 @@ namespace CyvaTra
         /// The error buffer is shared by all instances and holds 400 bytes. The native call writes
         /// into it, and it is read only when that call returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// The seven required arguments are x plus three value/probability pairs, so index 7 is the
         /// cumulative flag. A call with 8 arguments sets only cumulative, and 9 or more also reads

@@ -20,7 +20,7 @@ namespace CyvaTra
         /// Static and shared, so every call, from any instance, reuses this 400-byte buffer for the
         /// core's error text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName = "LantarioGammaAltProb10";
         /// <summary>
         /// Seven required arguments, x and the six pair values, so Cumulative is the eighth

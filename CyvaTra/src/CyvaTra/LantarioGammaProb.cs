@@ -25,7 +25,7 @@ namespace CyvaTra
         /// The 400-byte error buffer is shared by all instances and written by the native call. It
         /// is read only when that call returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This is the number of required arguments and the index of the cumulative flag. With 3, a
         /// call with 4 arguments sets only cumulative, and 5 or more also reads the bounds and

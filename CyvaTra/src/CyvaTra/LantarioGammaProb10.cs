@@ -20,7 +20,7 @@ namespace CyvaTra
         /// One static 400-byte buffer shared by all calls, which the core fills with its error
         /// text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName = "LantarioGammaProb10";
         /// <summary>
         /// Index of Cumulative; any argument after it is treated as a bound argument.

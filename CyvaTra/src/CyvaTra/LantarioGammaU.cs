@@ -72,7 +72,7 @@ namespace CyvaTra
         /// One buffer is shared by every evaluation of this class. It is read back only right after
         /// a call that returned 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// U sits at this index. The extended arguments start right after it, so this value must
         /// match the parameter layout above.

@@ -47,7 +47,7 @@ namespace CyvaTra
         /// <summary>
         /// One static buffer shared by every instance, read back only after a failing call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         //------------------
         string functionName = "LantarioGeometric";
         //--------------------

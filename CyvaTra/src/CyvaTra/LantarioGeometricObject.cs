@@ -42,7 +42,7 @@ public class LantarioGeometricObject : ICustomFunction
     /// </summary>
     public static int BaseParametersCount = 1;
     public static int PARAM_VIEW_PRECISION = 15;
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     #region ICustomFunction Members
     public string Name
     {

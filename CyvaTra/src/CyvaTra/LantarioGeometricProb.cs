@@ -25,7 +25,7 @@ namespace CyvaTra
         /// The error buffer is shared by all instances, holds 400 bytes, and is filled by the
         /// native call. It is read only after that call returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// The two required arguments are x and p, so index 2 is the cumulative flag. A call with 3
         /// arguments sets only cumulative, and 4 or more also reads the bounds and shift

@@ -180,7 +180,7 @@ namespace CyvaTra
         /// One buffer per class, shared by every call. The core fills it, and ReturnErrorStr reads
         /// it back only when the core returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
     }
 

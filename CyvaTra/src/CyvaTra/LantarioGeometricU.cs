@@ -68,7 +68,7 @@ namespace CyvaTra
         /// One buffer is shared by all evaluations of this class. Its contents matter only right
         /// after a call that returned 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// With only p as a base parameter, U is at index 1 and the extended arguments start at
         /// index 2.

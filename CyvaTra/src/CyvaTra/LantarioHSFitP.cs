@@ -15,7 +15,7 @@ namespace CyvaTra
     {
         #region "Varables & Constants definition"
 
-        private static byte[] error_buffer = new byte[400]; // byte array filled with zeros
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE]; // byte array filled with zeros
         /// <summary>
         /// Shared static field, reset to 2 at the start of each evaluation so the output loop stops
         /// after two values.

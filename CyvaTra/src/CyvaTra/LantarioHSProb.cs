@@ -16,7 +16,7 @@ namespace CyvaTra
                 private readonly ParameterInfo[] functionParameters;
                 private string functionName = "LantarioHSProb";
                 // **
-                private static byte[] error_buffer = new byte[400];
+                private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
                 /// <summary>
                 /// Count of leading arguments before the optional block. The cumulative flag sits
                 /// at this index and the bounds and shift block starts here, so it must match the

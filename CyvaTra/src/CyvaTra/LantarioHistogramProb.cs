@@ -35,7 +35,7 @@ namespace CyvaTra
 		/// Static, so every instance and every concurrent evaluation shares this buffer for the
 		/// native error text.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		public static int BaseParametersCount = 4;
 		
 		public LantarioHistogramProb()

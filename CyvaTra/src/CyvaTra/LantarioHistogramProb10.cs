@@ -34,7 +34,7 @@ namespace CyvaTra
         /// One 400-byte buffer shared by every call of this class. The core writes its error text
         /// here, and ReturnErrorStr reads it back only when the core returns zero.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioHistogramProb10()
         {
@@ -239,7 +239,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared per-class error buffer, filled by the core only on failure.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioHSProb10()
         {
@@ -416,7 +416,7 @@ namespace CyvaTra
         #region Initialization
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioHypergeoDProb10";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioHypergeoDProb10()
         {
@@ -596,7 +596,7 @@ namespace CyvaTra
         #region Initialization
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioHypergeoMProb10";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioHypergeoMProb10()
         {
@@ -783,7 +783,7 @@ namespace CyvaTra
         #region Initialization
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioHypergeoProb10";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioHypergeoProb10()
         {

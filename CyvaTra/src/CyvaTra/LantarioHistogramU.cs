@@ -18,7 +18,7 @@ namespace CyvaTra
         /// One 400-byte error buffer shared by all calls of this class; it holds the native error
         /// text only until the next call, so calls must not overlap.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Single-value entry point; f holds f_count weights. A zero return byte means failure with

@@ -32,7 +32,7 @@ namespace CyvaTra
 		/// Shared by every instance and call, so concurrent evaluations write into the same
 		/// 400-byte message area.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		private string functionName = "LantarioHypergeoD";
 
 		/// <summary>

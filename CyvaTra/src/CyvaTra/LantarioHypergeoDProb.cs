@@ -16,7 +16,7 @@ namespace CyvaTra
                 private readonly ParameterInfo[] functionParameters;
                 private string functionName = "LantarioHypergeoDProb";
                 // **
-                private static byte[] error_buffer = new byte[400];
+                private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
                 /// <summary>
                 /// There are four leading arguments here (x, s, n, M), so the cumulative flag is at
                 /// index 4 and bounds and shift start there. Keep this in step with the parameter

@@ -21,7 +21,7 @@ namespace CyvaTra
         /// Static and shared by every call. The text the core writes on failure is read back right
         /// after the same call, so concurrent evaluations can mix up messages.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioHypergeoD_Core(out double rc, double s, double n, double M, ref double U, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, int idTwister = -1, byte[] error_bufer = null);

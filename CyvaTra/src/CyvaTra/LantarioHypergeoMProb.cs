@@ -16,7 +16,7 @@ namespace CyvaTra
                 private readonly ParameterInfo[] functionParameters;
                 private string functionName = "LantarioHypergeoMProb";
                 // **
-                private static byte[] error_buffer = new byte[400];
+                private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
                 /// <summary>
                 /// Five leading arguments (x, s, n, M, max) put the cumulative flag at index 5.
                 /// This count must change together with the parameter table and the indexes read in

@@ -21,7 +21,7 @@ namespace CyvaTra
         /// Static and shared across instances and calls. A failed core call writes its message here
         /// and it is read back at once, so overlapping evaluations may clash.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioHypergeoM_Core(out double rc, double s, double n, double M, double max, ref double U, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, int idTwister = -1, byte[] error_bufer = null);

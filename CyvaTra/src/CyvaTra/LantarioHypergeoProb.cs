@@ -16,7 +16,7 @@ namespace CyvaTra
                 private readonly ParameterInfo[] functionParameters;
                 private string functionName = "LantarioHypergeoProb";
                 // **
-                private static byte[] error_buffer = new byte[400];
+                private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
                 /// <summary>
                 /// Four leading arguments (x, n, D, M) place the cumulative flag at index 4. Keep
                 /// this in line with the parameter table.

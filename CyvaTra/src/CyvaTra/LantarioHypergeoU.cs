@@ -77,7 +77,7 @@ namespace CyvaTra
         /// One buffer shared by every instance of this class and by both native entry points; the
         /// native side writes its failure text here and ReturnErrorStr reads it back.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         ParameterInfo[] IFunction.Parameters { get { return functionParameters; } }

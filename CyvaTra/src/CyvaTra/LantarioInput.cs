@@ -20,7 +20,7 @@ namespace CyvaTra
 
         private string functionName = "LantarioInput";
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name
         {

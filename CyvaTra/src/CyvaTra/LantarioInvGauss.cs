@@ -22,7 +22,7 @@ namespace CyvaTra
         /// One static buffer is shared by every instance and call, so a native error message is
         /// read back right after the failing call, before another call can overwrite it.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName = "LantarioInvGauss";
         /// <summary>
         /// Index of the first optional argument (U); every optional argument is located relative to

@@ -119,7 +119,7 @@ namespace CyvaTra
             return functionName;
         }
       
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Count of fitted parameters; it sizes both output arrays and sets the minimum data
         /// length.

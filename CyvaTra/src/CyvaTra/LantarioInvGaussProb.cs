@@ -16,7 +16,7 @@ namespace CyvaTra
                 private readonly ParameterInfo[] functionParameters;
                 private string functionName = "LantarioInvGaussProb";
                 // **
-                private static byte[] error_buffer = new byte[400];
+                private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
                 /// <summary>
                 /// Three leading arguments (x, mu, lambda) put the cumulative flag at index 3. This
                 /// must match the parameter table.

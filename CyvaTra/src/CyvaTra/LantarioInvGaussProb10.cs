@@ -16,7 +16,7 @@ namespace CyvaTra
         /// One buffer is shared by every call of this function. The core writes its error text
         /// here, and it is read only when the core reports failure.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This is the number of required arguments. It is also the index of the optional
         /// Cumulative argument, so Cumulative is argument 3 and any bounds or shift arguments start

@@ -22,7 +22,7 @@ namespace CyvaTra
         /// One static buffer is shared by every instance and call; the message is read right after
         /// a failing call, before another call overwrites it.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName = "LantarioInvHypergeo";
         /// <summary>
         /// Three required arguments, so U sits at index 3 and the extended arguments follow it.

@@ -20,7 +20,7 @@ namespace CyvaTra
 		/// Shared by every call of this function; the native call writes its message here, so
 		/// concurrent evaluations could overwrite each other's text.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		/// <summary>
 		/// Four required arguments: x, s, D and M. Argument index 4 is the cumulative flag and
 		/// later ones go to CDistrExtendedParams.

@@ -16,7 +16,7 @@ namespace CyvaTra
         /// One buffer is shared by every call of this function. The core writes its error text
         /// here, and it is read only after a failed call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This is the number of required arguments: x, s, D and M. Cumulative is therefore
         /// argument 4, and any bounds or shift arguments start at argument 5.

@@ -18,7 +18,7 @@ namespace CyvaTra
     {
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioInvMultiHypergeo2_Core([Out] double[] rc, int rc_len, [In] double[] s, int w, [In] double[] D, int w2, int idTwister, [Out] byte[] error_buffer);
-        static byte[] error_buffer = new byte[400]; 
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE]; 
         readonly ParameterInfo[] functionParameters;
         string functionName = "LantarioInvMultiHypergeo2";
 

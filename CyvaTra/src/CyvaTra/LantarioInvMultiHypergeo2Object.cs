@@ -15,7 +15,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioInvMultiHypergeo2Object : ICustomFunction
     {
-        static byte[] error_buffer = new byte[400]; 
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE]; 
         readonly ParameterInfo[] functionParameters;
         string functionName = "LantarioInvMultiHypergeo2Object";
         /// <summary>

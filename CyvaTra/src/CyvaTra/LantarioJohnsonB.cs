@@ -22,7 +22,7 @@ namespace CyvaTra
         /// One static buffer is shared by every instance and call; it must be read right after a
         /// failing call, before the next call overwrites the message.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName = "LantarioJohnsonB";
         /// <summary>
         /// Four required arguments, so U is at index 4 and the extended arguments start at index 5.

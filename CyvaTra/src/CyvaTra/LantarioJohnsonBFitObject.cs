@@ -141,7 +141,7 @@ namespace CyvaTra
             return functionName;
         }
       
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Full parameter count used to size outputs; the data minimum uses maxCount instead.
         /// </summary>

@@ -20,7 +20,7 @@ namespace CyvaTra
 		/// Static and shared across calls, so the error text from one evaluation can be replaced by
 		/// another running at the same time.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 	    /// <summary>
 	    /// Five required arguments: x and four shape and range values. Index 5 is the cumulative
 	    /// flag.

@@ -16,7 +16,7 @@ namespace CyvaTra
         /// One buffer is shared by all calls of this function. The core fills it with error text,
         /// and it is read only after the core reports failure.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This is the number of required arguments: x, alpha1, alpha2, minimum and maximum.
         /// Cumulative is therefore argument 5, and the extended bounds and shift arguments start at

@@ -62,7 +62,7 @@ namespace CyvaTra
         /// One static buffer shared by every evaluation of this function, so concurrent evaluations
         /// would overwrite each other's error text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterInfo[] IFunction.Parameters { get { return functionParameters; } }
         ParameterType IFunction.ReturnType { get { return ParameterType.Number; } }

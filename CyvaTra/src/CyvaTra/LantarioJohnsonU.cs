@@ -83,7 +83,7 @@ namespace CyvaTra
         /// Shared by every call and every instance, so concurrent evaluations could overwrite each
         /// other's error text.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// U sits right after the required arguments, at index 4, and extended settings start after

@@ -112,7 +112,7 @@ namespace CyvaTra
             return functionName;
         }
       
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Four fitted parameters; sizes the arrays and sets the minimum data length.
         /// </summary>

@@ -13,7 +13,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioJohnsonUFitP : ICustomFunction
     {
-        private static byte[] error_buffer = new byte[400]; // byte array filled with zeros
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE]; // byte array filled with zeros
         /// <summary>
         /// Shared static field, reset to 4 on every evaluation so the output loop writes four
         /// values.

@@ -19,7 +19,7 @@ namespace CyvaTra
 		/// One buffer for all calls of this function; the native library writes any error message
 		/// into it.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 	    /// <summary>
 	    /// Five required arguments, x, alpha1, alpha2, beta and gamma, so optional values start at
 	    /// index 5.

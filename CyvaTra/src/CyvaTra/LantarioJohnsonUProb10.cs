@@ -16,7 +16,7 @@ namespace CyvaTra
         /// One buffer is shared by all calls of this function. The core writes its error text here,
         /// and the text is read only after a failed call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This is the number of required arguments: x, alpha1, alpha2, beta and gamma. Cumulative
         /// is argument 5, and any bounds or shift arguments begin at argument 6.

@@ -59,7 +59,7 @@ namespace CyvaTra
         /// A single static error buffer serves every call of this function, so overlapping
         /// evaluations share the same message storage.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterInfo[] IFunction.Parameters { get { return functionParameters; } }
         ParameterType IFunction.ReturnType { get { return ParameterType.Number; } }

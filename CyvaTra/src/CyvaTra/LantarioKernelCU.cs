@@ -70,7 +70,7 @@ namespace CyvaTra
         /// <summary>
         /// Static, so it is shared by all evaluations of this function.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// U is at index 1, and any extended settings begin at index 2.

@@ -18,7 +18,7 @@ namespace CyvaTra
 		/// <summary>
 		/// Static, so all evaluations share one message area written by the native call.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 	    /// <summary>
 	    /// Only x and Data are required, so the cumulative flag sits at index 2 and extended
 	    /// settings start after it.

@@ -16,7 +16,7 @@ namespace CyvaTra
         /// One buffer is shared by all calls of this function. The core writes its error text here,
         /// and it is read only after a failure.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This is the number of required arguments: x and Data. Cumulative is argument 2, and the
         /// bounds and shift arguments start at argument 3.

@@ -52,7 +52,7 @@ namespace CyvaTra
         public static int BaseParametersCount = 1;
 
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterInfo[] IFunction.Parameters { get { return functionParameters; } }
         ParameterType IFunction.ReturnType { get { return ParameterType.Number; } }

@@ -71,7 +71,7 @@ namespace CyvaTra
         /// Shared between all evaluations, so it keeps the last error written by either native
         /// entry point.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// U is at index 2, and extended settings start at index 3.

@@ -26,7 +26,7 @@ namespace CyvaTra
         /// Shared by every instance and call, so the text read back after a failed core call is
         /// whatever the last failing call wrote.
         /// </summary>
-        private  static byte[] error_buffer = new byte[400];
+        private  static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Count of required arguments; the optional U sits at this index and any arguments after

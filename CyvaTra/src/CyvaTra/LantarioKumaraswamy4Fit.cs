@@ -140,6 +140,6 @@ namespace CyvaTra
         /// </summary>
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioKumaraswamy4Fit_Core(int idTwister, double[] rc, double[] data, int data_len, double Min = 1e100, double Max = 1e100, int[] uncertainty = null, double cMin = 1e100, double cMax = 1e100, double U = 1e100, int rc_len = 1, byte bCahingFunction = 0);
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 }

@@ -140,7 +140,7 @@ namespace CyvaTra
             return functionName;
         }
       
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Full parameter count for the output arrays; the data check uses maxCount.
         /// </summary>

@@ -18,7 +18,7 @@ namespace CyvaTra
 		/// <summary>
 		/// Shared among all evaluations of this function; the native library writes errors here.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 	    /// <summary>
 	    /// Five required arguments, so index 5 is the cumulative flag and indexes 6 and up feed
 	    /// CDistrExtendedParams.

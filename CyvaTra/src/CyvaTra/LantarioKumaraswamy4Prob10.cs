@@ -24,7 +24,7 @@ namespace CyvaTra
         /// One static buffer is shared by every call of this function, and the native call writes
         /// its error message into it.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         public LantarioKumaraswamy4Prob10()
         {
             // Five required arguments and three optional ones. Empty cells stay empty instead of

@@ -41,7 +41,7 @@ namespace CyvaTra
 		/// One buffer is shared by every call of this function. It is read only right after a call
 		/// that returned 0.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		/// <summary>
 		/// The index of the U argument. Every argument after U is handed to CDistrExtendedParams.

@@ -110,7 +110,7 @@ namespace CyvaTra
             return functionName;
         }
       
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Two fitted parameters; sizes the outputs and sets the data minimum.
         /// </summary>

@@ -14,7 +14,7 @@ using DevExpress.Spreadsheet.Functions; using System.Collections.Generic; using 
 		/// BaseParametersCount is the number of required arguments and is also the index of the
 		/// Cumulative flag.
 		/// </summary>
-		private static byte[] error_buffer=new byte[400]; public static int BaseParametersCount = 3;
+		private static byte[] error_buffer=new byte[Utils.ERROR_BUFFERS_SIZE]; public static int BaseParametersCount = 3;
 		
 		/// <summary>
 		/// Returns either a number or an error string, never throws for bad input. Checks run in

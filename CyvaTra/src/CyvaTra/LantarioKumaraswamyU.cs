@@ -42,7 +42,7 @@ namespace CyvaTra
 		/// This buffer is shared by all evaluations of this function. It is read only when the
 		/// preceding call returned 0.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		/// <summary>
 		/// The position of U in the argument list. Any arguments after it are extended parameters.

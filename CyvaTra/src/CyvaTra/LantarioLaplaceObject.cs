@@ -38,7 +38,7 @@ namespace CyvaTra {
 			get { return false; }
 		} 
 
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		/// <summary>
 		/// Optional arguments start at this index; it must equal the number of required entries in
 		/// the parameter array.

@@ -12,7 +12,7 @@ using DevExpress.Spreadsheet.Functions; using System.Collections.Generic; using 
 		/// The static buffer is shared by all callers. BaseParametersCount is both the count of
 		/// required arguments and the position of Cumulative.
 		/// </summary>
-		private static byte[] error_buffer=new byte[400]; public static int BaseParametersCount = 3;
+		private static byte[] error_buffer=new byte[Utils.ERROR_BUFFERS_SIZE]; public static int BaseParametersCount = 3;
 		
 		/// <summary>
 		/// Validation stops at the first bad argument and returns a message naming it.

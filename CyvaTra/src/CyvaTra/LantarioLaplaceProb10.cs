@@ -25,7 +25,7 @@ namespace CyvaTra
         /// One static buffer is shared by every call of this function and receives the native error
         /// message.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         public LantarioLaplaceProb10()
         {
             // Three required arguments and three optional ones. Empty cells stay empty instead of

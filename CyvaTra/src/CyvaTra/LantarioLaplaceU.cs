@@ -41,7 +41,7 @@ namespace CyvaTra
 		/// Shared by every call of this function. Its contents matter only after a call that
 		/// returned 0.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		/// <summary>
 		/// The index of U. Arguments beyond it go to CDistrExtendedParams.

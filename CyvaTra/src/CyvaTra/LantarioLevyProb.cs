@@ -12,7 +12,7 @@ using DevExpress.Spreadsheet.Functions; using System.Collections.Generic; using 
 		/// error_buffer is static and shared, so concurrent evaluations would write to the same
 		/// buffer. BaseParametersCount also indexes Cumulative.
 		/// </summary>
-		private static byte[] error_buffer=new byte[400]; public static int BaseParametersCount = 3;
+		private static byte[] error_buffer=new byte[Utils.ERROR_BUFFERS_SIZE]; public static int BaseParametersCount = 3;
 		
 		/// <summary>
 		/// Each required argument is coerced in turn, and the first one that cannot be converted

@@ -39,7 +39,7 @@ namespace CyvaTra
 		/// <summary>
 		/// A single buffer serves all calls of this function. It is read only after a failed call.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		/// <summary>
 		/// Arguments after index 2 (U) are handled as extended parameters.

@@ -25,7 +25,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared by every instance and call, so the error text reflects the last failing call.
         /// </summary>
-        private  static byte[] error_buffer = new byte[400];
+        private  static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Count of required arguments; U sits at index 2 and later arguments are read as extended

@@ -38,7 +38,7 @@ namespace CyvaTra {
 			get { return false; }
 		} 
 
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		/// <summary>
 		/// Optional arguments start here; it must match the two required entries above, or the
 		/// extras would be read from the wrong slots.

@@ -12,7 +12,7 @@ using DevExpress.Spreadsheet.Functions; using System.Collections.Generic; using 
 		/// The buffer is static, so all evaluations share one message area. BaseParametersCount (3)
 		/// is where Cumulative sits.
 		/// </summary>
-		private static byte[] error_buffer=new byte[400]; public static int BaseParametersCount = 3;
+		private static byte[] error_buffer=new byte[Utils.ERROR_BUFFERS_SIZE]; public static int BaseParametersCount = 3;
 		
 		/// <summary>
 		/// Any invalid argument produces an error string instead of a number, so the cell never

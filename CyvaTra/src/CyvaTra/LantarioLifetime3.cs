@@ -52,7 +52,7 @@ namespace CyvaTra
         /// Shared by every evaluation of this function, it receives the native error text when a
         /// call returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Count of distribution parameters before the optional U. Parameter index 3 is U, and

@@ -65,7 +65,7 @@ byte bCahingFunction = 0
         /// call.
         /// </summary>
         public static int rc_len = 3;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         [DllImport("ModelRisk_CoreForLIB.dll")]
         public extern static byte LantarioLifetime3FitP_Core(

@@ -39,7 +39,7 @@ namespace CyvaTra {
 			get { return false; }
 		} 
 
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		/// <summary>
 		/// Three required arguments, so optional ones begin at index 3; change this together with
 		/// the array above.

@@ -12,7 +12,7 @@ using DevExpress.Spreadsheet.Functions; using System.Collections.Generic; using 
 		/// BaseParametersCount is 4 here because of the extra shape argument, so Cumulative is at
 		/// index 4 and bounds start after it. The static buffer is shared by every call.
 		/// </summary>
-		private static byte[] error_buffer=new byte[400]; public static int BaseParametersCount = 4;
+		private static byte[] error_buffer=new byte[Utils.ERROR_BUFFERS_SIZE]; public static int BaseParametersCount = 4;
 		
 		/// <summary>
 		/// Arguments are checked in order, x first and then a, b and c, and the first failure

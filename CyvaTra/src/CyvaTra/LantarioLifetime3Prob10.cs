@@ -26,7 +26,7 @@ namespace CyvaTra
 		/// Shared by every call of this function, so the error text read after a failed call is
 		/// whatever the native side last wrote into it.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400]; // error string buffer, wil be initialized only once at the first use
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE]; // error string buffer, wil be initialized only once at the first use
 
 		/// <summary>
 		/// Number of leading arguments (x, a, b, c); the optional cumulative flag sits at this

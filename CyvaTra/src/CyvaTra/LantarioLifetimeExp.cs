@@ -49,7 +49,7 @@ namespace CyvaTra
         /// <summary>
         /// Static, so every evaluation of this function reuses it to receive native error text.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Two distribution parameters. Index 2 is U, and the arguments after it go to

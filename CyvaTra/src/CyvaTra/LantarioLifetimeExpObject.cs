@@ -38,7 +38,7 @@ namespace CyvaTra {
 			get { return false; }
 		} 
 
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		/// <summary>
 		/// Index of the first optional argument; it equals the two required entries in the
 		/// parameter array.

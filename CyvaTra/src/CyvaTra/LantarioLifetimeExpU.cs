@@ -51,7 +51,7 @@ namespace CyvaTra
         /// One buffer shared by every instance and by both entry points. It is read only right
         /// after a call returns zero.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Index of U in the parameter list. Parameters a and b come before it, and the extended
         /// parameters follow it.

@@ -51,7 +51,7 @@ namespace CyvaTra
         /// <summary>
         /// Static error buffer, reused by every evaluation of this function.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Three distribution parameters, so index 3 is U and later arguments are extended

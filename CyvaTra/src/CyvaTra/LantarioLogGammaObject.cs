@@ -40,7 +40,7 @@ namespace CyvaTra {
 			get { return false; }
 		} 
 
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		/// <summary>
 		/// Three required arguments, so extended options start at index 3; keep this in step with
 		/// the array above.

@@ -13,7 +13,7 @@ using System;
 /// </summary>
 public class LantarioLogLaplaceObject : ICustomFunction
 {
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     /// <summary>
     /// Must equal the three Required entries, because extended arguments start at this index.
     /// </summary>

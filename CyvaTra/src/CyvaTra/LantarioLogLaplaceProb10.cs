@@ -27,7 +27,7 @@ namespace CyvaTra {
         /// Static, so every call through this class reuses the same 400-byte buffer for native
         /// error text.
         /// </summary>
-        static private byte[] error_buffer = new byte[400];
+        static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Number of required arguments, which is also the index of Cumulative. It must match the
         /// required entries below, or the optional arguments are read from the wrong positions.

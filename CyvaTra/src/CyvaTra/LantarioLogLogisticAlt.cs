@@ -22,7 +22,7 @@ namespace CyvaTra
         /// text read after a failed call comes from the most recent call; concurrent evaluations
         /// would share it.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Number of required arguments; the optional U sits at this index and any bound or shift
         /// arguments follow it.

@@ -20,7 +20,7 @@ namespace CyvaTra
         /// Shared by all calls of this function; each native call overwrites it, so it holds only
         /// the latest error message and concurrent evaluations would share it.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Six required arguments; the optional U is at index 6, with bound and shift arguments
         /// after it.

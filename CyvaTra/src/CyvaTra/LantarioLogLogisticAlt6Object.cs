@@ -13,7 +13,7 @@ using System;
 /// </summary>
 public class LantarioLogLogisticAlt6Object : ICustomFunction
 {
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     /// <summary>
     /// Six required arguments. Extended arguments are read from index 6, so this must stay equal to
     /// the Required count.

@@ -54,7 +54,7 @@ namespace CyvaTra
         /// Shared by every call on this class, so two evaluations running at once can overwrite
         /// each other's message.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
 
          /// <summary>

@@ -27,7 +27,7 @@ namespace CyvaTra {
         /// <summary>
         /// One 400-byte error buffer is shared by all calls through this class.
         /// </summary>
-        static private byte[] error_buffer = new byte[400];
+        static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Seven required arguments: x and three value/probability pairs. Cumulative sits at index
         /// 7, and bound settings start at index 8.

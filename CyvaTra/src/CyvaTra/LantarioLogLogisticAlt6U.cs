@@ -122,7 +122,7 @@ namespace CyvaTra
         /// Shared by every evaluation of this function type, so a message from one call stays until
         /// the next failing call overwrites it.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Index of the first optional argument (U). The extended parameters start after it.
         /// </summary>

@@ -13,7 +13,7 @@ using System;
 /// </summary>
 public class LantarioLogLogisticAltObject : ICustomFunction
 {
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     /// <summary>
     /// Five required arguments. Extended arguments start at index 5, so this must match the
     /// Required count.

@@ -51,7 +51,7 @@ namespace CyvaTra
         /// <summary>
         /// Static, so all calls on this class write into the same message buffer.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
 
          /// <summary>

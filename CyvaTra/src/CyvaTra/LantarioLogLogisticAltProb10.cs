@@ -26,7 +26,7 @@ namespace CyvaTra {
         /// <summary>
         /// Static 400-byte buffer reused by every call of this class for native error text.
         /// </summary>
-        static private byte[] error_buffer = new byte[400];
+        static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Six required arguments, so Cumulative is at index 6 and bound settings begin at index 7.
         /// </summary>

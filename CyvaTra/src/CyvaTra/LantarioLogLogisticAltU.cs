@@ -113,7 +113,7 @@ namespace CyvaTra
         /// <summary>
         /// Static, so all evaluations of this function share one message buffer.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// U sits at this index, right after minimum.
         /// </summary>

@@ -13,7 +13,7 @@ using System;
 /// </summary>
 public class LantarioLogLogisticObject : ICustomFunction
 {
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     /// <summary>
     /// Must equal the two Required entries, because extended arguments are read from this index.
     /// </summary>

@@ -44,7 +44,7 @@ namespace CyvaTra
         /// <summary>
         /// One static buffer serves every call on this class.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
 
          /// <summary>

@@ -26,7 +26,7 @@ namespace CyvaTra {
         /// <summary>
         /// Static, so this 400-byte error buffer is shared across all calls of this class.
         /// </summary>
-        static private byte[] error_buffer = new byte[400];
+        static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// x, alpha and beta are required. Cumulative is index 3, and bounds start at index 4.
         /// </summary>

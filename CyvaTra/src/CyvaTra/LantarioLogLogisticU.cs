@@ -95,7 +95,7 @@ namespace CyvaTra
         /// <summary>
         /// One static buffer is shared by all evaluations of this function type.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// With two base parameters, U is argument index 2.
         /// </summary>

@@ -86,7 +86,7 @@ namespace CyvaTra
         /// Shared across calls of this class, so concurrent evaluations can overwrite each other's
         /// error text.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Index of the optional U input, equal to the three required entries. The extended inputs

@@ -24,7 +24,7 @@ namespace CyvaTra
         public static extern byte LantarioLogTriangleFit_Core(int idTwister, double[] rc, double[] data, int data_len, int[] uncertainty,
             double cMin = 1e+100, double cMax = 1e+100, double U = 1e+100, int rc_len = 1,
             byte bCahingFunction = (byte)0);
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioLogTriangleFit()
         {

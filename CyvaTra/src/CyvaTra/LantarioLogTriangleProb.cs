@@ -29,7 +29,7 @@ namespace CyvaTra
         /// Shared by every call, so concurrent evaluations could overwrite each other's error text;
         /// the native side writes its message here when it returns zero.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Count of leading arguments (x, min, mode, max); the cumulative flag sits at this index

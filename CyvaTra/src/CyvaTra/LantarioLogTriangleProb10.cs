@@ -41,7 +41,7 @@ namespace CyvaTra
         /// One buffer shared by all instances and calls, so a concurrent evaluation can replace the
         /// message before ReturnErrorStr reads it.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName = "LantarioLogTriangleProb10";
 
         public LantarioLogTriangleProb10() { }

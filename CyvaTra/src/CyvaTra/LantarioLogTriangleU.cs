@@ -60,7 +60,7 @@ namespace CyvaTra
         /// A static error buffer shared across calls. The native declarations require it to be 400
         /// bytes long.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// U is at index 3 (min=0, mode=1, max=2), and the extended parameters start at index 4.
         /// </summary>

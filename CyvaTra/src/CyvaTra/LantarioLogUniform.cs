@@ -84,7 +84,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared by all calls of this class, so concurrent evaluations can overwrite the message.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Index of the optional U input, equal to the two required entries.

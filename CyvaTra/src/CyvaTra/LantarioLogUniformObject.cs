@@ -13,7 +13,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioLogUniformObject : ICustomFunction
     {
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         readonly ParameterInfo[] functionParameters;
         string functionName = "LantarioLogUniformObject";
         public static int BaseParametersCount = 2;

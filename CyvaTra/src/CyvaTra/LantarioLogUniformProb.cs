@@ -28,7 +28,7 @@ namespace CyvaTra
         /// Static buffer shared across calls and threads; the core fills it with error text when it
         /// returns zero.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Two parameters plus x, so the cumulative flag is argument index 3 and extended settings

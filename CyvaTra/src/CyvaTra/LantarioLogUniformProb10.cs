@@ -40,7 +40,7 @@ namespace CyvaTra
         /// Static and shared across calls, so overlapping evaluations may overwrite each other's
         /// error text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName = "LantarioLogUniformProb10";
 
         public LantarioLogUniformProb10() { }

@@ -31,7 +31,7 @@ namespace CyvaTra
         /// Shared by every call and instance of this class. After a call that returns 0, it holds
         /// the error text that ReturnErrorStr reads.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioLogUniformU";
         /// <summary>

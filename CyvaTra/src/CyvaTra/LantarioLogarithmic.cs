@@ -45,7 +45,7 @@ namespace CyvaTra
         /// <summary>
         /// Static buffer for native error text, shared across evaluations of this function.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// One distribution parameter, so index 1 is U and the arguments from index 2 on are

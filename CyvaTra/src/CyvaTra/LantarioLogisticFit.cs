@@ -133,7 +133,7 @@ namespace CyvaTra
             return functionName;
         }
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
 }

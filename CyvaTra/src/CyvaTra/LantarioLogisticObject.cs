@@ -13,7 +13,7 @@ using System;
 /// </summary>
 public class LantarioLogisticObject : ICustomFunction
 {
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     /// <summary>
     /// Number of required arguments. Extended arguments are read from this index onward, so it must
     /// match the count of Required entries in the parameter list.

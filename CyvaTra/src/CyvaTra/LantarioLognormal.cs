@@ -20,7 +20,7 @@ namespace CyvaTra
         /// One buffer shared by all calls; each failing native call overwrites it, so only the
         /// latest message is available and concurrent evaluations would share it.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Two required arguments; U is at index 2 and bound or shift arguments follow.
         /// </summary>

@@ -35,7 +35,7 @@ namespace CyvaTra
         /// Static, so every instance and every evaluation shares this buffer, and it is only read
         /// after a call returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         string functionName = "LantarioLognormalAlt";
 
         public LantarioLognormalAlt()

@@ -32,7 +32,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared by all instances, and read only after a native call has returned 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         string functionName = "LantarioLognormalAlt3";
 
         public LantarioLognormalAlt3()

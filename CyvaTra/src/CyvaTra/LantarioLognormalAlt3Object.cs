@@ -13,7 +13,7 @@ using System;
 /// </summary>
 public class LantarioLognormalAlt3Object : ICustomFunction
 {
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     /// <summary>
     /// Three required arguments. Extended arguments start at index 3, so this must match the
     /// Required count.

@@ -46,7 +46,7 @@ namespace CyvaTra
         /// <summary>
         /// Static and shared by all calls to this class.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
 
          /// <summary>

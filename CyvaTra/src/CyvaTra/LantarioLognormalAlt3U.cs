@@ -34,7 +34,7 @@ public class LantarioLognormalAlt3U : ICustomFunction {
 	/// Shared by every call of this function. The engine writes its error text here, and
 	/// ReturnErrorStr reads it back after a zero result.
 	/// </summary>
-	static byte[] error_buffer = new byte[400];
+	static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 	/// <summary>
 	/// Count of distribution arguments ahead of U. U sits at this index, and the extended
 	/// bound/shift arguments start one past it.

@@ -32,7 +32,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared static buffer, read only after a native call reports failure.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         string functionName = "LantarioLognormalAlt6";
 
         public LantarioLognormalAlt6()

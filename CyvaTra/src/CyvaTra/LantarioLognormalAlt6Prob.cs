@@ -31,7 +31,7 @@ namespace CyvaTra
         /// One buffer shared by every call of this class. The native call writes its error text
         /// here, and ReturnErrorStr reads it only when the call reports failure.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Counts x, the three values and the three probabilities. The index of Cumulative equals
         /// this count, and the bounds and shift arguments start after it, so it must change if the

@@ -17,7 +17,7 @@ namespace CyvaTra
         public static extern byte LantarioLognormalAlt6Prob10_Core(out double rc, double[] x, int x_count, double value1, double probability1, double value2, double probability2, double value3, double probability3, int[] pCumulative = null, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
 
         private string functionName = "LantarioLognormalAlt6Prob10";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioLognormalAlt6Prob10()
         {

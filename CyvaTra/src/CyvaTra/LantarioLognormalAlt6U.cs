@@ -33,7 +33,7 @@ public class LantarioLognormalAlt6U : ICustomFunction {
 	/// Shared by every call of this function. The engine writes its error text here after a failed
 	/// call.
 	/// </summary>
-	static byte[] error_buffer = new byte[400];
+	static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 	/// <summary>
 	/// Six distribution arguments, so U is at index 6 and extended arguments start at index 7.
 	/// </summary>

@@ -31,7 +31,7 @@ namespace CyvaTra
         /// One buffer shared by every call of this class. It is read only after the native call
         /// returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Counts x, the two pairs and the minimum. Cumulative sits at this index, and the bounds
         /// and shift arguments follow it.

@@ -28,7 +28,7 @@ public class LantarioLognormalAltU : ICustomFunction {
 	/// Shared by every call of this function. Error text from the engine lands here and is read
 	/// back only when the result byte is 0.
 	/// </summary>
-	static byte[] error_buffer = new byte[400];
+	static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 	/// <summary>
 	/// Five distribution arguments, so U is at index 5 and extended arguments start at index 6.
 	/// </summary>

@@ -23,7 +23,7 @@ namespace CyvaTra
         /// before sizing the result buffer.
         /// </summary>
         public static int rc_len = (int)3;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters; //description of parameters
         private string functionName = "LantarioLognormalBFitP";

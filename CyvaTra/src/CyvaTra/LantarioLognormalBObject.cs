@@ -34,7 +34,7 @@ namespace CyvaTra
         bool IFunction.Volatile { get { return false; } }
 
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {

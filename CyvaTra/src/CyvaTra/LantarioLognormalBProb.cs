@@ -28,7 +28,7 @@ namespace CyvaTra
         /// Shared error buffer for all calls of this class. It is read only after a failed native
         /// call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Counts x, mu, sigma and Base. Cumulative is at this index, and the bounds and shift
         /// arguments follow it.

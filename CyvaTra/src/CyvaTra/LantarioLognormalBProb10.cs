@@ -17,7 +17,7 @@ namespace CyvaTra
         public static extern byte LantarioLognormalBProb10_Core(out double rc, double[] x, int x_count, double mu, double sigma, double Base, int[] pCumulative = null, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
 
         private string functionName = "LantarioLognormalBProb10";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioLognormalBProb10()
         {

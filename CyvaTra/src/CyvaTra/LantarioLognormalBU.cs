@@ -64,7 +64,7 @@ namespace CyvaTra
         /// One static buffer is shared by every call. The native functions write their error text
         /// into it, and their declarations require exactly 400 bytes, so the size must not change.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This is the index of U in the parameter list: mu=0, sigma=1, Base=2, U=3. The optional
         /// extended parameters start at index 4.

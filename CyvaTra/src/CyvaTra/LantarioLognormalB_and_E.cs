@@ -95,7 +95,7 @@ namespace CyvaTra
         /// Shared by every call of this class, so concurrent evaluations could overwrite each
         /// other's message. Its 400 bytes is the room the native side has for a message.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Count of required inputs. The optional U input sits at this index and the extended
@@ -302,7 +302,7 @@ namespace CyvaTra
         /// Shared by all calls of this class, so concurrent evaluations can overwrite each other's
         /// message.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Index of the optional U input. It must stay equal to the number of required entries, two

@@ -41,7 +41,7 @@ namespace CyvaTra
         /// Shared by every instance and call of this function, so concurrent evaluations can
         /// overwrite each other's message before it is read back.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName = "LantarioLognormalEProb10";
 
         public LantarioLognormalEProb10() { }

@@ -58,7 +58,7 @@ namespace CyvaTra
         /// A static error buffer shared across calls. The native declarations require it to be 400
         /// bytes long.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// U sits at index 2 (mu=0, sigma=1), and the extended parameters begin at index 3. This
         /// differs from the BU form because there is no Base argument.

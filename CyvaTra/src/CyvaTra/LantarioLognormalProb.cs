@@ -27,7 +27,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared error buffer, filled by the native call on failure.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Counts x, mu and sigma. Cumulative is at index 3, and the bounds and shift arguments
         /// follow it.

@@ -40,7 +40,7 @@ namespace CyvaTra
         /// Static, so it is shared across all instances and calls; simultaneous evaluations may
         /// overwrite one another's message.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName = "LantarioLognormalProb10";
 
         public LantarioLognormalProb10() { }

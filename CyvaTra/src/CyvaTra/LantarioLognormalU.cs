@@ -58,7 +58,7 @@ namespace CyvaTra
         /// A static buffer shared by all calls that receives the native error text. It must stay
         /// 400 bytes long.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// U is at index 2 and the extended parameters start at index 3.
         /// </summary>

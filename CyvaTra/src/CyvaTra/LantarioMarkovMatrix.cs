@@ -13,7 +13,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioMarkovMatrix : ICustomFunction
     {
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         string functionName = "LantarioMarkovMatrix";
         readonly ParameterInfo[] functionParameters;

@@ -16,7 +16,7 @@ namespace CyvaTra
         /// <summary>
         /// Static buffer shared by all evaluations for the native error text.
         /// </summary>
-        static private byte[] error_buffer = new byte[400];
+        static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// rc must have one slot per state; a return of 0 means failure with text in the buffer.

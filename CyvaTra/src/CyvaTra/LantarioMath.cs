@@ -20,7 +20,7 @@ namespace CyvaTra
         /// One static buffer is shared by every call of this class; the native call writes its
         /// error message here, and ReturnErrorStr reads it back right after a failed call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         readonly ParameterInfo[] functionParameters;
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace CyvaTra
     public class LantarioMeanExcessP : ICustomFunction
     {
         string functionName = "LantarioMeanExcessP";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         readonly ParameterInfo[] functionParameters;
 
         [DllImport("ModelRisk_CoreForLIB.dll", EntryPoint = "LantarioMeanExcessP_LIBCore", CharSet = CharSet.Unicode)]
@@ -175,7 +175,7 @@ namespace CyvaTra
     public class LantarioMeanExcessX : ICustomFunction
     {
         string functionName = "LantarioMeanExcessX";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         readonly ParameterInfo[] functionParameters;
 
         [DllImport("ModelRisk_CoreForLIB.dll", EntryPoint = "LantarioMeanExcessX_LIBCore", CharSet = CharSet.Unicode)]
@@ -248,7 +248,7 @@ namespace CyvaTra
     public class LantarioMin : ICustomFunction
     {
         string functionName = "LantarioMin";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         readonly ParameterInfo[] functionParameters;
 
         [DllImport("ModelRisk_CoreForLIB.dll", EntryPoint = "LantarioMin_LIBCore", CharSet = CharSet.Unicode)]
@@ -318,7 +318,7 @@ namespace CyvaTra
     public class LantarioMoments : ICustomFunction
     {
         string functionName = "LantarioMoments";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         readonly ParameterInfo[] functionParameters;
 
         [DllImport("ModelRisk_CoreForLIB.dll", EntryPoint = "LantarioMoments_LIBCore", CharSet = CharSet.Unicode)]
@@ -490,7 +490,7 @@ namespace CyvaTra
     public class LantarioSkewness : ICustomFunction
     {
         string functionName = "LantarioSkewness";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         readonly ParameterInfo[] functionParameters;
 
         [DllImport("ModelRisk_CoreForLIB.dll", EntryPoint = "LantarioMoments_LIBCore", CharSet = CharSet.Unicode)]
@@ -551,7 +551,7 @@ namespace CyvaTra
     public class LantarioStDev : ICustomFunction
     {
         string functionName = "LantarioStDev";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         readonly ParameterInfo[] functionParameters;
 
         [DllImport("ModelRisk_CoreForLIB.dll", EntryPoint = "LantarioMoments_LIBCore", CharSet = CharSet.Unicode)]
@@ -612,7 +612,7 @@ namespace CyvaTra
     public class LantarioVariance : ICustomFunction
     {
         string functionName = "LantarioVariance";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         readonly ParameterInfo[] functionParameters;
 
         [DllImport("ModelRisk_CoreForLIB.dll", EntryPoint = "LantarioMoments_LIBCore", CharSet = CharSet.Unicode)]
@@ -675,7 +675,7 @@ namespace CyvaTra
     public class LantarioRawMoment1 : ICustomFunction
     {
         string functionName = "LantarioRawMoment1";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         readonly ParameterInfo[] functionParameters;
 
         [DllImport("ModelRisk_CoreForLIB.dll", EntryPoint = "LantarioMoments_LIBCore", CharSet = CharSet.Unicode)]

@@ -22,7 +22,7 @@ namespace CyvaTra
                             string Distr,
                             byte[] error_buffer);
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioMax";
 

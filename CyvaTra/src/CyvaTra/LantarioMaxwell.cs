@@ -63,7 +63,7 @@ namespace CyvaTra
         /// Static buffer shared by every instance and by both native calls. The native side writes
         /// its message here when it returns 0, and ReturnErrorStr reads it back.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Only a is required. U follows at index 1, and indexes 2 to 5 are the four optional
         /// extended settings.

@@ -27,7 +27,7 @@ namespace CyvaTra
         /// One buffer for all calls; it carries the core's error text back when the return code is
         /// zero.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// x and a make two leading arguments, so index 2 holds the cumulative flag and index 3

@@ -37,7 +37,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared by all instances and calls; concurrent evaluations may overwrite the message.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName = "LantarioMaxwellProb10";
 
         public LantarioMaxwellProb10() { }

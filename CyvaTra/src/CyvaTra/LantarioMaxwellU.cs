@@ -28,7 +28,7 @@ namespace CyvaTra
         /// <summary>
         /// One buffer shared across all calls. It is valid only right after a call that returned 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioMaxwellU";
         /// <summary>

@@ -70,7 +70,7 @@ namespace CyvaTra
         /// Static buffer shared by every instance and by both native calls. The native side writes
         /// its message here when it returns 0, and ReturnErrorStr reads it back.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// minimum, mode, maximum and gamma are required. U sits at index 4, and indexes 5 to 8 are
         /// the four optional extended settings.

@@ -27,7 +27,7 @@ namespace CyvaTra
         /// <summary>
         /// Static error buffer shared by all evaluations and filled by the core on failure.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Five leading arguments (x, minimum, mode, maximum, gamma), putting the cumulative flag

@@ -29,7 +29,7 @@ namespace CyvaTra
         /// A static buffer shared by all calls. Read it only immediately after a failed native
         /// call.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioModPERTU";
         /// <summary>

@@ -17,7 +17,7 @@ namespace CyvaTra
         /// <summary>
         /// Static, so every evaluation of this function shares one buffer.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         // Create an array for holding parameters.
         readonly ParameterInfo[] functionParameters;

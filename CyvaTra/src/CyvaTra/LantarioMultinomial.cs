@@ -58,7 +58,7 @@ namespace CyvaTra
         /// Shared by every call of this function, so concurrent evaluations would write into the
         /// same buffer.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         // Implement the Evaluate method to calculate the IFunction value.
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)

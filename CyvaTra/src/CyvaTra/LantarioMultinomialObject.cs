@@ -54,7 +54,7 @@ namespace CyvaTra
         /// </summary>
         bool IFunction.Volatile => false;
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         // Implement the Evaluate method to calculate the IFunction value.
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)

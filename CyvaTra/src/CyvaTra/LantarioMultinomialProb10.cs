@@ -66,7 +66,7 @@ namespace CyvaTra
         /// Shared by every call of this function, so concurrent evaluations would write into the
         /// same message buffer.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterValue IFunction.Evaluate(
             IList<ParameterValue> parameters, EvaluationContext context)

@@ -10,7 +10,7 @@ namespace CyvaTra
 {
     public class LantarioNBootCofV : ICustomFunction
     {
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         string functionName = "LantarioNBootCofV";
         readonly ParameterInfo[] functionParameters;

@@ -9,7 +9,7 @@ namespace CyvaTra
 {
     public class LantarioNBootPercentile : ICustomFunction
     {
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         string functionName = "LantarioNBootPercentile";
         readonly ParameterInfo[] functionParameters;

@@ -65,7 +65,7 @@ namespace CyvaTra
         /// Static buffer shared by every instance and by both native calls. The native side writes
         /// its message here when it returns 0, and ReturnErrorStr reads it back.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// nu and NCP are required. U sits at index 2, and indexes 3 to 6 are the four optional
         /// extended settings.

@@ -26,7 +26,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared across all calls; holds the core's error message when it returns zero.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// x, nu and NCP are the leading arguments, so the cumulative flag is at index 3 and

@@ -28,7 +28,7 @@ namespace CyvaTra
         /// <summary>
         /// One static message buffer for all calls. It is meaningful only after a 0 return.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioNCChiSqU";
         /// <summary>

@@ -67,7 +67,7 @@ namespace CyvaTra
         /// Static buffer shared by every instance and by both native calls. The native side writes
         /// its message here when it returns 0, and ReturnErrorStr reads it back.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// nu1, nu2 and NCP are required. U sits at index 3, and indexes 4 to 7 are the four
         /// optional extended settings.

@@ -12,7 +12,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioNCFObject : ICustomFunction
     {
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         readonly ParameterInfo[] functionParameters;
         string functionName = "LantarioNCFObject";
         public static int BaseParametersCount = 3;

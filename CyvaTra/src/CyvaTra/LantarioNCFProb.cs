@@ -32,7 +32,7 @@ namespace CyvaTra
 		/// Receives the native error text when the call returns 0; 400 bytes is the space the
 		/// native side may write into.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		
 		private readonly ParameterInfo[] functionParameters;
 		/// <summary>

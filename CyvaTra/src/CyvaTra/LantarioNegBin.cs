@@ -169,7 +169,7 @@ namespace CyvaTra
         /// The 400-byte buffer is static and shared by every call of this function, and the cores
         /// write their error text into it.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// This is the count of required distribution parameters, and it also gives the index of U

@@ -18,7 +18,7 @@ namespace CyvaTra
         /// Shared by every call, so the native side writes its error text here before
         /// Utils.ReturnErrorStr reads it back.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         public LantarioNegMultinomial2()

@@ -165,7 +165,7 @@ namespace CyvaTra
         /// A single static 400-byte buffer is shared by all evaluations of this function to hold
         /// core error text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Two required parameters, so U sits at index 2.

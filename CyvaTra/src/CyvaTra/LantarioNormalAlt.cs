@@ -176,7 +176,7 @@ namespace CyvaTra
         /// <summary>
         /// This error buffer is static and shared by every evaluation of this function.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Four required parameters come before U, so U is at index 4, unlike the two-parameter

@@ -13,7 +13,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioNormalAltObject : ICustomFunction
     {
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         readonly ParameterInfo[] functionParameters;
         string functionName = "LantarioNormalAltObject";
         public static int BaseParametersCount = 4;

@@ -128,6 +128,6 @@ namespace CyvaTra
         {
             return functionName;
         }
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 }

@@ -46,7 +46,7 @@ namespace CyvaTra
         public static extern byte LantarioNormalFitObject_Core(out double rc, double[] x, int x_count, double mu, double sigma, int[] pCumulative = null, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
         public static int rc_len = 2;
         private string functionName = "LantarioNormalFitObject";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name
         {

@@ -35,7 +35,7 @@ namespace CyvaTra
         /// Shared by every evaluation of this class, so two evaluations running at once would write
         /// into the same 400-byte buffer.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         #region Implementation of ICustomFunction
         private string functionName = "LantarioNormalMix";

@@ -43,7 +43,7 @@ namespace CyvaTra
 
         public static int rc_len = 3;
         private string functionName = "LantarioNormalMixFitObject";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name
         {

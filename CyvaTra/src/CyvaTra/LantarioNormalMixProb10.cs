@@ -18,7 +18,7 @@ namespace CyvaTra
         /// One 400-byte buffer shared by every call of this class; the native side writes its error
         /// text here only when it returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Parameter order is x, mu, sigma, excesskurt, then the optional Cumulative and the bound

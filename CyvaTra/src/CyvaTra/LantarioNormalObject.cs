@@ -44,7 +44,7 @@ namespace CyvaTra
 		ParameterType IFunction.ReturnType { get { return ParameterType.Value; } }
 		bool IFunction.Volatile { get { return false; } }
 
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		public static int PARAM_VIEW_PRECISION = 15;
 
 		/// <summary>

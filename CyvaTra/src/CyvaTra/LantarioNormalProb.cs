@@ -31,7 +31,7 @@ namespace CyvaTra
 		/// <summary>
 		/// Holds the native error text when the call returns 0.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		
 		private readonly ParameterInfo[] functionParameters;
 		/// <summary>

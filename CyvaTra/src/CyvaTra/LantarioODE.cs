@@ -59,7 +59,7 @@ namespace CyvaTra
         /// Shared by every instance and every evaluation, so two evaluations running at once would
         /// write into the same 400-byte error buffer.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         string functionName = "LantarioODE";
          /// <summary>Constructor</summary>
         public LantarioODE() 

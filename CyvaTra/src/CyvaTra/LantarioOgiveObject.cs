@@ -24,7 +24,7 @@ namespace CyvaTra
         /// <summary>
         /// Not used by this class; no library call is made here.
         /// </summary>
-        static byte[] error_buffer = new byte[400];   // error string buffer that can be passed a LIB function
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];   // error string buffer that can be passed a LIB function
 
         public LantarioOgiveObject()      // constructor
         {

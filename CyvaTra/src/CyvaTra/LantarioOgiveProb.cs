@@ -27,7 +27,7 @@ namespace CyvaTra
         /// Shared by every instance and every call, so concurrent evaluations can overwrite each
         /// other's error text.
         /// </summary>
-        static byte[] error_buffer = new byte[400];   // error string buffer that can be passed a LIB function
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];   // error string buffer that can be passed a LIB function
 
         /// <summary>
         /// Argument order and types must match the native export exactly; the one-element arrays

@@ -26,7 +26,7 @@ namespace CyvaTra
         /// Shared by every instance and call; a concurrent evaluation can overwrite the error text
         /// before it is read.
         /// </summary>
-        static byte[] error_buffer = new byte[400];   // error string buffer that can be passed a LIB function
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];   // error string buffer that can be passed a LIB function
 
         /// <summary>
         /// U is passed by reference, so the library can read a supplied U and also write back to

@@ -31,7 +31,7 @@ namespace CyvaTra {
 		/// Shared by every call of this function, so concurrent evaluations write into the same
 		/// native error text.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		private string functionName = "LantarioOgiveUProb";
 
 		public LantarioOgiveUProb() {

@@ -22,7 +22,7 @@ namespace CyvaTra {
 		/// <summary>
 		/// One buffer per class, reused by every call and overwritten by each failing native call.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		private string functionName = "LantarioOgiveUProb10";
 
 		public LantarioOgiveUProb10() {

@@ -25,7 +25,7 @@ namespace CyvaTra {
 		/// U sits at this index; the optional bounds and shift follow it.
 		/// </summary>
 		public static int BaseParametersCount = 3;
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		private string functionName = "LantarioOgiveUU";
 
 		public LantarioOgiveUU() {

@@ -38,7 +38,7 @@ namespace CyvaTra
 		/// One static buffer is shared by every call of this function, so concurrent evaluations
 		/// can overwrite each other's error text.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		string functionName = "LantarioOptimalFitObject";
 
@@ -137,7 +137,7 @@ namespace CyvaTra
 		[MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeParamIndex = 7)]Byte[] error_buffer
 		);
 
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		string functionName = "LantarioOptimalFitAIC";
 
@@ -215,7 +215,7 @@ namespace CyvaTra
 		[MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeParamIndex = 7)]Byte[] error_buffer
 		);
 
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		string functionName = "LantarioOptimalFitHQIC";
 
@@ -291,7 +291,7 @@ namespace CyvaTra
 		[MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeParamIndex = 7)]Byte[] error_buffer
 		);
 
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		string functionName = "LantarioOptimalFitLLH";
 
@@ -367,7 +367,7 @@ namespace CyvaTra
 		[MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeParamIndex = 7)]Byte[] error_buffer
 		);
 
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		string functionName = "LantarioOptimalFitSIC";
 

@@ -19,7 +19,7 @@ namespace CyvaTra
 
         private string functionName = "LantarioOutput";
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name
         {

@@ -72,7 +72,7 @@ namespace CyvaTra
         /// Shared by every call of this class. A native error message is limited to these 400
         /// bytes.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         string functionName = "LantarioPERT";
         /// <summary>

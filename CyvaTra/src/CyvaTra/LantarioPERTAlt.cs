@@ -76,7 +76,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared between calls of this class and limited to 400 bytes of error text.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         string functionName = "LantarioPERTAlt";
         /// <summary>

@@ -30,7 +30,7 @@ namespace CyvaTra
         /// Shared by every call of this class; the native core writes its message here when it
         /// returns 0, so concurrent evaluations could overwrite each other's text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Count of required arguments; index 6 is the optional U and anything after it goes to
         /// CDistrExtendedParams, so this must match the six required entries in the parameter list.

@@ -75,7 +75,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared by every call. The core writes its error text here when it returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Coerces each of the six numbers in turn and returns a text error naming the first

@@ -17,7 +17,7 @@ namespace CyvaTra
 		/// Static buffer shared by all evaluations of this function; the native call writes its
 		/// error text here on failure.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		/// <summary>
 		/// Seven required arguments: x followed by three value/probability pairs. The cumulative

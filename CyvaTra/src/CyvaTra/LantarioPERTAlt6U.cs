@@ -20,7 +20,7 @@ namespace CyvaTra
             /// All calls of this class share this buffer. The native engine writes its error text
             /// into it, and ReturnErrorStr reads the text back when a call returns 0.
             /// </summary>
-            private static byte[] error_buffer = new byte[400];
+            private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
             private string functionName = "LantarioPERTAlt6U";
             /// <summary>
             /// Six required arguments (three value/probability pairs), so U is at index 6 and the

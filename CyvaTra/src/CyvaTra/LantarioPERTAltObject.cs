@@ -15,7 +15,7 @@ namespace CyvaTra
   {
     private readonly ParameterInfo[] functionParameters;
     private string functionName = nameof (LantarioPERTAltObject);
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     /// <summary>
     /// Number of required leading arguments. It must equal the count of Required entries in
     /// functionParameters, because Evaluate reads indices 0..4 directly and hands everything from

@@ -17,7 +17,7 @@ namespace CyvaTra
 		/// Static error buffer shared by all calls of this function and filled by native code when
 		/// it fails.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		/// <summary>
 		/// Six required arguments: x, low, mode, high, lowP and highP. This index is also where the

@@ -15,7 +15,7 @@ namespace CyvaTra
   {
     private readonly ParameterInfo[] functionParameters;
     private string functionName = nameof (LantarioPERTObject);
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     /// <summary>
     /// Number of required leading arguments. It must match the Required entries below, since
     /// indices 0..2 are read directly and the rest start at this index.

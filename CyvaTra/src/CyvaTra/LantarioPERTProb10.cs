@@ -16,7 +16,7 @@ namespace CyvaTra
 		/// <summary>
 		/// Static buffer shared across all calls; the native code writes its error message here.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		/// <summary>
 		/// Four required arguments: x, minimum, mode and maximum. The cumulative flag is read at
 		/// this index.

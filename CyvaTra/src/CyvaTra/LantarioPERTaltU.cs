@@ -68,7 +68,7 @@ namespace CyvaTra
         /// Static and shared by every evaluation of this function, so concurrent evaluations would
         /// write into the same 400 bytes; the native side must stay within that length.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Number of distribution parameters before U. U sits at index 5 and the extended settings

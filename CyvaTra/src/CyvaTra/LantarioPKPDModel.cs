@@ -62,7 +62,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared across all instances and evaluations, like the other functions' error buffers.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         string functionName = "LantarioPKPDModel";
          /// <summary>Constructor</summary>
         public LantarioPKPDModel() 

@@ -26,7 +26,7 @@ namespace CyvaTra
         public static extern IntPtr LantarioParameters_LIBCore( string Expression);
         #endregion
         #region error buffer
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		#endregion
 
         public LantarioParameters()

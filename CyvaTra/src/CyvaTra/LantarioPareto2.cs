@@ -33,7 +33,7 @@ namespace CyvaTra
         /// <summary>
         /// One buffer is shared by all evaluations of this class.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         #region Implementation of ICustomFunction
         private string functionName = "LantarioPareto2";

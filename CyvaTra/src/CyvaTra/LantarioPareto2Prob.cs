@@ -71,7 +71,7 @@ namespace CyvaTra
         /// Shared by every call. The native routine writes its message here when it returns 0, and
         /// ReturnErrorStr reads it back.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Validates inputs in argument order and returns a text error at the first bad one, before

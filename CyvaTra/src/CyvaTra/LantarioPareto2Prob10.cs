@@ -18,7 +18,7 @@ namespace CyvaTra
         /// One 400-byte buffer shared by all calls of this class; the native side writes error text
         /// here when it returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
 

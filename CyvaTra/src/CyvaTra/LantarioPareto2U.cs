@@ -18,7 +18,7 @@ namespace CyvaTra
         /// Shared by every evaluation of this function; the native call writes its error text here
         /// when it returns 0, and ReturnErrorStr reads it back.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Single-value entry point; a nonzero return means success, and on 0 the message is in

@@ -42,7 +42,7 @@ namespace CyvaTra
 
         public static int rc_len = 2;
         private string functionName = "LantarioParetoFitObject";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name
         {

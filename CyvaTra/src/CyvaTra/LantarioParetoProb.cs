@@ -70,7 +70,7 @@ namespace CyvaTra
         /// Shared by every call. The core fills it with a message when it returns 0, and
         /// ReturnErrorStr turns it into the cell text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Checks x, theta, a and Cumulative in order and returns a text error at the first invalid

@@ -18,7 +18,7 @@ namespace CyvaTra
         /// One 400-byte buffer shared by every call of this class; it holds the native error text
         /// when the core returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
 

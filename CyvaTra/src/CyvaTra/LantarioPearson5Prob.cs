@@ -71,7 +71,7 @@ namespace CyvaTra
         /// Single buffer shared by every call. The core writes its error text here when it returns
         /// 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Rejects the first input that fails coercion with a text error naming that argument,

@@ -73,7 +73,7 @@ namespace CyvaTra
         /// One buffer shared by every call of this class. Its 400 bytes cap the length of the
         /// native error message that can be read back.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         string functionName = "LantarioPearson6";
         /// <summary>

@@ -13,7 +13,7 @@ namespace CyvaTra
     /// </summary>
     public class LantarioPearson6FitP : ICustomFunction
     {
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Number of fitted parameters the core writes. It is static, so Evaluate resets it before
         /// sizing the result buffer.

@@ -70,7 +70,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared by every call. It receives the core's message when the call returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Coerces x and the three shape and scale inputs in order and returns a text error at the

@@ -17,7 +17,7 @@ namespace CyvaTra
 		/// Shared static buffer that the native call fills with its error text; every instance and
 		/// every evaluation of this function writes into the same 400 bytes.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		/// <summary>
 		/// Count of required arguments: x, alpha1, alpha2 and beta. Optional arguments start at

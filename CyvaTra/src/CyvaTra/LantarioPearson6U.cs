@@ -20,7 +20,7 @@ namespace CyvaTra
             /// All calls of this class share this buffer. The native engine writes its error text
             /// into it, and ReturnErrorStr reads the text back when a call returns 0.
             /// </summary>
-            private static byte[] error_buffer = new byte[400];
+            private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
             private string functionName = "LantarioPearson6U";
             /// <summary>
             /// Three required arguments, so U sits at index 3 and the extended settings start after

@@ -30,7 +30,7 @@ namespace CyvaTra
         /// Shared across all calls of this class; the core fills it with a message when it returns
         /// 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// One required argument (lambda); index 1 is the optional U and anything after it is
         /// extended settings.

@@ -58,7 +58,7 @@ namespace CyvaTra
 
 
         #region IFunction implementation
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterInfo[] IFunction.Parameters
         {

@@ -15,7 +15,7 @@ namespace CyvaTra
   {
     private readonly ParameterInfo[] functionParameters;
     private string functionName = nameof (LantarioPoissonObject);
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     /// <summary>
     /// Only index 0 is read directly. Any arguments from index 1 onward belong to
     /// CDistrExtendedParams, so this value must match the single Required slot.

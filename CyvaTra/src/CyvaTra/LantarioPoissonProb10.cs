@@ -16,7 +16,7 @@ namespace CyvaTra
 		/// <summary>
 		/// Static buffer shared by all calls; the native code fills it with its error text.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		/// <summary>
 		/// Two required arguments, x and lambda. The cumulative flag is read at index 2.

@@ -51,7 +51,7 @@ namespace CyvaTra
         /// Static buffer shared by every call; both native entry points write their failure message
         /// here.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Only lambda precedes U, so U is index 1 and the extended settings begin at index 2.

@@ -30,7 +30,7 @@ namespace CyvaTra
         /// Shared by all calls of this class; the native core writes its error text here when it
         /// returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Min and Max are required; index 2 is U and later indices are extended settings.
         /// </summary>

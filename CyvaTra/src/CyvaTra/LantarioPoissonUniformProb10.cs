@@ -75,7 +75,7 @@ namespace CyvaTra
 	    /// One buffer shared by every call of this function, and the native side writes into it;
 	    /// concurrent evaluations would overwrite each other's message.
 	    /// </summary>
-	    static byte[] error_buffer = new byte[400];
+	    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 	    ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {

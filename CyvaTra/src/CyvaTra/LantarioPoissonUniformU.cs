@@ -53,7 +53,7 @@ namespace CyvaTra
         /// One buffer per class, shared by all evaluations; it must outlive each native call that
         /// writes into it.
         /// </summary>
-        private static  byte[] error_buffer = new byte[400];
+        private static  byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Min and Max occupy indices 0 and 1, so U is index 2. The optional Min and Max at indices

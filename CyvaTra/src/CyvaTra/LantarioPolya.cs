@@ -30,7 +30,7 @@ namespace CyvaTra
         /// Static, so shared by every call of this class; the core writes its message here when it
         /// returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// alpha and beta are required; index 2 is U and later indices are extended settings.
         /// </summary>

@@ -57,7 +57,7 @@ new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional) { ConvertE
             // Volatile, so the fit reruns on every recalculation.
             get { return true; }
         }
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {

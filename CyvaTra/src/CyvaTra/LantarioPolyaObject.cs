@@ -15,7 +15,7 @@ namespace CyvaTra
   {
     private readonly ParameterInfo[] functionParameters;
     private string functionName = nameof (LantarioPolyaObject);
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     /// <summary>
     /// Must match the two Required slots. Index 2 onward is treated as optional extra arguments.
     /// </summary>

@@ -72,7 +72,7 @@ namespace CyvaTra
 	    /// Static and shared by all evaluations of this function; the native code writes error text
 	    /// into it on each failing call.
 	    /// </summary>
-	    static byte[] error_buffer = new byte[400];
+	    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 	    ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {

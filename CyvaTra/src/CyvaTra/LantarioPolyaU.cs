@@ -65,7 +65,7 @@ namespace CyvaTra
 
         //============ MAIN EXECUTION ROUTINE ================================
 
-        static byte[] error_buffer = new byte[400];//====== MODELRISK CONSTANTS ====
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];//====== MODELRISK CONSTANTS ====
 
         /// <summary>
         /// Validates alpha and beta, reads U and any extended arguments, then draws one sample or a

@@ -76,7 +76,7 @@ namespace CyvaTra
         /// This buffer is shared by every call of this function; the core writes its error text
         /// here, and it is told the length is 200.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
 

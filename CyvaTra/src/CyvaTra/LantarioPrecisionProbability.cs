@@ -65,7 +65,7 @@ namespace CyvaTra
         /// This buffer is shared by every call of this function; the core receives 200 as its
         /// length.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {

@@ -44,7 +44,7 @@ namespace CyvaTra
         ParameterType IFunction.ReturnType => ParameterType.Value;
         bool IFunction.Volatile => true;
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         public static int BaseParametersCount = 2;
         /// <summary>
         /// Returns a single boolean in one cell, or boolean plus estimate when entered over two

@@ -22,7 +22,7 @@ namespace CyvaTra
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioProb";
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         static public int BaseParametersCount = 2;
 
 

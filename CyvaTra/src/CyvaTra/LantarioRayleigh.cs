@@ -86,7 +86,7 @@ namespace CyvaTra
         /// Shared by all calls of this class and handed to native code for the error text;
         /// concurrent evaluations would write into the same buffer.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {

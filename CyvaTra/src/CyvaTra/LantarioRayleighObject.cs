@@ -15,7 +15,7 @@ namespace CyvaTra
   {
     private readonly ParameterInfo[] functionParameters;
     private string functionName = nameof (LantarioRayleighObject);
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     /// <summary>
     /// Only index 0 is a base argument, so optional arguments start at index 1. This value must
     /// match the single Required slot.

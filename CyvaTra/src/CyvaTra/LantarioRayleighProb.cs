@@ -41,7 +41,7 @@ public class LantarioRayleighProb : ICustomFunction
     /// One buffer shared by every call of this class, since it is static. Calls that overlap on
     /// different threads can overwrite each other's message.
     /// </summary>
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
     private string functionName = "LantarioRayleighProb";
 

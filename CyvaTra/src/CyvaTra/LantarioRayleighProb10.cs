@@ -67,7 +67,7 @@ namespace CyvaTra
 	    /// Shared static buffer filled by the native call; concurrent evaluations can overwrite
 	    /// each other's message.
 	    /// </summary>
-	    static byte[] error_buffer = new byte[400];
+	    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 	    ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {

@@ -64,7 +64,7 @@ namespace CyvaTra
 
         //============ MAIN EXECUTION ROUTINE ================================
 
-        static byte[] error_buffer = new byte[400];//====== MODELRISK CONSTANTS ====
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];//====== MODELRISK CONSTANTS ====
 
         /// <summary>
         /// Reads b, U and optional extended arguments, then fills one cell or the whole output

@@ -83,7 +83,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared by every evaluation of this class; native code writes the failure text here.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {

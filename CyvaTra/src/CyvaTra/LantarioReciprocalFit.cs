@@ -17,7 +17,7 @@ public class LantarioReciprocalFit : ICustomFunction
     [DllImport("ModelRisk_CoreForLIB.dll", CharSet=CharSet.Unicode, ExactSpelling=false)]
     public static extern byte LantarioReciprocalFit_Core(int idTwister, [Out, In] double[] rc, [In] double[] data, int data_len, [In] int[] uncertainty, double cMin = 1.0E+100, double cMax = 1.0E+100, double U = 1.0E+100, int rc_len = 1, byte bCahingFunction = 0);
 
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
     // class constructor

@@ -42,7 +42,7 @@ public class LantarioReciprocalProb : ICustomFunction
     /// Static, so one 400-byte buffer is shared by all instances and calls. Concurrent evaluations
     /// can clobber each other's error text.
     /// </summary>
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
     private string functionName = "LantarioReciprocalProb";
 

@@ -72,7 +72,7 @@ namespace CyvaTra
 	    /// Static buffer reused across calls of this function; every failing native call overwrites
 	    /// it.
 	    /// </summary>
-	    static byte[] error_buffer = new byte[400];
+	    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 	    ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {

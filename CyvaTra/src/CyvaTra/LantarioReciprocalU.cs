@@ -66,7 +66,7 @@ namespace CyvaTra
 
         //============ MAIN EXECUTION ROUTINE ================================
 
-        static byte[] error_buffer = new byte[400];//====== MODELRISK CONSTANTS ====
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];//====== MODELRISK CONSTANTS ====
 
         /// <summary>
         /// Turns the spreadsheet arguments into native arguments, calls the core generator once,

@@ -95,7 +95,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared by all evaluations of this class and filled by native code on failure.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {

@@ -46,7 +46,7 @@ namespace CyvaTra
         /// <summary>
         /// Not read anywhere in this class.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Must equal the number of required arguments above. The optional minbound, maxbound and

@@ -46,7 +46,7 @@ public class LantarioRelativeProb : ICustomFunction
     /// This buffer is static and shared across calls, so overlapping evaluations can overwrite each
     /// other's message.
     /// </summary>
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
     private string functionName = "LantarioRelativeProb";
 

@@ -79,7 +79,7 @@ namespace CyvaTra
 	    /// <summary>
 	    /// Static buffer shared by all evaluations; the native code writes error text into it.
 	    /// </summary>
-	    static byte[] error_buffer = new byte[400];
+	    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 	    ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {

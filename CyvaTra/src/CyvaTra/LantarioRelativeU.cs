@@ -68,7 +68,7 @@ namespace CyvaTra
 
         //============ MAIN EXECUTION ROUTINE ================================
 
-        static byte[] error_buffer = new byte[400];//====== MODELRISK CONSTANTS ====
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];//====== MODELRISK CONSTANTS ====
 
         /// <summary>
         /// Validates min, max and the value and weight lists, then draws one sample or a block from

@@ -24,7 +24,7 @@ namespace CyvaTra {
 		/// <summary>
 		/// Static and shared by every call; each failing native call overwrites its text.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		private string functionName = "LantarioRiskEvent";
 
 		public LantarioRiskEvent() {

@@ -18,7 +18,7 @@ namespace CyvaTra
         /// ReturnErrorStr reads it back; evaluations must not overlap for the text to match its
         /// call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern Byte LantarioRiskEventProb_LIBCore(out Double rc,

@@ -17,7 +17,7 @@ namespace CyvaTra
         /// Shared by every call of this function; the core writes its message here, so evaluations
         /// must not overlap for the text to match its call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern Byte LantarioRiskEventProb10_LIBCore(out Double rc,

@@ -17,7 +17,7 @@ namespace CyvaTra
         /// One buffer for all calls of this function; the core writes error text here before
         /// ReturnErrorStr reads it.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern Byte LantarioRiskEvent_LIBCore(out Double rc,

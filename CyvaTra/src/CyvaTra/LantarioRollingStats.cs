@@ -267,6 +267,6 @@ new ParameterInfo(ParameterType.Value) { ConvertEmptyValueToZero = false }};
             return functionName;
         }
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 }

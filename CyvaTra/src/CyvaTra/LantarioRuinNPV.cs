@@ -62,7 +62,7 @@ namespace CyvaTra
         /// A single buffer is shared by every evaluation of this function. The native call fills it
         /// on failure, and it is read straight afterwards.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         public string Name { get { return functionName; } }
         ParameterInfo[] IFunction.Parameters { get { return functionParameters; } }
         ParameterType IFunction.ReturnType { get { return ParameterType.Scalar; } }

@@ -62,7 +62,7 @@ namespace CyvaTra
         /// A single buffer is shared by every evaluation of this function. It is written by the
         /// native call on failure and read right after it.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name { get { return functionName; } }
         ParameterInfo[] IFunction.Parameters { get { return functionParameters; } }

@@ -128,7 +128,7 @@ namespace CyvaTra
             return functionName;
         }
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     /// <summary>
@@ -186,7 +186,7 @@ namespace CyvaTra
             return functionName;
         }
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     /// <summary>
@@ -263,6 +263,6 @@ namespace CyvaTra
             return functionName;
         }
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 }

@@ -33,7 +33,7 @@ namespace CyvaTra
         /// This buffer is static and shared by every call of this function, so a message is only
         /// meaningful right after the call that filled it.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name
         {

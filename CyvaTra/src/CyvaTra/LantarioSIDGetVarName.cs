@@ -28,7 +28,7 @@ namespace CyvaTra
 
         private string functionName = "LantarioSIDGetVarName";
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name
         {

@@ -22,7 +22,7 @@ public class LantarioSimMSE: ICustomFunction
 		/// <summary>
 		/// One buffer per class, shared by all evaluations; 200 is passed as the usable length.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		private readonly ParameterInfo[] functionParameters;
 		private string functionName    = "LantarioSimMSE";
 		public static int BaseParametersCount = 2;

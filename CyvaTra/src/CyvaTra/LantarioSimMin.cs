@@ -27,7 +27,7 @@ public class LantarioSimMin: ICustomFunction
 		/// Shared by every call of this function, so two evaluations running at once would write
 		/// into the same buffer.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		private readonly ParameterInfo[] functionParameters;
 		private string functionName    = "LantarioSimMin";
 		public static int BaseParametersCount = 2;

@@ -18,7 +18,7 @@ namespace CyvaTra
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.StdCall, EntryPoint = "LantarioSimMoments_LIBCore")]
         public static extern byte LantarioSimMoments_LIBCore(out byte bNoSimResult, out double SimMean, out double SimVariance, out double SimSkewness, out double SimKurtosis, string strFncRef, string strVarRef, int bValidData, double data, int idSimul, int AllSimuls, byte[] error_buffer = null, int error_len = 0);
                
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;      
         private string functionName = "LantarioSimMoments";
 

@@ -22,7 +22,7 @@ public class LantarioSimPercentile: ICustomFunction
 		[DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.StdCall, EntryPoint="LantarioSimPercentile_LIBCore")]
 		public static extern byte LantarioSimPercentile_LIBCore(out double rc, string strFncRef, string strVarRef, int bValidData, double data, double p, int idSimul, int AllSimuls, byte[] error_buffer = null, int error_len = 0, int SaveDataOnly = 0); 
 
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		private readonly ParameterInfo[] functionParameters;
 		private string functionName    = "LantarioSimPercentile";
 		public static int BaseParametersCount = 2;
@@ -315,7 +315,7 @@ public class LantarioSimPercentile: ICustomFunction
             /// Separate from LantarioSimPercentile's buffer, so the two functions do not share
             /// error text.
             /// </summary>
-            static byte[] error_buffer = new byte[400];
+            static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
             public static int BaseParametersCount = 2;
 
         }

@@ -31,7 +31,7 @@ namespace CyvaTra
         /// Static and shared across every call of this function. The native core writes error text
         /// into it on failure.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         public static int BaseParametersCount = 2;
         
         public LantarioSimProbability()

@@ -21,7 +21,7 @@ namespace CyvaTra
         /// Shared by every call of this function; the native core writes its error text here, and
         /// ReturnErrorStr reads it back when the call does not return 1.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
         public static int BaseParametersCount = 2;
         

@@ -27,7 +27,7 @@ namespace CyvaTra
         /// <summary>
         /// Static error text buffer shared by all calls, filled by the native core on failure.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
         
         public LantarioSimSemiStdev()

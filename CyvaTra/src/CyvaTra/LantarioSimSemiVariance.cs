@@ -24,7 +24,7 @@ namespace CyvaTra
         /// <summary>
         /// Static buffer shared by all calls, used for native error text.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
         
         public LantarioSimSemiVariance()

@@ -47,7 +47,7 @@ namespace CyvaTra
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
         public static extern byte SIM_GetVarName(IntPtr pSC, int IndexVar, out IntPtr pVarName);
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Header row text, written only when retRanges is true. Its four entries match the four
         /// columns filled per input.

@@ -49,7 +49,7 @@ namespace CyvaTra
             get { return true; }
         }
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         public static int BaseParametersCount = 2;
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters,
             EvaluationContext context)

@@ -51,7 +51,7 @@ namespace CyvaTra
             get { return true; }
         }
         public static int BaseParametersCount = 2;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters,
             EvaluationContext context)
         {

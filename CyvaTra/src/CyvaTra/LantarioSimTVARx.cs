@@ -165,7 +165,7 @@ namespace CyvaTra
 		/// This buffer is shared by every evaluation of this function, so concurrent calls can
 		/// overwrite each other's error text.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		#endregion
 
 		#endregion

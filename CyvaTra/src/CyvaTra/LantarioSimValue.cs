@@ -153,7 +153,7 @@ namespace CyvaTra
 		/// One shared static buffer of 400 bytes, of which only 200 are offered to the core per
 		/// call.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		
 		#endregion
 		#endregion

@@ -143,7 +143,7 @@ namespace CyvaTra
 
 		#region Static properties and methods
 		
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		#endregion
 		#endregion
 		/// <summary>

@@ -28,7 +28,7 @@ namespace CyvaTra
         /// Shared by every call of this function; the native call is told it may use 200 of its 400
         /// bytes for an error message.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         [DllImport("ModelRisk_CoreForLIB.dll", EntryPoint = "LantarioSixSigmaCp_LIBCore", CharSet = CharSet.Unicode, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
         public static extern byte LantarioSixSigmaCp_LIBCore(out double rc, string strFncRef, string strVarRef, Int32 bValidData, double data, double dbLower, double dbUpper, Int32 idSimul, Int32 AllSimuls, byte[] error_buffer = null, Int32 error_len = 0);
         /// <summary>

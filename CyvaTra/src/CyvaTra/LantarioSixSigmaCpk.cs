@@ -28,7 +28,7 @@ namespace CyvaTra
         /// Static, so all evaluations of this function share it; 200 of its 400 bytes are offered
         /// to the native call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         [DllImport("ModelRisk_CoreForLIB.dll", EntryPoint = "LantarioSixSigmaCpk_LIBCore", CharSet = CharSet.Unicode, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
         public static extern byte LantarioSixSigmaCpk_LIBCore(out double rc, string strFncRef, string strVarRef, Int32 bValidData, double data, double dbLower, double dbUpper, Int32 idSimul, Int32 AllSimuls, byte[] error_buffer = null, Int32 error_len = 0);
         /// <summary>

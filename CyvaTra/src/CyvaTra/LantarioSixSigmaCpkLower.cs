@@ -27,7 +27,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared static buffer; the native call may write up to 200 bytes of error text.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         [DllImport("ModelRisk_CoreForLIB.dll", EntryPoint = "LantarioSixSigmaCpkLower_LIBCore", CharSet = CharSet.Unicode, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
         public static extern byte LantarioSixSigmaCpkLower_LIBCore(out double rc, string strFncRef, string strVarRef, Int32 bValidData, double data, double dbLower, Int32 idSimul, Int32 AllSimuls, byte[] error_buffer = null, Int32 error_len = 0);
         /// <summary>

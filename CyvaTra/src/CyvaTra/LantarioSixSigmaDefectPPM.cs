@@ -18,7 +18,7 @@ namespace CyvaTra
         /// Shared by every call of this function. The native engine writes its error text here, and
         /// the text is read back only when the call does not return 1.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioSixSigmaDefectPPM";
 

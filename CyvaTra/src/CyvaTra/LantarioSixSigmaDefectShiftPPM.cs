@@ -17,7 +17,7 @@ namespace CyvaTra
         /// Shared by every call. The native engine fills it with error text, which is read only
         /// when the call does not return 1.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioSixSigmaDefectShiftPPM";
 

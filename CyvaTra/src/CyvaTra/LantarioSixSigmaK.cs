@@ -17,7 +17,7 @@ namespace CyvaTra
         /// Shared across calls. The engine writes error text here, and it is read only when the
         /// call does not return 1.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioSixSigmaK";
 

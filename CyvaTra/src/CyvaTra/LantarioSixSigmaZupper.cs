@@ -34,7 +34,7 @@ namespace CyvaTra {
         /// <summary>
         /// This field is static, so every instance of this function shares one error buffer.
         /// </summary>
-        static byte []  error_buffer = new byte[400];
+        static byte []  error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Number of required arguments. An argument at this index is the optional simulation ID.

@@ -83,7 +83,7 @@ namespace CyvaTra
         /// <summary>
         /// One buffer per class shared by every call; native code writes the error text into it.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {

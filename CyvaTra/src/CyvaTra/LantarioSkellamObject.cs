@@ -46,7 +46,7 @@ namespace CyvaTra
         /// <summary>
         /// Not read anywhere in this class.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public static int BaseParametersCount = 2;
         /// <summary>

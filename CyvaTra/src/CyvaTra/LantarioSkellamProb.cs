@@ -40,7 +40,7 @@ public class LantarioSkellamProb : ICustomFunction
     /// <summary>
     /// Static and shared, so concurrent calls may overwrite each other's error text.
     /// </summary>
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
     private string functionName = "LantarioSkellamProb";
 

@@ -84,7 +84,7 @@ namespace CyvaTra
         /// Shared by every call of this function, so two evaluations running at once would write
         /// into the same message buffer.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {

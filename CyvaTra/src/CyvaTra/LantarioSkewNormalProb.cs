@@ -40,7 +40,7 @@ public class LantarioSkewNormalProb : ICustomFunction
     /// <summary>
     /// Shared static buffer, so overlapping calls can overwrite each other's message.
     /// </summary>
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
     private string functionName = "LantarioSkewNormalProb";
 

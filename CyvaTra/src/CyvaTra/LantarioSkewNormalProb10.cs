@@ -84,7 +84,7 @@ namespace CyvaTra
         /// <summary>
         /// Static, so every evaluation of this function shares one 400-byte message buffer.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {

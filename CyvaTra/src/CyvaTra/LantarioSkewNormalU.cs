@@ -42,7 +42,7 @@ namespace CyvaTra
         /// Shared by every call and every instance, so concurrent evaluations can overwrite each
         /// other's error text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Index of U in the parameter list (after mu, sigma and alpha); extended parameters start
         /// right after it.

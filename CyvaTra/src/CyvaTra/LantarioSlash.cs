@@ -195,7 +195,7 @@ if (count == 1)
                 }
             }
 }
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string GetName(CultureInfo culture)
         {

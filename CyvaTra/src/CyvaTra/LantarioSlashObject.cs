@@ -41,7 +41,7 @@ namespace CyvaTra
         /// <summary>
         /// Not read anywhere in this class.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Equals the required argument count and is the index where optional arguments start.

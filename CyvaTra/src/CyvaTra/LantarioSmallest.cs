@@ -32,7 +32,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared by all calls; the native core writes its error text here when it returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         string functionName = "LantarioSmallest";
         public string Name
         {

@@ -20,7 +20,7 @@ namespace CyvaTra
 		/// One buffer shared by every call of this function, so the native error text from one call
 		/// can be overwritten by the next.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		readonly ParameterInfo[] functionParameters;
 

@@ -17,7 +17,7 @@ public class LantarioSpearman : ICustomFunction {
     /// One buffer shared by every call of this function, static across instances; the native core
     /// writes its error message here when it returns anything but 1.
     /// </summary>
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
     private string functionName = "LantarioSpearman";
 

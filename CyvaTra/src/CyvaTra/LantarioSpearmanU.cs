@@ -16,7 +16,7 @@ public class LantarioSpearmanU : ICustomFunction {
     /// <summary>
     /// Shared static buffer that receives the native error text when the call does not return 1.
     /// </summary>
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
     private string functionName = "LantarioSpearmanU";
 

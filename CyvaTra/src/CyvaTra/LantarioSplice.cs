@@ -17,7 +17,7 @@ namespace CyvaTra
         /// Shared by every call of this function; the core writes its failure text here, so
         /// evaluations must not overlap.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]

@@ -37,7 +37,7 @@ namespace CyvaTra
 		[MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeParamIndex = 12)]Byte[] error_buffer
 		);
 
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		string functionName = "LantarioSpliceFit";
 

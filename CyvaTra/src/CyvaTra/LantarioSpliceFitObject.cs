@@ -23,7 +23,7 @@ namespace CyvaTra
         /// Shared by every call of this function, so concurrent evaluations would write into the
         /// same native error text; 400 bytes is the capacity handed to the native core.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         readonly ParameterInfo[] functionParameters;

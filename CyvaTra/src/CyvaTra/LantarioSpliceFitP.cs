@@ -19,7 +19,7 @@ namespace CyvaTra
         /// Shared by every call of this function; concurrent evaluations would overwrite each
         /// other's native error text.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         readonly ParameterInfo[] functionParameters;

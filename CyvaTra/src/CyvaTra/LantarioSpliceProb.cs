@@ -149,7 +149,7 @@ namespace CyvaTra
             return functionName;
         }
         ////////////////////////////////////////////////////
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         //parameter count
         public static int BaseParametersCount = 4;
     }

@@ -45,7 +45,7 @@ namespace CyvaTra
         /// <summary>
         /// Not read anywhere in this class.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Six required arguments, so the optional ones start at index 6. Changing the list above

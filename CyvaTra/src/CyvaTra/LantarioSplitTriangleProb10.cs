@@ -88,7 +88,7 @@ namespace CyvaTra
         /// Static and shared, so concurrent evaluations of this function would share the same
         /// 400-byte message buffer.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {

@@ -40,7 +40,7 @@ namespace CyvaTra
         /// Shared by every instance and every call, so two evaluations running at once would write
         /// into the same buffer.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         string functionName = "LantarioSplitTriangleU";
         readonly ParameterInfo[] functionParameters;

@@ -21,7 +21,7 @@ namespace CyvaTra
         /// and the next failing call overwrites it; concurrent evaluations would share the same 400
         /// bytes.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Count of leading distribution arguments (min, max, step); the U percentile sits at this

@@ -42,7 +42,7 @@ namespace CyvaTra
         /// <summary>
         /// Not read anywhere in this class.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Must match the three required arguments, because optional arguments are read from this

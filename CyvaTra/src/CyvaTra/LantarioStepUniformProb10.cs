@@ -85,7 +85,7 @@ namespace CyvaTra
         /// One static buffer is shared by all evaluations of this function, and each failed call
         /// overwrites it.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {

@@ -30,7 +30,7 @@ namespace CyvaTra {
         /// <summary>
         /// Static, so every instance and call share one buffer for error text.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         string functionName = "LantarioStepUniformU";
         readonly ParameterInfo[] functionParameters;

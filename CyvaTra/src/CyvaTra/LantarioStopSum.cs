@@ -138,6 +138,6 @@ namespace CyvaTra
         /// <summary>
         /// This static buffer is shared across calls, as in the other functions.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 }

@@ -19,7 +19,7 @@ namespace CyvaTra
         /// Static and shared across all calls, so each failing native call overwrites the message
         /// left by the previous one.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Only nu precedes U, so U is argument 1 and extended arguments start at 2.

@@ -19,7 +19,7 @@ namespace CyvaTra
         /// One buffer shared by all evaluations; the native engine writes the failure message into
         /// it.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// mu, sigma and nu come first, so U is argument 3 and extended arguments start at 4.

@@ -36,7 +36,7 @@ namespace CyvaTra
         /// One static buffer shared by every call of this function, receiving the native error
         /// text; concurrent evaluations would write into the same bytes.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Number of required arguments; index 4 is Cumulative and anything after it goes to

@@ -31,7 +31,7 @@ namespace CyvaTra {
         /// One static buffer for all calls, so an error message from the last failed call stays in
         /// it until it is overwritten.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         string functionName = "LantarioStudent3U";
         readonly ParameterInfo[] functionParameters;

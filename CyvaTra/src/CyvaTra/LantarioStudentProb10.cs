@@ -32,7 +32,7 @@ namespace CyvaTra
         /// Static and shared across all calls of this function; holds the error text written by the
         /// native core.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Two required arguments, so Cumulative sits at index 2 and extended arguments start after

@@ -25,7 +25,7 @@ namespace CyvaTra
         /// One shared 400-byte buffer receives the native error text for every instance, so
         /// concurrent evaluations can overwrite each other's message.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Number of required distribution arguments; U sits at this index and the bound, shift and
         /// fixed-input arguments follow it.

@@ -19,7 +19,7 @@ namespace CyvaTra
 		/// <summary>
 		/// Shared error buffer; the text it holds is only read right after a failed call.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		readonly ParameterInfo[] functionParameters;
 

@@ -11,7 +11,7 @@ namespace CyvaTra {
 /// </summary>
 public class LantarioTest : ICustomFunction {
     private readonly ParameterInfo[] functionParameters;
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
     private string functionName = "LantarioTest";
 

@@ -16,7 +16,7 @@ public class LantarioThielU : ICustomFunction {
     /// <summary>
     /// Static buffer shared by all calls; it is filled by the native core on failure.
     /// </summary>
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
     private string functionName = "LantarioThielU";
 

@@ -37,7 +37,7 @@ namespace CyvaTra
 
         //Declaring these as fields avoids creating these objects in every   
         //function call, thus improving performance. 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// U is read from this index. Every argument after it goes to CDistrExtendedParams, so here

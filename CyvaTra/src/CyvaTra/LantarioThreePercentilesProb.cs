@@ -25,7 +25,7 @@ namespace CyvaTra
 		/// Shared by every call of this function; the native side writes its error text here when
 		/// it returns 0, and that text is read back right after the call.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		/// <summary>
 		/// The eight required arguments: x, MinimumX, x1, x2, x3, p1, p2, p3. An argument at this
 		/// index is Cumulative, and anything past it holds the truncation and shift settings.

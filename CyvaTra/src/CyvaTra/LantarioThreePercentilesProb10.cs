@@ -37,7 +37,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared static buffer that the native core fills with error text on failure.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Must equal the eight required entries above; Cumulative is then read from index 8.

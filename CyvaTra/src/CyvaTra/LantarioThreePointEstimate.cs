@@ -36,7 +36,7 @@ namespace CyvaTra
 
         //Declaring these as fields avoids creating these objects in every   
         //function call, thus improving performance. 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// U is read from index 4. Every argument after it (indexes 5 to 8) is bounds and shift

@@ -25,7 +25,7 @@ namespace CyvaTra
 		/// <summary>
 		/// One buffer shared by all calls. The native side fills it only when it returns 0.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		/// <summary>
 		/// The five required arguments: x, minimum, mode, X, P. The optional Cumulative flag sits
 		/// at this index.

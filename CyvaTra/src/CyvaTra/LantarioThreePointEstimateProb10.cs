@@ -34,7 +34,7 @@ namespace CyvaTra
         /// <summary>
         /// Static buffer shared by all calls of this function for the native error message.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Matches the five required entries, so Cumulative is read from index 5.

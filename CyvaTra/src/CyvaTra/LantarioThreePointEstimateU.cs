@@ -22,7 +22,7 @@ namespace CyvaTra
         unsafe public static extern byte LantarioThreePointEstimateArray_Core(double[] rc, int rc_len, double minimum, double mode, double X, double P, ref double U, int[]? pBoundsMode = null, double[]? pMin = null, double[]? pMax = null, double[]? pShiftValue = null, int idTwister = -1, byte[]? error_bufer = null);
 
         private string functionName = "LantarioThreePointEstimateU";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Four required arguments, so U is parameter index 4 and the extended settings start after
         /// it; the parameter table above must list these first.

@@ -37,7 +37,7 @@ namespace CyvaTra
 
         //Declaring these as fields avoids creating these objects in every   
         //function call, thus improving performance. 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// U sits at index 4. Indexes 5 to 8 carry the bounds and shift settings handed to

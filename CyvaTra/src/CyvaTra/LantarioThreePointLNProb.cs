@@ -25,7 +25,7 @@ namespace CyvaTra
 		/// Shared error text buffer. It is written by the native call and read straight back on
 		/// failure.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		/// <summary>
 		/// The five required arguments: x, alpha, beta, minimum, maximum. Index 5 is the optional
 		/// Cumulative flag.

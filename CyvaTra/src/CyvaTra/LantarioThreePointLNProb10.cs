@@ -19,7 +19,7 @@ namespace CyvaTra
         /// One buffer shared by every instance and every call; the native core writes its error
         /// text into it, and it is read back only when the call fails.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Number of required arguments (x, alpha, beta, minimum, maximum); the optional cumulative

@@ -31,7 +31,7 @@ namespace CyvaTra
         /// The native calls write their error text into this 400-byte buffer, which is then turned
         /// into the returned error.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Nine slots, one for each out value of the fit call after LLH, in the order that call
         /// declares them.

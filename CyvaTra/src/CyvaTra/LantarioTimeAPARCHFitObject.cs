@@ -30,7 +30,7 @@ namespace CyvaTra
         /// Static, so every call of this function on any thread writes native error text into the
         /// same 400-byte buffer.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Must equal the number of fitted out parameters passed to the core call, or params_fit is
         /// indexed past its end.

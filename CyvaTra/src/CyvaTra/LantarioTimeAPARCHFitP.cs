@@ -24,7 +24,7 @@ namespace CyvaTra
         /// </summary>
         private int params_cnt = 9;
         private readonly ParameterInfo[] functionParameters;
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioTimeAPARCHFitP()
         {

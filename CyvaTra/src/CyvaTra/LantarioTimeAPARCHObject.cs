@@ -17,7 +17,7 @@ namespace CyvaTra
         /// </summary>
         static string[] names = { "mu", "omega", "delta", "gamma", "a", "b", "sigma0", "r0" };
         string functionName = "LantarioTimeAPARCHObject";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioTimeAPARCHObject()
         {

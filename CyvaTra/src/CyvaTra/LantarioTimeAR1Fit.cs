@@ -31,7 +31,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared 400-byte buffer that receives the error text from both native calls.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Four slots that match the out values mu, omega, b and z0 of the fit call.
         /// </summary>

@@ -15,7 +15,7 @@ namespace CyvaTra
         /// </summary>
         static string[] names = { "mu", "sigma", "A", "R[0]" };
         string functionName = "LantarioTimeAR1Object";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioTimeAR1Object()
         {

@@ -33,7 +33,7 @@ namespace CyvaTra
         /// Shared 400-byte buffer filled by the native code with an error message when a call
         /// fails.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Six slots in fit output order: mu, omega, b1, b2, z0, z1. The simulation takes the same
         /// order, with omega passed as Sigma.

@@ -16,7 +16,7 @@ namespace CyvaTra
         /// </summary>
         static string[] names = { "mu", "omega", "A1", "A2", "R[0]", "R[-1]" };
         string functionName = "LantarioTimeAR2Object";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioTimeAR2Object()
         {

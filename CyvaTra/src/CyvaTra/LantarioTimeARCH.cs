@@ -152,5 +152,5 @@ public class LantarioTimeARCH : ICustomFunction
     {
         return functionName;
     }
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 }

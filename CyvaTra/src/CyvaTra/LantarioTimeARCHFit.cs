@@ -32,7 +32,7 @@ namespace CyvaTra
         /// One 400-byte error buffer shared by every call; the native code writes failure text into
         /// it.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Four slots that receive mu, omega, b and z0 from the fit, in that order.
         /// </summary>

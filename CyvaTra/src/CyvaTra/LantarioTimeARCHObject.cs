@@ -15,7 +15,7 @@ namespace CyvaTra
         /// </summary>
         static string[] names = { "mu", "omega", "A", "R[0]" };
         string functionName = "LantarioTimeARCHObject";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioTimeARCHObject()
         {

@@ -161,5 +161,5 @@ public class LantarioTimeARMA : ICustomFunction
     {
         return functionName;
     }
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 }

@@ -217,6 +217,6 @@ namespace CyvaTra
         /// Static, so every call of this function shares one 400-byte buffer for native error text.
         /// Both native calls write to it.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 }

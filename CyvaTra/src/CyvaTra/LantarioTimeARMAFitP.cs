@@ -107,6 +107,6 @@ namespace CyvaTra {
         /// One buffer is shared by every call of this class and holds up to 400 bytes of error text
         /// from the core.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 }

@@ -16,7 +16,7 @@ namespace CyvaTra
         /// </summary>
         static string[] names = { "mu", "sigma", "A", "B", "E[0]", "R[0]" };
         string functionName = "LantarioTimeARMAObject";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioTimeARMAObject()
         {

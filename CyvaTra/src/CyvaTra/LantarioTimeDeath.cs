@@ -130,5 +130,5 @@ public class LantarioTimeDeath : ICustomFunction
     {
         return functionName;
     }
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 }

@@ -200,6 +200,6 @@ namespace CyvaTra
         /// <summary>
         /// A single static 400-byte buffer is shared by all calls for native error messages.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 }

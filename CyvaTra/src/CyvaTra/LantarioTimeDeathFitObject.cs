@@ -17,7 +17,7 @@ namespace CyvaTra
         /// Static and shared by every instance and call, so concurrent evaluations write into the
         /// same buffer; the native core fills it with the error text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Returns 1 on success; any other value means error_buffer holds the message.

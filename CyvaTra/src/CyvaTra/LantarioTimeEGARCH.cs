@@ -167,5 +167,5 @@ public class LantarioTimeEGARCH : ICustomFunction
     {
         return functionName;
     }
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 }

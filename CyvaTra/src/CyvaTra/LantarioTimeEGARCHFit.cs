@@ -211,6 +211,6 @@ namespace CyvaTra
         /// <summary>
         /// One static 400-byte buffer holds native error text for all evaluations of this function.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 }

@@ -16,7 +16,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared static buffer, reused by every call and every instance of this class.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]

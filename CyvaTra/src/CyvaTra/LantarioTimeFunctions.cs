@@ -44,7 +44,7 @@ namespace CyvaTra
         /// One buffer per class is shared by every call of this function, so a message read after a
         /// failure is the one last written into it.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name
         {
@@ -219,7 +219,7 @@ namespace CyvaTra
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioTimeAPARCH_Core(double[] rc, int rc_len, double mu, double omega, double delta, double gamma, double a, double b, double sigma0,
              double r0, int LogReturn, double LastValue, int idTwister = -1, byte[] error_bufer = null);
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name
         {
@@ -386,7 +386,7 @@ namespace CyvaTra
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioTimeAR1_Core(double[] rc, int rc_len, double mu, double Sigma, double b, double z0, int LogReturn, double LastValue,
         int idTwister = -1, byte[] error_bufer = null);
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name
         {
@@ -529,7 +529,7 @@ namespace CyvaTra
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioTimeAR2_Core(double[] rc, int rc_len, double mu, double Sigma, double b1, double b2, double z0, double z1, int LogReturn, double LastValue,
         int idTwister = -1, byte[] error_bufer = null);
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name
         {

@@ -206,6 +206,6 @@ namespace CyvaTra
         /// <summary>
         /// A static 400-byte buffer is shared by every call for native error messages.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 }

@@ -25,7 +25,7 @@ namespace CyvaTra
         /// Shared by all evaluations of this function, so concurrent calls can overwrite each
         /// other's error text.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioTimeGBMAJ";

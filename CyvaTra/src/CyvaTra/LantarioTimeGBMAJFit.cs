@@ -100,7 +100,7 @@ namespace CyvaTra
         /// Shared by every call of this function, so concurrent evaluations would overwrite each
         /// other's message.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             string functionname;

@@ -16,7 +16,7 @@ namespace CyvaTra
         /// <summary>
         /// Static error buffer shared by all calls; it is filled by the core only on failure.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioTimeGBMAJFitP_LLH_Core(int bNotCalcLLH, out double LLH, out double mu, out double omega, out double b1, out double b2, out double z0, out double z1, double[] data, int data_len, int Uncertainty, int LogReturns, int idTwister, byte[] error_buffer, double[] stats = null);

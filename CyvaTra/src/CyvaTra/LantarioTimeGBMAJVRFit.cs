@@ -99,7 +99,7 @@ namespace CyvaTra
         /// <summary>
         /// A single buffer shared by every evaluation of this function.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             string functionname;

@@ -16,7 +16,7 @@ namespace CyvaTra
         /// <summary>
         /// Static buffer shared by all calls, which the native core fills with error text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Unlike the other fits, there is no LogReturns argument; Uncertainty is followed directly

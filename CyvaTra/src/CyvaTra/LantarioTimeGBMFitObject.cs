@@ -11,7 +11,7 @@ namespace CyvaTra
         /// The native engine writes its error text into this shared static buffer, so concurrent
         /// evaluations of this function share it.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioTimeGBMFitP_LLH_Ex_Core(int bNotCalcLLH, out double mu, out double sigma, double[] data, int data_len,
                                             double[] TimeStamp, int Uncertainty, int LogReturns, int idTwister, byte[] error_buffer, double[] stats);

@@ -32,7 +32,7 @@ namespace CyvaTra
         /// <summary>
         /// Static, so every evaluation of this function on any thread shares one error buffer.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         public LantarioTimeGBMVR()

@@ -89,7 +89,7 @@ namespace CyvaTra
         /// <summary>
         /// A single error buffer shared by all evaluations.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             string functionname;

@@ -12,7 +12,7 @@ namespace CyvaTra
         /// The native engine writes its error text into this shared static buffer, so concurrent
         /// evaluations of this function share it.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioTimeGBMVRFitP_LLH_Core(int bNotCalcLLH, out double LLH, out double Mu, out double Sigma, out double alpha, double[] data, int data_len, int Uncertainty, int idTwister, byte[] error_buffer, double[] stats = null);

@@ -26,7 +26,7 @@ namespace CyvaTra
         /// One buffer shared by every evaluation of this function, so concurrent evaluations can
         /// overwrite each other's error text.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioTimeGARCH";

@@ -28,7 +28,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared by all evaluations. The native call writes its failure message here.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         public LantarioTimeMA1()

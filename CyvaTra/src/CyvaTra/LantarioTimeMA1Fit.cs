@@ -106,7 +106,7 @@ namespace CyvaTra
         /// their error text into it. Its 400-byte size is the limit passed implicitly to the
         /// engine.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)

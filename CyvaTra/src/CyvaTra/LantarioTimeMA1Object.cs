@@ -15,7 +15,7 @@ namespace CyvaTra
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioTimeMA1Object";
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         static string[] names = new string[] { "mu", "sigma", "B", "Z[0]" };
 
         public LantarioTimeMA1Object()

@@ -27,7 +27,7 @@ namespace CyvaTra
         /// <summary>
         /// A single static buffer for native error messages, shared across all calls.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         public LantarioTimeMA2()

@@ -115,7 +115,7 @@ namespace CyvaTra
         /// One buffer is shared by every evaluation of this function. The native calls write their
         /// error text into it.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)

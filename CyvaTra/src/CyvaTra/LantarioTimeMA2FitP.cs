@@ -19,7 +19,7 @@ namespace CyvaTra
         /// One buffer shared by every call to this function; the native fit writes its error text
         /// here and it is read back straight after a failed call.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// DLL-link to computing of <see cref="CyvaTra.LantarioTimeMA2FitP"/>

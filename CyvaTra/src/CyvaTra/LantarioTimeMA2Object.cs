@@ -15,7 +15,7 @@ namespace CyvaTra
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioTimeMA2Object";
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         static string[] names = new string[]{ "mu", "sigma", "B1", "B2", "Z[0]", "Z[-1]" };
  
         public LantarioTimeMA2Object()

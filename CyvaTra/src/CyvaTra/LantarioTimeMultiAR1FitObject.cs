@@ -31,7 +31,7 @@ namespace CyvaTra
 
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioTimeMultiAR1FitObject";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         public LantarioTimeMultiAR1FitObject()
         {
             functionParameters = new ParameterInfo[6];

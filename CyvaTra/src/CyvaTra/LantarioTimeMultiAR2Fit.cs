@@ -21,7 +21,7 @@ namespace CyvaTra
         /// One shared static buffer for native error text, so concurrent evaluations of this
         /// function can overwrite each other's messages.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Returns 1 on success; the model parameter arrays are filled by the native side and must

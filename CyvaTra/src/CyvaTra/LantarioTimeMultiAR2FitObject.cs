@@ -30,7 +30,7 @@ namespace CyvaTra
 
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioTimeMultiAR2FitObject";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         public LantarioTimeMultiAR2FitObject()
         {
             functionParameters = new ParameterInfo[6];

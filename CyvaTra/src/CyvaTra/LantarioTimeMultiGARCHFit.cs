@@ -19,7 +19,7 @@ namespace CyvaTra
         /// Static buffer shared across all evaluations of this function; messages from concurrent
         /// calls can mix.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Returns 1 on success and fills a, b, c, h_last and e_last, which must be preallocated by

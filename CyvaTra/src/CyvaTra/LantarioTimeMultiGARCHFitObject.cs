@@ -20,7 +20,7 @@ namespace CyvaTra
             "LantarioTimeMultiGARCHFitP_LLH_Core" ,CharSet = CharSet.Unicode)]
         public static extern byte LantarioTimeMultiGARCHFitP_LLH_Core(int bNotCalcLLH, out double LLH, double[] Means, double[] a, double[] b, double[] c, double[] h_last, double[] e_last, double[] data, int data_len, int series_count, int order_1, int order_2, int Uncertainty, int LogReturns, int idTwister, byte[] error_buffer, double[]? stats = null);
         //
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         string functionName = "LantarioTimeMultiGARCHFitObject";
 

@@ -223,7 +223,7 @@ namespace CyvaTra
 
         #endregion
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Labels for error messages, indexed by argument position. The order must match the first
         /// six entries of functionParameters.

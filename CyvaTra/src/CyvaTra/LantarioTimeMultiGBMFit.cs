@@ -19,7 +19,7 @@ namespace CyvaTra
         /// Native error text lands in this static buffer shared by every evaluation of this
         /// function.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Returns 1 on success after filling Means (one per series) and CovMatrix (series count

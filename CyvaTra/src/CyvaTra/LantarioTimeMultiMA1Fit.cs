@@ -19,7 +19,7 @@ namespace CyvaTra
         /// Shared by every call of this function, so the native core's error text from one
         /// evaluation can be overwritten by a concurrent one.
         /// </summary>
-        static private byte[] error_buffer = new byte[400];
+        static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace CyvaTra
             "LantarioTimeMultiMA1FitP_LLH_Core", CharSet = CharSet.Unicode)]
         public static extern byte LantarioTimeMultiMA1FitP_LLH_Core(int bNotCalcLLH, out double LLH, double[] Means, double[] Phi, double[] CovMatrix, double[] y0, double[] data, int data_len, int series_count, int Uncertainty, int LogReturns, int idTwister, byte[] error_buffer, double[]? stats = null);
         //
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         string functionName = "LantarioTimeMultiMA1FitObject";
 

@@ -19,7 +19,7 @@ namespace CyvaTra
         /// Static and shared across calls, so concurrent evaluations write into the same error
         /// text.
         /// </summary>
-        static private byte[] error_buffer = new byte[400];
+        static private byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Fills Means, Phi1, Phi2, CovMatrix, y0 and y_1 in place; a return of 1 means success.

@@ -208,6 +208,6 @@ namespace CyvaTra
             return Utils.ReturnFitObject(functionAddress, fitStatsCommand, stats);
         }
         string IFunction.GetName(CultureInfo culture) { return functionName; }
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 }

@@ -48,7 +48,7 @@ namespace CyvaTra
 		[MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeParamIndex = 7)]Byte[] error_bufer = null
 		);
 
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		/// <summary>
 		/// The first two arguments are fit objects and IC; any optional argument is counted from
@@ -190,7 +190,7 @@ namespace CyvaTra
         [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeParamIndex = 6)]Byte[] error_buffer
         );
 
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		string functionName = "LantarioTimeOptimalFitObject";
 

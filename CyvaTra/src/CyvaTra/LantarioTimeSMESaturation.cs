@@ -28,7 +28,7 @@ namespace CyvaTra
         /// One buffer shared by every instance and every call, so concurrent evaluations can
         /// overwrite each other's error text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         public LantarioTimeSMESaturation()
         {
             functionParameters = new ParameterInfo[3];

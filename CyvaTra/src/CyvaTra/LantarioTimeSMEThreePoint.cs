@@ -29,7 +29,7 @@ namespace CyvaTra
         /// <summary>
         /// Static, so shared by every instance and call.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         public LantarioTimeSMEThreePoint()
         {
             functionParameters = new ParameterInfo[5];

@@ -29,7 +29,7 @@ namespace CyvaTra
         /// <summary>
         /// Static buffer shared across instances and calls.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         public LantarioTimeSMEUniform()
         {
             functionParameters = new ParameterInfo[3];

@@ -27,7 +27,7 @@ namespace CyvaTra
         /// <summary>
         /// Static native error buffer shared by every evaluation.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         public LantarioTimeSeasonalGBM()

@@ -34,7 +34,7 @@ namespace CyvaTra
         /// Shared by every instance and every evaluation; the native call writes its error text
         /// here, so two evaluations at once can overwrite each other's message.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioTimeSeasonalGBMFitObject()
         {

@@ -17,7 +17,7 @@ namespace CyvaTra
         /// One buffer shared by both native entry points and every call to this function. It holds
         /// the text of the most recent failure.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// DLL-link to computing of <see cref="CyvaTra.LantarioTimeSeasonalGBMFitP"/>

@@ -16,7 +16,7 @@ namespace CyvaTra
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioTimeSeasonalGBMObject";
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         static string[] names = new string[]{ "mu", "sigma", "s1", "p1" };
     
         public LantarioTimeSeasonalGBMObject()

@@ -21,7 +21,7 @@ namespace CyvaTra
         /// One static buffer serves all instances and calls, so concurrent evaluations would share
         /// the same message storage.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioTimeYule()
         {

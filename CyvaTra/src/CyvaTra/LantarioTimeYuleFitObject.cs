@@ -23,7 +23,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared buffer for native error text, used by every evaluation.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioTimeYuleFitObject()
         {

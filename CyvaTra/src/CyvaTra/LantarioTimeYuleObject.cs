@@ -15,7 +15,7 @@ namespace CyvaTra
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioTimeYuleObject";
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         static string[] names = new string[]{ "n0", "beta", "t" };
         
         public LantarioTimeYuleObject()

@@ -20,7 +20,7 @@ namespace CyvaTra
         /// Shared by every call of this class; the native core writes its error text here, and it
         /// is read back only when a call returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// The first three parameters are required; index 3 is the optional U, and any parameter
         /// past it goes to CDistrExtendedParams as bounds settings.

@@ -20,7 +20,7 @@ namespace CyvaTra
         /// One static buffer for every call of this class; it is read only after a call that
         /// returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Five required inputs; index 5 is the optional U, and any later parameter is a bounds
         /// setting.

@@ -20,7 +20,7 @@ namespace CyvaTra
         /// Static, so every call of this function shares one buffer; its text is used only after a
         /// call returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Six required inputs; index 6 is the optional U, and later parameters are bounds
         /// settings.

@@ -24,7 +24,7 @@ namespace CyvaTra
 		/// <summary>
 		/// One buffer shared by all calls. On a 0 return it carries the engine's message.
 		/// </summary>
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		/// <summary>
 		/// The seven required arguments: x, then value1, probability1, value2, probability2,
 		/// value3, probability3. Index 7 is Cumulative.

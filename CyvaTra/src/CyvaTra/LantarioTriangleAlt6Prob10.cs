@@ -18,7 +18,7 @@ namespace CyvaTra
         /// One buffer shared by every instance and every call; the native core fills it with error
         /// text, and it is read only after a failed call.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Seven required arguments: x followed by three value and probability pairs. The optional

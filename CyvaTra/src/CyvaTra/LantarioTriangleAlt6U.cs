@@ -21,7 +21,7 @@ namespace CyvaTra
         unsafe public static extern byte LantarioTriangleAlt6Array_Core(double[] rc, int rc_len, double value1, double probability1, double value2, double probability2, double value3, double probability3, ref double U, int[]? pBoundsMode = null, double[]? pMin = null, double[]? pMax = null, double[]? pShiftValue = null, int idTwister = -1, byte[]? error_bufer = null);
 
         private string functionName = "LantarioTriangleAlt6U";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Six required arguments, the three value and probability pairs, so U is parameter index 6
         /// and the bound, shift and fixed-input arguments follow.

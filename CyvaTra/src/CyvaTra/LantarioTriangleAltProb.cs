@@ -76,7 +76,7 @@ namespace CyvaTra
         /// One static buffer is shared by every call of this function. Concurrent evaluations can
         /// overwrite each other's error text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Number of required arguments. Index BaseParametersCount is the cumulative flag, and
         /// anything after it is read as extended bound and shift settings.

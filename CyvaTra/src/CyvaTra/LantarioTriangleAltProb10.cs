@@ -19,7 +19,7 @@ namespace CyvaTra
         /// Shared across all instances and calls; it holds the native core's error text, which is
         /// read only when the call returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Six required arguments: x, low, mode, high, lowP and highP. The cumulative flag is the

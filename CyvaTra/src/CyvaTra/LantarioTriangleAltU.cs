@@ -19,7 +19,7 @@ namespace CyvaTra
         /// One buffer shared by every call of this function; the native call writes its error text
         /// here, which is read back when it reports failure.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         string functionName = "LantarioTriangleAltU";
         /// <summary>
         /// Index of U in the parameter list; the optional extended parameters start right after it.

@@ -71,7 +71,7 @@ namespace CyvaTra
         /// Static buffer shared across all calls to this function. Parallel evaluations may mix up
         /// error messages.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Four required arguments. Index 4 is the cumulative flag, and index 5 onward holds the
         /// extended settings read by CDistrExtendedParams.

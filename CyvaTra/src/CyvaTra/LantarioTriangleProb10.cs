@@ -17,7 +17,7 @@ namespace CyvaTra
         /// <summary>
         /// Static, so every instance and every call writes native error text into this one buffer.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Four required arguments: x, minimum, mode and maximum. Index 4 holds the optional

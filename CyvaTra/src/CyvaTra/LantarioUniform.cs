@@ -17,7 +17,7 @@ namespace CyvaTra
         /// Static and shared by every call, so concurrent evaluations can overwrite each other's
         /// error text; its 400 bytes cap the message the core can write.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Count of leading required arguments; U sits at this index and extended options follow
         /// it.

@@ -35,7 +35,7 @@ namespace CyvaTra
                                                    byte[] error_bufer = null);
 
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This is public and static, so any writer changes it for every instance. Evaluate resets
         /// it before use.

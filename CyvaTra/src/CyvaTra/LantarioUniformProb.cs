@@ -69,7 +69,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared by every call. Concurrent evaluations can overwrite each other's message.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Three required arguments, so index 3 is the cumulative flag and index 4 onward holds the
         /// extended settings.

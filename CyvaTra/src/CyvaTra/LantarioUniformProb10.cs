@@ -25,7 +25,7 @@ namespace CyvaTra
 		/// its error text here and ReturnErrorStr reads it back, so a concurrent evaluation could
 		/// overwrite the message before it is read.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		/// <summary>
 		/// Count of required arguments after which the optional ones start; index 3 is the

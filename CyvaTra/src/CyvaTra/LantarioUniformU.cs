@@ -19,7 +19,7 @@ namespace CyvaTra
         /// Shared by every call; the native call fills it with error text that is read back on
         /// failure.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         string functionName = "LantarioUniformU";
         /// <summary>
         /// Index of U; the optional extended parameters start after it.

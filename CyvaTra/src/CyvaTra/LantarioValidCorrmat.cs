@@ -13,7 +13,7 @@ public class LantarioValidCorrmat : ICustomFunction {
     private readonly ParameterInfo[] functionParameters;
     [DllImport(@"ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, EntryPoint = "LantarioValidCorrmat_Core")]
     public static extern byte LantarioValidCorrmat_Core(double[] rc, double[] Matrix, int rows, int cols, byte[] error_bufer = null);
-    private static byte[] error_buffer = new byte[400];
+    private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
     private string functionName = "LantarioValidCorrmat";
 

@@ -17,7 +17,7 @@ namespace CyvaTra
         /// Static and shared by every call, so concurrent evaluations can overwrite each other's
         /// error text; its 400 bytes cap the message the core can write.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Three required arguments, so U sits at index 3; an eight-slot parameter list leaves four
         /// for extended options.

@@ -23,7 +23,7 @@ namespace CyvaTra
                                                 byte[] UseStartValues = null, double[] StartVal = null, byte bCahingFunction = 0);
 
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This sets both the minimum data count and the size of each result buffer.
         /// </summary>

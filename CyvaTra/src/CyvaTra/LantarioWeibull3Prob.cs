@@ -70,7 +70,7 @@ namespace CyvaTra
         /// <summary>
         /// Static and shared by every call. Concurrent evaluations can mix error messages.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Four required arguments. Index 4 is the cumulative flag, and later slots are parsed as
         /// bounds and shift.

@@ -24,7 +24,7 @@ namespace CyvaTra
 		/// here and ReturnErrorStr reads it, so simultaneous evaluations can overwrite each other's
 		/// message.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		/// <summary>
 		/// Four required arguments; index 4 is the cumulative flag and later indices go to

@@ -21,7 +21,7 @@ namespace CyvaTra
         /// Shared by every call of this class. The native core writes its message here when it
         /// returns 0, and ReturnErrorStr reads it back.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Index of the U argument. Everything after it is handed to CDistrExtendedParams, which
         /// starts from this same offset.

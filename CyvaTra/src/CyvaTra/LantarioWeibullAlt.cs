@@ -227,6 +227,6 @@ namespace CyvaTra
         /// One 400-byte buffer is shared by every call of this class, so an error text stays in it
         /// until the next call overwrites it.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     } //end of class 
 } //end of Namespace

@@ -197,6 +197,6 @@ namespace CyvaTra
         /// <summary>
         /// Static and shared by every call of this function; it holds the last native error text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     } //end of class 
 } //end of Namespace

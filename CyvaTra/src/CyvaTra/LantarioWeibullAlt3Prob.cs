@@ -70,7 +70,7 @@ namespace CyvaTra
         /// <summary>
         /// One static buffer for all calls. Concurrent evaluations can overwrite each other's text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Four required arguments. Index 4 is the cumulative flag, and later slots hold the
         /// extended settings.

@@ -24,7 +24,7 @@ namespace CyvaTra
 		/// and ReturnErrorStr reads it, so overlapping evaluations can replace each other's
 		/// message.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		/// <summary>
 		/// Four required arguments; index 4 holds the cumulative flag and any later ones are read

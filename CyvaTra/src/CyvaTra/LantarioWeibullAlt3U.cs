@@ -21,7 +21,7 @@ namespace CyvaTra
         /// One buffer serves every call of this class. The native core fills it on a 0 result, and
         /// ReturnErrorStr turns it into the returned text.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Position of U in the argument list. CDistrExtendedParams reads the bound and shift
         /// settings from after this offset.

@@ -13,7 +13,7 @@ namespace CyvaTra
     {
         readonly ParameterInfo[] functionParameters;
         string functionName = "LantarioWeibullAltObject";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Count of required arguments; anything at or past this index is handed to

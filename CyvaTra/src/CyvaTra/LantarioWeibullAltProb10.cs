@@ -23,7 +23,7 @@ namespace CyvaTra
 		/// Static and shared by every evaluation of this function; the native error text is written
 		/// here and read back by ReturnErrorStr, so concurrent calls can overwrite it.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		/// <summary>
 		/// Six required arguments; index 6 is the cumulative flag and anything after it goes to

@@ -21,7 +21,7 @@ namespace CyvaTra
         /// Static and shared by all calls of this class. On a 0 result it holds the core's message,
         /// which ReturnErrorStr decodes.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Five base arguments, so U sits at index 5 and the extended settings start after it.
         /// </summary>

@@ -24,7 +24,7 @@ namespace CyvaTra
 
 
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// This sets both the minimum number of data values and the size of each result buffer.
         /// </summary>

@@ -13,7 +13,7 @@ namespace CyvaTra
     {
         readonly ParameterInfo[] functionParameters;
         string functionName = "LantarioWeibullObject";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Two required arguments; indexes 2 to 4 are the optional extras passed to

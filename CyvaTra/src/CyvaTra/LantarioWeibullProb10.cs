@@ -23,7 +23,7 @@ namespace CyvaTra
 		/// One static buffer for all evaluations of this function; the core writes failures here
 		/// and ReturnErrorStr decodes them, so concurrent calls may overwrite each other's text.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		/// <summary>
 		/// Three required arguments; index 3 is the cumulative flag and later indices are parsed by

@@ -16,7 +16,7 @@ namespace CyvaTra
         /// Shared by every call of this class; the native engine writes its error text here when it
         /// returns 0, and Utils.ReturnErrorStr reads it back.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
 
         /// <summary>

@@ -208,6 +208,6 @@ namespace CyvaTra
         /// A single static buffer serves all calls, so its text reflects only the most recent
         /// native failure.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     } //end of class 
 } //end of Namespace

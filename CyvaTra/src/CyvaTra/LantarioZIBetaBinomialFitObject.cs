@@ -25,7 +25,7 @@ namespace CyvaTra
                                                    byte bCahingFunction = 0);
 
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Four parameters are estimated. This sets the minimum data count and the buffer size.
         /// </summary>

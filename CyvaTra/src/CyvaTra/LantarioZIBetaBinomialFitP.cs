@@ -22,7 +22,7 @@ namespace CyvaTra
         /// it.
         /// </summary>
         public static int rc_len = 4; // alpha, beta, n, theta (theta is set to zero as the fit process cannot distinguish between structrual and non structal zeros)
-        private static byte[] error_buffer = new byte[400]; // we allocate memory for the possible error here
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE]; // we allocate memory for the possible error here
 
         public LantarioZIBetaBinomialFitP()
         {

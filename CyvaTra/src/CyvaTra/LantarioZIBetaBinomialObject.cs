@@ -13,7 +13,7 @@ namespace CyvaTra
     {
         readonly ParameterInfo[] functionParameters;
         string functionName = "LantarioZIBetaBinomialObject";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Four required arguments; must match the four non-optional entries in the constructor

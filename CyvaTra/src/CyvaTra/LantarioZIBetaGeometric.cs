@@ -22,7 +22,7 @@ namespace CyvaTra
         /// Static, so every evaluation through this class shares one buffer that the native core
         /// writes its error message into.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
 

@@ -18,7 +18,7 @@ namespace CyvaTra
         private string functionName = "LantarioZIBetaGeometricFitP";
 
         public static int rc_len = 3; // alpha, beta, theta
-        private static byte[] error_buffer = new byte[400]; // we allocate memory for the possible error here
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE]; // we allocate memory for the possible error here
 
         public LantarioZIBetaGeometricFitP()
         {

@@ -13,7 +13,7 @@ namespace CyvaTra
     {
         readonly ParameterInfo[] functionParameters;
         string functionName = "LantarioZIBetaGeometricObject";
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Three required arguments; extras begin at index 3, so this must stay equal to the number

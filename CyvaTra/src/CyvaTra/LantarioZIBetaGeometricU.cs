@@ -16,7 +16,7 @@ namespace CyvaTra
         /// One buffer per class, shared by all calls; it is filled by the engine on failure and
         /// decoded by ReturnErrorStr.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
 
         [DllImport("ModelRisk_CoreForLIB.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]

@@ -21,7 +21,7 @@ namespace CyvaTra
         /// One static buffer shared by all evaluations of this class; the native core writes its
         /// error text here.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
 

@@ -26,7 +26,7 @@ namespace CyvaTra
 
 
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Four parameters are estimated. This sets the minimum data count and the buffer size.
         /// </summary>

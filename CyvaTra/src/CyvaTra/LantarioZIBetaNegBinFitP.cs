@@ -18,7 +18,7 @@ namespace CyvaTra
         private string functionName = "LantarioZIBetaNegBinFitP";
 
         public static int rc_len = 4; // alpha, beta, s, theta
-        private static byte[] error_buffer = new byte[400]; // we allocate memory for the possible error here
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE]; // we allocate memory for the possible error here
 
         public LantarioZIBetaNegBinFitP()
         {

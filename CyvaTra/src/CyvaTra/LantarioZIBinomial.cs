@@ -21,7 +21,7 @@ namespace CyvaTra
         /// One static buffer shared by every evaluation of this class, which receives the native
         /// error text.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
 

@@ -50,7 +50,7 @@ namespace CyvaTra{
 		/// One buffer for this function type, reused on every call. The native engine fills it only
 		/// when it reports an error.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		bool IFunction.Volatile { get { return false; } }
 		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context) {
 			CDistrExtendedParams pExtend = null;

@@ -51,7 +51,7 @@ namespace CyvaTra{
 		/// A single buffer shared by every call of this function type. The native engine writes an
 		/// error message into it only on failure.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		bool IFunction.Volatile { get { return false; } }
 		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context) {
 			CDistrExtendedParams pExtend = null;

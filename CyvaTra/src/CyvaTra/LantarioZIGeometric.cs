@@ -196,6 +196,6 @@ namespace CyvaTra
         }
 
         /*    data member declaration    */
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 }

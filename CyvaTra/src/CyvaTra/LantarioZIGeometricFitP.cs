@@ -29,7 +29,7 @@ namespace CyvaTra
                             Int32[] pCumulative = null, Int32[] pBoundsMode = null, double[] pMin = null,
                             double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         string functionName;
         private readonly ParameterInfo[] functionParameters;

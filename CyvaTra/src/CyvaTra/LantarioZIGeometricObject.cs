@@ -13,7 +13,7 @@ namespace CyvaTra
     public class LantarioZIGeometricObject : ICustomFunction
     {
         /* aux buffers */
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /*------------------------------------------------------------------------
         constructor; initialize function parameters

@@ -48,7 +48,7 @@ namespace CyvaTra{
 		/// Static, so it is reused by every call of this function. The native engine writes into it
 		/// only when it fails.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		bool IFunction.Volatile { get { return false; } }
 		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context) {
 			CDistrExtendedParams pExtend = null;

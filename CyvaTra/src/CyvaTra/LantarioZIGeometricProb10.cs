@@ -45,7 +45,7 @@ namespace CyvaTra
 
         bool IFunction.Volatile { get { return false; } }
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             CDistrExtendedParams bounds_reflect = null;

@@ -38,7 +38,7 @@ namespace CyvaTra
     /// Static and shared by every call and instance, so concurrent evaluations can overwrite each
     /// other's error text. It holds 400 bytes for the engine's message.
     /// </summary>
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     /// <summary>
     /// Count of the required distribution parameters (p, pi). U sits at this index and the optional
     /// bound and shift arguments follow it.

@@ -50,7 +50,7 @@ namespace CyvaTra{
 		/// A single buffer reused across all calls of this function type, filled by the native
 		/// engine only when an error occurs.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		bool IFunction.Volatile { get { return false; } }
 		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context) {
 			CDistrExtendedParams pExtend = null;

@@ -54,7 +54,7 @@ namespace CyvaTra
         /// This buffer is static, so every instance and call shares it. An error message left by
         /// one evaluation can be overwritten by another one running at the same time.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             CDistrExtendedParams bounds_reflect = null;

@@ -68,7 +68,7 @@ namespace CyvaTra
     /// Shared across all calls of this function, so an error message read after one call can be
     /// overwritten by another running at the same time.
     /// </summary>
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
     #region ParameterValue Evaluate
     /// <summary>

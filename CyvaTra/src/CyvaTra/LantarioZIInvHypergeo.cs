@@ -26,7 +26,7 @@ namespace CyvaTra
         /// here, so concurrent evaluations on different threads can overwrite each other's message
         /// before it is read.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name => functionName;
 

@@ -51,7 +51,7 @@ namespace CyvaTra{
 		/// Shared by every call of this function type. The native engine writes into it only when
 		/// the call fails.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		bool IFunction.Volatile { get { return false; } }
 		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context) {
 			CDistrExtendedParams pExtend = null;

@@ -44,7 +44,7 @@ namespace CyvaTra
     /// One 400-byte buffer shared by all evaluations of this function, including concurrent ones,
     /// for the engine's error message.
     /// </summary>
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     public LantarioZIInvHypergeoU()
     {
       // Four required distribution values and U, then four optional bound and shift slots. An

@@ -25,7 +25,7 @@ namespace CyvaTra
         /// Static and shared across instances; the native call writes error text into it, so
         /// simultaneous evaluations can clobber each other's message.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name => functionName;
 

@@ -25,7 +25,7 @@ namespace CyvaTra
         /// One buffer for all instances; the native side writes its error text into it, so
         /// concurrent evaluations may read another call's message.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name => functionName;
 

@@ -30,7 +30,7 @@ namespace CyvaTra
                             double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
 
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         string functionName;
         private readonly ParameterInfo[] functionParameters;

@@ -17,7 +17,7 @@ namespace CyvaTra
         /// Static and shared by every call, so concurrent evaluations write into the same 400-byte
         /// error buffer.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         [DllImport(@"ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioZINegBinProb_Core(out double rc, double[] x, int x_count, double s, double p, double pi,

@@ -52,7 +52,7 @@ namespace CyvaTra
         /// Shared by every call. The native code writes its error text here for ReturnErrorStr to
         /// read.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             CDistrExtendedParams bounds_reflect = null;

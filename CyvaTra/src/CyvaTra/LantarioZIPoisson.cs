@@ -31,7 +31,7 @@ namespace CyvaTra
         /// Shared by every call of this class; the native core writes the error text here and
         /// ReturnErrorStr reads it back.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Index of U in the parameter list; everything after U is read by CDistrExtendedParams
         /// from this offset.

@@ -46,7 +46,7 @@ namespace CyvaTra
                                                   [MarshalAs(UnmanagedType.LPArray, SizeConst = 2, ArraySubType = UnmanagedType.R8), Out] double[] StartVal = null,
                                                   byte bCahingFunction = 0);
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         #endregion
 
         /// <summary>

@@ -35,7 +35,7 @@ namespace CyvaTra
         /// Static, so one 400-byte buffer is shared by every instance of this class. The core
         /// writes its error text here, and ReturnErrorStr reads it when a call returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Number of distribution parameters (lambda, pi). It is also the index of U, so the bounds

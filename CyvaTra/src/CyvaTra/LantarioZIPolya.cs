@@ -31,7 +31,7 @@ namespace CyvaTra
         /// One buffer for all calls of this class: the native core writes its error text into it
         /// and ReturnErrorStr turns it into the returned string.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Position of U among the arguments; the extended settings are parsed starting from this
         /// index.

@@ -36,7 +36,7 @@ namespace CyvaTra
         /// Static, so all instances of this class share one 400-byte buffer. The core writes its
         /// error text here, and ReturnErrorStr reads it when a call returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Number of distribution parameters (alpha, beta, pi). It is also the index of U, so the

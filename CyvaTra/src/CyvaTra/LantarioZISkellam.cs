@@ -31,7 +31,7 @@ namespace CyvaTra
         /// Shared across all calls of this class; the native core fills it with the error text that
         /// ReturnErrorStr reads back.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// U sits at this index after Lambda1, Lambda2 and P; the extended settings are read from
         /// here on.

@@ -30,7 +30,7 @@ namespace CyvaTra
         /// <summary>
         /// A fixed 400-byte buffer shared by every call, since it is static.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
 

@@ -31,7 +31,7 @@ namespace CyvaTra
         /// This buffer is static, so every evaluation of this function shares it. The native call
         /// writes its message here and ReturnErrorStr reads it back after a zero result.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// The first three parameters are the distribution's own. Index 3 is U, and any index above
         /// 3 goes to CDistrExtendedParams.

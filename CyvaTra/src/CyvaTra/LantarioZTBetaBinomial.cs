@@ -45,7 +45,7 @@ namespace CyvaTra {
         //['InterfaceName'] = "CyvaTra"
         //['InterfaceFunctionName'] = "LantarioZTBetaBinomial"
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
          /// <summary>
          /// Eight slots: three required doubles, then U and four extended settings. All are

@@ -40,7 +40,7 @@ namespace CyvaTra
         /// <summary>
         /// A static 400-byte buffer shared by every instance and every call.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         /// <summary>

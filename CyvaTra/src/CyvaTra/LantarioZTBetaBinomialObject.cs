@@ -25,7 +25,7 @@ namespace CyvaTra
         /// </summary>
         private string functionName = "LantarioZTBetaBinomialObject";
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Initializes a new instance of the LantarioZTBetaBinomialObject class.

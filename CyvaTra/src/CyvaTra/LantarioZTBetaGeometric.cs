@@ -44,7 +44,7 @@ namespace CyvaTra {
         //['InterfaceName'] = "CyvaTra"
         //['InterfaceFunctionName'] = "LantarioZTBetaGeometric"
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
          /// <summary>
          /// Seven slots: alpha and beta are required, then U and four extended settings. Blanks

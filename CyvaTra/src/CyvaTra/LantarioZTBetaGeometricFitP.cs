@@ -39,7 +39,7 @@ namespace CyvaTra
         /// <summary>
         /// A static, shared 400-byte buffer.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace CyvaTra
         /// This buffer is static, so every evaluation of this function shares it. The native call
         /// writes its message here and ReturnErrorStr reads it back after a zero result.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// With two base parameters, U sits at index 2 and the extended arguments start at index 3.
         /// </summary>

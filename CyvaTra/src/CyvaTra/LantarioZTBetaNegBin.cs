@@ -45,7 +45,7 @@ namespace CyvaTra {
         //['InterfaceName'] = "CyvaTra"
         //['InterfaceFunctionName'] = "LantarioZTBetaNegBin"
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
          /// <summary>
          /// Eight slots: s, alpha and beta are required, followed by U and four extended settings.

@@ -28,7 +28,7 @@ namespace CyvaTra
         /// Static and shared by every instance and call, so concurrent evaluations can overwrite
         /// each other's error text before it is read back.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Count of required arguments: x, s, alpha and beta. The optional Cumulative flag sits at

@@ -43,7 +43,7 @@ namespace CyvaTra
         /// Static, so every instance of this class shares one buffer. Each failing call overwrites
         /// the previous message.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
 
         public LantarioZTBetaNegBinU()

@@ -44,7 +44,7 @@ namespace CyvaTra {
         //['InterfaceName'] = "CyvaTra"
         //['InterfaceFunctionName'] = "LantarioZTBinomial"
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
          /// <summary>
          /// Seven slots: n and p are required, then U and four extended settings. Blanks stay

@@ -38,7 +38,7 @@ namespace CyvaTra
         /// <summary>
         /// Static 400-byte buffer shared by all calls.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace CyvaTra
         /// </summary>
         private string functionName = "LantarioZTBinomialObject";
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Initializes a new instance of the LantarioZTBinomialObject class.

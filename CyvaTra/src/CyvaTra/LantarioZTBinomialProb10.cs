@@ -25,7 +25,7 @@ namespace CyvaTra
         /// Static and shared across calls, so overlapping evaluations can overwrite the error text
         /// before it is read.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Required arguments are x, n and p, so Cumulative is at index 3 and the extended settings

@@ -43,7 +43,7 @@ namespace CyvaTra
         /// Static and shared by every instance. A failing call overwrites the message left by the
         /// one before.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
 
         public LantarioZTBinomialU()

@@ -66,7 +66,7 @@ namespace CyvaTra
         /// Shared by every call of this function, so a message written by one evaluation can be
         /// overwritten by another running at the same time.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Returns 0 on failure, with a message written into error_bufer; the argument order must

@@ -25,7 +25,7 @@ namespace CyvaTra
         /// Static, so one buffer is shared by all instances and calls; simultaneous failures can
         /// overwrite each other's message.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Four required arguments (x, alpha, beta, lambda). Index 4 is Cumulative, and indices 5

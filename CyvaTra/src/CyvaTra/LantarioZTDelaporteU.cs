@@ -41,7 +41,7 @@ namespace CyvaTra
         /// One static buffer is shared by all instances. Its content is only meaningful right after
         /// a failing call.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
 
         public LantarioZTDelaporteU()

@@ -26,7 +26,7 @@ namespace CyvaTra
 		/// One buffer is shared by every call of this function, so two evaluations running at once
 		/// could overwrite each other's error text.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];	// short error message passed from C++
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];	// short error message passed from C++
 		/// <summary>
 		/// ! minimum number of the function's arguments
 		/// </summary>

@@ -24,7 +24,7 @@ namespace CyvaTra
         /// Static buffer shared by all calls, so concurrent failures can overwrite each other's
         /// error text.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Only x and p are required, so Cumulative is at index 2 and the extended settings start

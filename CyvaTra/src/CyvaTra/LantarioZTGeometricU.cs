@@ -40,7 +40,7 @@ namespace CyvaTra
         /// <summary>
         /// Static and shared by every instance. Each failing call overwrites the message.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private readonly ParameterInfo[] functionParameters;
 
         public LantarioZTGeometricU()

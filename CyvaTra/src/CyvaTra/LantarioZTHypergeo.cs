@@ -18,7 +18,7 @@ namespace CyvaTra
     {
 
         // size of buffer for messages from MRLLib dlls (e.g. error messages or detailed information for log file)
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioZTHypergeo";

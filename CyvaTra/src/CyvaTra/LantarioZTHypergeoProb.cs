@@ -26,7 +26,7 @@ namespace CyvaTra
 		/// This buffer is static and shared by all evaluations of this function, so concurrent
 		/// calls can overwrite each other's message.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];	// short error message passed from C++
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];	// short error message passed from C++
 		/// <summary>
 		/// ! minimum number of the function's arguments
 		/// </summary>

@@ -24,7 +24,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared static buffer; overlapping failing calls can overwrite each other's message.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Required arguments are x, n, d and m. Cumulative is at index 4 and the extended settings

@@ -26,7 +26,7 @@ namespace CyvaTra
 		/// The buffer is static, so its error text is shared by every concurrent evaluation of this
 		/// function.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];	// short error message passed from C++
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];	// short error message passed from C++
 		/// <summary>
 		/// ! minimum number of the function's arguments
 		/// </summary>

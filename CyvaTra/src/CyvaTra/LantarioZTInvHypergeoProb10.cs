@@ -17,7 +17,7 @@ namespace CyvaTra
         /// Shared by every call and every instance; the native core writes its message here, so
         /// overlapping evaluations can read each other's text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
 

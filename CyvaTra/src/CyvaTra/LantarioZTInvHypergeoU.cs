@@ -16,7 +16,7 @@ namespace CyvaTra
 	/// One error buffer shared by every call of this class, so a call that runs at the same time
 	/// can overwrite the message before it is read.
 	/// </summary>
-	private static byte[] error_buffer = new byte[400];	
+	private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];	
 	/// <summary>
 	/// This is the index of U in the argument list: s, D and M take positions 0 to 2. The optional
 	/// extended arguments are read from the positions after it.

@@ -21,7 +21,7 @@ namespace CyvaTra {
         /// Shared by every call, so the native engine writes its message here and the error return
         /// reads it back; concurrent evaluations would share one buffer.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Count of required parameters (s, p); the uncertainty switch sits at this index and the
         /// extended bound and shift arguments start from it.

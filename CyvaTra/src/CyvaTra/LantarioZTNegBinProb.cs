@@ -26,7 +26,7 @@ namespace CyvaTra
 		/// This buffer is static, so concurrent evaluations share it and can clobber each other's
 		/// message.
 		/// </summary>
-		private static byte[] error_buffer = new byte[400];	// short error message passed from C++
+		private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];	// short error message passed from C++
 		/// <summary>
 		/// ! minimum number of the function's arguments
 		/// </summary>

@@ -17,7 +17,7 @@ namespace CyvaTra
         /// Static buffer shared by all calls; each failure overwrites the message left by the
         /// previous one.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
 

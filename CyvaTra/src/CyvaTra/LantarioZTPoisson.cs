@@ -21,7 +21,7 @@ namespace CyvaTra {
         /// Static buffer for the engine's error text, shared by all calls of this function; read
         /// back only when the engine returns zero.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Only lambda is required, so the uncertainty switch is at index one and the bound and
         /// shift arguments follow it.

@@ -16,7 +16,7 @@ namespace CyvaTra
         /// <summary>
         /// One static message buffer shared by all calls, rewritten by the core on every failure.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
 

@@ -21,7 +21,7 @@ namespace CyvaTra {
         /// One static buffer for all calls; the engine writes failure text into it and Utils reads
         /// it back.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Alpha and beta are required, putting the uncertainty switch at index two and bound and
         /// shift arguments after it.

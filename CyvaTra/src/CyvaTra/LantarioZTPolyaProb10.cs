@@ -16,7 +16,7 @@ namespace CyvaTra
         /// <summary>
         /// Static buffer shared across calls; each failure in the core overwrites it.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
 

@@ -211,7 +211,7 @@ namespace CyvaTra
         /// One shared static buffer for every call of this function, reused by the single-cell and
         /// array paths alike.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
       

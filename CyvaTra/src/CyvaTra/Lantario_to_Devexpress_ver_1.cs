@@ -27,7 +27,7 @@ namespace CyvaTra
         /// One buffer per class, shared by every call and instance; the native side writes its
         /// error text here and ReturnErrorStr reads it only when the call returned 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Count of required arguments. Optional ones start at this index, so it must match the
         /// required entries in functionParameters (6 here).
@@ -183,7 +183,7 @@ namespace CyvaTra
         (out double rc, double[] x, int x_count, double minimum, double mode, double maximum, int[] pCumulative = null,
          int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
         private string functionName = "LantarioPERTProb";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Must equal the 4 required entries in functionParameters; index 4 is then the cumulative
         /// argument.
@@ -314,7 +314,7 @@ namespace CyvaTra
         (out double rc, double[] x, int x_count, double lambda, int[] pCumulative = null,
         int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
         private string functionName = "LantarioPoissonProb";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Two required arguments (x and lambda), so cumulative is at index 2.
         /// </summary>
@@ -430,7 +430,7 @@ namespace CyvaTra
         (out double rc, double[] x, int x_count, double Min, double Max, int[] pCumulative = null,
         int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
         private string functionName = "LantarioPoissonUniformProb";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Three required arguments (x, Min, Max), so cumulative is at index 3.
         /// </summary>
@@ -552,7 +552,7 @@ namespace CyvaTra
         (out double rc, double[] x, int x_count, double alpha, double beta, int[] pCumulative = null,
         int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
         private string functionName = "LantarioPolyaProb";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Three required arguments (x, alpha, beta), so cumulative is at index 3.
         /// </summary>

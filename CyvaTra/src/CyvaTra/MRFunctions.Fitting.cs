@@ -28,7 +28,7 @@ namespace CyvaTra
 					new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false }
 			};
 		}
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		[DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
 		public static extern byte LantarioBernoulliFit_Core(
 				int idTwister,

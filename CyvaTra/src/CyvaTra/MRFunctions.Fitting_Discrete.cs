@@ -28,7 +28,7 @@ namespace CyvaTra
 					new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false }
 			};
 		}
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		public static int rc_len = 3;
 
 		/// <summary>
@@ -129,7 +129,7 @@ namespace CyvaTra
 					new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false }
 			};
 		}
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		public static int rc_len = 1;
 
 		[DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
@@ -210,7 +210,7 @@ namespace CyvaTra
 					new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false }
 			};
 		}
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		public static int rc_len = 2;
 
 		[DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
@@ -291,7 +291,7 @@ namespace CyvaTra
 					new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false }
 			};
 		}
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		public static int rc_len = 1;
 
 		[DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
@@ -370,7 +370,7 @@ namespace CyvaTra
 					new ParameterInfo(ParameterType.Value, ParameterAttributes.Optional) { ConvertEmptyValueToZero = false }
 			};
 		}
-		static byte[] error_buffer = new byte[400];
+		static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 		public static int rc_len = 2;
 
 		[DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]

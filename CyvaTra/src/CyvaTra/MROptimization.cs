@@ -44,7 +44,7 @@ namespace CyvaTra
         /// Shared by every call of this class and sized to match SizeConst = 400 in both imports.
         /// It is only read when the core returns 0.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, EntryPoint = "LantarioLogistic_Core")]
@@ -256,7 +256,7 @@ namespace CyvaTra
         /// <summary>
         /// A separate 400-byte buffer for this class, matching the SizeConst of its imports.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, EntryPoint = "LantarioLogLaplace_Core")]
@@ -454,7 +454,7 @@ namespace CyvaTra
         /// <summary>
         /// A 400-byte buffer for this class, matching the SizeConst of its imports.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, EntryPoint = "LantarioLogLogistic_Core")]

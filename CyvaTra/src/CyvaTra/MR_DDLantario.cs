@@ -232,7 +232,7 @@ namespace CyvaTra
         /// One 400-byte buffer per class, shared across instances and calls. It is only meaningful
         /// right after a call that returned 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
 
@@ -424,7 +424,7 @@ namespace CyvaTra
         /// Separate 400-byte buffer for this class, reused across calls and read only after a
         /// failed call.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
 
@@ -614,7 +614,7 @@ namespace CyvaTra
         /// <summary>
         /// Per-class shared 400-byte error buffer, read only after a call that returned 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
 }

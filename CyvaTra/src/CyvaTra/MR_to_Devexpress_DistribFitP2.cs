@@ -51,7 +51,7 @@ namespace CyvaTra
         /// </summary>
         public static int rc_len = 1; // number of variables that the simulation can update
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioMaxwellFitP()
         {
@@ -178,7 +178,7 @@ namespace CyvaTra
         /// </summary>
         public static int rc_len = 2; // number of variables that the simulation can update
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioNCChiSqFitP()
         {
@@ -290,7 +290,7 @@ namespace CyvaTra
         /// </summary>
         public static int rc_len = 3; // number of variables that the simulation can update
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioNCFFitP()
         {
@@ -400,7 +400,7 @@ namespace CyvaTra
         /// </summary>
         public static int rc_len = 2; // number of variables that the simulation can update
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioNegBinFitP()
         {
@@ -509,7 +509,7 @@ namespace CyvaTra
         /// </summary>
         public static int rc_len = 2; // number of variables that the simulation can update
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioNormalFitP()
         {
@@ -617,7 +617,7 @@ namespace CyvaTra
         /// </summary>
         public static int rc_len = 3; // number of variables that the simulation can update
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioNormalMixFitP()
         {

@@ -150,7 +150,7 @@ namespace CyvaTra
         /// This 400-byte buffer is shared by all calls of this function and receives the native
         /// error text that Utils.ReturnErrorStr turns into the returned message.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
@@ -453,7 +453,7 @@ namespace CyvaTra
 
         public static int BaseParametersCount = 2;  // FitObjects and type only
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
@@ -559,7 +559,7 @@ namespace CyvaTra
 
         bool IFunction.Volatile { get { return false; } }
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// This returns the text of the best fit object under IC, not a simulated value, so it is
@@ -657,7 +657,7 @@ namespace CyvaTra
 
         public static int BaseParametersCount = 2;  // FitObjects and type only
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {

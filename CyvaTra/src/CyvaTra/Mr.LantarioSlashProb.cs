@@ -36,7 +36,7 @@ public class LantarioSlashProb : ICustomFunction
     /// Static and shared by every evaluation of this function, so an error text from one call can
     /// be read back only before the next call writes to it.
     /// </summary>
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
     string functionName = "LantarioSlashProb";
     public string Name => functionName;

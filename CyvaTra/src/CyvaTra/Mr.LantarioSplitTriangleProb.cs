@@ -37,7 +37,7 @@ public class LantarioSplitTriangleProb : ICustomFunction
     /// Shared across all calls of this function, so its error text is valid only right after the
     /// failing call.
     /// </summary>
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
     string functionName = "LantarioSplitTriangleProb";
     public string Name => functionName;

@@ -35,7 +35,7 @@ public class LantarioStepUniformProb : ICustomFunction
     /// <summary>
     /// One buffer shared by every call of this function, overwritten on each failure.
     /// </summary>
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
     string functionName = "LantarioStepUniformProb";
     public string Name => functionName;

@@ -35,7 +35,7 @@ public class LantarioStudent3Prob : ICustomFunction
     /// <summary>
     /// Static, so every call of this function writes its error text to the same buffer.
     /// </summary>
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
     string functionName = "LantarioStudent3Prob";
     public string Name => functionName;

@@ -35,7 +35,7 @@ public class LantarioStudentProb : ICustomFunction
     /// <summary>
     /// Shared by all calls of this function, so a message is valid only right after its own call.
     /// </summary>
-    static byte[] error_buffer = new byte[400];
+    static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
     string functionName = "LantarioStudentProb";
     public string Name => functionName;

@@ -31,7 +31,7 @@ namespace CyvaTra
 					byte[] error_bufer = null );
 
         // ---------------
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 		public static int BaseParametersCount = 2; 
 
@@ -166,7 +166,7 @@ namespace CyvaTra
 					byte[] error_bufer = null );
 
 		// ---------------
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         // -------------------------------------
 		public static int BaseParametersCount = 1; 
@@ -299,7 +299,7 @@ namespace CyvaTra
 					byte[] error_bufer = null);
 
 		// ---------------
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         // -------------------------------------
 		public static int BaseParametersCount = 1;  // the same as LantarioSimulate

@@ -51,7 +51,7 @@ namespace CyvaTra
         /// marshaller copies exactly that many bytes back. This array is static, so every
         /// evaluation of this function writes into the same buffer.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name { get { return functionName; } }
 
@@ -199,7 +199,7 @@ namespace CyvaTra
         /// Must stay 400 bytes to match SizeConst. It is shared by all evaluations of this
         /// function.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name { get { return functionName; } }
 
@@ -319,7 +319,7 @@ namespace CyvaTra
 
         private string functionName = "LantarioZIBetaNegBinProb10";
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name { get { return functionName; } }
 
@@ -436,7 +436,7 @@ namespace CyvaTra
 
         private string functionName = "LantarioZIBinomialProb10";
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name { get { return functionName; } }
 
@@ -557,7 +557,7 @@ namespace CyvaTra
         /// The 400-byte length must match SizeConst. The buffer is static and shared across
         /// evaluations.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public string Name { get { return functionName; } }
 

@@ -21,7 +21,7 @@ namespace CyvaTra
         /// Shared by every evaluation of this function, so concurrent evaluations write to the same
         /// buffer.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioTimeMultiAR1()
         {
@@ -226,7 +226,7 @@ namespace CyvaTra
         /// Static and shared across all calls of this function, so concurrent evaluations write to
         /// the same buffer.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioTimeMultiAR2()
         {
@@ -432,7 +432,7 @@ namespace CyvaTra
         /// One static buffer serves every call of this function, so concurrent evaluations share
         /// it.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioTimeMultiGARCH()
         {

@@ -37,7 +37,7 @@ namespace CyvaTra
 
         private string functionName = "LantarioTriangleAlt6Object";
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Counts the required arguments only. It is both the index where the bound arguments start
         /// and the count that decides whether there are any. It must match the number of
@@ -190,7 +190,7 @@ namespace CyvaTra
 
         private string functionName = "LantarioTriangleAltObject";
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Marks where the optional bound arguments begin in parameters, at index 5.
         /// </summary>
@@ -302,7 +302,7 @@ namespace CyvaTra
 
         private string functionName = "LantarioTriangleObject";
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Must equal the three required entries in functionParameters. The optional bounds are
         /// read starting at index 3.
@@ -394,7 +394,7 @@ namespace CyvaTra
 
         private string functionName = "LantarioUniformObject";
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Two required arguments, so the bounds start at index 2.
         /// </summary>
@@ -478,7 +478,7 @@ namespace CyvaTra
 
         private string functionName = "LantarioWeibull3Object";
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Three required arguments, so the bound arguments begin at index 3.
         /// </summary>
@@ -570,7 +570,7 @@ namespace CyvaTra
 
         private string functionName = "LantarioWeibullAlt3Object";
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Three required arguments, so the bound arguments begin at index 3.
         /// </summary>

@@ -22,7 +22,7 @@ namespace CyvaTra
                                                     int idSimul, int AllSimuls,byte[] error_buffer = null, int  error_len = 0,int SaveDataOnly=0);
 
         string functionName = "LantarioSimCVARx";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public static int BaseParametersCount = 2;
 
@@ -182,7 +182,7 @@ namespace CyvaTra
                                                         int idSimul, int AllSimuls, byte[] error_buffer = null,int  error_len = 0);
 
         string functionName = "LantarioSimJointProb";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Operator codes passed to the native engine; their values must match what the engine
@@ -379,7 +379,7 @@ namespace CyvaTra
                                                         int idSimul, int AllSimuls, byte[] error_buffer = null,int  error_len = 0);
 
         string functionName = "LantarioSimKurtosis";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         public static int BaseParametersCount = 2;
 
         public LantarioSimKurtosis()
@@ -490,7 +490,7 @@ namespace CyvaTra
                                                         int idSimul, int AllSimuls,byte[] error_buffer = null,int  error_len = 0);
 
         string functionName = "LantarioSimMax";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public static int BaseParametersCount = 2;
 
@@ -602,7 +602,7 @@ namespace CyvaTra
                                                     int idSimul, int AllSimuls, byte[] error_buffer = null, int error_len = 0);
                           
         string functionName = "LantarioSimMean";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public static int BaseParametersCount = 2;
 
@@ -715,7 +715,7 @@ namespace CyvaTra
                                                         int idSimul, int AllSimuls, byte[] error_buffer = null,int  error_len = 0);
 
         string functionName = "LantarioSimMeanDeviation";
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public static int BaseParametersCount = 2;
 

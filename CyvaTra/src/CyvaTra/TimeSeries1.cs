@@ -21,7 +21,7 @@ namespace CyvaTra
         /// Static, so every call of this function on any thread writes native error text into the
         /// same buffer.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Must match the six out parameters after LLH; b1 and b2 come before z0 and z1.
         /// </summary>
@@ -173,7 +173,7 @@ namespace CyvaTra
         /// Static, so every call of this function on any thread writes native error text into the
         /// same buffer.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Must match the seven out parameters after LLH in the core signature.
         /// </summary>

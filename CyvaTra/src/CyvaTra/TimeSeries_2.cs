@@ -23,7 +23,7 @@ namespace CyvaTra
         /// Static, so every call of this function on any thread writes native error text into the
         /// same buffer.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Must match the four out parameters after LLH in the core signature.
         /// </summary>
@@ -178,7 +178,7 @@ namespace CyvaTra
         /// Static, so every call of this function on any thread writes native error text into the
         /// same buffer.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         private int params_cnt = 4;
 
         public LantarioTimeARCHFitObject()

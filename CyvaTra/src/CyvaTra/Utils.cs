@@ -16,7 +16,7 @@ namespace CyvaTra
         /// </summary>
         public const byte BYTE_TRUE = 1;
         /// <summary>
-        /// The size of the error buffers given to the native cores (new byte[400] beside them).
+        /// The size of the error buffers given to the native cores.
         /// </summary>
         public const int ERROR_BUFFERS_SIZE = 400;
         /// <summary>

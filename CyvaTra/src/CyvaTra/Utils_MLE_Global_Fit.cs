@@ -139,7 +139,7 @@ namespace CyvaTra
         }
         #endregion
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
     }
@@ -247,7 +247,7 @@ namespace CyvaTra
         }
         #endregion
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     //----------------------------------------------------------------------------------------------
@@ -346,7 +346,7 @@ namespace CyvaTra
         }
         #endregion
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     //----------------------------------------------------------------------------------------------
@@ -446,7 +446,7 @@ namespace CyvaTra
         }
         #endregion
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     //----------------------------------------------------------------------------------------------
@@ -546,7 +546,7 @@ namespace CyvaTra
         }
         #endregion
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
     //----------------------------------------------------------------------------------------------
@@ -645,7 +645,7 @@ namespace CyvaTra
         }
         #endregion
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     }
 
 }

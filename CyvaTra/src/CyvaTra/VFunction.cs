@@ -55,7 +55,7 @@ namespace CyvaTra
         /// Shared by every call of this class. The native core writes its message here when it
         /// returns 0, and ReturnErrorStr turns it into the returned text.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Evaluates one sample for a single output cell, or fills every cell of an array-formula
@@ -234,7 +234,7 @@ namespace CyvaTra
         /// Shared by every call of this class. The native core writes its message here when it
         /// returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Follows the same steps as the other samplers: check the arguments, read the optional U,
@@ -393,7 +393,7 @@ namespace CyvaTra
         /// Shared by every call of this class. The native core writes its message here when it
         /// returns 0.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Validates the four defining arguments in order and reports the first one that cannot be

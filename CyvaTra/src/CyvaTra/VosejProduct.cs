@@ -15,7 +15,7 @@ namespace CyvaTra
         /// Static and shared across all calls, so concurrent evaluations can overwrite each other's
         /// error text.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte VosejProduct_LIBCore(out double Sum, string strDist, double jStart, double jFinish, double jIncrement, byte[] error_buffer);

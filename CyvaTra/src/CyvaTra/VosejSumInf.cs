@@ -16,7 +16,7 @@ namespace CyvaTra
         /// Shared across all calls, so concurrent evaluations can overwrite each other's error
         /// text.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte VosejSumInf_LIBCore(out double Sum, string strDist, double jStart, double Accuracy, double jIncrement, int NoTimeOut, byte[] error_buffer);

@@ -25,7 +25,7 @@ namespace CyvaTra
 
         ParameterInfo[] functionParameters;
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public VosejkProduct()
         {

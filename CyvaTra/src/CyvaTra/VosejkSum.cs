@@ -17,7 +17,7 @@ namespace CyvaTra
         /// Shared by every call on every instance, so evaluations running at the same time can
         /// overwrite each other's error text.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte VosejkSum_LIBCore(out double Sum, string strDist, double jStart, double jFinish, double kStart, string strkParamStart, double kFinish, string strkParamFinish, double jIncrement, double kIncrement, byte[] error_buffer);

@@ -13,7 +13,7 @@ namespace CyvaTra
         /// One buffer is shared by every evaluation of this function. On failure the engine writes
         /// its error message here, and ReturnErrorStr reads it back from this buffer.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// There are three arguments: the data array, then Data_In_Rows, then Uncertainty. The two
@@ -140,7 +140,7 @@ namespace CyvaTra
         /// This is the per-class error buffer the engine fills when the fit fails. It is shared by
         /// all evaluations of this function.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
         /// <summary>
@@ -233,7 +233,7 @@ namespace CyvaTra
     //------
     public class LantarioCopulaBiTFitP : ICustomFunction
     {
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
 
@@ -330,7 +330,7 @@ namespace CyvaTra
     //--------
     public class LantarioCopulaBiClaytonFit : ICustomFunction
     {
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
 
@@ -474,7 +474,7 @@ namespace CyvaTra
 
     public class LantarioCopulaBiFrankFit : ICustomFunction
     {
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
 

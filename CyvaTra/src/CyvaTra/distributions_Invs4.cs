@@ -78,7 +78,7 @@ namespace CyvaTra
         /// Static and shared by all instances and both calls. Concurrent evaluations write their
         /// error text into the same bytes.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         ParameterInfo[] IFunction.Parameters { get { return functionParameters; } }
@@ -278,7 +278,7 @@ namespace CyvaTra
         /// This per-class static buffer is reused across calls and read by ReturnErrorStr after a
         /// failure.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
 
         ParameterInfo[] IFunction.Parameters { get { return functionParameters; } }

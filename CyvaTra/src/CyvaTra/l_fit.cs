@@ -25,7 +25,7 @@ namespace CyvaTra
         /// <summary>
         /// Static, so one buffer is shared by every instance of this function.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioTriangleFit";
 
@@ -153,7 +153,7 @@ namespace CyvaTra
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Winapi, EntryPoint = "LantarioUniformFit_Core")]
         public static extern Byte LantarioUniformFit_Core(Int32 idTwister, double[] rc, double[] data, Int32 data_len, Int32[] uncertainty, double cMin = 1e+100, double cMax = 1e+100, double U = 1e+100, Int32 rc_len = 1, byte bCahingFunction = 0);
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioUniformFit";
 
@@ -267,7 +267,7 @@ namespace CyvaTra
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Winapi, EntryPoint = "LantarioWeibull3Fit_Core")]
         public static extern Byte LantarioWeibull3Fit_Core(Int32 idTwister, double[] rc, double[] data, Int32 data_len, Int32[] uncertainty, double cMin = 1e+100, double cMax = 1e+100, double U = 1e+100, Int32 rc_len = 1, byte bCahingFunction = 0);
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioWeibull3Fit";
 
@@ -376,7 +376,7 @@ namespace CyvaTra
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Winapi, EntryPoint = "LantarioWeibullFit_Core")]
         public static extern Byte LantarioWeibullFit_Core(Int32 idTwister, double[] rc, double[] data, Int32 data_len, Int32[] uncertainty, double cMin = 1e+100, double cMax = 1e+100, double U = 1e+100, Int32 rc_len = 1, byte bCahingFunction = 0);
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioWeibullFit";
 
@@ -482,7 +482,7 @@ namespace CyvaTra
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Winapi, EntryPoint = "LantarioZIBetaBinomialFit_Core")]
         public static extern Byte LantarioZIBetaBinomialFit_Core(Int32 idTwister, double[] rc, double[] data, Int32 data_len, Int32[] uncertainty, double cMin = 1e+100, double cMax = 1e+100, double U = 1e+100, double N = 1e+100, Int32 rc_len = 1, byte bCahingFunction = 0);
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioZIBetaBinomialFit";
 
@@ -601,7 +601,7 @@ namespace CyvaTra
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Winapi, EntryPoint = "LantarioZIBetaGeometricFit_Core")]
         public static extern Byte LantarioZIBetaGeometricFit_Core(Int32 idTwister, double[] rc, double[] data, Int32 data_len, Int32[] uncertainty, double cMin = 1e+100, double cMax = 1e+100, double U = 1e+100, Int32 rc_len = 1, byte bCahingFunction = 0);
 
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         private string functionName = "LantarioZIBetaGeometricFit";
 

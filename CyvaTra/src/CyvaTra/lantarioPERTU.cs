@@ -55,7 +55,7 @@ namespace CyvaTra
         /// Shared across all calls of this class, so a message left by one failing call can be
         /// overwritten by the next one.
         /// </summary>
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// minimum, mode and maximum occupy indices 0 to 2; U is therefore read at index 3 and the

@@ -28,7 +28,7 @@ namespace CyvaTra
                                  double cMin = 1e+100, double cMax = 1e+100, double U = 1e+100,
                                  int rc_len = 1, byte bCahingFunction = 0);
         
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         string functionName = "LantarioLaplaceFit";
         
         /// <summary>
@@ -170,7 +170,7 @@ namespace CyvaTra
                                  double cMin = 1e+100, double cMax = 1e+100, double U = 1e+100,
                                  int rc_len = 1, byte bCahingFunction = 0);
         
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         string functionName = "LantarioLevyFit";
         
         /// <summary>
@@ -301,7 +301,7 @@ namespace CyvaTra
                                  double cMin = 1e+100, double cMax = 1e+100, double U = 1e+100,
                                  int rc_len = 1, byte bCahingFunction = 0);
         
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         string functionName = "LantarioLifetime2Fit";
         
         /// <summary>
@@ -432,7 +432,7 @@ namespace CyvaTra
                                  double cMin = 1e+100, double cMax = 1e+100, double U = 1e+100,
                                  int rc_len = 1, byte bCahingFunction = 0);
         
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         string functionName = "LantarioLifetime3Fit";
         
         /// <summary>
@@ -561,7 +561,7 @@ namespace CyvaTra
                                  double cMin = 1e+100, double cMax = 1e+100, double U = 1e+100,
                                  int rc_len = 1, byte bCahingFunction = 0);
         
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         string functionName = "LantarioLifetimeExpFit";
         
         /// <summary>
@@ -691,7 +691,7 @@ namespace CyvaTra
                                  double cMin = 1e+100, double cMax = 1e+100, double U = 1e+100,
                                  int rc_len = 1, byte bCahingFunction = 0);
         
-        private static byte[] error_buffer = new byte[400];
+        private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         string functionName = "LantarioLogarithmicFit";
         
         /// <summary>

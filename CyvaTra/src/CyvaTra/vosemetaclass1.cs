@@ -34,7 +34,7 @@ namespace CyvaTra
         /// <summary>
         /// Reserved buffer for native error text; it is static, so all calls share it.
         /// </summary>
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioSkellamFitObject()
         {
@@ -125,7 +125,7 @@ namespace CyvaTra
 
         private readonly ParameterInfo[] functionParameters;
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioSkewNormalFitObject()
         {
@@ -193,7 +193,7 @@ namespace CyvaTra
 
         private readonly ParameterInfo[] functionParameters;
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioSlashFitObject()
         {
@@ -262,7 +262,7 @@ namespace CyvaTra
 
         private readonly ParameterInfo[] functionParameters;
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioStudent3FitObject()
         {
@@ -334,7 +334,7 @@ namespace CyvaTra
 
         private readonly ParameterInfo[] functionParameters;
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioStudentFitObject()
         {
@@ -416,7 +416,7 @@ namespace CyvaTra
 
         private readonly ParameterInfo[] functionParameters;
 
-        static byte[] error_buffer = new byte[400];
+        static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 
         public LantarioTriangleFitObject()
         {
