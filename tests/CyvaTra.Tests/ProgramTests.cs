@@ -11,7 +11,7 @@ using Xunit;
 namespace CyvaTra.Tests
 {
     /// <summary>
-    /// The desktop program's jobs, with FormMain made the way Program.Main makes it. The forms need
+    /// What the desktop program does, with FormMain made the way Program.Main makes it. The forms need
     /// an X display (run the tests under xvfb-run). Paths that open a modal dialog or a message box
     /// are left to the runs under Xvfb: the simulation's refusal (FormMain.StartSimulation shows it
     /// in a MessageBox), the settings dialog and the report ranges manager (ShowDialog).
@@ -95,7 +95,7 @@ namespace CyvaTra.Tests
             return SessionOptions.m_Workbook.Worksheets[0].Cells[reference].Value.ToString();
         }
 
-        // Jobs 1 and 3: started with a workbook path, the program opens it; an Object function shows
+        // Started with a workbook path, the program opens it; an Object function shows
         // its text, an engine function the engine stand-in's message.
         [Fact]
         public void Start_OpensWorkbook_FunctionsShowTheirText()
@@ -108,7 +108,7 @@ namespace CyvaTra.Tests
             Assert.Equal(10.0, SessionOptions.m_Workbook.Worksheets[0].Cells["D1"].Value.NumericValue);
         }
 
-        // Job 1 without a path: an empty workbook.
+        // Started without a path: an empty workbook.
         [Fact]
         public void Start_WithoutPath_EmptyWorkbook()
         {
@@ -117,7 +117,7 @@ namespace CyvaTra.Tests
             Assert.True(SessionOptions.m_Workbook.Worksheets[0].Cells["A1"].Value.IsEmpty);
         }
 
-        // Job 2: Save (the control's command, replaced by CustomService) keeps the chart options in
+        // Save (the control's command, replaced by CustomService) keeps the chart options in
         // the workbook's custom XML.
         [Fact]
         public void Save_KeepsChartOptionsInCustomXml()
@@ -142,7 +142,7 @@ namespace CyvaTra.Tests
             Assert.Equal("<CHARTS>options</CHARTS>", File.ReadAllText(restored));
         }
 
-        // Job 4: Highlight paints the model's cells by category through their conditional formats (the grid's
+        // Highlight paints the model's cells by category through their conditional formats (the grid's
         // CellFormatting gives the style a cell is drawn with); a second click removes them.
         [Fact]
         public void Highlight_PaintsTheOutputCell()
@@ -178,7 +178,7 @@ namespace CyvaTra.Tests
             Assert.False(painted(3).Font?.Bold ?? false);
         }
 
-        // Job 5: the simulation of the reloaded workbook ends with the engine stand-in's refusal
+        // The simulation of the reloaded workbook ends with the engine stand-in's refusal
         // (FormMain.StartSimulation shows this text); randomize and precision-stop run their native calls.
         [Fact]
         public void Simulation_EndsWithEngineRefusal()
@@ -195,7 +195,7 @@ namespace CyvaTra.Tests
             Click(form, "itemPrecisionStopControl_ItemClick");
         }
 
-        // Job 6: adding a report range goes from the range selector to the add-range window, which
+        // Adding a report range goes from the range selector to the add-range window, which
         // closes and frees itself on OK; the manage window then lists the saved range under its
         // columns, used range then name.
         [Fact]
@@ -227,7 +227,7 @@ namespace CyvaTra.Tests
             manage.Dispose();
         }
 
-        // Job 6 on reopening: the report ranges kept in the workbook (ModelRiskSYS1!F3) come back as
+        // On reopening, the report ranges kept in the workbook (ModelRiskSYS1!F3) come back as
         // the simulations-folder file that the manage window reads, also when that file is gone.
         [Fact]
         public void EmbeddedReport_RangesFileComesBackFromTheWorkbook()
@@ -246,7 +246,7 @@ namespace CyvaTra.Tests
             Assert.Equal("ranges", File.ReadAllText(loaded));
         }
 
-        // Job 7: impact analysis, goal seek and extreme-scenario analysis from their ribbon buttons
+        // Impact analysis, goal seek and extreme-scenario analysis from their ribbon buttons
         // reach the bridges through the native dialog stand-in, on the cells selected in the grid.
         [Fact]
         public void Analyses_RunFromRibbonThroughBridges()
@@ -262,7 +262,7 @@ namespace CyvaTra.Tests
             Assert.Equal(5.0, SessionOptions.m_Workbook.Worksheets[0].Cells["A1"].Value.NumericValue);
         }
 
-        // Job 9: the other ribbon buttons reach their handlers and native calls without an exception
+        // The other ribbon buttons reach their handlers and native calls without an exception
         // (those that open a modal dialog or a message box are run under Xvfb instead).
         [Fact]
         public void RibbonButtons_ReachTheirNativeCalls()
@@ -287,7 +287,7 @@ namespace CyvaTra.Tests
             }
         }
 
-        // Job 8: an options file as SessionOptions.RunSimulation writes it opens its workbook hidden,
+        // An options file as SessionOptions.RunSimulation writes it opens its workbook hidden,
         // in auto-run mode.
         [Fact]
         public void OptionsFile_OpensWorkbookForAutoRun()
@@ -304,7 +304,7 @@ namespace CyvaTra.Tests
             Assert.Equal("LantarioNormal(0,1)", Text("B1"));
         }
 
-        // Job 8 with the default options path of SessionOptions.RunSimulation: for a workbook name
+        // With the default options path of SessionOptions.RunSimulation: for a workbook name
         // with a space it is quoted for the command line, and the file is written without the quotes.
         [Fact]
         public void OptionsFile_DefaultPathOfNameWithSpace()
