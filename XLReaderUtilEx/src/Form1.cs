@@ -15,9 +15,9 @@ namespace XLReaderUtilEx
         {
             string path = @"E:\Tests\XLReaderForModelRisk\Пример книги\test_simple2.xlsx";
             string name = @"test_simple2.xlsx";
-            // Runs a single-workbook update on fixed local paths with reference style 1, writing
+            // Runs a single-workbook update on fixed local paths with reference style A1, writing
             // the result next to the source file.
-            XLReader.Update_LantarioFunctions_BeforeSimulation_Single(path, name, 1, @"E:\Tests\XLReaderForModelRisk\Пример книги\test_simple2.xlsx.result");
+            XLReader.Update_LantarioFunctions_BeforeSimulation_Single(path, name, XLReader.REF_A1, @"E:\Tests\XLReaderForModelRisk\Пример книги\test_simple2.xlsx.result");
         }
     }
 }
