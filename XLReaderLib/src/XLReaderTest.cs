@@ -91,8 +91,7 @@ namespace XLReaderLib
                                         bool bArrayFormula = cell.CellFormula.FormulaType != null ? cell.CellFormula.FormulaType == CellFormulaValues.Array : false;
                                         if (bArrayFormula)
                                         {
-                                            var shRef = cell.CellFormula.Reference;
-                                            cellRef = shRef;
+                                            cellRef = cell.CellFormula.Reference;
                                         }
                                         else
                                             cellRef = cell.CellReference;

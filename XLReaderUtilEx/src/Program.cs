@@ -163,8 +163,7 @@ namespace XLReaderUtilEx
                     return false;
                 }
 
-                string fileName = csCmdLine.Substring(lId_Current, lId_Next - lId_Current);
-                g_csWbNameArray.Add(fileName);
+                g_csWbNameArray.Add(csCmdLine.Substring(lId_Current, lId_Next - lId_Current));
             }
             
 

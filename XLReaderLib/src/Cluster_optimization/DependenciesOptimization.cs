@@ -1391,8 +1391,7 @@ namespace XLReaderLib.Cluster_optimization
                 {
                     if (ind >= 0 && ind < funcs.Count)
                     {
-                        var cell = funcs[ind].CellAddress;
-                        sb.AppendLine(" " + cell);
+                        sb.AppendLine(" " + funcs[ind].CellAddress);
                     }
                 }
                 sb.AppendLine($"</step>");
@@ -1441,7 +1440,6 @@ namespace XLReaderLib.Cluster_optimization
 
             foreach (var x in rows)
             {
-                var loc = x.Loc;
                 var f = x.Formula;
 
                 // убираем “_xll.”
@@ -1450,7 +1448,7 @@ namespace XLReaderLib.Cluster_optimization
 
                 sb.Append("<formula>");
                 sb.Append("<r>");
-                sb.Append(loc);
+                sb.Append(x.Loc);
                 sb.Append("</r>");                
                 sb.Append("<f>");
                 sb.Append(f);
@@ -1505,9 +1503,7 @@ namespace XLReaderLib.Cluster_optimization
 
             foreach (var x in rows)
             {
-                var loc = x.Loc;
                 var f = x.Formula;
-                var u = x.UsedLinks;
 
                 // убираем “_xll.”
                 if (!string.IsNullOrEmpty(f))
@@ -1515,13 +1511,13 @@ namespace XLReaderLib.Cluster_optimization
 
                 sb.Append("<formula>");
                 sb.Append("<r>");
-                sb.Append(loc);
+                sb.Append(x.Loc);
                 sb.Append("</r>");
                 sb.Append("<f>");
                 sb.Append(f);
                 sb.Append("</f>");
                 sb.Append("<links>");
-                sb.Append(u);
+                sb.Append(x.UsedLinks);
                 sb.Append("</links>");
                 sb.Append("</formula>");
                 sb.AppendLine();
