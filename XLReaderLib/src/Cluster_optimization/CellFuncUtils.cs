@@ -18,21 +18,21 @@ namespace XLReaderLib.Cluster_optimization
                 writer.Write(funcs.Count);
                 foreach (var func in funcs)
                 {
-                    int count2 = 0;
+                    int precedentCount = 0;
                     // A null precedent list is written as zero precedents.
                     if (func.PrecedentRefsLocations != null)
-                        count2 = func.PrecedentRefsLocations.Count;
+                        precedentCount = func.PrecedentRefsLocations.Count;
                     // Record length in int fields, not bytes: 6 for the header plus 5 per
                     // precedent, e.g. 2 precedents give 6 + 10 = 16.
-                    int ncount_bytes = 6 + count2 * 5;
-                    writer.Write(ncount_bytes);
+                    int recordLength = 6 + precedentCount * 5;
+                    writer.Write(recordLength);
                     CellFunc.TRect curr_loc = func.m_Location;
                     writer.Write(curr_loc.m_sheet_ind);
                     writer.Write(curr_loc.m_x1);
                     writer.Write(curr_loc.m_y1);
                     writer.Write(curr_loc.m_x2);
                     writer.Write(curr_loc.m_y2);
-                    for (int ic = 0; ic < count2; ic++)
+                    for (int ic = 0; ic < precedentCount; ic++)
                     {
                         curr_loc = func.PrecedentRefsLocations[ic];
                         writer.Write(curr_loc.m_sheet_ind);

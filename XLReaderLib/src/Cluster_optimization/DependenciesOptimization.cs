@@ -933,15 +933,15 @@ namespace XLReaderLib.Cluster_optimization
         /// </summary>
         public static void FindRelationships(ref List<CellFunc> funcs, ref Dictionary<string, int> sheetMap)
         {
-            var sheetIndex = new Dictionary<int, Dictionary<(int x, int y), List<int>>>();
+            var gridsBySheet = new Dictionary<int, Dictionary<(int x, int y), List<int>>>();
 
             for (int i = 0; i < funcs.Count; i++)
             {
                 var loc = funcs[i].m_Location;
-                if (!sheetIndex.TryGetValue(loc.m_sheet_ind, out var grid))
+                if (!gridsBySheet.TryGetValue(loc.m_sheet_ind, out var grid))
                 {
                     grid = new Dictionary<(int x, int y), List<int>>();
-                    sheetIndex[loc.m_sheet_ind] = grid;
+                    gridsBySheet[loc.m_sheet_ind] = grid;
                 }
 
                 for (int x = loc.m_x1; x <= loc.m_x2; x++)
@@ -980,7 +980,7 @@ namespace XLReaderLib.Cluster_optimization
                     }
 
                     if (TryParseCellRange(addr, out int r1, out int c1, out int r2, out int c2) &&
-                        sheetIndex.TryGetValue(refSheetInd, out var grid))
+                        gridsBySheet.TryGetValue(refSheetInd, out var grid))
                     {
                         var pind = new HashSet<int>();
                         for (int x = c1; x <= c2; x++)
