@@ -750,7 +750,7 @@ namespace DevExpress.Spreadsheet
             }
             if (i == start || i - start > 3) return false;
             if (i < text.Length && text[i] == '$') i++;
-            int digits = i;
+            int digitsStart = i;
             int r = 0;
             while (i < text.Length && char.IsDigit(text[i]))
             {
@@ -758,7 +758,7 @@ namespace DevExpress.Spreadsheet
                 if (r > Workbook.MaxRows) return false;
                 i++;
             }
-            if (i == digits || i != text.Length || r < 1 || col > Workbook.MaxColumns) return false;
+            if (i == digitsStart || i != text.Length || r < 1 || col > Workbook.MaxColumns) return false;
             row = r - 1;
             column = col - 1;
             return true;
