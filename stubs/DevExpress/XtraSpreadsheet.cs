@@ -475,20 +475,20 @@ namespace DevExpress.XtraSpreadsheet
             {
                 if (control != null)
                 {
-                    control.SelectionChanged -= Control_Changed;
+                    control.SelectionChanged -= Control_SelectionChanged;
                     control.CellEndEdit -= Control_CellEndEdit;
                 }
                 control = value;
                 if (control != null)
                 {
-                    control.SelectionChanged += Control_Changed;
+                    control.SelectionChanged += Control_SelectionChanged;
                     control.CellEndEdit += Control_CellEndEdit;
                     ShowCell();
                 }
             }
         }
 
-        private void Control_Changed(object sender, EventArgs e) { ShowCell(); }
+        private void Control_SelectionChanged(object sender, EventArgs e) { ShowCell(); }
         private void Control_CellEndEdit(object sender, SpreadsheetCellValidatingEventArgs e) { ShowCell(); }
 
         private void ShowCell()
