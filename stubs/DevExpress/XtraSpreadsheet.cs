@@ -357,11 +357,10 @@ namespace DevExpress.XtraSpreadsheet
             foreach (WorksheetImpl sheet in document.SheetList)
             {
                 if (!sheet.Visible) continue;
-                WorksheetImpl target = sheet;
                 ToolStripButton tab = new ToolStripButton(sheet.Name) { Checked = sheet == document.ActiveSheet };
                 tab.Click += (s, e) =>
                 {
-                    document.Worksheets.ActiveWorksheet = target;
+                    document.Worksheets.ActiveWorksheet = sheet;
                     RaiseSelectionChanged();
                 };
                 sheetTabs.Items.Add(tab);
