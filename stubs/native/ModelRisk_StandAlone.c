@@ -546,10 +546,10 @@ void GetPixelsPerInch(int *PixelsPerInchX, int *PixelsPerInchY)
 }
 
 /* ---- delegates the C# registers: kept ---- */
-typedef int (*ia_create_fn)(void);
-typedef void (*ia_destroy_fn)(int);
+typedef int (*analysis_create_fn)(void);
+typedef void (*analysis_destroy_fn)(int);
 typedef int (*ia_add_input_fn)(int, const uint16_t *, const uint16_t *, double);
-typedef int (*ia_start_fn)(int);
+typedef int (*analysis_step_fn)(int);
 typedef int (*ia_find_fn)(int, const uint16_t *, uint16_t *, int, uint16_t *, int, int);
 typedef int (*ia_report_fn)(int, const uint16_t *, int, int, int, int, int);
 typedef void (*screen_fn)(int);
@@ -676,7 +676,7 @@ void ShowImpactAnalysis(void)
     uint16_t *cells, *names, *c, *nm;
     int h, n, e;
     if (!g_selection || !g_ia_create || !g_ia_find_inputs || !g_ia_add_input || !g_ia_start || !g_ia_create_report || !g_ia_destroy) return;
-    if ((h = ((ia_create_fn)g_ia_create)()) == 0) return;
+    if ((h = ((analysis_create_fn)g_ia_create)()) == 0) return;
     cells = calloc(LIST_CHARS, sizeof *cells);
     names = calloc(LIST_CHARS, sizeof *names);
     if (cells && names && (n = ((ia_find_fn)g_ia_find_inputs)(h, g_selection, cells, LIST_CHARS, names, LIST_CHARS, 0)) > 0) {
@@ -696,7 +696,7 @@ void ShowImpactAnalysis(void)
             nm = *ne ? ne + 1 : ne;
         }
         if (g_ia_screen) ((screen_fn)g_ia_screen)(0);
-        if ((e = ((ia_start_fn)g_ia_start)(h)) != 0)  /* 0: started without error, else an AnalysisStartError */
+        if ((e = ((analysis_step_fn)g_ia_start)(h)) != 0)  /* 0: started without error, else an AnalysisStartError */
             fprintf(stderr, "Impact analysis: start failed (error %d)\n", e);
         else if (!((ia_report_fn)g_ia_create_report)(h, sheet_name, 0, 0x000000, 0xFFFFFF, 0xB48246, 0x5050C0))
             fprintf(stderr, "Impact analysis: report failed\n");
@@ -704,7 +704,7 @@ void ShowImpactAnalysis(void)
     }
     else if (cells && names) fprintf(stderr, "Impact analysis: no inputs found in the selection\n");
     free(cells); free(names);
-    ((ia_destroy_fn)g_ia_destroy)(h);
+    ((analysis_destroy_fn)g_ia_destroy)(h);
 }
 
 /* Extreme-scenario (stress) analysis: the distributions in the selection are the inputs, its
@@ -716,19 +716,19 @@ void ShowStressAnalysis(void)
     int h, ok;
     if (!g_selection || !g_esa_create || !g_esa_find_inputs || !g_esa_set_output || !g_esa_start || !g_esa_create_report || !g_esa_destroy) return;
     if (!selection_corners(&first, &last)) return;
-    if ((h = ((ia_create_fn)g_esa_create)()) != 0) {
+    if ((h = ((analysis_create_fn)g_esa_create)()) != 0) {
         if (((esa_find_fn)g_esa_find_inputs)(h, g_selection) <= 0)
             fprintf(stderr, "Extreme scenario analysis: no distributions found in the selection\n");
         else if (((esa_set_output_fn)g_esa_set_output)(h, last) != 1)
             fprintf(stderr, "Extreme scenario analysis: the output cell was not accepted\n");
         else {
             if (g_esa_screen) ((screen_fn)g_esa_screen)(0);
-            ok = ((ia_start_fn)g_esa_start)(h) == 1;
+            ok = ((analysis_step_fn)g_esa_start)(h) == 1;
             if (g_esa_screen) ((screen_fn)g_esa_screen)(1);
             if (!ok) fprintf(stderr, "Extreme scenario analysis: start failed\n");
-            else if (((ia_start_fn)g_esa_create_report)(h) != 1) fprintf(stderr, "Extreme scenario analysis: report failed\n");
+            else if (((analysis_step_fn)g_esa_create_report)(h) != 1) fprintf(stderr, "Extreme scenario analysis: report failed\n");
         }
-        ((ia_destroy_fn)g_esa_destroy)(h);
+        ((analysis_destroy_fn)g_esa_destroy)(h);
     }
     free(first); free(last);
 }
@@ -743,18 +743,18 @@ void ShowTargetFinder(void)
     if (!g_selection || !g_gs_create || !g_gs_set_problem || !g_gs_start || !g_gs_get_solution || !g_gs_apply || !g_gs_destroy) return;
     if (!selection_corners(&first, &last)) return;
     if (wlen(first) != wlen(last) || memcmp(first, last, wlen(first) * sizeof *first)) {
-        if ((h = ((ia_create_fn)g_gs_create)()) != 0) {
+        if ((h = ((analysis_create_fn)g_gs_create)()) != 0) {
             int solved = 0, sims = 0, started;
             double best = NAN, metric = NAN, err = NAN, original = NAN;
             ((gs_set_problem_fn)g_gs_set_problem)(h, last, first, 0, 50, 0.0, 0.0, 0, 0.0, 0, 0.0, 100, 0, 1.0, 1);
             if (g_gs_screen) ((screen_fn)g_gs_screen)(0);
-            started = ((ia_start_fn)g_gs_start)(h);
+            started = ((analysis_step_fn)g_gs_start)(h);
             ((gs_get_solution_fn)g_gs_get_solution)(h, &solved, &best, &metric, &err, &sims, &original);
             ((gs_apply_fn)g_gs_apply)(h, solved ? best : original);
             if (g_gs_screen) ((screen_fn)g_gs_screen)(1);
             if (!started) fprintf(stderr, "Goal seek: start failed\n");
             else fprintf(stderr, "Goal seek: %s after %d simulations, input %.15g\n", solved ? "solved" : "not solved", sims, solved ? best : original);
-            ((ia_destroy_fn)g_gs_destroy)(h);
+            ((analysis_destroy_fn)g_gs_destroy)(h);
         }
     }
     free(first); free(last);
