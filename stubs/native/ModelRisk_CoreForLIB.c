@@ -722,9 +722,9 @@ unsigned char LantarioCumulD_Core(double *rc, double min, double max, double *va
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
 unsigned char LantarioCumulDArray_Core(double *rc, int rc_len, double min, double max, double *values, int values_count, double *probabilities, int probabilities_count, double *U, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, int idTwister, unsigned char *error_bufer)
 { NA_ERR(error_bufer, -1); return 0; }
-unsigned char LantarioCumulDProb10_Core(double *rc, double *x, int x_count, double min, double max, double *values, int values_count, double *probabilities, int probabilities_count, int *pCumulDtive, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
+unsigned char LantarioCumulDProb10_Core(double *rc, double *x, int x_count, double min, double max, double *values, int values_count, double *probabilities, int probabilities_count, int *pCumulative, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
-unsigned char LantarioCumulDProb_Core(double *rc, double *x, int x_count, double min, double max, double *values, int values_count, double *probabilities, int probabilities_count, int *pCumulDtive, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
+unsigned char LantarioCumulDProb_Core(double *rc, double *x, int x_count, double min, double max, double *values, int values_count, double *probabilities, int probabilities_count, int *pCumulative, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
 int LantarioCurrentSample_LIBCore(void)
 { return 0; }
@@ -808,9 +808,9 @@ unsigned char LantarioDiscreteFitProb10_Core(double *rc, double *x, int x_count,
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
 unsigned char LantarioDiscreteFitProb_Core(double *rc, double *x, int x_count, double *data, long long sz, double *pMinValue, double *pMaxValue, double *pIncrement, int FillGaps, int Uncertainty, int *pCumulative, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, int idTwister, unsigned char *error_bufer)
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
-unsigned char LantarioDiscreteProb10_Core(double *rc, double *x, int x_count, double *values, int values_count, double *probabilities, int probabilities_count, int *pDiscretetive, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
+unsigned char LantarioDiscreteProb10_Core(double *rc, double *x, int x_count, double *values, int values_count, double *probabilities, int probabilities_count, int *pCumulative, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
-unsigned char LantarioDiscreteProb_Core(double *rc, double *x, int x_count, double *values, int values_count, double *probabilities, int probabilities_count, int *pDiscretetive, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
+unsigned char LantarioDiscreteProb_Core(double *rc, double *x, int x_count, double *values, int values_count, double *probabilities, int probabilities_count, int *pCumulative, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
 unsigned char LantarioDominance_Core(int *rc, int rc_len, double *Data, int w, int h, unsigned char *error_buffer)
 { NA_ERR(error_buffer, -1); return 0; }
@@ -818,9 +818,9 @@ unsigned char LantarioDUniform_Core(double *rc, double *values, int values_count
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
 unsigned char LantarioDUniformArray_Core(double *rc, int rc_len, double *values, int values_count, double *U, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, int idTwister, unsigned char *error_bufer)
 { NA_ERR(error_bufer, -1); return 0; }
-unsigned char LantarioDUniformProb10_Core(double *rc, double *x, int x_count, double *values, int values_count, int *pDUniformtive, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
+unsigned char LantarioDUniformProb10_Core(double *rc, double *x, int x_count, double *values, int values_count, int *pCumulative, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
-unsigned char LantarioDUniformProb_Core(double *rc, double *x, int x_count, double *values, int values_count, int *pDUniformtive, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
+unsigned char LantarioDUniformProb_Core(double *rc, double *x, int x_count, double *values, int values_count, int *pCumulative, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
 unsigned char LantarioEigenValues_Core(double *rc, double *Matrix, int rows, int cols, unsigned char *error_bufer)
 { NA_ERR(error_bufer, -1); return 0; }
@@ -1004,9 +1004,9 @@ unsigned char LantarioHistogram_Core(double *rc, double min, double max, double 
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
 unsigned char LantarioHistogramArray_Core(double *rc, int rc_len, double min, double max, double *f, int f_count, double *U, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, int idTwister, unsigned char *error_bufer)
 { NA_ERR(error_bufer, -1); return 0; }
-unsigned char LantarioHistogramProb10_Core(double *rc, double *x, int x_count, double min, double max, double *values, int values_count, int *pHistogramtive, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
+unsigned char LantarioHistogramProb10_Core(double *rc, double *x, int x_count, double min, double max, double *values, int values_count, int *pCumulative, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
-unsigned char LantarioHistogramProb_Core(double *rc, double *x, int x_count, double min, double max, double *values, int values_count, int *pHistogramtive, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
+unsigned char LantarioHistogramProb_Core(double *rc, double *x, int x_count, double min, double max, double *values, int values_count, int *pCumulative, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
 unsigned char LantarioHS_Core(double *rc, double mu, double sigma, double *U, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, int idTwister, unsigned char *error_bufer)
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
@@ -1536,9 +1536,9 @@ unsigned char LantarioOgive_Core(double *rc, double min, double max, void *value
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
 unsigned char LantarioOgiveArray_Core(double *rc, int rc_len, double min, double max, void *values, int bSort, int values_count, double *U, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, int idTwister, unsigned char *error_bufer)
 { NA_ERR(error_bufer, -1); return 0; }
-unsigned char LantarioOgiveProb10_Core(double *rc, double *x, int x_count, double min, double max, void *values, int bSort, int values_count, int *pOgivetive, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
+unsigned char LantarioOgiveProb10_Core(double *rc, double *x, int x_count, double min, double max, void *values, int bSort, int values_count, int *pCumulative, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
-unsigned char LantarioOgiveProb_Core(double *rc, double *x, int x_count, double min, double max, void *values, int bSort, int values_count, int *pOgivetive, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
+unsigned char LantarioOgiveProb_Core(double *rc, double *x, int x_count, double min, double max, void *values, int bSort, int values_count, int *pCumulative, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
 unsigned char LantarioOgiveU_Core(double *rc, double min, double max, void *values, int bSort, int values_count, double *U, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, int idTwister, unsigned char *error_bufer)
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
@@ -1726,9 +1726,9 @@ unsigned char LantarioRelative_Core(double *rc, double min, double max, double *
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
 unsigned char LantarioRelativeArray_Core(double *rc, int rc_len, double min, double max, double *values, int values_count, double *probabilities, int probabilities_count, double *U, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, int idTwister, unsigned char *error_bufer)
 { NA_ERR(error_bufer, -1); return 0; }
-unsigned char LantarioRelativeProb10_Core(double *rc, double *x, int x_count, double min, double max, double *values, int values_count, double *weights, int weights_count, int *pRelativetive, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
+unsigned char LantarioRelativeProb10_Core(double *rc, double *x, int x_count, double min, double max, double *values, int values_count, double *weights, int weights_count, int *pCumulative, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
-unsigned char LantarioRelativeProb_Core(double *rc, double *x, int x_count, double min, double max, double *values, int values_count, double *weights, int weights_count, int *pRelativetive, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
+unsigned char LantarioRelativeProb_Core(double *rc, double *x, int x_count, double min, double max, double *values, int values_count, double *weights, int weights_count, int *pCumulative, int *pBoundsMode, double *pMin, double *pMax, double *pShiftValue, unsigned char *error_bufer)
 { NA_OUT_D(rc); NA_ERR(error_bufer, -1); return 0; }
 unsigned char LantarioRiskEvent_Array_LIBCore(double *rc, int rc_len, double Probability, uint16_t *lpstrDistr, double *pU, int idTwister, unsigned char *error_bufer)
 { NA_ERR(error_bufer, -1); return 0; }
