@@ -79,9 +79,9 @@ namespace CyvaTra
         /// </summary>
         private bool ProcessSlotString(string s)
         {
-            bool b;       //XBounds or PBounds
+            bool isXBounds; //XBounds or PBounds
             double x, y;
-            if (CEncodeBoundsAndShift.decode_bounds(out b, out x, out y, s))
+            if (CEncodeBoundsAndShift.decode_bounds(out isXBounds, out x, out y, s))
             {
                 if (!m_allow_truncations)
                 {
@@ -95,7 +95,7 @@ namespace CyvaTra
                     Error = "Error: Duplicating bounds is not allowed";
                     return false;
                 }
-                if (b)          //XBounds
+                if (isXBounds)  //XBounds
                 {
                     if (!SetXBounds(x, y))
                     {

@@ -437,7 +437,7 @@ namespace CyvaTra
                 Seedsstring += "}";
             }
 
-            string G = String.Format("[Path]{0}[Simulations]{1}[Samples]{2}[UseFixedSeed]{3}[SeedMode]{4}[Seeds]{5}[ResultsPath]{6}[AutoRun]{7}[ShowWnd]{8}[OpenRV]{9}",
+            string OptionsText = String.Format("[Path]{0}[Simulations]{1}[Samples]{2}[UseFixedSeed]{3}[SeedMode]{4}[Seeds]{5}[ResultsPath]{6}[AutoRun]{7}[ShowWnd]{8}[OpenRV]{9}",
                 WorkbookPath,
                 Simulations,
                 Samples,
@@ -451,7 +451,7 @@ namespace CyvaTra
 
             // Overwrites any existing file. I/O exceptions are not caught here, so the method
             // returns true only when the write succeeded.
-            File.WriteAllText(OptionsFilePath.Trim('"'), G);
+            File.WriteAllText(OptionsFilePath.Trim('"'), OptionsText);
             return true;
         }
         /// <summary>

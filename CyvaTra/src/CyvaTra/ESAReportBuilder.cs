@@ -202,8 +202,8 @@ namespace CyvaTra
             Dbl(ws, 9, 3, 1);
             Dbl(ws, 10, 3, sa.GetSimulatedDistributions().Count);
             // The iteration count is taken from the length of the first result's Outputs.
-            double inCount = sa.StressSimulationResults[0].Outputs.Count;
-            Dbl(ws, 11, 3, inCount);
+            double iterationCount = sa.StressSimulationResults[0].Outputs.Count;
+            Dbl(ws, 11, 3, iterationCount);
             var durCell = C(ws, 12, 3);
             durCell.NumberFormat = "h:mm:ss";
             // Spreadsheet times are fractions of a day. For example, 3725 seconds / 86400 =
@@ -342,17 +342,17 @@ namespace CyvaTra
             try { chart.Legend.Visible = false; } catch { }
             try { chart.Title.SetValue("Extreme Scenario Analysis Boxplot"); } catch { }
 
-            Color b1 = theme;                         // lower box + upper box
-            Color b2 = Color.FromArgb(64, 64, 64);    // segment borders
+            Color boxFill = theme;                    // lower box + upper box
+            Color segmentBorder = Color.FromArgb(64, 64, 64); // segment borders
             Color capSeg = Lighten(theme, 0.55);      // whisker segments
 
             // The invisible Offset series is the Min whisker row, which lifts the stacked segments
             // so the visible part starts at the lower whisker value.
             AddBoxSeries(chart, "Offset", cats, R(ws, tableRow + 2, labelCol, tableRow + 2, lastCol), null, null, true);
-            AddBoxSeries(chart, "LowerWhisker", cats, R(ws, tableRow + 7, labelCol, tableRow + 7, lastCol), capSeg, b2, false);
-            AddBoxSeries(chart, "LowerBox", cats, R(ws, tableRow + 8, labelCol, tableRow + 8, lastCol), b1, b2, false);
-            AddBoxSeries(chart, "UpperBox", cats, R(ws, tableRow + 9, labelCol, tableRow + 9, lastCol), b1, b2, false);
-            AddBoxSeries(chart, "UpperWhisker", cats, R(ws, tableRow + 10, labelCol, tableRow + 10, lastCol), capSeg, b2, false);
+            AddBoxSeries(chart, "LowerWhisker", cats, R(ws, tableRow + 7, labelCol, tableRow + 7, lastCol), capSeg, segmentBorder, false);
+            AddBoxSeries(chart, "LowerBox", cats, R(ws, tableRow + 8, labelCol, tableRow + 8, lastCol), boxFill, segmentBorder, false);
+            AddBoxSeries(chart, "UpperBox", cats, R(ws, tableRow + 9, labelCol, tableRow + 9, lastCol), boxFill, segmentBorder, false);
+            AddBoxSeries(chart, "UpperWhisker", cats, R(ws, tableRow + 10, labelCol, tableRow + 10, lastCol), capSeg, segmentBorder, false);
 
             // bar spacing: overlap 100, gap 90.
             try
@@ -702,8 +702,8 @@ namespace CyvaTra
                     try { ch.Title.SetValue(series[s].Name); } catch { }
                     var xRange = R(ws, r0 + 2, 2 + s * 2, r0 + 1 + bins, 2 + s * 2);
                     var yRange = R(ws, r0 + 2, 3 + s * 2, r0 + 1 + bins, 3 + s * 2);
-                    var ch2 = ch.Series.Add(xRange, yRange);
-                    try { ch2.Outline.SetSolidFill(series[s].LineColor); } catch { }
+                    var ser = ch.Series.Add(xRange, yRange);
+                    try { ser.Outline.SetSolidFill(series[s].LineColor); } catch { }
                 }
 
                 // combined "All simulations" chart below the per-distribution tiles — overlays

@@ -222,10 +222,10 @@ namespace CyvaTra
                 // Beyond ten outliers, only the five lowest and the five highest are kept, e.g. 40
                 // outliers keep sorted positions 0–4 and 35–39.
                 if (outl.Count > 10) {
-                    List<double> first5 = new List<double>();
-                    for (int k = 0; k < 5 && k < outl.Count; k++) first5.Add(outl[k]);
-                    for (int k = outl.Count > 5 ? outl.Count - 5 : 0; k < outl.Count; k++) first5.Add(outl[k]);
-                    outl = first5;
+                    List<double> kept = new List<double>();
+                    for (int k = 0; k < 5 && k < outl.Count; k++) kept.Add(outl[k]);
+                    for (int k = outl.Count > 5 ? outl.Count - 5 : 0; k < outl.Count; k++) kept.Add(outl[k]);
+                    outl = kept;
                 }
                 outData.Outliers.Add(outl);
                 gAxisMin = Math.Min(gAxisMin, st.P05);

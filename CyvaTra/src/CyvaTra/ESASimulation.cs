@@ -46,7 +46,7 @@ namespace CyvaTra
             string originalOutputFormula = null;
             bool outputFormulaWasChanged = false;
             bool forceFirstSimulationContextSet = false;
-            Simulation vba = new Simulation();
+            Simulation simCore = new Simulation();
             Stopwatch sw = Stopwatch.StartNew();
 
             try
@@ -57,7 +57,7 @@ namespace CyvaTra
 
                 RV_EnableRegistrySignals(1);
 
-                if (!vba.CreateSimulationModel(SessionOptions.m_WorkbookPath))
+                if (!simCore.CreateSimulationModel(SessionOptions.m_WorkbookPath))
                     return false;
 
                 string[] outputRefs;
@@ -137,7 +137,7 @@ namespace CyvaTra
                     }
                 }
 
-                try { vba.CloseSimulationModel(); } catch { }
+                try { simCore.CloseSimulationModel(); } catch { }
             }
 
             sw.Stop();

@@ -327,7 +327,7 @@ namespace CyvaTra
         /// </summary>
         private static void WriteReportNavigation(Worksheet ws, List<KeyValuePair<string, int>> targets, Color theme)
         {
-            string model = ws.Name;
+            string sheetName = ws.Name;
             for (int i = 0; i < targets.Count; i++)
             {
                 int tr = 17 + i; // navtable row number (vb)
@@ -336,7 +336,7 @@ namespace CyvaTra
                 {
                     // targets[i].Value is zero-based, so adding 1 gives the A1 row number.
                     // Example: row 21 becomes 'Report'!B22.
-                    ws.Hyperlinks.Add(linkCell, string.Format("'{0}'!{1}{2}", model, "B", (targets[i].Value + 1)), false);
+                    ws.Hyperlinks.Add(linkCell, string.Format("'{0}'!{1}{2}", sheetName, "B", (targets[i].Value + 1)), false);
                 }
                 catch { }
                 linkCell.Value = (i + 1) + ". " + targets[i].Key;
@@ -884,11 +884,11 @@ namespace CyvaTra
                 IAInput pIn = ia.Inputs[inputIdx];
                 IAInputResults res = ia.Results[inputIdx, idOutput];
                 double vMin = baseOut, vMax = baseOut;
-                int a, b;
-                if (FindMinMaxIdx(res != null ? res.Y : null, out a, out b))
+                int idxMin, idxMax;
+                if (FindMinMaxIdx(res != null ? res.Y : null, out idxMin, out idxMax))
                 {
-                    vMin = res.Y[a];
-                    vMax = res.Y[b];
+                    vMin = res.Y[idxMin];
+                    vMax = res.Y[idxMax];
                 }
 
                 // The minimum and maximum are sorted again so the split below can rely on low <=
@@ -1150,9 +1150,9 @@ namespace CyvaTra
         private static double ScoreInput(ImpactAnalysis ia, int inputIdx, int idOutput, double baseOut)
         {
             IAInputResults res = ia.Results[inputIdx, idOutput];
-            int a, b;
-            if (!FindMinMaxIdx(res != null ? res.Y : null, out a, out b)) return 0;
-            return Math.Max(Math.Abs(res.Y[a] - baseOut), Math.Abs(res.Y[b] - baseOut));
+            int idxMin, idxMax;
+            if (!FindMinMaxIdx(res != null ? res.Y : null, out idxMin, out idxMax)) return 0;
+            return Math.Max(Math.Abs(res.Y[idxMin] - baseOut), Math.Abs(res.Y[idxMax] - baseOut));
         }
 
         // returns idxMin/idxMax over result Y[]
