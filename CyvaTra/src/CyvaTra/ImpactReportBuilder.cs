@@ -955,19 +955,19 @@ namespace CyvaTra
                 }
 
                 int rr = hRow + j;
-                ((Cell)((CellRange)hs.Cells)[rr, 0]).Value = cats[src];
-                ((Cell)((CellRange)hs.Cells)[rr, 1]).Value = negOffset; // NegOffset
-                ((Cell)((CellRange)hs.Cells)[rr, 2]).Value = negBlue;   // NegBlue
-                ((Cell)((CellRange)hs.Cells)[rr, 3]).Value = negRed;    // NegRed
-                ((Cell)((CellRange)hs.Cells)[rr, 4]).Value = posOffset; // PosOffset
-                ((Cell)((CellRange)hs.Cells)[rr, 5]).Value = posRed;    // PosRed
-                ((Cell)((CellRange)hs.Cells)[rr, 6]).Value = posInput;  // Input
+                ((CellRange)hs.Cells)[rr, 0].Value = cats[src];
+                ((CellRange)hs.Cells)[rr, 1].Value = negOffset; // NegOffset
+                ((CellRange)hs.Cells)[rr, 2].Value = negBlue;   // NegBlue
+                ((CellRange)hs.Cells)[rr, 3].Value = negRed;    // NegRed
+                ((CellRange)hs.Cells)[rr, 4].Value = posOffset; // PosOffset
+                ((CellRange)hs.Cells)[rr, 5].Value = posRed;    // PosRed
+                ((CellRange)hs.Cells)[rr, 6].Value = posInput;  // Input
             }
             // base output / base marker rows at hRow, hRow+1
-            ((Cell)((CellRange)hs.Cells)[hRow, 7]).Value = baseOut;
-            ((Cell)((CellRange)hs.Cells)[hRow, 8]).Value = 0.0;
-            ((Cell)((CellRange)hs.Cells)[hRow + 1, 7]).Value = baseOut;
-            ((Cell)((CellRange)hs.Cells)[hRow + 1, 8]).Value = 1.0;
+            ((CellRange)hs.Cells)[hRow, 7].Value = baseOut;
+            ((CellRange)hs.Cells)[hRow, 8].Value = 0.0;
+            ((CellRange)hs.Cells)[hRow + 1, 7].Value = baseOut;
+            ((CellRange)hs.Cells)[hRow + 1, 8].Value = 1.0;
 
             // All six series share this category range. Its rows must match the rows written
             // above.
