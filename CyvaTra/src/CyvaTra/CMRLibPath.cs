@@ -52,8 +52,7 @@ namespace CyvaTra
             {
                 if (ConfigurationManager.AppSettings["ApplicationFolderPath"] != null)
                 {
-                    string value = ConfigurationManager.AppSettings["ApplicationFolderPath"];
-                    return value;
+                    return ConfigurationManager.AppSettings["ApplicationFolderPath"];
                 }
                 else
                     return string.Empty;

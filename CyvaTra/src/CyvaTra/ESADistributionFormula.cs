@@ -214,8 +214,7 @@ public class ESADistributionFormula
 
         // FunctionNameOriginal still carries any leading '=' or whitespace and any "Object"
         // suffix, so the rebuilt call keeps the source spelling.
-        string call = FunctionNameOriginal + "(" + JoinParams(args) + ")";
-        return call;
+        return FunctionNameOriginal + "(" + JoinParams(args) + ")";
     }
 
     public string MakeOwnerFormula()

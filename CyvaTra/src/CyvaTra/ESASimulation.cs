@@ -213,8 +213,7 @@ namespace CyvaTra
             if (d == null || d.OwnerRange == null) return;
             try
             {
-                string newF = d.MakeOwnerFormula();
-                wb.Range[d.OwnerRange.Ref].FormulaInvariant = EnsureLeadingEqual(newF);
+                wb.Range[d.OwnerRange.Ref].FormulaInvariant = EnsureLeadingEqual(d.MakeOwnerFormula());
             }
             catch { }
         }

@@ -151,8 +151,7 @@ namespace CyvaTra
                         // skipped.
                         if (!cell.Value.IsNumeric) continue;
 
-                        var f = cell.Formula;
-                        if (!string.IsNullOrEmpty(f)) continue;
+                        if (!string.IsNullOrEmpty(cell.Formula)) continue;
 
                         // Sheet name is always quoted so names with spaces still parse as a
                         // reference.
@@ -510,8 +509,7 @@ namespace CyvaTra
         {
             try
             {
-                var f = m_wb!.Range[cellRef].Formula;
-                return string.IsNullOrEmpty(f);
+                return string.IsNullOrEmpty(m_wb!.Range[cellRef].Formula);
             }
             catch { return false; }
         }

@@ -453,9 +453,8 @@ namespace CyvaTra
                     // Null slots are skipped, so cells inside merged header areas stay empty.
                     if (v == null) continue;
                     Cell c = ws.Cells[row0 + rIdx, col0 + cIdx];
-                    double dv;
                     // Only doubles are written as numbers; everything else becomes text.
-                    if (v is double) { dv = (double)v; c.Value = dv; }
+                    if (v is double) { c.Value = (double)v; }
                     else c.Value = v.ToString();
                 }
             }
@@ -1202,8 +1201,7 @@ namespace CyvaTra
                     object v = vals[r, c];
                     if (v == null) continue;
                     Cell cell = ws.Cells[row0 + r, col0 + c];
-                    double dv;
-                    if (v is double) { dv = (double)v; cell.Value = dv; }
+                    if (v is double) { cell.Value = (double)v; }
                     else cell.Value = v.ToString();
                 }
             }

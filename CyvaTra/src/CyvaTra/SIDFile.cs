@@ -38,8 +38,7 @@ namespace CyvaTra
 
             // The variable count comes from the names array; units and formats are not checked
             // against it.
-            int nVars = f.m_VarNames.Count();
-            f.m_CountVars = nVars;
+            f.m_CountVars = f.m_VarNames.Count();
 
             // Units are optional: a failed call or null pointer leaves m_VarUnits null instead of
             // failing the read.

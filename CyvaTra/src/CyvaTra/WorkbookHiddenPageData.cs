@@ -393,9 +393,7 @@ namespace CyvaTra
                 return false;
             }
 
-            bool bSave = ModelRisk_CustomXMLStorage.SaveFile_toCustomXML(SessionOptions.m_Workbook, "Charts", ChartOptionsFile);
-
-            return bSave;
+            return ModelRisk_CustomXMLStorage.SaveFile_toCustomXML(SessionOptions.m_Workbook, "Charts", ChartOptionsFile);
         }
 
         public static bool SaveEmbeddedReportsToWorkbook() {
