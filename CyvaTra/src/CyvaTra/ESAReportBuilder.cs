@@ -236,7 +236,7 @@ namespace CyvaTra
                 Dbl(ws, r, 7, st.Median); Dbl(ws, r, 8, st.StDev); Dbl(ws, r, 9, st.Variance);
                 Dbl(ws, r, 10, st.Kurtosis); Dbl(ws, r, 11, st.Skewness); Dbl(ws, r, 12, st.P05); Dbl(ws, r, 13, st.P95);
                 var rr = R(ws, r, 2, r, 13);
-                Font(rr, FONT, 9, false, BLACK);
+                Font(rr, FONT, DATA_FONT, false, BLACK);
                 if ((i % 2) == 1) Fill(rr, Color.FromArgb(217, 225, 242));
                 for (int c = 3; c <= 13; c++) C(ws, r, c).NumberFormat = "#,##0.00";
             }
@@ -484,7 +484,7 @@ namespace CyvaTra
                         C(ws, rr, 1 + 2 * n + i).NumberFormat = "0.0%";
                     }
                 }
-                var row = R(ws, rr, 3, rr, 1 + nC); Font(row, FONT, 9, false, BLACK);
+                var row = R(ws, rr, 3, rr, 1 + nC); Font(row, FONT, DATA_FONT, false, BLACK);
             }
             Grid(R(ws, compHeaderRow, 2, hdrRow + 4, 1 + nC), WHITE);
 

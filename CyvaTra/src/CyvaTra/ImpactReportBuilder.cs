@@ -372,7 +372,7 @@ namespace CyvaTra
             ImpactReportProgress.SetStageName(ImpactReportProgress.MakeOutputStageCaption(outName, idOutput, "Building table data"));
 
             // Table rows: 5 fixed header rows then one row per ranked input.
-            int tableRows = 5 + n;
+            int tableRows = HEADER_ROWS + n;
 
             // Build the full r-by-10 value block first, then write it.
             object[,] vals = new object[tableRows, TABLE_COLS];
@@ -429,7 +429,7 @@ namespace CyvaTra
                 if (!string.IsNullOrEmpty(cellRef) && inputName.IndexOf('(') < 0 && inputName.IndexOf(')') < 0)
                     inputName = string.Format("{0} ({1})", inputName, cellRef);
 
-                int r5 = 5 + k;
+                int r5 = HEADER_ROWS + k;
                 vals[r5, 0] = string.Format("{0}. {1}", k + 1, inputName);
                 vals[r5, 1] = " ";
                 vals[r5, 2] = cellRef;
@@ -512,7 +512,7 @@ namespace CyvaTra
             if (n > 0)
             {
                 // Data rows begin after the 5 header rows.
-                int firstDataRow = row0 + 5;            // hRow
+                int firstDataRow = row0 + HEADER_ROWS;  // hRow
                 int lastDataRow = firstDataRow + n - 1; // fRow
 
                 // input label column col0
@@ -566,7 +566,7 @@ namespace CyvaTra
             {
                 // The label in column col0 spans two columns; column col0+1 holds only a blank
                 // placeholder.
-                ws.MergeCells(ws.Range.FromLTRB(col0, row0 + 5 + j, col0 + 1, row0 + 5 + j));
+                ws.MergeCells(ws.Range.FromLTRB(col0, row0 + HEADER_ROWS + j, col0 + 1, row0 + HEADER_ROWS + j));
             }
 
             ImpactReportProgress.Step();   // "col-A merges done" sub-step
