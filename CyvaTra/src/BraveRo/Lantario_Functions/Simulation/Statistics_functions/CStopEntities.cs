@@ -4,7 +4,7 @@ using CyvaTra;
 namespace BraveRo.Lantario_Functions.Simulation.Statistics_functions
 {
     /// <summary>
-    /// Empty placeholder class with no state or behaviour; nothing in the shown code creates it.
+    /// Empty placeholder class with no state or behaviour; nothing in the project creates it.
     /// </summary>
     internal class CStopEntities
     {
