@@ -283,11 +283,11 @@ namespace CyvaTra
                         CyvaTra.RV_SaveVariableSample(Simulation.m_ModelPtr, i, val);
                     }
 
-                    CellValue cv2 = wb.Range[outputCellRef].Value;
+                    CellValue outputCv = wb.Range[outputCellRef].Value;
 
                     // The target cell is read separately from the registered outputs, so the
                     // metric is computed even if that cell was not registered.
-                    outputSamples.Add(cv2.IsNumeric ? cv2.NumericValue : double.NaN);
+                    outputSamples.Add(outputCv.IsNumeric ? outputCv.NumericValue : double.NaN);
 
                     if (CyvaTra.RV_EndSample(Simulation.m_ModelPtr) == 0)
                     {

@@ -429,17 +429,17 @@ namespace CyvaTra
                 if (!string.IsNullOrEmpty(cellRef) && inputName.IndexOf('(') < 0 && inputName.IndexOf(')') < 0)
                     inputName = string.Format("{0} ({1})", inputName, cellRef);
 
-                int r5 = HEADER_ROWS + k;
-                vals[r5, 0] = string.Format("{0}. {1}", k + 1, inputName);
-                vals[r5, 1] = " ";
-                vals[r5, 2] = cellRef;
-                vals[r5, 3] = minOut;
-                vals[r5, 4] = changeMin;
-                vals[r5, 5] = minX;
-                vals[r5, 6] = maxOut;
-                vals[r5, 7] = changeMax;
-                vals[r5, 8] = maxX;
-                vals[r5, 9] = pIn.Vary.Base;
+                int dataRow = HEADER_ROWS + k;
+                vals[dataRow, 0] = string.Format("{0}. {1}", k + 1, inputName);
+                vals[dataRow, 1] = " ";
+                vals[dataRow, 2] = cellRef;
+                vals[dataRow, 3] = minOut;
+                vals[dataRow, 4] = changeMin;
+                vals[dataRow, 5] = minX;
+                vals[dataRow, 6] = maxOut;
+                vals[dataRow, 7] = changeMax;
+                vals[dataRow, 8] = maxX;
+                vals[dataRow, 9] = pIn.Vary.Base;
                 k++;
             }
             ImpactReportProgress.Step();   // "table data built" sub-step

@@ -138,7 +138,7 @@ namespace UserInterface
 
             // Text before the function is kept and the new expression replaces the range from
             // m_start to m_end, both ends included.
-            string s1 = m_strFormula.Substring(0, m_lantario_functions[FuncIndex].m_location.m_start) + FunctionExpression;
+            string newFormula = m_strFormula.Substring(0, m_lantario_functions[FuncIndex].m_location.m_start) + FunctionExpression;
 
             // Add code between functions - if have
             int p   = m_lantario_functions[FuncIndex].m_location.m_end + 1;
@@ -148,12 +148,12 @@ namespace UserInterface
 
             if(l > 0) 
             {
-                s1 += m_strFormula.Substring(p, l);
+                newFormula += m_strFormula.Substring(p, l);
             }
 
             // The whole formula is parsed again, so every function index and location is rebuilt
             // after one edit.
-            return Parse(s1);
+            return Parse(newFormula);
         }
 
         // ----------------------------------------------------------------------------
