@@ -100,7 +100,7 @@ namespace CyvaTra
         /// </summary>
         public static string PtrToString(ulong PtrStr)
         {
-            string Str = (string)Marshal.PtrToStringUni((IntPtr)PtrStr);
+            string Str = Marshal.PtrToStringUni((IntPtr)PtrStr);
             // The text is already copied into a managed string, so freeing here cannot affect the
             // returned value.
             MRFreeDLLString_W(PtrStr);

@@ -4181,10 +4181,10 @@ namespace CyvaTra
                 int ind = 0;
                 foreach (Local_Utils.Tborder_options option in options)
                 {
-                    border_types[ind] = (int)option.type;
-                    border_styles[ind] = (int)option.style;
-                    border_weights[ind] = (int)option.weight;
-                    border_colors[ind] = (UInt32)option.color;
+                    border_types[ind] = option.type;
+                    border_styles[ind] = option.style;
+                    border_weights[ind] = option.weight;
+                    border_colors[ind] = option.color;
                     ind++;
                 }
             }

@@ -375,7 +375,7 @@ namespace CyvaTra
             {
                 // Лист-оглавление
                 Worksheet toc = m_wb.Worksheets[m_summary_worksheet_index];
-                int row = (int)(19 + idSheet);
+                int row = 19 + idSheet;
                 int col = (int)(3 + idSimul);
 
                 Cell tocCell = toc.Cells[row, col];
@@ -469,11 +469,11 @@ namespace CyvaTra
                 // time related info
                 worksheet.Cells[12, 1].Value = LangUI.StoLC("Simulations Start Time");
                 // The start and end are OLE Automation dates, where 0 is 1899-12-30.
-                worksheet.Cells[12, 2].Value = DateTime.FromOADate((double)(double)m_report_header_info.m_dtStart).ToString("yyyy-MM-dd HH:mm:ss");
+                worksheet.Cells[12, 2].Value = DateTime.FromOADate(m_report_header_info.m_dtStart).ToString("yyyy-MM-dd HH:mm:ss");
                 worksheet.Cells[13, 1].Value = LangUI.StoLC("Simulations End Time");
-                worksheet.Cells[13, 2].Value = DateTime.FromOADate((double)(double)m_report_header_info.m_dtEnd).ToString("yyyy-MM-dd HH:mm:ss");
-                var duration = DateTime.FromOADate((double)(double)m_report_header_info.m_dtEnd) -
-                    DateTime.FromOADate((double)(double)m_report_header_info.m_dtStart);
+                worksheet.Cells[13, 2].Value = DateTime.FromOADate(m_report_header_info.m_dtEnd).ToString("yyyy-MM-dd HH:mm:ss");
+                var duration = DateTime.FromOADate(m_report_header_info.m_dtEnd) -
+                    DateTime.FromOADate(m_report_header_info.m_dtStart);
                 worksheet.Cells[14, 1].Value = LangUI.StoLC("Simulations Duration");
                 // The "hh" format drops whole days, so a 26-hour run shows as 02:00:00.
                 worksheet.Cells[14, 2].Value = duration.ToString("hh\\:mm\\:ss");
@@ -694,10 +694,10 @@ namespace CyvaTra
                 // Ceiling division done in doubles: 2,500,000 samples / 1,040,000 per page = 2.40,
                 // which rounds up to 3 pages. Counts at or below the per-page maximum always give
                 // 1 page.
-                double rem = (double)((double)nSamples / ((double)m_nSampledVals_PerPage_Max));
-                if (rem != Math.Truncate((double)rem)) //not integer
+                double rem = (double)nSamples / ((double)m_nSampledVals_PerPage_Max);
+                if (rem != Math.Truncate(rem)) //not integer
                 {
-                    rem = Math.Truncate((double)rem) + 1; //get nearest larger integer
+                    rem = Math.Truncate(rem) + 1; //get nearest larger integer
                 }
                 nPagesForSampledValues = (int)(rem);
             }
@@ -1075,7 +1075,7 @@ namespace CyvaTra
             int table_C = 1;
             // The column count for tranches comes from the first variable only. Longer variables
             // are truncated and shorter ones padded with 0.
-            int nYPoints = data.Variables.Count > 0 ? (int)data.Variables[0].YValues.Count : 0;
+            int nYPoints = data.Variables.Count > 0 ? data.Variables[0].YValues.Count : 0;
             if (m_report_options.m_nTotalSimulations > 1)
             {
                 // The slot width is 5 plus the tranche count, so 4 tranches give 9 columns per
