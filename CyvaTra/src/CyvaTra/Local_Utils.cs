@@ -458,8 +458,7 @@ namespace CyvaTra
         public static string GetSimulationFolder()
         {
             System.IntPtr pStringVal = Local_Utils.CYVATRA_GetSimulationFolder();
-            string strVal = Marshal.PtrToStringUni(pStringVal);
-            return strVal;
+            return Marshal.PtrToStringUni(pStringVal);
         }
 
         /// <summary>
@@ -3802,8 +3801,7 @@ namespace CyvaTra
         {
             try
             {
-                CellRange r = SessionOptions.m_Workbook.Range[strRef];
-                return r;
+                return SessionOptions.m_Workbook.Range[strRef];
             }
             catch
             {

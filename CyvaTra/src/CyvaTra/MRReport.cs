@@ -2947,9 +2947,7 @@ namespace CyvaTra
                 float scaling = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width / (float)System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width;
 
                 // Просто вычисляем SizeF по аналогии с DrawText + DT_CALCRECT
-                System.Drawing.SizeF size = g.MeasureString(text, font);
-
-                return size;
+                return g.MeasureString(text, font);
             }
         }
 
