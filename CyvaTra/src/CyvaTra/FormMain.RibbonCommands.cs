@@ -718,12 +718,12 @@ namespace CyvaTra
 
         private void itemViewFunction_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
-            string zzzText = "";
-            int l1z, l2z;
+            string strSel = "";
+            int Rows, Cols;
             // The formula viewer opens only when there is an active selection. Otherwise the click
             // does nothing.
-            if (!Program.m_MainWnd.GetActiveSelection(out zzzText, false, out l1z, out l2z)) return;
-            CYVATRA_LantarioFormulaView(zzzText);       
+            if (!Program.m_MainWnd.GetActiveSelection(out strSel, false, out Rows, out Cols)) return;
+            CYVATRA_LantarioFormulaView(strSel);       
         }
 
         private void itemAddOutput_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
@@ -761,10 +761,10 @@ namespace CyvaTra
                 return;
             }
             string text = "";
-            int l1, l2;
+            int Rows, Cols;
             // The return value is ignored here, so the current text, possibly empty, is used as
             // the initial range.
-            Program.m_MainWnd.GetActiveSelection(out text, false, out l1, out l2);
+            Program.m_MainWnd.GetActiveSelection(out text, false, out Rows, out Cols);
             m_strCurrReportRange_Ref = text;
             RunRangeSelectionWindow("", m_strCurrReportRange_Ref, Form_SelectRange_InfoEvent_EmbeddedReports);
         }

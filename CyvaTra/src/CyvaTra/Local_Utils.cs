@@ -4071,9 +4071,9 @@ namespace CyvaTra
             int row = context.Row;
             int col = context.Column;
             string strPath = (context.Sheet.Workbook as ExternalWorkbook).Path;
-            string label = System.IO.Path.GetFileName(strPath);
-            string category = string.Format("[{0}]{1}", label, context.Sheet.Name);
-            IntPtr pStrRef = makeStringReference_LIBCore(row, col, row + rows - 1, col + cols - 1, 1, category);
+            string strFile = System.IO.Path.GetFileName(strPath);
+            string strSheet = string.Format("[{0}]{1}", strFile, context.Sheet.Name);
+            IntPtr pStrRef = makeStringReference_LIBCore(row, col, row + rows - 1, col + cols - 1, 1, strSheet);
             if (pStrRef == IntPtr.Zero)
                 return "";
             strRef = CMRString.IntPtrToString(pStrRef);

@@ -820,12 +820,11 @@ namespace CyvaTra
             }
 
             // Make the column headings bold
-            for (int c = table_R; c <= table_R + dataStartRow - 1; c++)
+            for (int row = table_R; row <= table_R + dataStartRow - 1; row++)
             {
-                // In this loop c walks the rows and r walks the columns.
-                for (int r = table_C; r <= table_C + data.Variables.Count; r++)
+                for (int col = table_C; col <= table_C + data.Variables.Count; col++)
                 {
-                    Cell cell = worksheet.Cells[c, r];
+                    Cell cell = worksheet.Cells[row, col];
                     Formatting formatting = cell.BeginUpdateFormatting();
                     formatting.Font.Bold = true;
                     formatting.Fill.BackgroundColor = m_BkCaption;
@@ -1382,11 +1381,11 @@ namespace CyvaTra
             }
 
             // Make the column headings bold
-            for (int c = table_R; c <= table_R + dataStartRow - 1; c++)
+            for (int row = table_R; row <= table_R + dataStartRow - 1; row++)
             {
-                for (int r = table_C; r <= table_C +  pairsCount*2; r++)
+                for (int col = table_C; col <= table_C +  pairsCount*2; col++)
                 {
-                    Cell cell = worksheet.Cells[c, r];
+                    Cell cell = worksheet.Cells[row, col];
                     Formatting formatting = cell.BeginUpdateFormatting();
                     formatting.Font.Bold = true;
                     formatting.Fill.BackgroundColor = m_BkCaption;
