@@ -1177,7 +1177,7 @@ namespace CyvaTra
             int nShift = 7; //default - 1 col data + 6 col gaps
             switch (PageType)
             {
-                case 8:
+                case (int)MRPageType.TORNADO_PAGE:
                     {
                         //tornado
                         nShift = 1 + 6;
