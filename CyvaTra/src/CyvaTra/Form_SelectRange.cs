@@ -149,12 +149,11 @@ namespace CyvaTra
         }
 
         /// <summary>
-        /// The parameter names are swapped against their use: callers pass RowCount as Cols and
-        /// ColumnCount as Rows, so a 3-row by 2-column selection shows "3 rows x 2 cols".
+        /// A 3-row by 2-column selection shows "3 rows x 2 cols".
         /// </summary>
-        void UpdateRangeSize(int Cols, int Rows) 
+        void UpdateRangeSize(int Rows, int Cols) 
         {
-            labelRangeSize.Text = Cols.ToString() + " rows x " + Rows.ToString() + " cols";
+            labelRangeSize.Text = Rows.ToString() + " rows x " + Cols.ToString() + " cols";
         }
 
         /// <summary>
