@@ -742,9 +742,9 @@ namespace CyvaTra
                         // The cast yields null for any workbook that is not an ExternalWorkbook;
                         // reading Path then throws and the method returns false.
                         string Path = (context.Sheet.Workbook as ExternalWorkbook).Path;
-                        string strPath = System.IO.Path.GetFileName(Path);
-                        string DoublePath = System.IO.Path.GetDirectoryName(Path) + "\\";
-                        strRef = "'" + DoublePath + "[" + strPath + "]" + context.Sheet.Name + "'!" + c.GetReferenceA1();
+                        string strFile = System.IO.Path.GetFileName(Path);
+                        string strFolder = System.IO.Path.GetDirectoryName(Path) + "\\";
+                        strRef = "'" + strFolder + "[" + strFile + "]" + context.Sheet.Name + "'!" + c.GetReferenceA1();
                     }
                 }
                 else
@@ -774,9 +774,9 @@ namespace CyvaTra
                     else
                     {
                         string Path = (cell.Worksheet.Workbook as ExternalWorkbook).Path;
-                        string strPath = System.IO.Path.GetFileName(Path);
-                        string DoublePath = System.IO.Path.GetDirectoryName(Path) + "\\";
-                        strRef = "'" + DoublePath + "[" + strPath + "]" + cell.Worksheet.Name + "'!" + cell.GetReferenceA1();
+                        string strFile = System.IO.Path.GetFileName(Path);
+                        string strFolder = System.IO.Path.GetDirectoryName(Path) + "\\";
+                        strRef = "'" + strFolder + "[" + strFile + "]" + cell.Worksheet.Name + "'!" + cell.GetReferenceA1();
                     }
                 }
                 else
@@ -806,9 +806,9 @@ namespace CyvaTra
                     else
                     {
                         string Path = (cell.Worksheet.Workbook as ExternalWorkbook).Path;
-                        string strPath = System.IO.Path.GetFileName(Path);
-                        string DoublePath = System.IO.Path.GetDirectoryName(Path) + "\\";
-                        strRef = "'" + DoublePath + "[" + strPath + "]" + cell.Worksheet.Name + "'!" + cell.GetReferenceA1();
+                        string strFile = System.IO.Path.GetFileName(Path);
+                        string strFolder = System.IO.Path.GetDirectoryName(Path) + "\\";
+                        strRef = "'" + strFolder + "[" + strFile + "]" + cell.Worksheet.Name + "'!" + cell.GetReferenceA1();
                     }
                 }
                 else
@@ -834,9 +834,9 @@ namespace CyvaTra
                 else
                 {
                     string Path = (r.Worksheet.Workbook as ExternalWorkbook).Path;
-                    string strPath = System.IO.Path.GetFileName(Path);
-                    string DoublePath = System.IO.Path.GetDirectoryName(Path) + "\\";
-                    strRef = "'" + DoublePath + "[" + strPath + "]" + r.Worksheet.Name + "'!" + strRef;
+                    string strFile = System.IO.Path.GetFileName(Path);
+                    string strFolder = System.IO.Path.GetDirectoryName(Path) + "\\";
+                    strRef = "'" + strFolder + "[" + strFile + "]" + r.Worksheet.Name + "'!" + strRef;
                 }
             }
             else
@@ -857,9 +857,9 @@ namespace CyvaTra
                     else
                     {
                         string Path = (r.Worksheet.Workbook as ExternalWorkbook).Path;
-                        string strPath = System.IO.Path.GetFileName(Path);
-                        string DoublePath = System.IO.Path.GetDirectoryName(Path) + "\\";
-                        strRef = "'" + DoublePath + "[" + strPath + "]" + r.Worksheet.Name + "'!" + strRef;
+                        string strFile = System.IO.Path.GetFileName(Path);
+                        string strFolder = System.IO.Path.GetDirectoryName(Path) + "\\";
+                        strRef = "'" + strFolder + "[" + strFile + "]" + r.Worksheet.Name + "'!" + strRef;
                     }
                 }
                 else
@@ -932,9 +932,9 @@ namespace CyvaTra
                         else
                         {
                             string Path = (r.Worksheet.Workbook as ExternalWorkbook).Path;
-                            string strPath = System.IO.Path.GetFileName(Path);
-                            string DoublePath = System.IO.Path.GetDirectoryName(Path) + "\\";
-                            strRef = "'" + DoublePath + "[" + strPath + "]" + r.Worksheet.Name + "'!" + r.GetReferenceA1();
+                            string strFile = System.IO.Path.GetFileName(Path);
+                            string strFolder = System.IO.Path.GetDirectoryName(Path) + "\\";
+                            strRef = "'" + strFolder + "[" + strFile + "]" + r.Worksheet.Name + "'!" + r.GetReferenceA1();
                         }
                     }
                     else
@@ -964,9 +964,9 @@ namespace CyvaTra
                     else
                     {
                         string Path = (context.Sheet.Workbook as ExternalWorkbook).Path;
-                        string strPath = System.IO.Path.GetFileName(Path);
-                        string DoublePath = System.IO.Path.GetDirectoryName(Path) + "\\";
-                        strRef = "'" + DoublePath + "[" + strPath + "]" + context.Sheet.Name + "'!" + cell.GetReferenceA1();
+                        string strFile = System.IO.Path.GetFileName(Path);
+                        string strFolder = System.IO.Path.GetDirectoryName(Path) + "\\";
+                        strRef = "'" + strFolder + "[" + strFile + "]" + context.Sheet.Name + "'!" + cell.GetReferenceA1();
                     }
                 }
                 else
@@ -1000,9 +1000,9 @@ namespace CyvaTra
                     else
                     {
                         string Path = (arg.RangeValue.Worksheet.Workbook as ExternalWorkbook).Path;
-                        string strPath = System.IO.Path.GetFileName(Path);
-                        string DoublePath = System.IO.Path.GetDirectoryName(Path) + "\\";
-                        strRef = "'" + DoublePath + "[" + strPath + "]" + arg.RangeValue.Worksheet.Name + "'!" + arg.RangeValue.GetReferenceA1();
+                        string strFile = System.IO.Path.GetFileName(Path);
+                        string strFolder = System.IO.Path.GetDirectoryName(Path) + "\\";
+                        strRef = "'" + strFolder + "[" + strFile + "]" + arg.RangeValue.Worksheet.Name + "'!" + arg.RangeValue.GetReferenceA1();
                     }
                 }
                 else
