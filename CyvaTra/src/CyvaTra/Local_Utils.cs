@@ -4321,11 +4321,10 @@ namespace CyvaTra
                 FormulaEngine engine = SessionOptions.m_Workbook.FormulaEngine;
 
                 // A formula being evaluated must refer to a worksheet. 
-                string formula = Expression;
                 Worksheet sheet = (Worksheet)SessionOptions.m_Workbook.Sheets[0];
                 int FormitSimCount = sheet.GetUsedRange().RightColumnIndex + 1;
                 DevExpress.Spreadsheet.Formulas.ExpressionContext context = new DevExpress.Spreadsheet.Formulas.ExpressionContext(FormitSimCount + 1, 1, sheet);
-                return engine.Evaluate(formula, context);
+                return engine.Evaluate(Expression, context);
             }
             catch
             {
