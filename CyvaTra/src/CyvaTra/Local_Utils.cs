@@ -4322,8 +4322,8 @@ namespace CyvaTra
 
                 // A formula being evaluated must refer to a worksheet. 
                 Worksheet sheet = (Worksheet)SessionOptions.m_Workbook.Sheets[0];
-                int FormitSimCount = sheet.GetUsedRange().RightColumnIndex + 1;
-                DevExpress.Spreadsheet.Formulas.ExpressionContext context = new DevExpress.Spreadsheet.Formulas.ExpressionContext(FormitSimCount + 1, 1, sheet);
+                int nColumn = sheet.GetUsedRange().RightColumnIndex + 1;
+                DevExpress.Spreadsheet.Formulas.ExpressionContext context = new DevExpress.Spreadsheet.Formulas.ExpressionContext(nColumn + 1, 1, sheet);
                 return engine.Evaluate(Expression, context);
             }
             catch
