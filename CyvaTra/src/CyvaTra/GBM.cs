@@ -62,7 +62,7 @@ namespace CyvaTra
         }
         #endregion
         //--------
-        static byte[] error_buffer=new byte [400];            // Error returned by a dll
+        static byte[] error_buffer=new byte [Utils.ERROR_BUFFERS_SIZE];            // Error returned by a dll
         //-------
         public string Name
         {

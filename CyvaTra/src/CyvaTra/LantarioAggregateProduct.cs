@@ -165,7 +165,7 @@ namespace CyvaTra {
         /// Shared by every evaluation of this function, so concurrent evaluations would write into
         /// the same error buffer.
         /// </summary>
-        private static byte[] error_buffer = new Byte[400];
+        private static byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
         private String functionName = "LantarioAggregateProduct";
@@ -401,7 +401,7 @@ namespace CyvaTra {
         String IFunction.GetName(System.Globalization.CultureInfo culture) {
             return functionName;
         }
-        private static byte[] error_buffer = new Byte[400];
+        private static byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
         private String functionName = "LantarioAggregateProductProb";

@@ -19,7 +19,7 @@ namespace CyvaTra
         /// Shared by every call; the native core writes its error text here, and it is read back
         /// only when the core reports failure.
         /// </summary>
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         readonly ParameterInfo[] functionParameters;
         /// <summary>
         /// Number of required arguments (x, alpha, beta); it is also the index of the optional

@@ -19,7 +19,7 @@ namespace CyvaTra
         /// Static buffer shared by all calls to this function. The native core fills it with error
         /// text, and it is converted to a string only after a failed call.
         /// </summary>
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         readonly ParameterInfo[] functionParameters;
         /// <summary>
         /// Five required arguments (x, mode, mean, minimum, maximum). Index 5 holds the optional

@@ -19,7 +19,7 @@ namespace CyvaTra
         /// Error text from the native core lands in this shared buffer and is decoded only when the
         /// core returns zero.
         /// </summary>
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         readonly ParameterInfo[] functionParameters;
         /// <summary>
         /// Required arguments are x, n and p. Index 3 is the optional cumulative flag, followed by

@@ -19,7 +19,7 @@ namespace CyvaTra
         /// Single static buffer used by every call. The native core writes an error message into
         /// it, and it is read only when the core reports failure.
         /// </summary>
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         readonly ParameterInfo[] functionParameters;
         /// <summary>
         /// Four required arguments (x, theta, minimum, maximum). Index 4 is the optional cumulative

@@ -18,7 +18,7 @@ namespace CyvaTra
         /// <summary>
         /// Shared by all calls; holds native error text that is read only after a failed core call.
         /// </summary>
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         readonly ParameterInfo[] functionParameters;
         /// <summary>
         /// Required arguments are x, Lambda1 and Lambda2. Index 3 is cumulative, and any bounds

@@ -21,7 +21,7 @@ namespace CyvaTra
         /// Static, so every instance and every evaluation shares one buffer; the native core writes
         /// the error text into it and ReturnErrorStr reads it back.
         /// </summary>
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Index of the first argument after x, Distributions, Weights and Names; Cumulative sits
         /// here and the extended distribution parameters follow it.

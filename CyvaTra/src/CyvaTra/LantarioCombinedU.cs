@@ -17,7 +17,7 @@ namespace CyvaTra
 
         readonly ParameterInfo[] functionParameters;
         private string functionName = "LantarioCombinedU";
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Index of U; the first three arguments are Distributions, Weights and Names.
         /// </summary>

@@ -20,7 +20,7 @@ namespace CyvaTra
         /// Static, so all evaluations share one error buffer that the native core writes and
         /// ReturnErrorStr reads.
         /// </summary>
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         /// <summary>
         /// Index of U, the first argument after Distribution, Deductible, MaxLimit and Zeros.
         /// </summary>

@@ -14,7 +14,7 @@ namespace CyvaTra
 	/// </summary>
 	public class LantarioErlangObject : ICustomFunction
 	{
-		static byte[]  error_buffer = new byte [400] ;
+		static byte[]  error_buffer = new byte [Utils.ERROR_BUFFERS_SIZE] ;
 		/// <summary>
 		/// Number of required leading parameters; anything past this index is passed to
 		/// CDistrExtendedParams as optional bounds or shift.

@@ -14,7 +14,7 @@ namespace CyvaTra
 	/// </summary>
 	public class LantarioExponObject : ICustomFunction
 	{
-		static byte[]  error_buffer = new byte [400] ;
+		static byte[]  error_buffer = new byte [Utils.ERROR_BUFFERS_SIZE] ;
 		/// <summary>
 		/// Only one required parameter, so optional bounds or shift begin at index 1.
 		/// </summary>

@@ -14,7 +14,7 @@ namespace CyvaTra
 	/// </summary>
 	public class LantarioFObject : ICustomFunction
 	{
-		static byte[]  error_buffer = new byte [400] ;
+		static byte[]  error_buffer = new byte [Utils.ERROR_BUFFERS_SIZE] ;
 		/// <summary>
 		/// Two required parameters; optional bounds or shift start at index 2.
 		/// </summary>

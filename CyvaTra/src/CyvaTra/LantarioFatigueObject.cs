@@ -14,7 +14,7 @@ namespace CyvaTra
 	/// </summary>
 	public class LantarioFatigueObject : ICustomFunction
 	{
-		static byte[]  error_buffer = new byte [400] ;
+		static byte[]  error_buffer = new byte [Utils.ERROR_BUFFERS_SIZE] ;
 		/// <summary>
 		/// Three required parameters, so optional bounds or shift start at index 3.
 		/// </summary>

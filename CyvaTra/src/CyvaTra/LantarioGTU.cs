@@ -26,7 +26,7 @@ namespace CyvaTra {
         /// Shared by every call and every instance, so concurrent evaluations write into the same
         /// message buffer.
         /// </summary>
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName;
         /// <summary>
         /// The six required arguments, min to n. U sits at this index, and the extended bound and

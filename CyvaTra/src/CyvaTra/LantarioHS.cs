@@ -23,7 +23,7 @@ namespace CyvaTra {
         /// <summary>
         /// A static buffer that every evaluation of this function reuses for engine error text.
         /// </summary>
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName;
         /// <summary>
         /// mu and sigma are required. U is at index 2, and the extended settings start after it.

@@ -26,7 +26,7 @@ namespace CyvaTra {
         /// One static buffer shared by all calls, so error text from overlapping evaluations can
         /// mix.
         /// </summary>
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         private string functionName;
         /// <summary>
         /// The three required arguments are min, max and f. U follows at index 3.

@@ -62,7 +62,7 @@ public class LantarioLifetimeExpProb : ICustomFunction
     /// threads could overwrite each other's message. Its 400-byte size caps how long a native
     /// message can be.
     /// </summary>
-    private static Byte[] error_buffer = new Byte[400];
+    private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
 
     ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
     {

@@ -65,7 +65,7 @@ public class LantarioLogGammaProb : ICustomFunction
     /// Shared by all evaluations of this function, which makes the error text unsafe to rely on
     /// under concurrent recalculation. The native message is capped at 400 bytes.
     /// </summary>
-    private static Byte[] error_buffer = new Byte[400];
+    private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
 
     ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
     {

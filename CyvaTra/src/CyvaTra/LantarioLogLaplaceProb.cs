@@ -64,7 +64,7 @@ public class LantarioLogLaplaceProb : ICustomFunction
     /// Static buffer shared across all calls, so error text can be overwritten by a simultaneous
     /// evaluation. Messages are capped at 400 bytes.
     /// </summary>
-    private static Byte[] error_buffer = new Byte[400];
+    private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
 
     ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
     {

@@ -50,7 +50,7 @@ namespace CyvaTra
 		/// The native engine writes error text here. It is read back only when a core call returns
 		/// 0.
 		/// </summary>
-		private static Byte[] error_buffer = new Byte[400]; // used only in the Evaluate function
+		private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE]; // used only in the Evaluate function
 
         // specify your parameters through the coersion (such as ConvertEmptyValueToZero = true)
         private readonly ParameterInfo[] functionParameters;

@@ -59,7 +59,7 @@ public class LantarioLogarithmicProb : ICustomFunction
     /// Static and shared across all calls to this function, so a message can be overwritten if
     /// evaluations run at the same time. The native message is limited to 400 bytes.
     /// </summary>
-    private static Byte[] error_buffer = new Byte[400];
+    private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
 
     ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
     {

@@ -62,7 +62,7 @@ public class LantarioLogisticProb : ICustomFunction
     /// One static buffer serves every call, so messages from calls that run at the same time can
     /// mix. Messages are limited to 400 bytes.
     /// </summary>
-    private static Byte[] error_buffer = new Byte[400];
+    private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
 
     ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
     {

@@ -45,7 +45,7 @@ namespace CyvaTra
 		/// The native engine fills this buffer with error text. It is read only after a core call
 		/// returns 0.
 		/// </summary>
-		private static Byte[] error_buffer = new Byte[400]; // used only in the Evaluate function
+		private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE]; // used only in the Evaluate function
 
 		// specify your parameters through the coersion (such as ConvertEmptyValueToZero = true)
 		private readonly ParameterInfo[] functionParameters;
