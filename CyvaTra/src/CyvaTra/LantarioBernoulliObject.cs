@@ -66,7 +66,7 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string function_result = (string) ("LantarioBernoulli("); //Initialization
+            string function_result = "LantarioBernoulli("; //Initialization
             string tmp = "";
 
             CDistrExtendedParams ext_params = null;

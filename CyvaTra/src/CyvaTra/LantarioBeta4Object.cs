@@ -74,7 +74,7 @@ namespace CyvaTra
         /// </summary>
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string function_result = (string) ("LantarioBeta4("); //Initialization
+            string function_result = "LantarioBeta4("; //Initialization
             string tmp = "";
 
             CDistrExtendedParams ext_params = null;

@@ -73,7 +73,7 @@ namespace CyvaTra
         /// </summary>
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string function_result = (string) ("LantarioBetaBinomial("); //Initialization
+            string function_result = "LantarioBetaBinomial("; //Initialization
             string tmp = "";
 
             CDistrExtendedParams ext_params = null;

@@ -70,7 +70,7 @@ namespace CyvaTra
         /// </summary>
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string function_result = (string) ("LantarioBetaGeometric("); //Initialization
+            string function_result = "LantarioBetaGeometric("; //Initialization
             string tmp = "";
 
             CDistrExtendedParams ext_params = null;

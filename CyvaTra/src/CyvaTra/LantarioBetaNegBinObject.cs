@@ -72,7 +72,7 @@ namespace CyvaTra
         /// </summary>
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string function_result = (string) ("LantarioBetaNegBin("); //Initialization
+            string function_result = "LantarioBetaNegBin("; //Initialization
             string tmp = "";
 
             CDistrExtendedParams ext_params = null;

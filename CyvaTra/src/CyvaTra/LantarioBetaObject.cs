@@ -70,7 +70,7 @@ namespace CyvaTra
         /// </summary>
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string function_result = (string) ("LantarioBeta("); //Initialization
+            string function_result = "LantarioBeta("; //Initialization
             string tmp = "";
 
             CDistrExtendedParams ext_params = null;

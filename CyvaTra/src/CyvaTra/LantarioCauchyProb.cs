@@ -86,7 +86,7 @@ namespace CyvaTra
                 }
             }
             // The core takes Cumulative as a one-element int array, 1 for true and 0 for false.
-            int[] iCumulative = new[] { Cumulative ? (int)1 : (int)0 };
+            int[] iCumulative = new[] { Cumulative ? 1 : 0 };
             byte coreResult = 0;
             double res = 0;
             if(bounds_params is null)

@@ -75,7 +75,7 @@ namespace CyvaTra
                 }
             }
             // The core expects Cumulative as a single int, 1 or 0, inside an array.
-            int[] iCumulative = new[] { Cumulative ? (int)1 : (int)0 };
+            int[] iCumulative = new[] { Cumulative ? 1 : 0 };
             byte coreResult = 0;
             double res = 0;
             if(bounds_params is null)

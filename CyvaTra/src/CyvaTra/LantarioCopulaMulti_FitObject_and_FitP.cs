@@ -682,7 +682,7 @@ namespace CyvaTra
             {
                 return Utils.ReturnErrorStr(ref error_buffer);
             }
-            return (double)Alpha;
+            return Alpha;
 
         }
 
@@ -769,7 +769,7 @@ namespace CyvaTra
             {
                 return Utils.ReturnErrorStr(ref error_buffer);
             }
-            return (double)Alpha;
+            return Alpha;
 
         }
 

@@ -142,7 +142,7 @@ namespace CyvaTra
                 }
             }
             // The flag is always sent, as 1 or 0, even when the Cumulative argument was left out.
-            int[]? pCumulative = new int[1] { Cumulative ? (int)1 : (int)0 };
+            int[]? pCumulative = new int[1] { Cumulative ? 1 : 0 };
             
 
 

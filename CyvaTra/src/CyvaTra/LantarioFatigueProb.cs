@@ -118,7 +118,7 @@ namespace CyvaTra
                 {
                     return Utils.ReturnErrorStr(ref error_buffer);
                 }
-                else return (double)rc;
+                else return rc;
             }
         }
 

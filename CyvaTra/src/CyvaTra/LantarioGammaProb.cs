@@ -114,7 +114,7 @@ namespace CyvaTra
                 {
                     return Utils.ReturnErrorStr(ref error_buffer);
                 }
-                else return (double)rc;
+                else return rc;
             }
         }
 

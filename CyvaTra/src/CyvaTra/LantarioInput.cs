@@ -82,7 +82,7 @@ namespace CyvaTra
             // bits. For example, row 3, col 5 gives (3 << 32) | 5 = 12884901893.
             long ixlCell = (System.Int64)row << 32 | (System.UInt32)(col);
 
-            int nParamsCount = (int)parameters.Count;
+            int nParamsCount = parameters.Count;
             string sName = "";
             string sUnits = "";
             string sRangeName = "";

@@ -76,7 +76,7 @@ namespace CyvaTra
             // calculate
 
             // get value
-            int data_size = (int)Independent_len;
+            int data_size = Independent_len;
             byte bRes;
             double rc;
             // Sort=1 asks the core to sort the pairs, so the independent series need not already

@@ -75,10 +75,10 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(System.Collections.Generic.IList<ParameterValue> parameters, EvaluationContext context)
         {
             CDistrExtendedParams pExtendParams = null;
-            double mu = (double)0.0;
+            double mu = 0.0;
             if (!Utils.coerce_to_double(parameters[0], ref mu))
             return "Error: mu is not valid";
-            double lambda = (double)0.0;
+            double lambda = 0.0;
             if (!Utils.coerce_to_double(parameters[1], ref lambda))
             return "Error: lambda is not valid";
             // check all parameters    
@@ -113,7 +113,7 @@ namespace CyvaTra
             byte nRes = 0;
             if (nCellsCount == 1)
             { // one cell
-                double value = (double)0.0;
+                double value = 0.0;
                 if (pExtendParams == null)
                 {
                     nRes = LantarioInvGauss_Core(out value, mu, lambda, ref U, null, null, null, null, -1, error_buffer);

@@ -76,13 +76,13 @@ namespace CyvaTra
         {
 			CDistrExtendedParams pExtendParams = null;
 			
-			double s = (double)0.0;
+			double s = 0.0;
 			if (!Utils.coerce_to_double(parameters[0], ref s))
 			return "Error: s is not valid";
-			double D = (double)0.0;
+			double D = 0.0;
 			if (!Utils.coerce_to_double(parameters[1], ref D))
 			return "Error: D is not valid";
-			double M = (double)0.0;
+			double M = 0.0;
 			if (!Utils.coerce_to_double(parameters[2], ref M))
 			return "Error: M is not valid";
             // check all parameters    
@@ -117,7 +117,7 @@ namespace CyvaTra
             byte nRes = 0;
             if (nCellsCount == 1)
             { // one cell
-                double value = (double)0.0;
+                double value = 0.0;
                 if (pExtendParams == null)
                 {
                     nRes = LantarioInvHypergeo_Core(out value, s, D, M, ref U, null, null, null, null, -1, error_buffer);

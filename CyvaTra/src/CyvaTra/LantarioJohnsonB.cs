@@ -77,16 +77,16 @@ namespace CyvaTra
         {
 			CDistrExtendedParams pExtendParams = null;
 			
-			double alpha1 = (double)0.0;
+			double alpha1 = 0.0;
 			if (!Utils.coerce_to_double(parameters[0], ref alpha1))
 			return "Error: alpha1 is not valid";
-			double alpha2 = (double)0.0;
+			double alpha2 = 0.0;
 			if (!Utils.coerce_to_double(parameters[1], ref alpha2))
 			return "Error: alpha2 is not valid";
-			double minimum = (double)0.0;
+			double minimum = 0.0;
 			if (!Utils.coerce_to_double(parameters[2], ref minimum))
 			return "Error: minimum is not valid";
-			double maximum = (double)0.0;
+			double maximum = 0.0;
 			if (!Utils.coerce_to_double(parameters[3], ref maximum))
 			return "Error: maximum is not valid";
             // check all parameters    
@@ -120,7 +120,7 @@ namespace CyvaTra
             byte nRes = 0;
             if (nCellsCount == 1)
             { // one cell
-                double value = (double)0.0;
+                double value = 0.0;
                 if (pExtendParams == null)
                 {
                     nRes = LantarioJohnsonB_Core(out value, alpha1, alpha2, minimum, maximum, ref U, null, null, null, null, -1, error_buffer);

@@ -23,7 +23,7 @@ namespace CyvaTra
         /// Number of fitted parameters the core writes. Evaluate sets it back to 2 on every call
         /// before sizing the result buffer.
         /// </summary>
-        public static int rc_len = (int)2;
+        public static int rc_len = 2;
 
         /// <summary>
         /// Overload with the same entry name but a different argument list. Evaluate does not call
