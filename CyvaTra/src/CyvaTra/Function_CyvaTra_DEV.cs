@@ -127,8 +127,7 @@ namespace CyvaTra
 					}
 					str = str + str1;
 				}
-			string str2 = str +")";
-			return str2;
+			return str +")";
 		}
 
 		/// <summary>
@@ -269,8 +268,7 @@ namespace CyvaTra
 					}
 				}
 			}
-			string str2 = str+ ")";
-			return str2;
+			return str+ ")";
 		}
 
 		string DevExpress.Spreadsheet.Functions.IFunction.GetName(global::System.Globalization.CultureInfo culture)
@@ -397,8 +395,7 @@ namespace CyvaTra
 					}
 				}
 			}
-			string str2 = str+")";
-			return str2;
+			return str+")";
 		}
 
 		string DevExpress.Spreadsheet.Functions.IFunction.GetName(global::System.Globalization.CultureInfo culture)
@@ -525,8 +522,7 @@ namespace CyvaTra
 					}
 				}
 			}
-			string str2 = str+")";
-			return str2;
+			return str+")";
 		}
 
 		string DevExpress.Spreadsheet.Functions.IFunction.GetName(global::System.Globalization.CultureInfo culture)
@@ -638,8 +634,7 @@ namespace CyvaTra
 					str = str + str1;
 				}
 			}
-			string str2 = str + ")";
-			return str2;
+			return str + ")";
 		}
 
 		string DevExpress.Spreadsheet.Functions.IFunction.GetName(global::System.Globalization.CultureInfo culture)
@@ -779,8 +774,7 @@ namespace CyvaTra
 				}
 				str = str + str1;
 			}
-			string str2 =str + ")";
-			return str2;
+			return str + ")";
 		}
 
 		string DevExpress.Spreadsheet.Functions.IFunction.GetName(global::System.Globalization.CultureInfo culture)
@@ -881,8 +875,7 @@ namespace CyvaTra
 					str = str + str1;
 				}
 			}
-			string str2 = str + ")";
-			return str2;
+			return str + ")";
 		}
 
 		string DevExpress.Spreadsheet.Functions.IFunction.GetName(global::System.Globalization.CultureInfo culture)

@@ -73,9 +73,7 @@ namespace CyvaTra
             res = LantarioDescription_LIBCore(str);
             // The core returns a native string pointer, which is turned into a managed string
             // here.
-            string res_out = CMRString.IntPtrToString(res);
-
-            return res_out;
+            return CMRString.IntPtrToString(res);
         }
 
         string IFunction.GetName(System.Globalization.CultureInfo culture)

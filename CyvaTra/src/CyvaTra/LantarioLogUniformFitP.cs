@@ -111,8 +111,7 @@ namespace CyvaTra
 
             if (false == CDigitsArray.InitSingleDimArray(parameters[0], out data, out data_len))
             {
-                ParameterValue Retvalue = Utils.ReturnErrorStr("Error: data must be a valid array!");
-                return (ParameterValue)Retvalue;
+                return Utils.ReturnErrorStr("Error: data must be a valid array!");
             }
 
             // Set again on each call because the field is static and shared by all instances.
@@ -138,8 +137,7 @@ namespace CyvaTra
                                   trunc_min, trunc_max, null, null, null,
                                   (byte)0) )))
             {
-                ParameterValue Retvalue = Utils.GetFitCoreError();
-                return (ParameterValue)Retvalue;
+                return Utils.GetFitCoreError();
             }
 
 

@@ -110,8 +110,7 @@ new ParameterInfo(ParameterType.Number, ParameterAttributes.IsOptional)
 
             if (false == CDigitsArray.InitSingleDimArray(parameters[0], out data, out data_len))
             {
-                ParameterValue Retvalue = Utils.ReturnErrorStr("Error: data must be a valid array!");
-                return (ParameterValue)Retvalue;
+                return Utils.ReturnErrorStr("Error: data must be a valid array!");
             }
 
             // Set again on each call because the field is static and shared by all instances.
@@ -148,8 +147,7 @@ new ParameterInfo(ParameterType.Number, ParameterAttributes.IsOptional)
                                   trunc_min, trunc_max, null, s_val, null, null,
                                   (byte)0))))
             {
-                ParameterValue Retvalue = Utils.GetFitCoreError();
-                return (ParameterValue)Retvalue;
+                return Utils.GetFitCoreError();
             }
 
 
