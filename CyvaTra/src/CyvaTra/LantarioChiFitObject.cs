@@ -103,11 +103,11 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            int col1 = 0, row1 = 0;
-            string tmpSheet;
+            int rows = 0, cols = 0;
+            string cellRef;
             // The result is a single fit object, so the formula must sit in exactly one output
-            // cell. tmpSheet names the sheet that the object is created for.
-            int cells_count = Utils.GetOutputCellsCount(out tmpSheet, out col1, out row1, ref context);
+            // cell. cellRef is the reference of the cell that the object is created for.
+            int cells_count = Utils.GetOutputCellsCount(out cellRef, out rows, out cols, ref context);
             if (cells_count != 1)
                 return "Error: Please select 1 cell";
             
@@ -159,7 +159,7 @@ namespace CyvaTra
             }
 
             // rc_st is null when uncertainty was not requested.
-            return Utils.ReturnDistributionFitObject(tmpSheet, "LantarioChi", rc, rc_st, rc_len, data, data_len);
+            return Utils.ReturnDistributionFitObject(cellRef, "LantarioChi", rc, rc_st, rc_len, data, data_len);
         }
 
         string IFunction.GetName(CultureInfo culture)

@@ -103,10 +103,10 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            int col1 = 0, row1 = 0;
-            string tmpSheet;
+            int rows = 0, cols = 0;
+            string cellRef;
             // The formula must occupy exactly one cell, because only one fit object is produced.
-            int cells_count = Utils.GetOutputCellsCount(out tmpSheet, out col1, out row1, ref context);
+            int cells_count = Utils.GetOutputCellsCount(out cellRef, out rows, out cols, ref context);
             if (cells_count != 1)
                 return "Error: Please select 1 cell";
             
@@ -155,7 +155,7 @@ namespace CyvaTra
             }
 
             // rc_st is null when uncertainty was not requested.
-            return Utils.ReturnDistributionFitObject(tmpSheet, "LantarioDagum", rc, rc_st, rc_len, data, data_len);
+            return Utils.ReturnDistributionFitObject(cellRef, "LantarioDagum", rc, rc_st, rc_len, data, data_len);
         }
 
         string IFunction.GetName(CultureInfo culture)

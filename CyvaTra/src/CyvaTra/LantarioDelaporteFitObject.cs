@@ -102,10 +102,10 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            int col1 = 0, row1 = 0;
-            string tmpSheet;
+            int rows = 0, cols = 0;
+            string cellRef;
             // Exactly one output cell is required to receive the single fit object.
-            int cells_count = Utils.GetOutputCellsCount(out tmpSheet, out col1, out row1, ref context);
+            int cells_count = Utils.GetOutputCellsCount(out cellRef, out rows, out cols, ref context);
             if (cells_count != 1)
                 return "Error: Please select 1 cell";
             
@@ -154,7 +154,7 @@ namespace CyvaTra
             }
 
             // rc_st is passed as null unless uncertainty was asked for.
-            return Utils.ReturnDistributionFitObject(tmpSheet, "LantarioDelaporte", rc, rc_st, rc_len, data, data_len);
+            return Utils.ReturnDistributionFitObject(cellRef, "LantarioDelaporte", rc, rc_st, rc_len, data, data_len);
         }
 
         string IFunction.GetName(CultureInfo culture)

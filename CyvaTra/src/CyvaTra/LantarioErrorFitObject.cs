@@ -85,11 +85,11 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             string address;
-            int sheetId = 0, sheetTabIndex=0;
+            int rows = 0, cols=0;
 
             // The distribution object fills exactly one cell, so an array formula over several
             // cells is refused. The address is kept to build the object.
-            int iReturnCellsNumber=  Utils.GetOutputCellsCount(out address, out sheetId, out sheetTabIndex, ref context);
+            int iReturnCellsNumber=  Utils.GetOutputCellsCount(out address, out rows, out cols, ref context);
             if (iReturnCellsNumber != 1)
                 return "Error: Please select 1 cell";
             

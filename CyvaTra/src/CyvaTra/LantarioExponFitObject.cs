@@ -77,11 +77,11 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             string address;
-            int sheetId = 0, sheetTabIndex = 0;
+            int rows = 0, cols = 0;
 
             // Only a single output cell is allowed, because the whole fitted object lives in one
             // cell.
-            int iReturnCellsNumber = Utils.GetOutputCellsCount(out address, out sheetId, out sheetTabIndex, ref context);
+            int iReturnCellsNumber = Utils.GetOutputCellsCount(out address, out rows, out cols, ref context);
             if (iReturnCellsNumber != 1)
                 return "Error: Please select 1 cell";
 

@@ -79,10 +79,10 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             string address;
-            int sheetId = 0, sheetTabIndex = 0;
+            int rows = 0, cols = 0;
 
             // The distribution object occupies a single cell, so other selections are refused.
-            int iReturnCellsNumber = Utils.GetOutputCellsCount(out address, out sheetId, out sheetTabIndex, ref context);
+            int iReturnCellsNumber = Utils.GetOutputCellsCount(out address, out rows, out cols, ref context);
             if (iReturnCellsNumber != 1)
                 return "Error: Please select 1 cell";
 

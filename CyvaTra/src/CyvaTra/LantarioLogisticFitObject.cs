@@ -81,11 +81,11 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             string current_address = "";
-            int current_sheet_index = 0;
-            int number_of_areas = 0;
+            int rows = 0;
+            int cols = 0;
             // The fit object is tied to one address, so any call spanning more or fewer than one
             // output cell is rejected before any work is done.
-            int number_of_cells = Utils.GetOutputCellsCount(out current_address, out current_sheet_index, out number_of_areas, ref context);
+            int number_of_cells = Utils.GetOutputCellsCount(out current_address, out rows, out cols, ref context);
             if (number_of_cells != 1) return "Error: Please select 1 cell";
 
             if (!CDigitsArray.InitSingleDimArray(parameters[0], out double[] data, out int data_len))
