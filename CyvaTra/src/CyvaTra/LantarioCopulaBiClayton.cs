@@ -55,12 +55,12 @@ public class LantarioCopulaBiClayton: ICustomFunction
 			return "Error: Direction is not valid";
 
 
-		int numOfCols = 1;
 		int numOfRows = 1;
+		int numOfCols = 1;
 
 
 		// Exactly two output cells are needed, because a single pair is produced.
-		int output_numCells = Utils.GetOutputCellsCount(out numOfCols, out numOfRows, ref context); 
+		int output_numCells = Utils.GetOutputCellsCount(out numOfRows, out numOfCols, ref context); 
 
 		if (output_numCells != 2)
 		{
@@ -76,11 +76,11 @@ public class LantarioCopulaBiClayton: ICustomFunction
 		if (k == 0)
 			return Utils.ReturnErrorStr(ref error_buffer);
 
-		// The result array is indexed [column, row] to mirror the selected range's shape.
-		CellValue[,] rc_values = new CellValue[numOfCols, numOfRows];
+		// The result array is indexed [row, column] to mirror the selected range's shape.
+		CellValue[,] rc_values = new CellValue[numOfRows, numOfCols];
 		
 		// Verify array orientation
-		if (numOfCols > numOfRows)
+		if (numOfRows > numOfCols)
 		{
 			rc_values[0, 0] = output[0]; //sic
 			rc_values[1, 0] = output[1];

@@ -56,12 +56,12 @@ public class LantarioCopulaBiFrank: ICustomFunction
 			return "Error: Direction is not valid";
 
 
-		int numOfCols = 1;
 		int numOfRows = 1;
+		int numOfCols = 1;
 
 
 		// Only a two-cell output range is accepted.
-		int output_numCells = Utils.GetOutputCellsCount(out numOfCols, out numOfRows, ref context); 
+		int output_numCells = Utils.GetOutputCellsCount(out numOfRows, out numOfCols, ref context); 
 
 		if (output_numCells != 2)
 		{
@@ -76,13 +76,13 @@ public class LantarioCopulaBiFrank: ICustomFunction
 		if (k == 0)
 			return Utils.ReturnErrorStr(ref error_buffer);
 
-		// Cells are indexed [column, row]; a horizontal 1x2 selection fills across, and otherwise
-		// the pair fills down.
-		CellValue[,] rc_values = new CellValue[numOfCols, numOfRows];
+		// Cells are indexed [row, column]; a vertical 2x1 selection fills down, and otherwise
+		// the pair fills across.
+		CellValue[,] rc_values = new CellValue[numOfRows, numOfCols];
 		
 		
 		// Verify array orientation
-		if (numOfCols > numOfRows)
+		if (numOfRows > numOfCols)
 		{
 			rc_values[0, 0] = output[0]; 
 			rc_values[1, 0] = output[1];

@@ -55,12 +55,12 @@ public class LantarioCopulaBiGumbel: ICustomFunction
 			return "Error: Direction is not valid";
 
 
-		int numOfCols = 1;
 		int numOfRows = 1;
+		int numOfCols = 1;
 
 
 		// Exactly two output cells are required, one for each coordinate of the sampled pair.
-		int output_numCells = Utils.GetOutputCellsCount(out numOfCols, out numOfRows, ref context); 
+		int output_numCells = Utils.GetOutputCellsCount(out numOfRows, out numOfCols, ref context); 
 
 		if (output_numCells != 2)
 		{
@@ -74,13 +74,13 @@ public class LantarioCopulaBiGumbel: ICustomFunction
 		if (k == 0)
 			return Utils.ReturnErrorStr(ref error_buffer);
 
-		// The result array is indexed [column, row] to match the selected range, so a horizontal
-		// 1x2 selection fills [1,0] and a vertical one fills [0,1].
-		CellValue[,] rc_values = new CellValue[numOfCols, numOfRows];
+		// The result array is indexed [row, column] to match the selected range, so a vertical
+		// 2x1 selection fills [1,0] and a horizontal one fills [0,1].
+		CellValue[,] rc_values = new CellValue[numOfRows, numOfCols];
 		
 		
 		// Verify array orientation
-		if (numOfCols > numOfRows)
+		if (numOfRows > numOfCols)
 		{
 			rc_values[0, 0] = output[0]; //sic
 			rc_values[1, 0] = output[1];

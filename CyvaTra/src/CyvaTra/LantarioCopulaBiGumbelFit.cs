@@ -56,9 +56,9 @@ public class LantarioCopulaBiGumbelFit : ICustomFunction
 	ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 	{
 		string functionCellAddress;
-		int numOfCols = 0, numOfRows = 0;
+		int numOfRows = 0, numOfCols = 0;
 
-		int output_numCells = Utils.GetOutputCellsCount(out functionCellAddress, out numOfCols, out numOfRows, ref context);
+		int output_numCells = Utils.GetOutputCellsCount(out functionCellAddress, out numOfRows, out numOfCols, ref context);
 
 		// The function must be entered over exactly two cells, because only one pair is produced.
 		if (output_numCells != 2)
@@ -129,12 +129,12 @@ public class LantarioCopulaBiGumbelFit : ICustomFunction
 		if (k == 0)
 			return Utils.ReturnErrorStr(ref error_buffer);
 
-		// The result array is sized [cols, rows]; a 1x2 horizontal selection takes the pair along
+		// The result array is sized [rows, cols]; a 2x1 vertical selection takes the pair along
 		// the first index, and any other shape takes it along the second.
-		CellValue[,] rc_values = new CellValue[numOfCols, numOfRows];
+		CellValue[,] rc_values = new CellValue[numOfRows, numOfCols];
 		rc_values[0, 0] = output[0]; //sic
 
-		if (numOfCols > numOfRows)
+		if (numOfRows > numOfCols)
 		{
 			rc_values[1, 0] = output[1];
 		}

@@ -52,9 +52,9 @@ public class LantarioCopulaBiNormalFit : ICustomFunction
 	ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 	{
 		string functionCellAddress;
-		int numOfCols = 0, numOfRows = 0;
+		int numOfRows = 0, numOfCols = 0;
 
-		int output_numCells = Utils.GetOutputCellsCount(out functionCellAddress, out numOfCols, out numOfRows, ref context); 
+		int output_numCells = Utils.GetOutputCellsCount(out functionCellAddress, out numOfRows, out numOfCols, ref context); 
 
 		// Only two-cell selections are accepted because exactly one correlated pair is drawn.
 		if (output_numCells != 2)
@@ -122,12 +122,12 @@ public class LantarioCopulaBiNormalFit : ICustomFunction
 		if (k == 0)
 			return Utils.ReturnErrorStr(ref error_buffer);
 
-		// Cells are addressed [column, row]; a wider-than-tall selection places the second value
-		// to the right, and otherwise it goes below.
-		CellValue[,] rc_values = new CellValue[numOfCols, numOfRows];
+		// Cells are addressed [row, column]; a taller-than-wide selection places the second value
+		// below, and otherwise it goes to the right.
+		CellValue[,] rc_values = new CellValue[numOfRows, numOfCols];
 		rc_values[0, 0] = output[0]; //sic
 
-		if (numOfCols > numOfRows)
+		if (numOfRows > numOfCols)
 		{
 			rc_values[1, 0] = output[1];
 		}

@@ -52,9 +52,9 @@ public class LantarioCopulaBiTFit : ICustomFunction
 	ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 	{
 		string functionCellAddress;
-		int numOfCols = 0, numOfRows = 0;
+		int numOfRows = 0, numOfCols = 0;
 
-		int output_numCells = Utils.GetOutputCellsCount(out functionCellAddress, out numOfCols, out numOfRows, ref context); 
+		int output_numCells = Utils.GetOutputCellsCount(out functionCellAddress, out numOfRows, out numOfCols, ref context); 
 
 		// The formula must span exactly two cells, one for each sampled coordinate.
 		if (output_numCells != 2)
@@ -123,12 +123,12 @@ public class LantarioCopulaBiTFit : ICustomFunction
 		if (k == 0)
 			return Utils.ReturnErrorStr(ref error_buffer);
 
-		// The array is indexed [column, row]; a horizontal selection gets the pair across, and any
-		// other selection gets it down.
-		CellValue[,] rc_values = new CellValue[numOfCols, numOfRows];
+		// The array is indexed [row, column]; a vertical selection gets the pair down, and any
+		// other selection gets it across.
+		CellValue[,] rc_values = new CellValue[numOfRows, numOfCols];
 		rc_values[0, 0] = output[0]; //sic
 
-		if (numOfCols > numOfRows)
+		if (numOfRows > numOfCols)
 		{
 			rc_values[1, 0] = output[1];
 		}
