@@ -72,10 +72,10 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            int rows_count = 1;
             int columns_count = 1;
+            int rows_count = 1;
             // The size of the output range decides how many values are requested from the engine.
-            int output_count = Utils.GetOutputCellsCount(out columns_count, out rows_count, ref context);
+            int output_count = Utils.GetOutputCellsCount(out rows_count, out columns_count, ref context);
 
 
             // When U is omitted, -1 is passed on to the engine unchanged.
@@ -171,15 +171,15 @@ namespace CyvaTra
                 return Utils.ReturnErrorStr(ref error_buffer);
             }
 
-            // Indexed [column,row], and filled column by column in the order the engine returned
+            // Indexed [row,column], and filled row by row in the order the engine returned
             // the values.
-            DevExpress.Spreadsheet.CellValue[,] res = new DevExpress.Spreadsheet.CellValue[columns_count, rows_count];
+            DevExpress.Spreadsheet.CellValue[,] res = new DevExpress.Spreadsheet.CellValue[rows_count, columns_count];
 
             int k = 0;
 
-            for (int i = 0; i < columns_count; i++)
+            for (int i = 0; i < rows_count; i++)
             {
-                for (int j = 0; j < rows_count; j++)
+                for (int j = 0; j < columns_count; j++)
                    res[i,j] =  Utils.return_distrib_value(rc[k++]) ;
             }
           

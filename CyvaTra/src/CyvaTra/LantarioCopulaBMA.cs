@@ -91,9 +91,9 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            int rows_count = 1;
             int columns_count = 1;
-            int output_count = Utils.GetOutputCellsCount(out columns_count, out rows_count, ref context);
+            int rows_count = 1;
+            int output_count = Utils.GetOutputCellsCount(out rows_count, out columns_count, ref context);
 
             string[] list_of_DistributionArray;
             string[] listofDistributionprecedents = null;
@@ -273,13 +273,13 @@ namespace CyvaTra
             }
 
             DevExpress.Spreadsheet.CellValue[,] retbl =
-                new DevExpress.Spreadsheet.CellValue[columns_count, rows_count];
+                new DevExpress.Spreadsheet.CellValue[rows_count, columns_count];
 
             int l = 0;
 
-            for (int i = 0; i < columns_count; i++)
+            for (int i = 0; i < rows_count; i++)
             {
-                for (int j = 0; j < rows_count; j++)
+                for (int j = 0; j < columns_count; j++)
                 {
                     // Cells beyond the values generated are left at their default value.
                     if (l < output_count)
