@@ -342,26 +342,26 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            int colCount = 0;
             int rowCount = 0;
+            int colCount = 0;
             // Only the column and row counts of the output range are used here. numOutputs is not
             // read.
-            int numOutputs = Utils.GetOutputCellsCount(out colCount, out rowCount, ref context);
+            int numOutputs = Utils.GetOutputCellsCount(out rowCount, out colCount, ref context);
 
             int outputSize;
             int varyingSize;
             // The longer side holds the four moments and the shorter side says whether labels are
             // included. In a square range the else branch applies, so a 4x4 range gives outputSize
             // 4 and varyingSize 4 and is rejected.
-            if (colCount > rowCount)
-            {
-                outputSize = colCount;
-                varyingSize = rowCount;
-            }
-            else
+            if (rowCount > colCount)
             {
                 outputSize = rowCount;
                 varyingSize = colCount;
+            }
+            else
+            {
+                outputSize = colCount;
+                varyingSize = rowCount;
             }
             // Because && binds tighter than ||, this rejects any range unless the long side is 4
             // and the short side is 1 or 2. For example, 3x4 is rejected, while 4x1 and 2x4 pass.
@@ -379,13 +379,13 @@ namespace CyvaTra
                 return Utils.ReturnErrorStr(ref error_buffer);
             }
 
-            // The array is indexed [column, row] and matches the size of the output range exactly.
-            CellValue[,] outputValues = new CellValue[colCount, rowCount];
+            // The array is indexed [row, column] and matches the size of the output range exactly.
+            CellValue[,] outputValues = new CellValue[rowCount, colCount];
 
-            // Wide layout: moment i goes in column i. Labels take row 0 only when there are two
-            // rows, and values always take the last row (varyingSize - 1), so a single row holds
-            // the values alone.
-            if (colCount > rowCount)
+            // Tall layout: moment i goes in row i. Labels take column 0 only when there are two
+            // columns, and values always take the last column (varyingSize - 1), so a single
+            // column holds the values alone.
+            if (rowCount > colCount)
             {
                 if (varyingSize == 2)
                 {
@@ -432,8 +432,8 @@ namespace CyvaTra
             }
             else
             {
-                // Tall layout, mirroring the wide one: moment i goes in row i, labels in column 0
-                // when there are two columns, and values in the last column.
+                // Wide layout, mirroring the tall one: moment i goes in column i, labels in row 0
+                // when there are two rows, and values in the last row.
                 if (varyingSize == 2)
                 {
                     outputValues[0, 0] = "Mean";
