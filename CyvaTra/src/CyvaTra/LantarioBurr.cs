@@ -124,10 +124,10 @@ namespace CyvaTra
                             return (ParameterValue)pValue.GetStaticValue();
                 }
             }
-            int arrW = 1; int arrH = 1;
+            int arrRows = 1; int arrCols = 1;
             // For a single cell this is 1 and the scalar path is taken; any larger range goes to
             // the array path.
-            int intOutputCellsExpected = Utils.GetOutputCellsCount(out arrW, out arrH, ref context);
+            int intOutputCellsExpected = Utils.GetOutputCellsCount(out arrRows, out arrCols, ref context);
             byte rc_byte = 0;
             //Call the final function
             if (intOutputCellsExpected == 1)
@@ -185,12 +185,12 @@ namespace CyvaTra
                 else
                 {
                     // Filled from the flat result with the inner index varying fastest; rc must
-                    // hold arrW*arrH values.
-                    CellValue[,] outputArr = new CellValue[arrW, arrH];
+                    // hold arrRows*arrCols values.
+                    CellValue[,] outputArr = new CellValue[arrRows, arrCols];
                     int intIndex = 0;
-                    for (int iRow = 0; iRow < arrW; iRow++)
+                    for (int iRow = 0; iRow < arrRows; iRow++)
                     {
-                        for (int iCol = 0; iCol < arrH; iCol++)
+                        for (int iCol = 0; iCol < arrCols; iCol++)
                             outputArr[iRow, iCol] = Utils.return_distrib_value(rc[intIndex++]);
                     }
                     return outputArr;

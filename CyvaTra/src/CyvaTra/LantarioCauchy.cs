@@ -109,10 +109,10 @@ namespace CyvaTra
                             return (ParameterValue)pValue.GetStaticValue();
                 }
             }
-            int arrW = 1; int arrH = 1;
+            int arrRows = 1; int arrCols = 1;
             // Determines whether a scalar or a filled range is produced; for a 2 by 2 range this
             // is 4.
-            int intOutputCellsExpected = Utils.GetOutputCellsCount(out arrW, out arrH, ref context);
+            int intOutputCellsExpected = Utils.GetOutputCellsCount(out arrRows, out arrCols, ref context);
             byte rc_byte = 0;
             //Call the final function
             if (intOutputCellsExpected == 1)
@@ -170,11 +170,11 @@ namespace CyvaTra
                 {
                     // Second index varies fastest while copying from rc, so four values fill
                     // [0,0], [0,1], [1,0], [1,1].
-                    CellValue[,] outputArr = new CellValue[arrW, arrH];
+                    CellValue[,] outputArr = new CellValue[arrRows, arrCols];
                     int intIndex = 0;
-                    for (int iRow = 0; iRow < arrW; iRow++)
+                    for (int iRow = 0; iRow < arrRows; iRow++)
                     {
-                        for (int iCol = 0; iCol < arrH; iCol++)
+                        for (int iCol = 0; iCol < arrCols; iCol++)
                             outputArr[iRow, iCol] = Utils.return_distrib_value(rc[intIndex++]);
                     }
                     return outputArr;

@@ -104,8 +104,8 @@ namespace CyvaTra
                             return (ParameterValue)pValue.GetStaticValue();
                 }
             }
-            int arrW = 1; int arrH = 1;
-            int intOutputCellsExpected = Utils.GetOutputCellsCount(out arrW, out arrH, ref context);
+            int arrRows = 1; int arrCols = 1;
+            int intOutputCellsExpected = Utils.GetOutputCellsCount(out arrRows, out arrCols, ref context);
             byte rc_byte = 0;
             //Call the final function
             if (intOutputCellsExpected == 1)
@@ -163,13 +163,13 @@ namespace CyvaTra
                 }
                 else
                 {
-                    // rc is copied with the second index fastest, so arrW*arrH must equal
+                    // rc is copied with the second index fastest, so arrRows*arrCols must equal
                     // intOutputCellsExpected.
-                    CellValue[,] outputArr = new CellValue[arrW, arrH];
+                    CellValue[,] outputArr = new CellValue[arrRows, arrCols];
                     int intIndex = 0;
-                    for (int iRow = 0; iRow < arrW; iRow++)
+                    for (int iRow = 0; iRow < arrRows; iRow++)
                     {
-                        for (int iCol = 0; iCol < arrH; iCol++)
+                        for (int iCol = 0; iCol < arrCols; iCol++)
                             outputArr[iRow, iCol] = Utils.return_distrib_value(rc[intIndex++]);
                     }
                     return outputArr;
