@@ -128,10 +128,10 @@ namespace CyvaTra
                 }
             }
 
-            int whatIs = 1 , noi=1;
-            // Shape of the calling range: whatIs rows by noi columns, and param_count is the
+            int rows = 1 , cols=1;
+            // Shape of the calling range: rows by cols, and param_count is the
             // number of cells to fill.
-            int param_count = Utils.GetOutputCellsCount(out whatIs, out noi, ref context);
+            int param_count = Utils.GetOutputCellsCount(out rows, out cols, ref context);
             double[] ptwister = { twister }; 
 
             byte retVoid;
@@ -178,13 +178,13 @@ namespace CyvaTra
 
             if (retVoid == 0) return (ParameterValue)Utils.ReturnErrorStr(ref error_buffer);
 
-            // Results are laid out row by row, so arrResult must hold whatIs * noi values, e.g. 2
+            // Results are laid out row by row, so arrResult must hold rows * cols values, e.g. 2
             // rows by 3 columns use indices 0 to 5.
-            CellValue[,] retValue = new CellValue[whatIs, noi];
+            CellValue[,] retValue = new CellValue[rows, cols];
             int ind = 0;
 
-            for (int i = 0; i < whatIs; ++i)
-                for (int j = 0; j < noi; ++j)
+            for (int i = 0; i < rows; ++i)
+                for (int j = 0; j < cols; ++j)
                     retValue[i, j] = Utils.return_distrib_value(arrResult[ind++]);
 
             return (ParameterValue)retValue;

@@ -68,10 +68,10 @@ namespace CyvaTra
         {
             //----------------------------------------------------------------------
             //the Output is the array format
-            int defaultInputCellsCount = 0;
-            int defaultOutputCellsCount = 0;
+            int rows = 0;
+            int cols = 0;
             // The two counts decide below whether the result is laid out as a row or as a column.
-            int cells_count = Utils.GetOutputCellsCount(out defaultInputCellsCount, out defaultOutputCellsCount, ref context);
+            int cells_count = Utils.GetOutputCellsCount(out rows, out cols, ref context);
             //----------------------------------------------------------------------
 
             //---------------------------------------------------------------------
@@ -115,7 +115,7 @@ namespace CyvaTra
             {
                 // A horizontal result goes out as one row, otherwise as one column, with the
                 // values in the same order either way.
-                if (defaultOutputCellsCount >= defaultInputCellsCount)
+                if (cols >= rows)
                 {
                     CellValue[,] rr = new CellValue[1, rcCount];
                     for (int i = 0; i < rcCount; ++i)
