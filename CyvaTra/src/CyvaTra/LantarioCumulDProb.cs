@@ -18,7 +18,7 @@ namespace CyvaTra
         /// count. A 0 return marks failure, and the message is then written into error_bufer.
         /// </summary>
         [System.Runtime.InteropServices.DllImport("ModelRisk_CoreForLIB.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
-        public static extern byte LantarioCumulDProb_Core(out double rc, double[] x, int x_count, double min, double max, double[] values, int values_count, double[] probabilities, int probabilities_count, int[]? pCumulDtive = null, int[]? pBoundsMode = null, double[]? pMin = null, double[]? pMax = null, double[]? pShiftValue = null, byte[]? error_bufer = null);
+        public static extern byte LantarioCumulDProb_Core(out double rc, double[] x, int x_count, double min, double max, double[] values, int values_count, double[] probabilities, int probabilities_count, int[]? pCumulative = null, int[]? pBoundsMode = null, double[]? pMin = null, double[]? pMax = null, double[]? pShiftValue = null, byte[]? error_bufer = null);
 
 
         #endregion
@@ -84,11 +84,11 @@ namespace CyvaTra
             if (values_count != probabilities_count)
                 return "Error: Values and Probabilities arrays must be same size";
 
-            bool CumulDtive = false;
+            bool Cumulative = false;
             // The cumulative flag sits at index 5 and is read only when a sixth argument exists.
             if (parameters.Count > BaseParametersCount)
             {
-                if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref CumulDtive))
+                if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref Cumulative))
                     return "Error: CumulDtive is not valid";
                 // For example, 7 arguments (7 > 6) cause the bounds and shift to be parsed.
                 if (parameters.Count > (BaseParametersCount + 1))
@@ -99,17 +99,17 @@ namespace CyvaTra
                 }
             }
             // The core expects the flag as a single int, 1 or 0, inside an array.
-            int[] iCumulDtive = new[] { CumulDtive ? 1 : 0 };
+            int[] iCumulative = new[] { Cumulative ? 1 : 0 };
             byte coreResult = 0;
             double res = 0;
             if(bounds_params is null)
             {
-                coreResult = LantarioCumulDProb_Core(out (res), x, x_count, min,  max,  values,  values_count,  probabilities,  probabilities_count,  iCumulDtive, null, null, null, null, error_buffer);
+                coreResult = LantarioCumulDProb_Core(out (res), x, x_count, min,  max,  values,  values_count,  probabilities,  probabilities_count,  iCumulative, null, null, null, null, error_buffer);
             }
             else
             {
                 // The shift is passed only when UseShiftValue is set, and null otherwise.
-                coreResult = LantarioCumulDProb_Core(out (res), x, x_count, min,  max,  values,  values_count,  probabilities,  probabilities_count,  iCumulDtive , bounds_params.pBoundsMode, bounds_params.pMin, bounds_params.pMax, bounds_params.UseShiftValue ? bounds_params.pShift : null, error_buffer);
+                coreResult = LantarioCumulDProb_Core(out (res), x, x_count, min,  max,  values,  values_count,  probabilities,  probabilities_count,  iCumulative , bounds_params.pBoundsMode, bounds_params.pMin, bounds_params.pMax, bounds_params.UseShiftValue ? bounds_params.pShift : null, error_buffer);
                 bounds_params = null;
             }
             // A zero result means the core failed, and the text in error_buffer is returned

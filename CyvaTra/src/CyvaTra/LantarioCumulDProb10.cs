@@ -24,7 +24,7 @@ namespace CyvaTra
         /// </summary>
         public static int BaseParametersCount = 5;
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
-        public static extern byte LantarioCumulDProb10_Core(out double rc, double[] x, int x_count, double min, double max, double[] values, int values_count, double[] probabilities, int probabilities_count, int[] pCumulDtive = null, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
+        public static extern byte LantarioCumulDProb10_Core(out double rc, double[] x, int x_count, double min, double max, double[] values, int values_count, double[] probabilities, int probabilities_count, int[] pCumulative = null, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
 
         private string functionName = "LantarioCumulDProb10";
         public LantarioCumulDProb10()
@@ -107,13 +107,13 @@ namespace CyvaTra
             // stops here and never reaches the core.
             if (values_count != probabilities_count) return "Error: Values and Prob10abilities arrays must be same size";
 
-            bool bCumulDtive = false;
+            bool bCumulative = false;
 
             // The cumulative flag is only read when the caller supplied it. Otherwise it stays
             // false.
             if (parameters.Count > BaseParametersCount)
             {
-                if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref bCumulDtive))
+                if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref bCumulative))
                     return "Error: CumulDtive is not valid";
                 // Bounds/shift parameters are built only when an argument beyond the flag exists.
                 // With exactly six arguments, extParams stays null and the core gets null bound
@@ -127,19 +127,19 @@ namespace CyvaTra
             }
 
             // The flag goes to the core as a one-element int array holding 1 or 0, not as a bool.
-            int[] pCumulDtive = new int[1] { bCumulDtive ? 1 : 0 };
+            int[] pCumulative = new int[1] { bCumulative ? 1 : 0 };
 
             byte ret = 0;
             double rc = 0.0;
             if (extParams == null)
             {
-                ret = LantarioCumulDProb10_Core(out rc, x, x_count, min, max, values, values_count, probabilities, probabilities_count, pCumulDtive, null, null, null, null, error_buffer);
+                ret = LantarioCumulDProb10_Core(out rc, x, x_count, min, max, values, values_count, probabilities, probabilities_count, pCumulative, null, null, null, null, error_buffer);
             }
             else
             {
                 // The shift array is passed only when UseShiftValue is set. Otherwise null tells
                 // the core there is no shift.
-                ret = LantarioCumulDProb10_Core(out rc, x, x_count, min, max, values, values_count, probabilities, probabilities_count, pCumulDtive, extParams.pBoundsMode, extParams.pMin, extParams.pMax, extParams.UseShiftValue ? extParams.pShift : null, error_buffer);
+                ret = LantarioCumulDProb10_Core(out rc, x, x_count, min, max, values, values_count, probabilities, probabilities_count, pCumulative, extParams.pBoundsMode, extParams.pMin, extParams.pMax, extParams.UseShiftValue ? extParams.pShift : null, error_buffer);
                 extParams = null;
             }
 
