@@ -15,13 +15,13 @@ namespace CyvaTra
         private readonly ParameterInfo[] functionParameters;
 
         /// <summary>
-        /// pDUniformtive carries the cumulative flag. A return of 0 means an error, with the
+        /// pCumulative carries the cumulative flag. A return of 0 means an error, with the
         /// message in error_bufer.
         /// </summary>
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioDUniformProb_Core(out double rc, double[] x, int x_count,
             double[] values, int values_count,
-            int[] pDUniformtive = null, 
+            int[] pCumulative = null, 
             int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace CyvaTra
                 new ParameterInfo(ParameterType.Variant, ParameterAttributes.None) {ConvertEmptyValueToZero = false}, //x
                 new ParameterInfo(ParameterType.Variant, ParameterAttributes.None) {ConvertEmptyValueToZero = false}, //values
  
-                new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional) {ConvertEmptyValueToZero = false},//DUniformtive
+                new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional) {ConvertEmptyValueToZero = false},//Cumulative
                 new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional) {ConvertEmptyValueToZero = false},//Boun
                 new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional) {ConvertEmptyValueToZero = false} //Min
 
@@ -84,12 +84,12 @@ namespace CyvaTra
             if (!CDigitsArray.InitArray(parameters[1], out double[] values, out int values_count, false))
                 return "Error: values is not valid";
       
-            bool DUniformtive = false;
+            bool Cumulative = false;
             // The flag defaults to false when it is omitted. Bounds are read only when arguments
             // follow it.
             if (parameters.Count > BaseParametersCount)
             {
-                if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref DUniformtive))
+                if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref Cumulative))
                     return "Error: DUniformtive is not valid";
 
                 if (parameters.Count > BaseParametersCount + 1)
@@ -102,20 +102,20 @@ namespace CyvaTra
             }
 
             // Passed to the core as a one-element int array, 1 for cumulative and 0 otherwise.
-            int[] p_DUniformtive = new int[1] { DUniformtive == true ? 1 : 0 };
+            int[] p_Cumulative = new int[1] { Cumulative == true ? 1 : 0 };
              
             byte rc_core = 0; double rc = 0;
 
             // Null extended arrays mean no bounds and no shift.
             if (pDistExtPars == null)
             {
-                rc_core = LantarioDUniformProb_Core(out rc, x, x_count, values, values_count, p_DUniformtive,  null, null, null, null, error_buffer);
+                rc_core = LantarioDUniformProb_Core(out rc, x, x_count, values, values_count, p_Cumulative,  null, null, null, null, error_buffer);
             }
             else
             {
                 //in this case we may want to have user-defined bounds for the distribution3, 
                 //also shift may be defined by user
-                rc_core = LantarioDUniformProb_Core(out rc, x, x_count, values, values_count,  p_DUniformtive, 
+                rc_core = LantarioDUniformProb_Core(out rc, x, x_count, values, values_count,  p_Cumulative, 
                     pDistExtPars.pBoundsMode, pDistExtPars.pMin, pDistExtPars.pMax, 
                     pDistExtPars.UseShiftValue == true ? pDistExtPars.pShift : null, error_buffer);
 

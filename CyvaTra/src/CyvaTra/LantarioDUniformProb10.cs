@@ -23,7 +23,7 @@ namespace CyvaTra
         /// </summary>
         public static int BaseParametersCount = 2;
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
-        public static extern byte LantarioDUniformProb10_Core(out double rc, double[] x, int x_count, double[] values, int values_count, int[] pDUniformtive = null, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
+        public static extern byte LantarioDUniformProb10_Core(out double rc, double[] x, int x_count, double[] values, int values_count, int[] pCumulative = null, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
 
         private string functionName = "LantarioDUniformProb10";
         public LantarioDUniformProb10()
@@ -79,13 +79,13 @@ namespace CyvaTra
                 return "Error: values is not valid";
             }
 
-            bool bDUniformtive = false;
+            bool bCumulative = false;
 
             // When only x and values are given, the flag is false and no bounds or shift are
             // applied.
             if (parameters.Count > BaseParametersCount)
             {
-                if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref bDUniformtive))
+                if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref bCumulative))
                     return "Error: DUniformtive is not valid";
                 // Bounds are parsed only when an argument follows the flag. Their own error text
                 // is returned on failure.
@@ -97,18 +97,18 @@ namespace CyvaTra
                 }
             }
 
-            int[] pDUniformtive = new int[1] { bDUniformtive ? 1 : 0 };
+            int[] pCumulative = new int[1] { bCumulative ? 1 : 0 };
 
             byte ret = 0;
             double rc = 0.0;
             if (extParams == null)
             {
-                ret = LantarioDUniformProb10_Core(out rc, x, x_count, values, values_count, pDUniformtive, null, null, null, null, error_buffer);
+                ret = LantarioDUniformProb10_Core(out rc, x, x_count, values, values_count, pCumulative, null, null, null, null, error_buffer);
             }
             else
             {
                 // The shift array is passed only when UseShiftValue is true, and null otherwise.
-                ret = LantarioDUniformProb10_Core(out rc, x, x_count, values, values_count, pDUniformtive, extParams.pBoundsMode, extParams.pMin, extParams.pMax, extParams.UseShiftValue ? extParams.pShift : null, error_buffer);
+                ret = LantarioDUniformProb10_Core(out rc, x, x_count, values, values_count, pCumulative, extParams.pBoundsMode, extParams.pMin, extParams.pMax, extParams.UseShiftValue ? extParams.pShift : null, error_buffer);
                 extParams = null;
             }
 

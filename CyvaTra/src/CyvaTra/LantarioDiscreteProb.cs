@@ -16,13 +16,13 @@ namespace CyvaTra
 
         /// <summary>
         /// values_count and probabilities_count are passed separately, and the caller makes them
-        /// equal. pDiscretetive is the cumulative flag.
+        /// equal. pCumulative is the cumulative flag.
         /// </summary>
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
         public static extern byte LantarioDiscreteProb_Core(out double rc, double[] x, int x_count,
             double[] values, int values_count,
             double[] probabilities, int probabilities_count,
-            int[] pDiscretetive = null, 
+            int[] pCumulative = null, 
             int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace CyvaTra
                 new ParameterInfo(ParameterType.Variant, ParameterAttributes.None) {ConvertEmptyValueToZero = false},//probabilities
  
 
-                new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional) {ConvertEmptyValueToZero = false},//Discretetive
+                new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional) {ConvertEmptyValueToZero = false},//Cumulative
                 new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional) {ConvertEmptyValueToZero = false},//Boun
                 new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional) {ConvertEmptyValueToZero = false} //Min
 
@@ -95,12 +95,12 @@ namespace CyvaTra
             if (values_count != probabilities_count)
               return "Error: Values and Probabilities arrays must be same size";
 
-            bool Discretetive = false;
+            bool Cumulative = false;
             // If the flag is omitted it is false. Bounds are parsed only when arguments follow the
             // flag.
             if (parameters.Count > BaseParametersCount)
             {
-                if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref Discretetive))
+                if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref Cumulative))
                     return "Error: Discretetive is not valid";
 
                 if (parameters.Count > BaseParametersCount + 1)
@@ -113,20 +113,20 @@ namespace CyvaTra
             }
 
             // The core reads the flag as an int array of 1 or 0.
-            int[] p_Discretetive = new int[1] { Discretetive == true ? 1 : 0 };
+            int[] p_Cumulative = new int[1] { Cumulative == true ? 1 : 0 };
              
             byte rc_core = 0; double rc = 0;
 
             // With no extended arguments, nulls mean no bounds and no shift.
             if (pDistExtPars == null)
             {
-                rc_core = LantarioDiscreteProb_Core(out rc, x, x_count, values, values_count, probabilities, probabilities_count, p_Discretetive,  null, null, null, null, error_buffer);
+                rc_core = LantarioDiscreteProb_Core(out rc, x, x_count, values, values_count, probabilities, probabilities_count, p_Cumulative,  null, null, null, null, error_buffer);
             }
             else
             {
                 //in this case we may want to have user-defined bounds for the distribution3, 
                 //also shift may be defined by user
-                rc_core = LantarioDiscreteProb_Core(out rc, x, x_count, values, values_count, probabilities, probabilities_count, p_Discretetive, 
+                rc_core = LantarioDiscreteProb_Core(out rc, x, x_count, values, values_count, probabilities, probabilities_count, p_Cumulative, 
                     pDistExtPars.pBoundsMode, pDistExtPars.pMin, pDistExtPars.pMax, 
                     pDistExtPars.UseShiftValue == true ? pDistExtPars.pShift : null, error_buffer);
 

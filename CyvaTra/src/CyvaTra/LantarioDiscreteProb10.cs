@@ -23,7 +23,7 @@ namespace CyvaTra
         /// </summary>
         public static int BaseParametersCount = 3;
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
-        public static extern byte LantarioDiscreteProb10_Core(out double rc, double[] x, int x_count, double[] values, int values_count, double[] probabilities, int probabilities_count, int[] pDiscretetive = null, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
+        public static extern byte LantarioDiscreteProb10_Core(out double rc, double[] x, int x_count, double[] values, int values_count, double[] probabilities, int probabilities_count, int[] pCumulative = null, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
 
         private string functionName = "LantarioDiscreteProb10";
         public LantarioDiscreteProb10()
@@ -91,13 +91,13 @@ namespace CyvaTra
             // against 3, stop before the core is called.
             if (values_count != probabilities_count) return "Error: Values and Prob10abilities arrays must be same size";
 
-            bool bDiscretetive = false;
+            bool bCumulative = false;
 
             // The flag is read only when present. Otherwise it stays false and no bounds are
             // applied.
             if (parameters.Count > BaseParametersCount)
             {
-                if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref bDiscretetive))
+                if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref bCumulative))
                     return "Error: Discretetive is not valid";
                 // Bounds/shift parameters exist only when an argument follows the flag.
                 if (parameters.Count > BaseParametersCount + 1)
@@ -109,18 +109,18 @@ namespace CyvaTra
             }
 
             // The flag is passed as a one-element int array of 1 or 0.
-            int[] pDiscretetive = new int[1] { bDiscretetive ? 1 : 0 };
+            int[] pCumulative = new int[1] { bCumulative ? 1 : 0 };
 
             byte ret = 0;
             double rc = 0.0;
             if (extParams == null)
             {
-                ret = LantarioDiscreteProb10_Core(out rc, x, x_count, values, values_count, probabilities, probabilities_count, pDiscretetive, null, null, null, null, error_buffer);
+                ret = LantarioDiscreteProb10_Core(out rc, x, x_count, values, values_count, probabilities, probabilities_count, pCumulative, null, null, null, null, error_buffer);
             }
             else
             {
                 // The shift is forwarded only when UseShiftValue is set, and null otherwise.
-                ret = LantarioDiscreteProb10_Core(out rc, x, x_count, values, values_count, probabilities, probabilities_count, pDiscretetive, extParams.pBoundsMode, extParams.pMin, extParams.pMax, extParams.UseShiftValue ? extParams.pShift : null, error_buffer);
+                ret = LantarioDiscreteProb10_Core(out rc, x, x_count, values, values_count, probabilities, probabilities_count, pCumulative, extParams.pBoundsMode, extParams.pMin, extParams.pMax, extParams.UseShiftValue ? extParams.pShift : null, error_buffer);
                 extParams = null;
             }
 

@@ -29,7 +29,7 @@ namespace CyvaTra
 		};
 
 		[DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
-		public static extern byte LantarioHistogramProb_Core(out double rc, double[] x, int x_count, double min, double max, double[] values, int values_count, int[] pHistogramtive = null, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);		
+		public static extern byte LantarioHistogramProb_Core(out double rc, double[] x, int x_count, double min, double max, double[] values, int values_count, int[] pCumulative = null, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);		
 		private string functionName = "LantarioHistogramProb";
 		/// <summary>
 		/// Static, so every instance and every concurrent evaluation shares this buffer for the
@@ -96,12 +96,12 @@ namespace CyvaTra
 				return "Error: {f} is not valid";
 			}
 			
-			bool pHistogramtive = false;
+			bool pCumulative = false;
 			// With only the four required arguments, the flag stays false and no bounds or shift
 			// are sent.
 			if (parameters.Count > BaseParametersCount)
 			{			
-				if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref pHistogramtive))
+				if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref pCumulative))
 					return "Error: Histogramtive is not valid";
 				if (parameters.Count > BaseParametersCount + 1)
 				{
@@ -112,17 +112,17 @@ namespace CyvaTra
 				}
 			}
 			// The native side takes the flag as a one-element int array: 1 for true, 0 for false.
-			int[] pHistogramtiveInt = new int[] { pHistogramtive ? 1 : 0 };
+			int[] pCumulativeInt = new int[] { pCumulative ? 1 : 0 };
 														
 			byte ret = 0;
 			double rc = 0;
 			if (distrExtendedParams == null)
 			{
-				ret = LantarioHistogramProb_Core(out rc, x, x_count, min, max, values, values_count, pHistogramtiveInt, null, null, null, null, error_buffer);
+				ret = LantarioHistogramProb_Core(out rc, x, x_count, min, max, values, values_count, pCumulativeInt, null, null, null, null, error_buffer);
 			}
 			else
 			{
-				ret = LantarioHistogramProb_Core(out rc, x, x_count, min, max, values, values_count, pHistogramtiveInt, distrExtendedParams.pBoundsMode, distrExtendedParams.pMin, distrExtendedParams.pMax,
+				ret = LantarioHistogramProb_Core(out rc, x, x_count, min, max, values, values_count, pCumulativeInt, distrExtendedParams.pBoundsMode, distrExtendedParams.pMin, distrExtendedParams.pMax,
 												distrExtendedParams.UseShiftValue ?	distrExtendedParams.pShift : null, error_buffer);		
 				distrExtendedParams = null;
 			}			

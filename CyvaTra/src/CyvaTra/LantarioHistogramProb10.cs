@@ -19,7 +19,7 @@ namespace CyvaTra
         public static extern byte LantarioHistogramProb10_Core(out double rc,
                                                                   double[] x, int x_count,
                                                                   double min, double max, double[] values, int values_count,
-                                                                  [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I4)] int[] pHistogramtive = null,
+                                                                  [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I4)] int[] pCumulative = null,
                                                                   [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I4)] int[] pBoundsMode = null,
                                                                   [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.R8)] double[] pMin = null,
                                                                   [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.R8)] double[] pMax = null,
@@ -124,13 +124,13 @@ namespace CyvaTra
 
             // With no fifth argument the flag stays false, and the core gets the non-flagged
             // variant.
-            bool Histogramtive = false;
+            bool Cumulative = false;
             // BaseParametersCount is the number of required arguments. Index 4 is the first
             // optional one, and that is always the flag. For example, with 5 arguments only the
             // flag is read. With 6 or 7 arguments the extended block is built as well.
             if (parameters.Count > BaseParametersCount) 
             {
-                if (Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref Histogramtive) == false)
+                if (Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref Cumulative) == false)
                     return "Error: Histogramtive is not valid";
 
                 if (parameters.Count > BaseParametersCount + 1)
@@ -146,7 +146,7 @@ namespace CyvaTra
 
             // The flag crosses to native code as a single 32-bit int in an array, matching the I4
             // marshalling: 1 for true, 0 for false.
-            int[] Histogramtive_Ptr = new int[] { Histogramtive == true ? 1 : 0 };
+            int[] Cumulative_Ptr = new int[] { Cumulative == true ? 1 : 0 };
 
             byte bres = 0;
             double retvalue = 0;
@@ -160,7 +160,7 @@ namespace CyvaTra
                     out retvalue,
                     x_alloc, x_count,                    
                     min, max, values, values_count, 
-                    Histogramtive_Ptr, null, null, null, 
+                    Cumulative_Ptr, null, null, null, 
                     null, 
                     error_buffer);
             }
@@ -172,7 +172,7 @@ namespace CyvaTra
                     out retvalue,
                     x_alloc, x_count,                    
                     min, max, values, values_count,
-                    Histogramtive_Ptr, o.pBoundsMode, o.pMin, o.pMax,
+                    Cumulative_Ptr, o.pBoundsMode, o.pMin, o.pMax,
                     o.UseShiftValue == true ? o.pShift : null,
                     error_buffer);
 
