@@ -25,7 +25,7 @@ namespace CyvaTra
         /// copy, and changing that copy leaves the table as it was. Rows are in rough alphabetical
         /// order, but the zero-inflated (ZI) and zero-truncated (ZT) forms are grouped at the end,
         /// so nothing may assume the array is sorted by name. The position of a row in the array
-        /// carries no meaning that the shown code relies on.
+        /// carries no meaning that the code relies on.
         /// </summary>
         public static readonly Distr[] distrs = new Distr[] {
             new Distr {HaveFit=true, name= "LantarioBernoulli", count= 1, args=new string[1]{ "p"}, values= "0.5"},
