@@ -140,7 +140,7 @@ namespace CyvaTra
 
 
 		private string functionName = "LantarioSixSigmaLowerBound";
-		static byte[] error_buffer = new Byte[400];
+		static byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
 
 	}
 }

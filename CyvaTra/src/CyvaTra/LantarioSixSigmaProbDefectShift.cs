@@ -144,6 +144,6 @@ namespace CyvaTra
 
 
 		private string functionName = "LantarioSixSigmaProbDefectShift";
-		static byte[] error_buffer = new Byte[400];
+		static byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
 	}
 }

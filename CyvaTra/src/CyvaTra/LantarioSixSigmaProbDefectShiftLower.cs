@@ -139,6 +139,6 @@ namespace CyvaTra
 
 
 		private string functionName = "LantarioSixSigmaProbDefectShiftLower";
-		static byte[] error_buffer = new Byte[400];
+		static byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
 	}
 }

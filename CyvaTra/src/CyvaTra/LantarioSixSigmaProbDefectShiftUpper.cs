@@ -139,7 +139,7 @@ namespace CyvaTra
 
 
 		private string functionName = "LantarioSixSigmaProbDefectShiftUpper";
-		static byte[] error_buffer = new Byte[400];
+		static byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
 
 	}
 }

@@ -143,6 +143,6 @@ namespace CyvaTra
 
 
 		private string functionName = "LantarioSixSigmaSigmaLevel";
-		static byte[] error_buffer = new Byte[400];
+		static byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
 	}
 }

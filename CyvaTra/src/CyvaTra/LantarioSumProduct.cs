@@ -133,7 +133,7 @@ namespace CyvaTra {
         /// Shared by every evaluation of this function, so concurrent evaluations would write into
         /// the same error buffer.
         /// </summary>
-        private static byte[] error_buffer = new Byte[400];
+        private static byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
 
         private readonly ParameterInfo[] functionParameters;
         private String functionName = "LantarioSumProduct";

@@ -39,7 +39,7 @@ namespace CyvaTra
         /// One static buffer is shared by every call of this function, so an error text from one
         /// evaluation can be overwritten by a concurrent one.
         /// </summary>
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Six required arguments: x, value1, probability1, value2, probability2 and minimum.

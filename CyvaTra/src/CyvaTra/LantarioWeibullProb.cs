@@ -32,7 +32,7 @@ namespace CyvaTra
         /// This buffer is static and shared by all calls, so error text can be overwritten when
         /// evaluations run concurrently.
         /// </summary>
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Three required arguments: x, alpha and beta. Index 3 is Cumulative, and anything after

@@ -37,7 +37,7 @@ namespace CyvaTra
         /// A single static buffer serves all calls, so concurrent evaluations can overwrite each
         /// other's error text.
         /// </summary>
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Five required arguments: x, n, alpha, beta and pi. parameters[5] is Cumulative.

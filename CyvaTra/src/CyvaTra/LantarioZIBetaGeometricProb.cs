@@ -32,7 +32,7 @@ namespace CyvaTra
         /// The buffer is static and shared across calls, so its error text is not isolated per
         /// evaluation.
         /// </summary>
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Four required arguments: x, alpha, beta and pi. Index 4 is Cumulative, and later indexes

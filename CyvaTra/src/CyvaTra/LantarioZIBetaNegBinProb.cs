@@ -37,7 +37,7 @@ namespace CyvaTra
         /// This static buffer is shared by every call, so concurrent errors can overwrite each
         /// other.
         /// </summary>
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
 
         /// <summary>
         /// Five required arguments: x, s, alpha, beta and pi. parameters[5] is Cumulative, and

@@ -17,7 +17,7 @@ namespace CyvaTra
         /// Shared by every call of this function. The native core writes its error message here,
         /// and ReturnErrorStr reads it back when a call returns 0.
         /// </summary>
-        static Byte[] error_buffer = new Byte[400];
+        static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         public LantarioRawMoment2()
         {
             functionParameters = new ParameterInfo[] 
@@ -109,7 +109,7 @@ namespace CyvaTra
         /// Shared by every call of this function. The native core writes its error message here,
         /// and ReturnErrorStr reads it back on failure.
         /// </summary>
-        static Byte[] error_buffer = new Byte[400];
+        static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         public LantarioRawMoment3()
         {
             functionParameters = new ParameterInfo[] 
@@ -194,7 +194,7 @@ namespace CyvaTra
         /// Shared by every call of this function. It holds the native error message after a call
         /// returns 0.
         /// </summary>
-        static Byte[] error_buffer = new Byte[400];
+        static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         public LantarioRawMoment4()
         {
             functionParameters = new ParameterInfo[] 
@@ -279,7 +279,7 @@ namespace CyvaTra
         /// Shared by every call of this function. It holds the native error message after a failed
         /// call.
         /// </summary>
-        static Byte[] error_buffer = new Byte[400];
+        static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         public LantarioRawMoments()
         {
             functionParameters = new ParameterInfo[] 
@@ -401,7 +401,7 @@ namespace CyvaTra
         /// Shared by every call of this function. The native core writes its error message here on
         /// failure.
         /// </summary>
-        static Byte[] error_buffer = new Byte[400];
+        static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         public LantarioCorrMatrix()
         {
             functionParameters = new ParameterInfo[] 
@@ -513,7 +513,7 @@ namespace CyvaTra
         /// Shared by every call of this function. The native core writes its error message here on
         /// failure.
         /// </summary>
-        static Byte[] error_buffer = new Byte[400];
+        static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         public LantarioCorrMatrixU()
         {
             functionParameters = new ParameterInfo[] 
@@ -622,7 +622,7 @@ namespace CyvaTra
         /// Shared by every call of this function. The native core writes its error message here on
         /// failure.
         /// </summary>
-        static Byte[] error_buffer = new Byte[400];
+        static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         public LantarioCorrToCov()
         {
             functionParameters = new ParameterInfo[] 

@@ -46,7 +46,7 @@ namespace CyvaTra
         {
             get { return this.functionParameters; }
         }
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         ParameterType IFunction.ReturnType
         {
             get { return ParameterType.Number; }
@@ -168,7 +168,7 @@ namespace CyvaTra
         {
             get { return this.functionParameters; }
         }
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         ParameterType IFunction.ReturnType
         {
             get { return ParameterType.Number; }
@@ -273,7 +273,7 @@ namespace CyvaTra
         {
             get { return this.functionParameters; }
         }
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         ParameterType IFunction.ReturnType
         {
             get { return ParameterType.Number; }
@@ -375,7 +375,7 @@ namespace CyvaTra
         {
             get { return this.functionParameters; }
         }
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         ParameterType IFunction.ReturnType
         {
             get { return ParameterType.Number; }
@@ -479,7 +479,7 @@ namespace CyvaTra
         {
             get { return this.functionParameters; }
         }
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         ParameterType IFunction.ReturnType
         {
             get { return ParameterType.Number; }
@@ -581,7 +581,7 @@ namespace CyvaTra
         {
             get { return this.functionParameters; }
         }
-        private static Byte[] error_buffer = new Byte[400];
+        private static Byte[] error_buffer = new Byte[Utils.ERROR_BUFFERS_SIZE];
         ParameterType IFunction.ReturnType
         {
             get { return ParameterType.Number; }
