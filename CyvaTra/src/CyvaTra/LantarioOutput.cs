@@ -85,7 +85,7 @@ namespace CyvaTra
             // 5 gives 12884901893.
             long ixlCell = (System.Int64)row << 32 | (System.UInt32)(col);
 
-            int nParamsCount = (int)parameters.Count;
+            int nParamsCount = parameters.Count;
             string sName = "";
             string sUnits = "";
             string sRangeName = "";
@@ -94,24 +94,24 @@ namespace CyvaTra
 
             if (nParamsCount > 0)
                 if (!Utils.param_is_missing(parameters[0]))
-                    if (!Utils.coerce_to_string((ParameterValue)parameters[0], ref sName))
+                    if (!Utils.coerce_to_string(parameters[0], ref sName))
                         return "Error: Name must be a string";
 
             if (nParamsCount > 1)
                 if (!Utils.param_is_missing(parameters[1]))
-                    if (!Utils.coerce_to_string((ParameterValue)parameters[1], ref sUnits))
+                    if (!Utils.coerce_to_string(parameters[1], ref sUnits))
                         return "Error: Units must be a string";
 
             if (nParamsCount > 2)
                 if (!Utils.param_is_missing(parameters[2]))
-                    if (!Utils.coerce_to_string((ParameterValue)parameters[2], ref sRangeName))
+                    if (!Utils.coerce_to_string(parameters[2], ref sRangeName))
                         return "Error: CellRange Name must be a string";
 
             if (nParamsCount > 3)
                 if (!Utils.param_is_missing(parameters[3]))
                 {
                     double tmpPos = 0;
-                    if (!Utils.coerce_to_double((ParameterValue)parameters[3], ref tmpPos))
+                    if (!Utils.coerce_to_double(parameters[3], ref tmpPos))
                         return "Error: PosInRange must be a string";
 
                     Utils.round_if_its_integer_core(ref tmpPos);

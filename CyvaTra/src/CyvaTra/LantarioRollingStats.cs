@@ -153,7 +153,7 @@ new ParameterInfo(ParameterType.Value) { ConvertEmptyValueToZero = false }};
 
                     // The percentile is the sorted value at index floor(n*p); for example, with n
                     // = 8 and p = 0.5 it returns the fifth smallest value.
-                    returnValue[r, c] = (double)quantile_data[(int)(Math.Truncate((i + 1) * statDbl))];
+                    returnValue[r, c] = quantile_data[(int)(Math.Truncate((i + 1) * statDbl))];
                 }
                 return returnValue;
             }
@@ -177,7 +177,7 @@ new ParameterInfo(ParameterType.Value) { ConvertEmptyValueToZero = false }};
 
                 if (mean_flag)
                 {
-                    returnValue[r, c] = (double)mean;
+                    returnValue[r, c] = mean;
                 }
                 else
                 {
@@ -203,7 +203,7 @@ new ParameterInfo(ParameterType.Value) { ConvertEmptyValueToZero = false }};
                             returnValue[r, c] = "#NA";
                         }
                         else
-                            returnValue[r, c] = (double)(sum_temp2 - (i + 1) * m) / (i);
+                            returnValue[r, c] = (sum_temp2 - (i + 1) * m) / (i);
                     }
                     else
                     {

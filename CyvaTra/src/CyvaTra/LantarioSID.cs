@@ -63,14 +63,14 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             string NameSID = "";
-            if (!Utils.coerce_to_string((ParameterValue)parameters[0], ref NameSID))
+            if (!Utils.coerce_to_string(parameters[0], ref NameSID))
                 return "Error: SID name is incorrect";
 
             int Sampling = 0;
             // Sampling is optional and defaults to 0.
             if (parameters.Count > 1)
                 if (!Utils.param_is_missing(parameters[1]))
-                    if (!Utils.coerce_to_int((ParameterValue)parameters[1], ref Sampling))
+                    if (!Utils.coerce_to_int(parameters[1], ref Sampling))
                         return "Error: Sampling option must be an integer or omitted";
 
             string strRef;
@@ -101,7 +101,7 @@ namespace CyvaTra
 
             if (parameters.Count > 2)
                 if (!Utils.param_is_missing(parameters[2]))
-                    if (!Utils.coerce_to_int((ParameterValue)parameters[2], ref Variable))
+                    if (!Utils.coerce_to_int(parameters[2], ref Variable))
                         return "Error: Variable must be an integer or omitted";
                     else
                     {

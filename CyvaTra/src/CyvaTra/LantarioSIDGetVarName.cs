@@ -58,7 +58,7 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             string NameSID = "";
-            if (!Utils.coerce_to_string((ParameterValue)parameters[0], ref NameSID))
+            if (!Utils.coerce_to_string(parameters[0], ref NameSID))
                 return "Error: SID name is incorrect";
 
             // This function takes no Sampling argument, so 0 is always passed to the native calls.
@@ -88,7 +88,7 @@ namespace CyvaTra
 
             if (parameters.Count > 1)
                 if (!Utils.param_is_missing(parameters[1]))
-                    if (!Utils.coerce_to_int((ParameterValue)parameters[1], ref Variable))
+                    if (!Utils.coerce_to_int(parameters[1], ref Variable))
                         return "Error: Variable must be an integer or omitted";
                     else
                     {

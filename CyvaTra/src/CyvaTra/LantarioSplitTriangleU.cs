@@ -144,7 +144,7 @@ namespace CyvaTra
                     // A false result ends evaluation with the text in Par.Error instead of a
                     // sample.
                     if (!Par.ReflectDistribBounds())
-                        return (string)Par.Error;
+                        return Par.Error;
 
                     // With a fixed twister allowed and a static value available, that value is
                     // returned directly and the engine is never called.

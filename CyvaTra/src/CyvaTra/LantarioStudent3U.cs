@@ -105,7 +105,7 @@ namespace CyvaTra {
                     Par = new CDistrExtendedParams(parameters, BaseParametersCount, false);
 
                     if (!Par.ReflectDistribBounds())
-                        return (string)Par.Error;
+                        return Par.Error;
 
                     // A static value from the fixed-twister setting is returned before any
                     // sampling.

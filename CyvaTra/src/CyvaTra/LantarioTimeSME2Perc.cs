@@ -122,7 +122,7 @@ namespace CyvaTra
             // The -1 selects the default twister in the core. rc is preallocated with rows
             // elements for the core to fill.
             res = LantarioTimeSME2Perc_Core(
-                rc, (int)rows,            //!< [out] variable where the results will be returned
+                rc, rows,                 //!< [out] variable where the results will be returned
                 ref f, ref fp2,               //!< [in] params
                 percentiles1, percentiles2,   //!< [in] arrays
                 percentiles1_len,             //!< [in] the length of the other arrays

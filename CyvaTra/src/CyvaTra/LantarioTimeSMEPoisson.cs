@@ -93,7 +93,7 @@ namespace CyvaTra
             double[] rc = new double[rows];
             // Default twister (-1). rc holds one double per output cell.
             res = LantarioTimeSMEPoisson_Core(
-                rc, (int)rows,            //!< [out] variable where the results will be returned
+                rc, rows,                 //!< [out] variable where the results will be returned
                 p, p_len,		//!< [in] arrays
                 ref f,               //!< [in] params
                 ref f1,

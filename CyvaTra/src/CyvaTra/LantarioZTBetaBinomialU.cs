@@ -154,7 +154,7 @@ namespace CyvaTra
                 if (rc == double.MaxValue) return Utils.INFINITE_POSITIVE;
                 if (rc == double.MinValue) return Utils.INFINITE_NEGATIVE;
                 if (Utils.is_infinity(rc)) return Utils.INFINITE_ALL;
-                return (double)rc;  // cell value
+                return rc;  // cell value
             }
             else
             { // many cells

@@ -137,7 +137,7 @@ namespace CyvaTra
 
             // The native side takes the flag as a one-element int array: 1 for cumulative, 0
             // otherwise. It is always passed, so a missing cumulative argument means 0.
-            int[] pcumulative = new int[] { cumulative ? 1 : (int)0 };
+            int[] pcumulative = new int[] { cumulative ? 1 : 0 };
 
             // ModelRisk
             byte blnRes = 0;
@@ -272,7 +272,7 @@ namespace CyvaTra
                 }
             }
 
-            int[] pcumulative = new int[] { cumulative ? 1 : (int)0 };
+            int[] pcumulative = new int[] { cumulative ? 1 : 0 };
 
             // ModelRisk
             byte blnRes = 0;
@@ -389,7 +389,7 @@ namespace CyvaTra
                 }
             }
 
-            int[] pcumulative = new int[] { cumulative ? 1 : (int)0 };
+            int[] pcumulative = new int[] { cumulative ? 1 : 0 };
 
             // ModelRisk
             byte blnRes = 0;
@@ -511,7 +511,7 @@ namespace CyvaTra
                 }
             }
 
-            int[] pcumulative = new int[] { cumulative ? 1 : (int)0 };
+            int[] pcumulative = new int[] { cumulative ? 1 : 0 };
 
             // ModelRisk
             byte blnRes = 0;
@@ -632,7 +632,7 @@ namespace CyvaTra
                 }
             }
 
-            int[] pcumulative = new int[] { cumulative ? 1 : (int)0 };
+            int[] pcumulative = new int[] { cumulative ? 1 : 0 };
 
             // ModelRisk
             byte blnRes = 0;

@@ -91,7 +91,7 @@ namespace CyvaTra
 			{
 				for (int col = 0; col < cols; ++col)
 				{
-					retvalue[row, col] = (double) rc[n++];
+					retvalue[row, col] = rc[n++];
 					// Writing stops when all n_output_cells values are placed. Since rc is sized
 					// to the range, this matches the last cell.
 					if (n == n_output_cells) return retvalue;

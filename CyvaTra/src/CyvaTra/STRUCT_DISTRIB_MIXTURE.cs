@@ -149,7 +149,7 @@ namespace CyvaTra
             // a cell.
             if (ret_val == Utils.EVALUATE_RET_ZERO_PROB)
                 return Utils.szero;
-            return (double)ret_val;
+            return ret_val;
         }//Evaluate
 
 
@@ -273,7 +273,7 @@ namespace CyvaTra
             // The zero-probability sentinel is turned into Utils.szero.
             if (ret_val == Utils.EVALUATE_RET_ZERO_PROB)
                 return Utils.szero;
-            return (double)ret_val;
+            return ret_val;
         }//Evaluate
 
 
@@ -393,7 +393,7 @@ namespace CyvaTra
 
             if (ret_val == Utils.EVALUATE_RET_ZERO_PROB)
                 return Utils.szero;
-            return (double)ret_val;
+            return ret_val;
         }//Evaluate
 
 
@@ -506,7 +506,7 @@ namespace CyvaTra
             // The sentinel for zero probability is replaced by Utils.szero.
             if (ret_val == Utils.EVALUATE_RET_ZERO_PROB)
                 return Utils.szero;
-            return (double)ret_val;
+            return ret_val;
         }//Evaluate
 
 
@@ -632,7 +632,7 @@ namespace CyvaTra
             // The zero-probability sentinel becomes Utils.szero rather than a raw number.
             if (ret_val == Utils.EVALUATE_RET_ZERO_PROB)
                 return Utils.szero;
-            return (double)ret_val;
+            return ret_val;
         }//Evaluate
 
 

@@ -126,7 +126,7 @@ namespace CyvaTra
                     // outputValues[0..2] fill row 0 and [3..5] fill row 1. The early return stops
                     // as soon as every output value has been placed, so any cells left over in the
                     // array stay unset.
-                    ret[i, j] = (double)outputValues[iIter++];
+                    ret[i, j] = outputValues[iIter++];
                     if (iIter == output_cells_count) return ret;
                 }
 
@@ -234,7 +234,7 @@ namespace CyvaTra
                 {
                     // Fills the calling range row by row and returns once every fitted value has
                     // been placed.
-                    ret[i, j] = (double)outputValues[iIter++];
+                    ret[i, j] = outputValues[iIter++];
                     if (iIter == output_cells_count) return ret;
                 }
 
@@ -333,7 +333,7 @@ namespace CyvaTra
                 {
                     // Results are placed row-major into the calling range, stopping at
                     // output_cells_count.
-                    ret[i, j] = (double)outputValues[iIter++];
+                    ret[i, j] = outputValues[iIter++];
                     if (iIter == output_cells_count) return ret;
                 }
 
@@ -433,7 +433,7 @@ namespace CyvaTra
                 {
                     // Row-major fill of the calling range; the loop returns once all outputs are
                     // placed.
-                    ret[i, j] = (double)outputValues[iIter++];
+                    ret[i, j] = outputValues[iIter++];
                     if (iIter == output_cells_count) return ret;
                 }
 
@@ -533,7 +533,7 @@ namespace CyvaTra
                 {
                     // Values are written row by row into the calling range until
                     // output_cells_count is reached.
-                    ret[i, j] = (double)outputValues[iIter++];
+                    ret[i, j] = outputValues[iIter++];
                     if (iIter == output_cells_count) return ret;
                 }
 
@@ -632,7 +632,7 @@ namespace CyvaTra
                 for (int j = 0; j < outputColNumTemp; j++)
                 {
                     // Row-major fill; returns as soon as the last fitted value has been placed.
-                    ret[i, j] = (double)outputValues[iIter++];
+                    ret[i, j] = outputValues[iIter++];
                     if (iIter == output_cells_count) return ret;
                 }
 
