@@ -87,28 +87,26 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             CDistrExtendedParams cDistrExtendedParams = null;
-            // Despite its name this holds min; num is max, num2 is step and num3 is the percentile
-            // U.
-            double U = 0;
-            if (!Utils.coerce_to_double(parameters[0], ref U))
+            double min = 0;
+            if (!Utils.coerce_to_double(parameters[0], ref min))
                 return "Error: min is not valid";
-            double num = 0;
-            if (!Utils.coerce_to_double(parameters[1], ref num))
+            double max = 0;
+            if (!Utils.coerce_to_double(parameters[1], ref max))
                 return "Error: max is not valid";
             // Step defaults to 1 when the third argument is absent or left empty.
-            double num2 = 1.0;
-            if (parameters.Count > 2 && !Utils.param_is_missing(parameters[2]) && !Utils.coerce_to_double(parameters[2], ref num2))
+            double step = 1.0;
+            if (parameters.Count > 2 && !Utils.param_is_missing(parameters[2]) && !Utils.coerce_to_double(parameters[2], ref step))
                 return "Error: step is not valid";
 
             // U of -1 stands for no percentile given, which is what reaches the native call when
             // the argument is absent or empty.
-            double num3 = -1.0;
+            double U = -1.0;
 
             if (parameters.Count >= BaseParametersCount + 1)
             {
                 if (!Utils.param_is_missing(parameters[BaseParametersCount]))
                 {
-                    if (!Utils.coerce_to_double(parameters[BaseParametersCount], ref num3))
+                    if (!Utils.coerce_to_double(parameters[BaseParametersCount], ref U))
                         return "Error: U is not valid";
                 }
                 // Extended arguments exist only when something follows U, so CDistrExtendedParams
@@ -139,10 +137,10 @@ namespace CyvaTra
             {
                 double ret_val = 0;
                 if (cDistrExtendedParams == null)
-                    success = LantarioStepUniform_Core(out ret_val, U, num, num2, ref num3, null, null, null, null, -1, error_buffer);
+                    success = LantarioStepUniform_Core(out ret_val, min, max, step, ref U, null, null, null, null, -1, error_buffer);
                 else
                 {
-                    success = LantarioStepUniform_Core(out ret_val, U, num, num2, ref num3,
+                    success = LantarioStepUniform_Core(out ret_val, min, max, step, ref U,
                                            cDistrExtendedParams.pBoundsMode,
                                            cDistrExtendedParams.pMin,
                                            cDistrExtendedParams.pMax,
@@ -172,10 +170,10 @@ namespace CyvaTra
                 double[] array = new double[output_cells_count];
 
                 if (cDistrExtendedParams == null)
-                    success = LantarioStepUniformArray_Core(array, output_cells_count, U, num, num2, ref num3, null, null, null, null, -1, error_buffer);
+                    success = LantarioStepUniformArray_Core(array, output_cells_count, min, max, step, ref U, null, null, null, null, -1, error_buffer);
                 else
                 {
-                    success = LantarioStepUniformArray_Core(array, output_cells_count, U, num, num2, ref num3,
+                    success = LantarioStepUniformArray_Core(array, output_cells_count, min, max, step, ref U,
                                            cDistrExtendedParams.pBoundsMode,
                                            cDistrExtendedParams.pMin,
                                            cDistrExtendedParams.pMax,
