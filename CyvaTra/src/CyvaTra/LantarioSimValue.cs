@@ -53,18 +53,18 @@ namespace CyvaTra
 		{
             string rangeBaseReference = "";
             double xData = Double.NaN, rc = Double.NaN;
-            int xInt = -1, flag = 1, idSimul = -1, AllSimuls = 1;
+            int xInt = -1, validData = 1, idSimul = -1, AllSimuls = 1;
 
             // prepare the input
             if (parameters[0].IsRange)
             {
-                // On an exception the reference stays empty and xData stays NaN while flag remains
-                // 1.
+                // On an exception the reference stays empty and xData stays NaN while validData
+                // remains 1.
                 try
                 {
                     rangeBaseReference = parameters[0].RangeValue.GetReferenceA1();
                     if (!Utils.coerce_to_double(parameters[0].RangeValue.Value, ref xData))
-                        flag = 0;
+                        validData = 0;
                 }
                 catch { }
             }
@@ -72,7 +72,7 @@ namespace CyvaTra
             {
                 // this happens when its an array
                 if (!Utils.coerce_to_double(parameters[0], ref xData))
-                    flag = 0;
+                    validData = 0;
             }
 
             // process the iteration
@@ -120,7 +120,7 @@ namespace CyvaTra
                 return "Error: invalid reference";
 
             // register the data
-            byte bRes = LantarioSimValue_LIBCore(out rc, strTopLeft, rangeBaseReference, flag, xData, xInt, idSimul, AllSimuls, error_buffer, 200);
+            byte bRes = LantarioSimValue_LIBCore(out rc, strTopLeft, rangeBaseReference, validData, xData, xInt, idSimul, AllSimuls, error_buffer, 200);
 
             // process the output
             if (1 == bRes)

@@ -80,13 +80,13 @@ namespace CyvaTra
             if (!Utils.coerce_to_double(parameters[0], ref nu))
                 return "Error: nu is not valid";
             // U of -1 means no percentile; it stays so when the argument is absent or empty.
-            double num = -1.0;
+            double U = -1.0;
 
             if (parameters.Count >= BaseParametersCount + 1)
             {
                 if (!Utils.param_is_missing(parameters[BaseParametersCount]))
                 {
-                    if (!Utils.coerce_to_double(parameters[BaseParametersCount], ref num))
+                    if (!Utils.coerce_to_double(parameters[BaseParametersCount], ref U))
                         return "Error: U is not valid";
                 }
                 // Bounds and shift are read only when arguments follow U; otherwise the plain
@@ -116,10 +116,10 @@ namespace CyvaTra
             {
                 double ret_val = 0;
                 if (cDistrExtendedParams == null)
-                    success = LantarioStudent_Core(out ret_val, nu, ref num, null, null, null, null, -1, error_buffer);
+                    success = LantarioStudent_Core(out ret_val, nu, ref U, null, null, null, null, -1, error_buffer);
                 else
                 {
-                    success = LantarioStudent_Core(out ret_val, nu, ref num,
+                    success = LantarioStudent_Core(out ret_val, nu, ref U,
                                            cDistrExtendedParams.pBoundsMode,
                                            cDistrExtendedParams.pMin,
                                            cDistrExtendedParams.pMax,
@@ -146,10 +146,10 @@ namespace CyvaTra
                 double[] array = new double[output_cells_count];
 
                 if (cDistrExtendedParams == null)
-                    success = LantarioStudentArray_Core(array, output_cells_count, nu, ref num, null, null, null, null, -1, error_buffer);
+                    success = LantarioStudentArray_Core(array, output_cells_count, nu, ref U, null, null, null, null, -1, error_buffer);
                 else
                 {
-                    success = LantarioStudentArray_Core(array, output_cells_count, nu, ref num,
+                    success = LantarioStudentArray_Core(array, output_cells_count, nu, ref U,
                                            cDistrExtendedParams.pBoundsMode,
                                            cDistrExtendedParams.pMin,
                                            cDistrExtendedParams.pMax,

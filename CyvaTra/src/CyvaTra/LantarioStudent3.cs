@@ -93,13 +93,13 @@ namespace CyvaTra
                 return "Error: nu is not valid";
 
             // -1 marks no percentile given.
-            double num = -1.0;
+            double U = -1.0;
 
             if (parameters.Count >= BaseParametersCount + 1)
             {
                 if (!Utils.param_is_missing(parameters[BaseParametersCount]))
                 {
-                    if (!Utils.coerce_to_double(parameters[BaseParametersCount], ref num))
+                    if (!Utils.coerce_to_double(parameters[BaseParametersCount], ref U))
                         return "Error: U is not valid";
                 }
                 // Extended arguments are parsed only when present after U; a null object selects
@@ -131,10 +131,10 @@ namespace CyvaTra
                 double ret_val = 0;
 
                 if (cDistrExtendedParams == null)
-                    success = LantarioStudent3_Core(out ret_val, mu, sigma, nu, ref num, null, null, null, null, -1, error_buffer);
+                    success = LantarioStudent3_Core(out ret_val, mu, sigma, nu, ref U, null, null, null, null, -1, error_buffer);
                 else
                 {
-                    success = LantarioStudent3_Core(out ret_val, mu, sigma, nu, ref num,
+                    success = LantarioStudent3_Core(out ret_val, mu, sigma, nu, ref U,
                                            cDistrExtendedParams.pBoundsMode,
                                            cDistrExtendedParams.pMin,
                                            cDistrExtendedParams.pMax,
@@ -162,10 +162,10 @@ namespace CyvaTra
                 double[] array = new double[output_cells_count];
 
                 if (cDistrExtendedParams == null)
-                    success = LantarioStudent3Array_Core(array, output_cells_count, mu, sigma, nu, ref num, null, null, null, null, -1, error_buffer);
+                    success = LantarioStudent3Array_Core(array, output_cells_count, mu, sigma, nu, ref U, null, null, null, null, -1, error_buffer);
                 else
                 {
-                    success = LantarioStudent3Array_Core(array, output_cells_count, mu, sigma, nu, ref num,
+                    success = LantarioStudent3Array_Core(array, output_cells_count, mu, sigma, nu, ref U,
                                            cDistrExtendedParams.pBoundsMode,
                                            cDistrExtendedParams.pMin,
                                            cDistrExtendedParams.pMax,

@@ -286,31 +286,31 @@ namespace CyvaTra
         {
             DataInRows = false;  // case for  columns is used for backward compativbility reasons
             string Ref_and_direction_from_TimeFitObject = formula;
-            int i___ = Ref_and_direction_from_TimeFitObject.IndexOf("(");
-            if (i___ < 0)
+            int openParenPos = Ref_and_direction_from_TimeFitObject.IndexOf("(");
+            if (openParenPos < 0)
             {
                 return "";
             }
             // This drops everything up to and including the first "(", so the text starts at the
             // first argument.
-            Ref_and_direction_from_TimeFitObject = Ref_and_direction_from_TimeFitObject.Remove(0, i___ + 1);
-            int i6 = Ref_and_direction_from_TimeFitObject.IndexOf(",");
-            if (i6 >= 0)
+            Ref_and_direction_from_TimeFitObject = Ref_and_direction_from_TimeFitObject.Remove(0, openParenPos + 1);
+            int delimPos = Ref_and_direction_from_TimeFitObject.IndexOf(",");
+            if (delimPos >= 0)
             {
                 // The text after the first comma is the direction argument, possibly followed by
                 // more arguments and the closing parenthesis.
-                string DataInRowsStr = Ref_and_direction_from_TimeFitObject.Substring(i6 + 1, Ref_and_direction_from_TimeFitObject.Length - i6 - 1);
-                i6 = Ref_and_direction_from_TimeFitObject.IndexOf(",");
-                Ref_and_direction_from_TimeFitObject = Ref_and_direction_from_TimeFitObject.Remove(i6, Ref_and_direction_from_TimeFitObject.Length - i6);
+                string DataInRowsStr = Ref_and_direction_from_TimeFitObject.Substring(delimPos + 1, Ref_and_direction_from_TimeFitObject.Length - delimPos - 1);
+                delimPos = Ref_and_direction_from_TimeFitObject.IndexOf(",");
+                Ref_and_direction_from_TimeFitObject = Ref_and_direction_from_TimeFitObject.Remove(delimPos, Ref_and_direction_from_TimeFitObject.Length - delimPos);
 
                 // The direction argument ends at the next comma, or at ")" when it is the last
                 // argument.
-                i6 = DataInRowsStr.IndexOf(",");
-                if (i6 < 0) i6 = DataInRowsStr.IndexOf(")");
-                if (i6 >= 0)
+                delimPos = DataInRowsStr.IndexOf(",");
+                if (delimPos < 0) delimPos = DataInRowsStr.IndexOf(")");
+                if (delimPos >= 0)
                 {
                     // The row is not the last, we need to remove the extra part
-                    DataInRowsStr = DataInRowsStr.Remove(i6, DataInRowsStr.Length - i6);
+                    DataInRowsStr = DataInRowsStr.Remove(delimPos, DataInRowsStr.Length - delimPos);
                 }
 
                 DataInRowsStr = DataInRowsStr.ToLower();
@@ -322,10 +322,10 @@ namespace CyvaTra
             else
             {
                 // No further arguments, only the reference is kept
-                i6 = Ref_and_direction_from_TimeFitObject.IndexOf(")");
+                delimPos = Ref_and_direction_from_TimeFitObject.IndexOf(")");
                 // When there is no comma, the reference runs up to ")". A ")" at position 0 or no
                 // ")" at all yields "".
-                if (i6 > 0) Ref_and_direction_from_TimeFitObject = Ref_and_direction_from_TimeFitObject.Remove(i6, Ref_and_direction_from_TimeFitObject.Length - i6);
+                if (delimPos > 0) Ref_and_direction_from_TimeFitObject = Ref_and_direction_from_TimeFitObject.Remove(delimPos, Ref_and_direction_from_TimeFitObject.Length - delimPos);
                 else return "";
             }
 
