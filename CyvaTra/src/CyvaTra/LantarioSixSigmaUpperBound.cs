@@ -80,7 +80,7 @@ namespace CyvaTra {
 
             #region Extract parameters
 
-            string s1 = "";
+            string strVarRef = "";
             double dbData = Double.NaN;
             // 1 tells the core that dbData holds a number. 0 means the input could not be read as
             // one, and dbData stays NaN.
@@ -96,7 +96,7 @@ namespace CyvaTra {
                 try {
                     // The A1 address names the input variable for the core. It stays empty when a
                     // plain value is passed instead of a reference.
-                    s1 = parameters[0].RangeValue.GetReferenceA1();
+                    strVarRef = parameters[0].RangeValue.GetReferenceA1();
                     if (!Utils.coerce_to_double(parameters[0].RangeValue.Value, ref dbData)) {
                         bValidData = 0;
                     }
@@ -151,7 +151,7 @@ namespace CyvaTra {
             double output;
             // Arguments must follow the order of the native signature, because a mismatch is not
             // detected at run time.
-            CoreProcessStatus = LantarioSixSigmaUpperBound_LIBCore(out output, funcAddress, s1, bValidData, dbData, dbNumberOfStdevs, idSimul,
+            CoreProcessStatus = LantarioSixSigmaUpperBound_LIBCore(out output, funcAddress, strVarRef, bValidData, dbData, dbNumberOfStdevs, idSimul,
                                                     AllSimuls, error_buffer, 200);
             if (CoreProcessStatus == 1) {
                 return output;
