@@ -45,22 +45,22 @@ namespace CyvaTra
             string result = "LantarioNCChiSq(";
             string oneStr = "";
             CDistrExtendedParams dparams = null;
-            double d = 0.0;
-            bool success = coerce_to_double(parameters[0], ref d);
+            double nu = 0.0;
+            bool success = coerce_to_double(parameters[0], ref nu);
             if (!success)
                 return "Error: nu is not valid";
             // For nu 4 and NCP 1.5 with no optional arguments, the result is "LantarioNCChiSq(4",
             // list_delimiter, "1.5)".
-            dbl_to_str_no_lastzeros(ref oneStr, d, PARAM_VIEW_PRECISION);
+            dbl_to_str_no_lastzeros(ref oneStr, nu, PARAM_VIEW_PRECISION);
             oneStr.Trim();
             result += oneStr;
             result += list_delimiter;
 
-            double d2 = 0.0;
-            success = coerce_to_double(parameters[1], ref d2);
+            double NCP = 0.0;
+            success = coerce_to_double(parameters[1], ref NCP);
             if (!success)
                 return "Error: NCP is not valid";
-            dbl_to_str_no_lastzeros(ref oneStr, d2, PARAM_VIEW_PRECISION);
+            dbl_to_str_no_lastzeros(ref oneStr, NCP, PARAM_VIEW_PRECISION);
             oneStr.Trim();
             result += oneStr;
 

@@ -46,33 +46,33 @@ namespace CyvaTra
             string result = "LantarioNCF(";
             string oneStr = "";
             CDistrExtendedParams dparams = null;
-            double d = 0.0;
-            bool success = coerce_to_double(parameters[0], ref d);
+            double nu1 = 0.0;
+            bool success = coerce_to_double(parameters[0], ref nu1);
             if (!success)
                 return "Error: nu1 is not valid";
             // Each value is written with up to PARAM_VIEW_PRECISION significant digits and no
             // trailing zeros.
-            dbl_to_str_no_lastzeros(ref oneStr, d, PARAM_VIEW_PRECISION);
+            dbl_to_str_no_lastzeros(ref oneStr, nu1, PARAM_VIEW_PRECISION);
             oneStr.Trim();
             result += oneStr;
             // A delimiter is added after nu1 and after nu2 but not after NCP, so any appended
             // settings follow NCP directly.
             result += list_delimiter;
 
-            double d2 = 0.0;
-            success = coerce_to_double(parameters[1], ref d2);
+            double nu2 = 0.0;
+            success = coerce_to_double(parameters[1], ref nu2);
             if (!success)
                 return "Error: nu2 is not valid";
-            dbl_to_str_no_lastzeros(ref oneStr, d2, PARAM_VIEW_PRECISION);
+            dbl_to_str_no_lastzeros(ref oneStr, nu2, PARAM_VIEW_PRECISION);
             oneStr.Trim();
             result += oneStr;
             result += list_delimiter;
 
-            double d3 = 0.0;
-            success = coerce_to_double(parameters[2], ref d3);
+            double NCP = 0.0;
+            success = coerce_to_double(parameters[2], ref NCP);
             if (!success)
                 return "Error: NCP is not valid";
-            dbl_to_str_no_lastzeros(ref oneStr, d3, PARAM_VIEW_PRECISION);
+            dbl_to_str_no_lastzeros(ref oneStr, NCP, PARAM_VIEW_PRECISION);
             oneStr.Trim();
             result += oneStr;
 

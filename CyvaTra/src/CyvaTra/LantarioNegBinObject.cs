@@ -45,22 +45,22 @@ namespace CyvaTra
             string result = "LantarioNegBin(";
             string oneStr = "";
             CDistrExtendedParams dparams = null;
-            double d = 0.0;
-            bool success = coerce_to_double(parameters[0], ref d);
+            double s = 0.0;
+            bool success = coerce_to_double(parameters[0], ref s);
             if (!success)
                 return "Error: s is not valid";
             // Each value is written without trailing zeros at up to 15 significant digits. For s 3
             // and p 0.25, the result is "LantarioNegBin(3", list_delimiter, "0.25)".
-            dbl_to_str_no_lastzeros(ref oneStr, d, PARAM_VIEW_PRECISION);
+            dbl_to_str_no_lastzeros(ref oneStr, s, PARAM_VIEW_PRECISION);
             oneStr.Trim();
             result += oneStr;
             result += list_delimiter;
 
-            double d2 = 0.0;
-            success = coerce_to_double(parameters[1], ref d2);
+            double p = 0.0;
+            success = coerce_to_double(parameters[1], ref p);
             if (!success)
                 return "Error: p is not valid";
-            dbl_to_str_no_lastzeros(ref oneStr, d2, PARAM_VIEW_PRECISION);
+            dbl_to_str_no_lastzeros(ref oneStr, p, PARAM_VIEW_PRECISION);
             oneStr.Trim();
             result += oneStr;
             // The extended part is built only when more than two arguments were passed.

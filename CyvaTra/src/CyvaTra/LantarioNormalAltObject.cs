@@ -49,42 +49,42 @@ namespace CyvaTra
             string result = "LantarioNormalAlt(";
             string oneStr = "";
             CDistrExtendedParams dparams = null;
-            double d = 0.0;
-            bool success = coerce_to_double(parameters[0], ref d);
+            double Value1 = 0.0;
+            bool success = coerce_to_double(parameters[0], ref Value1);
             if (!success)
                 return "Error: Value1 is not valid";
             // Each value is written with up to PARAM_VIEW_PRECISION significant digits and no
             // trailing zeros.
-            dbl_to_str_no_lastzeros(ref oneStr, d, PARAM_VIEW_PRECISION);
+            dbl_to_str_no_lastzeros(ref oneStr, Value1, PARAM_VIEW_PRECISION);
             oneStr.Trim();
             result += oneStr;
             // A list_delimiter follows each of the first three values. None follows Prob2, so any
             // appended settings come right after it.
             result += list_delimiter;
 
-            double d2 = 0.0;
-            success = coerce_to_double(parameters[1], ref d2);
+            double Prob1 = 0.0;
+            success = coerce_to_double(parameters[1], ref Prob1);
             if (!success)
                 return "Error: Prob1 is not valid";
-            dbl_to_str_no_lastzeros(ref oneStr, d2, PARAM_VIEW_PRECISION);
+            dbl_to_str_no_lastzeros(ref oneStr, Prob1, PARAM_VIEW_PRECISION);
             oneStr.Trim();
             result += oneStr;
             result += list_delimiter;
 
-            double d3 = 0.0;
-            success = coerce_to_double(parameters[2], ref d3);
+            double Value2 = 0.0;
+            success = coerce_to_double(parameters[2], ref Value2);
             if (!success)
                 return "Error: Value2 is not valid";
-            dbl_to_str_no_lastzeros(ref oneStr, d3, PARAM_VIEW_PRECISION);
+            dbl_to_str_no_lastzeros(ref oneStr, Value2, PARAM_VIEW_PRECISION);
             oneStr.Trim();
             result += oneStr;
             result += list_delimiter;
 
-            double d4 = 0.0;
-            success = coerce_to_double(parameters[3], ref d4);
+            double Prob2 = 0.0;
+            success = coerce_to_double(parameters[3], ref Prob2);
             if (!success)
                 return "Error: Prob2 is not valid";
-            dbl_to_str_no_lastzeros(ref oneStr, d4, PARAM_VIEW_PRECISION);
+            dbl_to_str_no_lastzeros(ref oneStr, Prob2, PARAM_VIEW_PRECISION);
             oneStr.Trim();
             result += oneStr;
             // Optional settings are appended only when more than four arguments are present.
