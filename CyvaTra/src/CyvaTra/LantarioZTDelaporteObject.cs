@@ -58,14 +58,14 @@ namespace CyvaTra
             string arg_str = "";
             CDistrExtendedParams dist_params = null;
 
-            double param1 = 0;
+            double alpha = 0;
             // Each input is checked in order and the first that is not a number stops the call, so
             // only that parameter is named in the error.
-            if (!Utils.coerce_to_double(parameters[0], ref param1))
+            if (!Utils.coerce_to_double(parameters[0], ref alpha))
                 return "Error: alpha is not valid";
             // The value is printed with up to 15 significant digits and no trailing zeros, so 2.50
             // becomes 2.5.
-            Utils.dbl_to_str_no_lastzeros(ref arg_str, param1, PARAM_VIEW_PRECISION);
+            Utils.dbl_to_str_no_lastzeros(ref arg_str, alpha, PARAM_VIEW_PRECISION);
             // String.Trim returns a new string and this result is dropped, so arg_str keeps any
             // spaces the formatter left.
             arg_str.Trim();
@@ -75,19 +75,19 @@ namespace CyvaTra
             temp_str += Utils.list_delimiter;
 
 
-            double param2 = 0;
-            if (!Utils.coerce_to_double(parameters[1], ref param2))
+            double beta = 0;
+            if (!Utils.coerce_to_double(parameters[1], ref beta))
                 return "Error: beta is not valid";
-            Utils.dbl_to_str_no_lastzeros(ref arg_str, param2, PARAM_VIEW_PRECISION);
+            Utils.dbl_to_str_no_lastzeros(ref arg_str, beta, PARAM_VIEW_PRECISION);
             arg_str.Trim();
             temp_str += arg_str;
             temp_str += Utils.list_delimiter;
 
 
-            double param3 = 0;
-            if (!Utils.coerce_to_double(parameters[2], ref param3))
+            double lambda = 0;
+            if (!Utils.coerce_to_double(parameters[2], ref lambda))
                 return "Error: lambda is not valid";
-            Utils.dbl_to_str_no_lastzeros(ref arg_str, param3 , PARAM_VIEW_PRECISION);
+            Utils.dbl_to_str_no_lastzeros(ref arg_str, lambda , PARAM_VIEW_PRECISION);
             arg_str.Trim();
             temp_str += arg_str;
 

@@ -55,12 +55,12 @@ namespace CyvaTra
             string arg_str = "";
             CDistrExtendedParams dist_params = null;
 
-            double param1 = 0;
+            double p = 0;
             // A non-numeric p returns an error naming p and nothing else is built.
-            if (!Utils.coerce_to_double(parameters[0], ref param1))
+            if (!Utils.coerce_to_double(parameters[0], ref p))
                 return "Error: p is not valid";
             // Printed with up to 15 significant digits and no trailing zeros, so 0.20 becomes 0.2.
-            Utils.dbl_to_str_no_lastzeros(ref arg_str, param1, PARAM_VIEW_PRECISION);
+            Utils.dbl_to_str_no_lastzeros(ref arg_str, p, PARAM_VIEW_PRECISION);
             // The trimmed string is discarded here, so this line has no effect on arg_str.
             arg_str.Trim();
             temp_str += arg_str;

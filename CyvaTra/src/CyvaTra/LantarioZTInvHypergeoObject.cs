@@ -58,13 +58,13 @@ namespace CyvaTra
             string arg_str = "";
             CDistrExtendedParams dist_params = null;
 
-            double param1 = 0;
+            double s = 0;
             // The first input that is not a number ends the call with an error naming only that
             // parameter.
-            if (!Utils.coerce_to_double(parameters[0], ref param1))
+            if (!Utils.coerce_to_double(parameters[0], ref s))
                 return "Error: s is not valid";
             // Up to 15 significant digits without trailing zeros, so 3.00 prints as 3.
-            Utils.dbl_to_str_no_lastzeros(ref arg_str, param1, PARAM_VIEW_PRECISION);
+            Utils.dbl_to_str_no_lastzeros(ref arg_str, s, PARAM_VIEW_PRECISION);
             // Trim returns a new string that is dropped here, so arg_str is unchanged.
             arg_str.Trim();
             temp_str += arg_str;
@@ -73,19 +73,19 @@ namespace CyvaTra
             temp_str += Utils.list_delimiter;
 
 
-            double param2 = 0;
-            if (!Utils.coerce_to_double(parameters[1], ref param2))
+            double d = 0;
+            if (!Utils.coerce_to_double(parameters[1], ref d))
                 return "Error: d is not valid";
-            Utils.dbl_to_str_no_lastzeros(ref arg_str, param2, PARAM_VIEW_PRECISION);
+            Utils.dbl_to_str_no_lastzeros(ref arg_str, d, PARAM_VIEW_PRECISION);
             arg_str.Trim();
             temp_str += arg_str;
             temp_str += Utils.list_delimiter;
 
 
-            double param3 = 0;
-            if (!Utils.coerce_to_double(parameters[2], ref param3))
+            double m = 0;
+            if (!Utils.coerce_to_double(parameters[2], ref m))
                 return "Error: m is not valid";
-            Utils.dbl_to_str_no_lastzeros(ref arg_str, param3, PARAM_VIEW_PRECISION);
+            Utils.dbl_to_str_no_lastzeros(ref arg_str, m, PARAM_VIEW_PRECISION);
             arg_str.Trim();
             temp_str += arg_str;
 

@@ -57,22 +57,22 @@ namespace CyvaTra
             string arg_str = "";
             CDistrExtendedParams dist_params = null;
 
-            double param1 = 0;
+            double s = 0;
             // s is checked before p, so if both are bad only s is named in the error.
-            if (!Utils.coerce_to_double(parameters[0], ref param1))
+            if (!Utils.coerce_to_double(parameters[0], ref s))
                 return "Error: s is not valid";
             // Up to 15 significant digits with trailing zeros dropped, so 0.50 prints as 0.5.
-            Utils.dbl_to_str_no_lastzeros(ref arg_str, param1, PARAM_VIEW_PRECISION);
+            Utils.dbl_to_str_no_lastzeros(ref arg_str, s, PARAM_VIEW_PRECISION);
             // Trim's result is discarded, so arg_str is unchanged.
             arg_str.Trim();
             temp_str += arg_str;
             temp_str += Utils.list_delimiter;
 
 
-            double param2 = 0;
-            if (!Utils.coerce_to_double(parameters[1], ref param2))
+            double p = 0;
+            if (!Utils.coerce_to_double(parameters[1], ref p))
                 return "Error: p is not valid";
-            Utils.dbl_to_str_no_lastzeros(ref arg_str, param2, PARAM_VIEW_PRECISION);
+            Utils.dbl_to_str_no_lastzeros(ref arg_str, p, PARAM_VIEW_PRECISION);
             arg_str.Trim();
             temp_str += arg_str;
             

@@ -55,12 +55,12 @@ namespace CyvaTra
             string arg_str = "";
             CDistrExtendedParams dist_params = null;
 
-            double param1 = 0;
+            double lambda = 0;
             // A non-numeric lambda returns the error at once and no call text is built.
-            if (!Utils.coerce_to_double(parameters[0], ref param1))
+            if (!Utils.coerce_to_double(parameters[0], ref lambda))
                 return "Error: lambda is not valid";
             // Up to 15 significant digits, trailing zeros dropped, so 4.0 prints as 4.
-            Utils.dbl_to_str_no_lastzeros(ref arg_str, param1, PARAM_VIEW_PRECISION);
+            Utils.dbl_to_str_no_lastzeros(ref arg_str, lambda, PARAM_VIEW_PRECISION);
             // Trim's result is not kept, so this has no effect on arg_str.
             arg_str.Trim();
             temp_str += arg_str;

@@ -57,22 +57,22 @@ namespace CyvaTra
             string arg_str = "";
             CDistrExtendedParams dist_params = null;
 
-            double param1 = 0;
+            double alpha = 0;
             // alpha is checked before beta, so if both are bad only alpha is named in the error.
-            if (!Utils.coerce_to_double(parameters[0], ref param1))
+            if (!Utils.coerce_to_double(parameters[0], ref alpha))
                 return "Error: alpha is not valid";
             // Up to 15 significant digits with no trailing zeros, so 1.250 prints as 1.25.
-            Utils.dbl_to_str_no_lastzeros(ref arg_str, param1, PARAM_VIEW_PRECISION);
+            Utils.dbl_to_str_no_lastzeros(ref arg_str, alpha, PARAM_VIEW_PRECISION);
             // The trimmed copy is dropped, so arg_str keeps any spaces.
             arg_str.Trim();
             temp_str += arg_str;
             temp_str += Utils.list_delimiter;
 
 
-            double param2 = 0;
-            if (!Utils.coerce_to_double(parameters[1], ref param2))
+            double beta = 0;
+            if (!Utils.coerce_to_double(parameters[1], ref beta))
                 return "Error: beta is not valid";
-            Utils.dbl_to_str_no_lastzeros(ref arg_str, param2, PARAM_VIEW_PRECISION);
+            Utils.dbl_to_str_no_lastzeros(ref arg_str, beta, PARAM_VIEW_PRECISION);
             arg_str.Trim();
             temp_str += arg_str;
 
