@@ -190,8 +190,7 @@ namespace CyvaTra
                 // A null argument label from the engine becomes an empty string, so the cell still
                 // reads "=value".
                 string str2 = Marshal.PtrToStringUni(LantarioODE_Get_ResItem_ArgStr(engine, j)) ?? "";
-                string str = str2 + "=" + str1;
-                cellArray[(j + 1) * l_nMultCol, (j + 1) * l_nMultRow] = str;
+                cellArray[(j + 1) * l_nMultCol, (j + 1) * l_nMultRow] = str2 + "=" + str1;
 
             }
             if (l_bShowExtremum)

@@ -141,8 +141,7 @@ namespace CyvaTra
         // own separators.
         asText += extendedParams.MakeString();
       }
-      string str = asText + ")";
-      return str;
+      return asText + ")";
     }
 
     string IFunction.GetName(CultureInfo culture) => this.functionName;

@@ -107,8 +107,7 @@ namespace CyvaTra
           return extendedParams.Error;
         asText += extendedParams.MakeString();
       }
-      string str = asText + ")";
-      return str;
+      return asText + ")";
     }
 
     string IFunction.GetName(CultureInfo culture) => this.functionName;
