@@ -77,7 +77,7 @@ namespace CyvaTra
 		/// </summary>
 		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 		{
-			CDistrExtendedParams xxP_24 = null; 
+			CDistrExtendedParams extParams = null; 
 // Check array arg
 			if (!CDigitsArray.InitSingleDimArray(parameters[0], out double[] x, out int x_count))
 			{
@@ -124,38 +124,38 @@ namespace CyvaTra
 				{
 					// Reads the arguments after Cumulative. If ReflectDistribBounds fails, its
 					// Error text is returned instead of a number.
-					xxP_24 = new CDistrExtendedParams(parameters, BaseParametersCount, false);
-					if (!xxP_24.ReflectDistribBounds())
-					    return xxP_24.Error;
+					extParams = new CDistrExtendedParams(parameters, BaseParametersCount, false);
+					if (!extParams.ReflectDistribBounds())
+					    return extParams.Error;
 				}
 			}
 			
 			// The native side takes the flag as a one-element int array: 1 for cumulative, 0 for
 			// density.
-			int[] pCumulative24 = new int[1] { bCumulative ? 1 : 0 };
+			int[] pCumulative = new int[1] { bCumulative ? 1 : 0 };
 			byte lres = 0;
-			double rc24 = 0.0;
-			if (xxP_24 == null)
+			double rc = 0.0;
+			if (extParams == null)
 			{
 				// Null pointers for bounds mode, min, max and shift tell the engine no truncation
 				// or shift applies.
-				lres = LantarioThreePercentilesProb_Core(out rc24, x, x_count, dMinimum, dx1, dx2, dx3, dp1, dp2, dp3, pCumulative24, null, null, null, null, error_buffer);
+				lres = LantarioThreePercentilesProb_Core(out rc, x, x_count, dMinimum, dx1, dx2, dx3, dp1, dp2, dp3, pCumulative, null, null, null, null, error_buffer);
 			}
 			else
 			{
 				// The shift array is passed only when UseShiftValue is set, so a shift the caller
 				// did not ask for is never applied.
-				lres = LantarioThreePercentilesProb_Core(out rc24, x, x_count, dMinimum, dx1, dx2, dx3, dp1, dp2, dp3, pCumulative24, xxP_24.pBoundsMode, xxP_24.pMin, xxP_24.pMax, xxP_24.UseShiftValue ? xxP_24.pShift : null, error_buffer);
-				xxP_24 = null;  
+				lres = LantarioThreePercentilesProb_Core(out rc, x, x_count, dMinimum, dx1, dx2, dx3, dp1, dp2, dp3, pCumulative, extParams.pBoundsMode, extParams.pMin, extParams.pMax, extParams.UseShiftValue ? extParams.pShift : null, error_buffer);
+				extParams = null;  
 			}
 			// A native return of 0 means failure; the error buffer then holds the message, and
-			// rc24 is not used.
+			// rc is not used.
 			if (lres == 0)
 			{
 				return Utils.ReturnErrorStr(ref error_buffer);
 			}
 			else
-				return rc24;
+				return rc;
 		}
 
 		string IFunction.GetName(CultureInfo culture)

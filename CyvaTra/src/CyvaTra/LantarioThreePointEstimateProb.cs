@@ -70,7 +70,7 @@ namespace CyvaTra
 
 		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 		{
-			CDistrExtendedParams xxP_24 = null;  
+			CDistrExtendedParams extParams = null;  
 // Check array arg
 			if (!CDigitsArray.InitSingleDimArray(parameters[0], out double[] x, out int x_count))
 			{
@@ -105,26 +105,26 @@ namespace CyvaTra
 				{
 					// Parses the arguments after Cumulative; a failed check returns its own error
 					// text.
-					xxP_24 = new CDistrExtendedParams(parameters, BaseParametersCount, false);
-					if (!xxP_24.ReflectDistribBounds())
-					    return xxP_24.Error;
+					extParams = new CDistrExtendedParams(parameters, BaseParametersCount, false);
+					if (!extParams.ReflectDistribBounds())
+					    return extParams.Error;
 				}
 			}
 
 			// Passed by pointer, so it has to be an array even though it holds a single value.
-			int[] pCumulative24 = new int[1] { bCumulative ? 1 : 0 };
+			int[] pCumulative = new int[1] { bCumulative ? 1 : 0 };
 			byte lres = 0;
-			double rc24 = 0.0;
-			if (xxP_24 == null)
+			double rc = 0.0;
+			if (extParams == null)
 		    {
-			    lres = LantarioThreePointEstimateProb_Core(out rc24, x, x_count, dminimum, dmode, dX, dP, pCumulative24, null, null, null, null, error_buffer);
+			    lres = LantarioThreePointEstimateProb_Core(out rc, x, x_count, dminimum, dmode, dX, dP, pCumulative, null, null, null, null, error_buffer);
 			}
 			else
 			{
 				// The shift is passed only when UseShiftValue is set; otherwise null means no
 				// shift.
-				lres = LantarioThreePointEstimateProb_Core(out rc24, x, x_count, dminimum, dmode, dX, dP, pCumulative24, xxP_24.pBoundsMode, xxP_24.pMin, xxP_24.pMax, xxP_24.UseShiftValue ? xxP_24.pShift : null, error_buffer);
-				xxP_24 = null;  
+				lres = LantarioThreePointEstimateProb_Core(out rc, x, x_count, dminimum, dmode, dX, dP, pCumulative, extParams.pBoundsMode, extParams.pMin, extParams.pMax, extParams.UseShiftValue ? extParams.pShift : null, error_buffer);
+				extParams = null;  
 			}
 			// A return of 0 from the engine means it failed, and its message is taken from
 			// error_buffer.
@@ -133,7 +133,7 @@ namespace CyvaTra
 				return Utils.ReturnErrorStr(ref error_buffer);
 			}
 			else
-				return rc24;
+				return rc;
 		}
 
 		string IFunction.GetName(CultureInfo culture)

@@ -70,7 +70,7 @@ namespace CyvaTra
 
 		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 		{
-			CDistrExtendedParams xxP_24 = null; 
+			CDistrExtendedParams extParams = null; 
 // Check array arg
 			if (!CDigitsArray.InitSingleDimArray(parameters[0], out double[] x, out int x_count))
 			{
@@ -105,25 +105,25 @@ namespace CyvaTra
 				{
 					// Builds the bounds and shift from the arguments after Cumulative, and returns
 					// its Error text if they do not check out.
-					xxP_24 = new CDistrExtendedParams(parameters, BaseParametersCount, false);
-					if (!xxP_24.ReflectDistribBounds())
-					    return xxP_24.Error;
+					extParams = new CDistrExtendedParams(parameters, BaseParametersCount, false);
+					if (!extParams.ReflectDistribBounds())
+					    return extParams.Error;
 				}
 			}
 			
-			int[] pCumulative24 = new int[1] { bCumulative ? 1 : 0 };
+			int[] pCumulative = new int[1] { bCumulative ? 1 : 0 };
 			byte lres = 0;
-			double rc24 = 0.0;
+			double rc = 0.0;
 			// The call without truncation passes null for every bounds and shift pointer.
-			if (xxP_24 == null)
+			if (extParams == null)
 			{
-				lres = LantarioThreePointLNProb_Core(out rc24, x, x_count, dalpha, dbeta, dminimum, dmaximum, pCumulative24, null, null, null, null, error_buffer);
+				lres = LantarioThreePointLNProb_Core(out rc, x, x_count, dalpha, dbeta, dminimum, dmaximum, pCumulative, null, null, null, null, error_buffer);
 			}
 			else
 			{
 				// The shift array goes to the engine only when UseShiftValue is true.
-				lres = LantarioThreePointLNProb_Core(out rc24, x, x_count, dalpha, dbeta, dminimum, dmaximum, pCumulative24, xxP_24.pBoundsMode, xxP_24.pMin, xxP_24.pMax, xxP_24.UseShiftValue ? xxP_24.pShift : null, error_buffer);
-				xxP_24 = null;  
+				lres = LantarioThreePointLNProb_Core(out rc, x, x_count, dalpha, dbeta, dminimum, dmaximum, pCumulative, extParams.pBoundsMode, extParams.pMin, extParams.pMax, extParams.UseShiftValue ? extParams.pShift : null, error_buffer);
+				extParams = null;  
 			}
 			// A result of 0 means the engine reported an error, which is returned as text in place
 			// of a number.
@@ -132,7 +132,7 @@ namespace CyvaTra
 				return Utils.ReturnErrorStr(ref error_buffer);
 			}
 			else
-				return rc24;
+				return rc;
 		}
 
 		string IFunction.GetName(CultureInfo culture)

@@ -71,7 +71,7 @@ namespace CyvaTra
 
 		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 		{
-			CDistrExtendedParams xxP_24 = null; 
+			CDistrExtendedParams extParams = null; 
 // Check array arg
 			if (!CDigitsArray.InitSingleDimArray(parameters[0], out double[] x, out int x_count))
 			{
@@ -114,35 +114,35 @@ namespace CyvaTra
 				{
 					// Reads the bounds and shift settings from the arguments after Cumulative, and
 					// returns its Error text if they are not valid.
-					xxP_24 = new CDistrExtendedParams(parameters, BaseParametersCount, false);
-					if (!xxP_24.ReflectDistribBounds())
-					    return xxP_24.Error;
+					extParams = new CDistrExtendedParams(parameters, BaseParametersCount, false);
+					if (!extParams.ReflectDistribBounds())
+					    return extParams.Error;
 				}
 			}
 			
 			// The Cumulative flag goes to the engine by pointer as a single int, 1 or 0.
-			int[] pCumulative24 = new int[1] { bCumulative ? 1 : 0 };
+			int[] pCumulative = new int[1] { bCumulative ? 1 : 0 };
 			byte lres = 0;
-			double rc24 = 0.0;
-			if (xxP_24 == null)
+			double rc = 0.0;
+			if (extParams == null)
 			{
-				lres = LantarioTriangleAlt6Prob_Core(out rc24, x, x_count, dvalue1, dprobability1, dvalue2, dprobability2, dvalue3, dprobability3, pCumulative24, null, null, null, null, error_buffer);
+				lres = LantarioTriangleAlt6Prob_Core(out rc, x, x_count, dvalue1, dprobability1, dvalue2, dprobability2, dvalue3, dprobability3, pCumulative, null, null, null, null, error_buffer);
 			}
 			else
 			{
 				// Truncation bounds are always passed on this path. The shift is passed only when
 				// UseShiftValue is set.
-				lres = LantarioTriangleAlt6Prob_Core(out rc24, x, x_count, dvalue1, dprobability1, dvalue2, dprobability2, dvalue3, dprobability3, pCumulative24, xxP_24.pBoundsMode, xxP_24.pMin, xxP_24.pMax, xxP_24.UseShiftValue ? xxP_24.pShift : null, error_buffer);
-				xxP_24 = null;   
+				lres = LantarioTriangleAlt6Prob_Core(out rc, x, x_count, dvalue1, dprobability1, dvalue2, dprobability2, dvalue3, dprobability3, pCumulative, extParams.pBoundsMode, extParams.pMin, extParams.pMax, extParams.UseShiftValue ? extParams.pShift : null, error_buffer);
+				extParams = null;   
 			}
 			// A return of 0 means failure; the message then comes from error_buffer rather than
-			// rc24.
+			// rc.
 			if (lres == 0)
 			{
 				return Utils.ReturnErrorStr(ref error_buffer);
 			}
 			else
-				return rc24;
+				return rc;
 		}
 
 		string IFunction.GetName(CultureInfo culture)
