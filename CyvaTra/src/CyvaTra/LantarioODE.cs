@@ -186,11 +186,11 @@ namespace CyvaTra
             double[] stats;
             for (int j = 0; j < ArResultSize; ++j)
             {
-                string str1 = Utils.ClStrFromDouble(ArResult[j], 15);
+                string pointText = Utils.ClStrFromDouble(ArResult[j], 15);
                 // A null argument label from the engine becomes an empty string, so the cell still
                 // reads "=value".
-                string str2 = Marshal.PtrToStringUni(LantarioODE_Get_ResItem_ArgStr(engine, j)) ?? "";
-                cellArray[(j + 1) * l_nMultCol, (j + 1) * l_nMultRow] = str2 + "=" + str1;
+                string argLabel = Marshal.PtrToStringUni(LantarioODE_Get_ResItem_ArgStr(engine, j)) ?? "";
+                cellArray[(j + 1) * l_nMultCol, (j + 1) * l_nMultRow] = argLabel + "=" + pointText;
 
             }
             if (l_bShowExtremum)

@@ -68,17 +68,17 @@ namespace CyvaTra
             }
 
             // get p1
-            double f = 0.0;
+            double p1 = 0.0;
             if (Utils.param_is_missing(parameters[0]))
                 return "Error: p1 is not defined";
-            if (!Utils.coerce_to_double(parameters[0], ref f))
+            if (!Utils.coerce_to_double(parameters[0], ref p1))
                 return "Error: p1 must be a value";
 
             // get p2
-            double fp2 = 0.0;
+            double p2 = 0.0;
             if (Utils.param_is_missing(parameters[1]))
                 return "Error: p2 is not defined";
-            if (!Utils.coerce_to_double(parameters[1], ref fp2))
+            if (!Utils.coerce_to_double(parameters[1], ref p2))
                 return "Error: p2 must be a value";
 
             // get percentiles1
@@ -109,10 +109,10 @@ namespace CyvaTra
                 return "Error: NegativeAllowed is not valid";
 
             // get correlation
-            double fpArg4 = 0.0;
+            double CorrFactor = 0.0;
             if (Utils.param_is_missing(parameters[5]))
                 return "Error: CorrelationFactor is not defined";
-            if (!Utils.coerce_to_double(parameters[5], ref fpArg4))
+            if (!Utils.coerce_to_double(parameters[5], ref CorrFactor))
                 return "Error: CorrelationFactor must be a value";
 
             // get the results as an array
@@ -123,10 +123,10 @@ namespace CyvaTra
             // elements for the core to fill.
             res = LantarioTimeSME2Perc_Core(
                 rc, rows,                 //!< [out] variable where the results will be returned
-                ref f, ref fp2,               //!< [in] params
+                ref p1, ref p2,               //!< [in] params
                 percentiles1, percentiles2,   //!< [in] arrays
                 percentiles1_len,             //!< [in] the length of the other arrays
-                ref intNegativeAllowed, ref fpArg4,               //!< [in] parameters
+                ref intNegativeAllowed, ref CorrFactor,               //!< [in] parameters
                 -1,                           //!< [in] the object Id, or -1: the default twister
                 error_buffer);
             if (res == 0)

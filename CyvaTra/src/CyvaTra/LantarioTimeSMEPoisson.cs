@@ -75,17 +75,17 @@ namespace CyvaTra
             }
 
             // get spread multiplier
-            double f = 0.0;
+            double SpreadMultiplier = 0.0;
             if (Utils.param_is_missing(parameters[1]))
                 return "Error: SpreadMultiplier is not defined";
-            if (!Utils.coerce_to_double(parameters[1], ref f))
+            if (!Utils.coerce_to_double(parameters[1], ref SpreadMultiplier))
                 return "Error: SpreadMultiplier must be a value";
 
             // get correlation
-            double f1 = 0.0;
+            double CorrFactor = 0.0;
             if (Utils.param_is_missing(parameters[2]))
                 return "Error: CorrelationFactor is not defined";
-            if (!Utils.coerce_to_double(parameters[2], ref f1))
+            if (!Utils.coerce_to_double(parameters[2], ref CorrFactor))
                 return "Error: CorrelationFactor must be a value";
 
             // get the results as an array
@@ -95,8 +95,8 @@ namespace CyvaTra
             res = LantarioTimeSMEPoisson_Core(
                 rc, rows,                 //!< [out] variable where the results will be returned
                 p, p_len,		//!< [in] arrays
-                ref f,               //!< [in] params
-                ref f1,
+                ref SpreadMultiplier,               //!< [in] params
+                ref CorrFactor,
                 -1,                           //!< [in] the object Id, or -1: the default twister
                 error_buffer);
             // On failure, the text written by the core into the shared buffer is returned.
