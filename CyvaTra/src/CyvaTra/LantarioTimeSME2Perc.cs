@@ -52,19 +52,19 @@ namespace CyvaTra
 
             /* get the output as an array */
             int row_len, col_len;
-            int rows = Utils.GetOutputCellsCount(out row_len, out col_len, ref context);
-            int Horiz = 0, Vert = 0;
-            // A tie, including a single cell, is treated as horizontal. For a 1x5 range, rows
+            int output_length = Utils.GetOutputCellsCount(out row_len, out col_len, ref context);
+            int rowStep = 0, colStep = 0;
+            // A tie, including a single cell, fills a column. For a 5x1 range, output_length
             // becomes 5 and a advances.
             if (row_len >= col_len)
             {
-                rows = row_len;
-                Horiz = 1;
+                output_length = row_len;
+                rowStep = 1;
             }
             else
             {
-                rows = col_len;
-                Vert = 1;
+                output_length = col_len;
+                colStep = 1;
             }
 
             // get p1
@@ -89,7 +89,7 @@ namespace CyvaTra
             }
             // percentiles1_len must equal the output count. With 5 cells selected, each percentile
             // array needs 5 entries.
-            if (rows != percentiles1_len)
+            if (output_length != percentiles1_len)
                 return "Error: Percentiles1 length must be equal to output length";
 
             // get percentiles2
@@ -98,7 +98,7 @@ namespace CyvaTra
             {
                 return "Error: Percentiles2 must be a valid array";
             }
-            if (rows != percentiles2_len)
+            if (output_length != percentiles2_len)
                 return "Error: Percentiles2 length must be equal to output length";
 
             // get NegativeAllowed
@@ -117,12 +117,12 @@ namespace CyvaTra
 
             // get the results as an array
             int res;
-            double[] rc = new double[rows];
+            double[] rc = new double[output_length];
             int intNegativeAllowed = NegativeAllowed ? 1 : 0;
-            // The -1 selects the default twister in the core. rc is preallocated with rows
+            // The -1 selects the default twister in the core. rc is preallocated with output_length
             // elements for the core to fill.
             res = LantarioTimeSME2Perc_Core(
-                rc, rows,                 //!< [out] variable where the results will be returned
+                rc, output_length,        //!< [out] variable where the results will be returned
                 ref p1, ref p2,               //!< [in] params
                 percentiles1, percentiles2,   //!< [in] arrays
                 percentiles1_len,             //!< [in] the length of the other arrays
@@ -140,12 +140,12 @@ namespace CyvaTra
                 // written. In a 3x4 selection, only one line of 4 cells is filled.
                 CellValue[,] val = new CellValue[row_len, col_len];
                 int a = 0, b = 0;
-                for (int i = 0; i < rows; ++i)
+                for (int i = 0; i < output_length; ++i)
                 {
-                    // Exactly one of Horiz and Vert is 1, so the index moves along a single axis.
+                    // Exactly one of rowStep and colStep is 1, so the index moves along a single axis.
                     val[a, b] = rc[i];
-                    a += Horiz;
-                    b += Vert; ;
+                    a += rowStep;
+                    b += colStep; ;
                 }
                 return val;
             }

@@ -52,17 +52,17 @@ namespace CyvaTra
 
             /* get the output as an array */
             int row_len, col_len;
-            int rows = Utils.GetOutputCellsCount(out row_len, out col_len, ref context);
-            int Horiz = 0, Vert = 0;
+            int output_length = Utils.GetOutputCellsCount(out row_len, out col_len, ref context);
+            int rowStep = 0, colStep = 0;
             if (row_len >= col_len)
             {
-                rows = row_len;
-                Horiz = 1;
+                output_length = row_len;
+                rowStep = 1;
             }
             else
             {
-                rows = col_len;
-                Vert = 1;
+                output_length = col_len;
+                colStep = 1;
             }
 
             // get the mean values
@@ -90,10 +90,10 @@ namespace CyvaTra
 
             // get the results as an array
             int res;
-            double[] rc = new double[rows];
+            double[] rc = new double[output_length];
             // Default twister (-1). rc holds one double per output cell.
             res = LantarioTimeSMEPoisson_Core(
-                rc, rows,                 //!< [out] variable where the results will be returned
+                rc, output_length,        //!< [out] variable where the results will be returned
                 p, p_len,		//!< [in] arrays
                 ref SpreadMultiplier,               //!< [in] params
                 ref CorrFactor,
@@ -107,11 +107,11 @@ namespace CyvaTra
             // selection, 3 cells are filled.
             CellValue[,] val = new CellValue[row_len, col_len];
             int a = 0, b = 0;
-            for (int i = 0; i < rows; ++i)
+            for (int i = 0; i < output_length; ++i)
             {
                 val[a, b] = rc[i];
-                a += Horiz;
-                b += Vert; ;
+                a += rowStep;
+                b += colStep; ;
             }
             return val;
         }
