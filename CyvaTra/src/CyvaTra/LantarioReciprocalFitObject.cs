@@ -62,9 +62,9 @@ new ParameterInfo(ParameterType.Number, ParameterAttributes.Optional) { ConvertE
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             string output_cell_name = "";
-            int outputSheetId = 0;
-            int outputSheetIndex = 0;
-            int output_count = Utils.GetOutputCellsCount(out output_cell_name, out outputSheetId, out outputSheetIndex, ref context);
+            int outputRows = 0;
+            int outputCols = 0;
+            int output_count = Utils.GetOutputCellsCount(out output_cell_name, out outputRows, out outputCols, ref context);
             // The fit object is tied to one output cell name, so exactly one cell is required.
             if (output_count != 1) return "Error: Please select 1 cell";
 

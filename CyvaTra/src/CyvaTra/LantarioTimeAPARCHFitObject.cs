@@ -72,7 +72,7 @@ namespace CyvaTra
         {
             string cell_add;
             int ret_col = 0, ret_row = 0;
-            int output_count = Utils.GetOutputCellsCount(out cell_add, out ret_col, out ret_row, ref context);
+            int output_count = Utils.GetOutputCellsCount(out cell_add, out ret_row, out ret_col, ref context);
             // The result is one formula text, so an array-entered range over several cells is
             // refused.
             if (output_count != 1)

@@ -100,7 +100,7 @@ namespace CyvaTra
             int rows_count = 1;
             // The output range sets how many values are drawn; one cell uses the scalar entry
             // point.
-            int cells_count = Utils.GetOutputCellsCount(out cols_count, out rows_count, ref context);
+            int cells_count = Utils.GetOutputCellsCount(out rows_count, out cols_count, ref context);
 
             // single cell function
             if (cells_count == 1)
@@ -149,14 +149,14 @@ namespace CyvaTra
                     return Utils.ReturnErrorStr(ref error_buffer);
                 }
 
-                // The result is indexed by column, then row, and filled column by column from the
-                // flat engine output. For 2 columns and 3 rows, preresult[0..2] fill column 0 and
-                // [3..5] fill column 1.
-                CellValue[,] result = new CellValue[cols_count, rows_count];
+                // The result is indexed by row, then column, and filled row by row from the flat
+                // engine output. For 2 rows and 3 columns, preresult[0..2] fill row 0 and [3..5]
+                // fill row 1.
+                CellValue[,] result = new CellValue[rows_count, cols_count];
                 int pre_pos = 0;
-                for (int j = 0; j < cols_count; j++)
+                for (int j = 0; j < rows_count; j++)
                 {
-                    for (int i = 0; i < rows_count; i++)
+                    for (int i = 0; i < cols_count; i++)
                         result[j, i] = Utils.return_distrib_value(preresult[pre_pos++]);
                 }
 

@@ -93,7 +93,7 @@ namespace CyvaTra
             int cols_count = 1;
             int rows_count = 1;
             // A range of several cells goes to the array entry point with one value per cell.
-            int cells_count = Utils.GetOutputCellsCount(out cols_count, out rows_count, ref context);
+            int cells_count = Utils.GetOutputCellsCount(out rows_count, out cols_count, ref context);
 
             // single cell function
             if (cells_count == 1)
@@ -143,13 +143,13 @@ namespace CyvaTra
                     return Utils.ReturnErrorStr(ref error_buffer);
                 }
 
-                // Filled column by column in the same order as the flat engine output, with the
-                // first index being the column.
-                CellValue[,] result = new CellValue[cols_count, rows_count];
+                // Filled row by row in the same order as the flat engine output, with the first
+                // index being the row.
+                CellValue[,] result = new CellValue[rows_count, cols_count];
                 int pre_pos = 0;
-                for (int j = 0; j < cols_count; j++)
+                for (int j = 0; j < rows_count; j++)
                 {
-                    for (int i = 0; i < rows_count; i++)
+                    for (int i = 0; i < cols_count; i++)
                         result[j, i] = Utils.return_distrib_value(preresult[pre_pos++]);
                 }
 

@@ -89,7 +89,7 @@ namespace CyvaTra
             int cols_count = 1;
             int rows_count = 1;
             // Sets the number of draws: one cell uses the scalar call, more use the array call.
-            int cells_count = Utils.GetOutputCellsCount(out cols_count, out rows_count, ref context);
+            int cells_count = Utils.GetOutputCellsCount(out rows_count, out cols_count, ref context);
 
             // single cell function
             if (cells_count == 1)
@@ -137,13 +137,13 @@ namespace CyvaTra
                     return Utils.ReturnErrorStr(ref error_buffer);
                 }
 
-                // Laid out column-first, matching the order the flat engine output is read. With 3
-                // columns and 1 row, preresult[0], [1] and [2] go to columns 0, 1 and 2.
-                CellValue[,] result = new CellValue[cols_count, rows_count];
+                // Laid out row-first, matching the order the flat engine output is read. With 1 row
+                // and 3 columns, preresult[0], [1] and [2] go to columns 0, 1 and 2.
+                CellValue[,] result = new CellValue[rows_count, cols_count];
                 int pre_pos = 0;
-                for (int j = 0; j < cols_count; j++)
+                for (int j = 0; j < rows_count; j++)
                 {
-                    for (int i = 0; i < rows_count; i++)
+                    for (int i = 0; i < cols_count; i++)
                         result[j, i] = Utils.return_distrib_value(preresult[pre_pos++]);
                 }
 

@@ -320,13 +320,13 @@ namespace CyvaTra
             int columnCount, rowCount;
             // The output size comes from the selected cell range, so the formula has to be entered
             // over the whole target area.
-            int totalElementCount = Utils.GetOutputCellsCount(out columnCount, out rowCount, ref context);
+            int totalElementCount = Utils.GetOutputCellsCount(out rowCount, out columnCount, ref context);
 
             int COL_Num, ROW_Num; 
             // The shape is normalised so that COL_Num is the longer side and ROW_Num the shorter.
             // For example, a 2-row by 4-column area and a 4-row by 2-column area both give COL_Num
             // 4 and ROW_Num 2.
-            if (columnCount > rowCount) { COL_Num = columnCount; ROW_Num = rowCount; } else { COL_Num = rowCount; ROW_Num = columnCount; }
+            if (rowCount > columnCount) { COL_Num = rowCount; ROW_Num = columnCount; } else { COL_Num = columnCount; ROW_Num = rowCount; }
 
             // Only two shapes are accepted, in either orientation. A 4x2 area gets a label line
             // plus a value line, and a 4x1 area gets values only.
@@ -346,10 +346,10 @@ namespace CyvaTra
                 Calc_Raw_Moments_LIBCore(moments, stats);
 
 
-                // The array is indexed as [columnCount, rowCount], so the first index runs along
+                // The array is indexed as [rowCount, columnCount], so the first index runs along
                 // the longer side in this branch and the second index picks the line.
-                var ret = new CellValue[columnCount,rowCount];
-                if (columnCount > rowCount)
+                var ret = new CellValue[rowCount,columnCount];
+                if (rowCount > columnCount)
                 {
                     // initialize row label cells
                     if (ROW_Num == 2)
@@ -441,7 +441,7 @@ namespace CyvaTra
         {
          
             int columnCount, rowCount;
-            int totalElementCount = Utils.GetOutputCellsCount(out columnCount, out rowCount, ref context);
+            int totalElementCount = Utils.GetOutputCellsCount(out rowCount, out columnCount, ref context);
 
             bool bDataInRows = false;
             // The Data_in_Rows argument is optional. When it is absent, each column is read as one
@@ -468,10 +468,10 @@ namespace CyvaTra
             else { VarNo = rows_in; SampleNo = cols_in; }
             
             // The output range must be square, with a side equal to the number of variables.
-            if (columnCount != rowCount) { return ("Error: Correlation matrix must be square."); }
-            if (VarNo != columnCount)
+            if (rowCount != columnCount) { return ("Error: Correlation matrix must be square."); }
+            if (VarNo != rowCount)
             {
-                return String.Format("Error: Corr. matrix size dimension is {0}, but data has {1} variables", columnCount, VarNo);
+                return String.Format("Error: Corr. matrix size dimension is {0}, but data has {1} variables", rowCount, VarNo);
             }
            
             // The buffer is sized from the output range. After the checks above, that equals VarNo
@@ -486,7 +486,7 @@ namespace CyvaTra
             else
             {
                 //copy result data to output cells
-                var ret = new CellValue[columnCount,rowCount];
+                var ret = new CellValue[rowCount,columnCount];
                 int rc_ind = 0;
                 // The flat result is copied in order, filling the second index fastest.
                 for (int j = 0; j < VarNo; j++)
@@ -556,7 +556,7 @@ namespace CyvaTra
         {
          
             int columnCount, rowCount;
-            int totalElementCount = Utils.GetOutputCellsCount(out columnCount, out rowCount, ref context);
+            int totalElementCount = Utils.GetOutputCellsCount(out rowCount, out columnCount, ref context);
 
             bool bDataInRows = false;
             if(parameters.Count()>1) 
@@ -579,10 +579,10 @@ namespace CyvaTra
             else { VarNo = rows_in; SampleNo = cols_in; }
             
             // The output range must be square, with a side equal to the number of variables.
-            if (columnCount != rowCount) { return ("Error: Correlation matrix must be square."); }
-            if (VarNo != columnCount)
+            if (rowCount != columnCount) { return ("Error: Correlation matrix must be square."); }
+            if (VarNo != rowCount)
             {
-                return String.Format("Error: Corr. matrix size dimension is {0}, but data has {1} variables", columnCount, VarNo);
+                return String.Format("Error: Corr. matrix size dimension is {0}, but data has {1} variables", rowCount, VarNo);
             }
            
             double[] rc=new double[totalElementCount];
@@ -595,7 +595,7 @@ namespace CyvaTra
             else
             {
                 //copy result data to output cells
-                var ret = new CellValue[columnCount,rowCount];
+                var ret = new CellValue[rowCount,columnCount];
                 int rc_ind = 0;
                 // The flat result is copied in order, filling the second index fastest.
                 for (int j = 0; j < VarNo; j++)
@@ -662,7 +662,7 @@ namespace CyvaTra
         {
          
             int columnCount, rowCount;
-            int totalElementCount = Utils.GetOutputCellsCount(out columnCount, out rowCount, ref context);
+            int totalElementCount = Utils.GetOutputCellsCount(out rowCount, out columnCount, ref context);
 
             //extract input data
             double[] corr_matr;
@@ -674,7 +674,7 @@ namespace CyvaTra
             // The correlation matrix must be square, and the output range must match its size
             // exactly.
             if (cols_corr != rows_corr) return ("Error: Input Matrix must be square");
-            if ((columnCount != rows_corr) || (rowCount != cols_corr))
+            if ((rowCount != rows_corr) || (columnCount != cols_corr))
             {
                 return "Error: Output and input matrices must be of same size";
             }
@@ -699,7 +699,7 @@ namespace CyvaTra
             else
             {
                 //copy result data to output cells
-                var ret = new CellValue[columnCount,rowCount];
+                var ret = new CellValue[rowCount,columnCount];
                 int rc_ind = 0;
                 // Copying is driven by the input matrix dimensions, which match the output range
                 // after the earlier check.

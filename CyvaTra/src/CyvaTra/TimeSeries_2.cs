@@ -64,7 +64,7 @@ namespace CyvaTra
         {
             string cell_add;
             int ret_col = 0, ret_row = 0;
-            int output_count = Utils.GetOutputCellsCount(out cell_add, out ret_col, out ret_row, ref context);
+            int output_count = Utils.GetOutputCellsCount(out cell_add, out ret_row, out ret_col, ref context);
             // The result is one formula text, so only a single output cell is accepted.
             if (output_count != 1)
                 return "Error: Please select single cell";
@@ -216,7 +216,7 @@ namespace CyvaTra
         {
             string cell_add;
             int ret_col = 0, ret_row = 0;
-            int output_count = Utils.GetOutputCellsCount(out cell_add, out ret_col, out ret_row, ref context);
+            int output_count = Utils.GetOutputCellsCount(out cell_add, out ret_row, out ret_col, ref context);
             if (output_count != 1)
                 return "Error: Please select single cell";
 
