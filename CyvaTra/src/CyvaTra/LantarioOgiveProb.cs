@@ -42,7 +42,7 @@ namespace CyvaTra
                                         nint                    values,
                                         int                     bSort,
                                         int                     values_count,
-                              int[]                 pOgivetive = null,
+                              int[]                 pCumulative = null,
                               int[]                 pBoundsMode = null,
                               double[]              pMin = null,
                               double[]              pMax = null,
@@ -53,7 +53,7 @@ namespace CyvaTra
         public LantarioOgiveProb()      // constructor
         {
                        
-            // The first optional argument (index 4) is the flag read into bOgivetive; the bounds
+            // The first optional argument (index 4) is the flag read into bCumulative; the bounds
             // and shift settings start from the next index.
             functionParameters = new ParameterInfo[]
             { 
@@ -131,7 +131,7 @@ namespace CyvaTra
 
             // parameters for the LIB function
             double result = 0.0;
-            bool bOgivetive = false;
+            bool bCumulative = false;
 
             //---------------------------------------------------------------------------------------
             // optional parameters validation
@@ -139,7 +139,7 @@ namespace CyvaTra
             {
                 // Only the first optional argument is read here; a value that cannot be read as a
                 // boolean ends the call with an error string.
-                if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref bOgivetive))
+                if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref bCumulative))
                     return "Error: Ogivetive is not valid";
 
                 // Bounds are parsed only when more than one optional argument is present, so the
@@ -154,7 +154,7 @@ namespace CyvaTra
                 }
             }
             // The flag travels as a one-element int array: 1 for true, 0 for false.
-            int[] ipOgive = new int[1] { (bOgivetive ? 1 : 0) };
+            int[] ipOgive = new int[1] { (bCumulative ? 1 : 0) };
             //---------------------------------------------------------------------------------------
 
 

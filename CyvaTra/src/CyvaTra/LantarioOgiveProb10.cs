@@ -42,7 +42,7 @@ namespace CyvaTra
                                         nint                    values,
                                         int                     bSort,
                                         int                     values_count,
-                              int[]                 pOgivetive = null,
+                              int[]                 pCumulative = null,
                               int[]                 pBoundsMode = null,
                               double[]              pMin = null,
                               double[]              pMax = null,
@@ -129,7 +129,7 @@ namespace CyvaTra
 
             // parameters for the LIB function
             double result = 0.0;
-            bool bOgivetive = false;
+            bool bCumulative = false;
 
             //---------------------------------------------------------------------------------------
             // optional parameters validation
@@ -137,7 +137,7 @@ namespace CyvaTra
             {
                 // A value in the first optional argument that cannot be read as a boolean returns
                 // an error before any native call is made.
-                if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref bOgivetive))
+                if (!Utils.GetDefaultArgBool(parameters[BaseParametersCount], ref bCumulative))
                     return "Error: Ogivetive is not valid";
 
                 // Bounds are parsed only when more than one optional argument is present; with
@@ -151,7 +151,7 @@ namespace CyvaTra
             }
             // The flag is passed as a one-element int array because the native side takes it by
             // pointer.
-            int[] ipOgive = new int[1] { (bOgivetive ? 1 : 0) };
+            int[] ipOgive = new int[1] { (bCumulative ? 1 : 0) };
             //---------------------------------------------------------------------------------------
 
 

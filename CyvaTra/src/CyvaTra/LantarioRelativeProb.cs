@@ -20,7 +20,7 @@ public class LantarioRelativeProb : ICustomFunction
 {
     /// <summary>
     /// Native entry point. values and weights are passed with their own counts. The flag uses the
-    /// name pRelativetive, so the calls below must use that same name for it.
+    /// name pCumulative, so the calls below must use that same name for it.
     /// </summary>
     [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode)]
     public static extern byte LantarioRelativeProb_Core(
@@ -32,7 +32,7 @@ public class LantarioRelativeProb : ICustomFunction
             int values_count,
             double[] weights,
             int weights_count,
-            int[]? pRelativetive = null,
+            int[]? pCumulative = null,
             int[]? pBoundsMode = null, double[]? pMin = null, double[]? pMax = null, double[]? pShiftValue = null,
             byte[]? error_bufer = null);
 
@@ -123,12 +123,12 @@ public class LantarioRelativeProb : ICustomFunction
         if (values_values_count != weights_values_count)
             return "Error: Values and weights arrays must be same size";
 
-        bool fRelativetive = false;
+        bool fCumulative = false;
 
         if (parameters.Count > BaseParametersCount)
         {
             // The flag at index 5 is optional and stays false when it is omitted.
-            if (!GetDefaultArgBool(parameters[LantarioRelativeProb.BaseParametersCount], ref fRelativetive))
+            if (!GetDefaultArgBool(parameters[LantarioRelativeProb.BaseParametersCount], ref fCumulative))
                 return "Error: Relativetive is not valid";
 
             if (parameters.Count > LantarioRelativeProb.BaseParametersCount + 1)
@@ -142,7 +142,7 @@ public class LantarioRelativeProb : ICustomFunction
         }
 
         // Passed as an int array, 1 when the flag is set and 0 when it is not.
-        int[] pRelativetive = new int[1] { fRelativetive ? 1 : 0 };
+        int[] pCumulative = new int[1] { fCumulative ? 1 : 0 };
 
         byte status = 0;
         double ret = 0;
@@ -156,7 +156,7 @@ public class LantarioRelativeProb : ICustomFunction
                     max,
                     values_values, values_values_count,
                     weights_values, weights_values_count,
-                    pRelativetive: pRelativetive,
+                    pCumulative: pCumulative,
                     error_bufer: error_buffer);
         }
         else
@@ -168,7 +168,7 @@ public class LantarioRelativeProb : ICustomFunction
                  max,
                  values_values, values_values_count,
                  weights_values, weights_values_count,
-                 pRelativetive: pRelativetive,
+                 pCumulative: pCumulative,
                  pBoundsMode: pExtendendParams.pBoundsMode, pMin: pExtendendParams.pMin, pMax: pExtendendParams.pMax, pShiftValue: pExtendendParams.UseShiftValue ? pExtendendParams.pShift : null,
                  error_bufer: error_buffer);
 

@@ -62,11 +62,11 @@ namespace CyvaTra
         }
 
         /// <summary>
-        /// Parameter pRelativetive receives the flag built in Evaluate; a return of 0 means failure
+        /// Parameter pCumulative receives the flag built in Evaluate; a return of 0 means failure
         /// with the message in error_bufer.
         /// </summary>
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet= CharSet.Unicode)]
-	    public static extern byte LantarioRelativeProb10_Core(out double rc, double[] x, int x_count, double min, double max, double[] values, int values_count, double[] weights, int weights_count, int[] pRelativetive = null, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
+	    public static extern byte LantarioRelativeProb10_Core(out double rc, double[] x, int x_count, double min, double max, double[] values, int values_count, double[] weights, int weights_count, int[] pCumulative = null, int[] pBoundsMode = null, double[] pMin = null, double[] pMax = null, double[] pShiftValue = null, byte[] error_bufer = null);
 
         public string Name => functionName;
 
@@ -113,10 +113,10 @@ namespace CyvaTra
             if (values_count != weights_count) return "Error: Values and weights arrays must be same size";
 
             // The flag defaults to false and is sent as 1 or 0 in the one-element cumul array.
-            bool Relativetive = false; //if Relativetive not present set Relativetive to FALSE
+            bool Cumulative = false; //if Cumulative not present set Cumulative to FALSE
             if (parameters.Count > LantarioRelativeProb10.BaseParametersCount)
             {
-                if (!Utils.GetDefaultArgBool(parameters[LantarioRelativeProb10.BaseParametersCount], ref Relativetive)) return "Error: Relativetive is not valid";
+                if (!Utils.GetDefaultArgBool(parameters[LantarioRelativeProb10.BaseParametersCount], ref Cumulative)) return "Error: Relativetive is not valid";
 
                 // Extended bounds are read only when at least seven arguments are given.
                 if (parameters.Count > LantarioRelativeProb10.BaseParametersCount + 1)
@@ -128,7 +128,7 @@ namespace CyvaTra
 
             int[] cumul =
             [
-                Relativetive == true ? 1 : 0,
+                Cumulative == true ? 1 : 0,
             ];
 
 		    byte ret_success = 0;
