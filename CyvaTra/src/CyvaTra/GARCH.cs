@@ -34,7 +34,7 @@ namespace CyvaTra
 			[In] int Uncertainty,
 			[In] int LogReturns,
 			[In] int idTwister,
-			[MarshalAs(UnmanagedType.LPArray, SizeConst = 400)]byte[] error_buffer,
+			[MarshalAs(UnmanagedType.LPArray, SizeConst = Utils.ERROR_BUFFERS_SIZE)]byte[] error_buffer,
 			[MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 14), In, Out] double[] stats = null);
 
 
@@ -170,7 +170,7 @@ public class LantarioTimeGBMAJFitP : ICustomFunction
 		[In] int Uncertainty,
 		[In] int LogReturns,
 		[In] int idTwister,
-		[MarshalAs(UnmanagedType.LPArray, SizeConst = 400)]byte[] error_buffer,
+		[MarshalAs(UnmanagedType.LPArray, SizeConst = Utils.ERROR_BUFFERS_SIZE)]byte[] error_buffer,
 		[MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 13), In, Out] double[] stats = null);
 
 
@@ -286,7 +286,7 @@ public class LantarioTimeGBMAJVRFitP : ICustomFunction
 		[In] int data_len,
 		[In] int Uncertainty,
 		[In] int idTwister,
-		[MarshalAs(UnmanagedType.LPArray, SizeConst = 400)]byte[] error_buffer,
+		[MarshalAs(UnmanagedType.LPArray, SizeConst = Utils.ERROR_BUFFERS_SIZE)]byte[] error_buffer,
 		[MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 14), In, Out] double[] stats = null);
 
 

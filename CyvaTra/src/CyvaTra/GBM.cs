@@ -194,7 +194,7 @@ namespace CyvaTra
             [In] int data_len,
             [In] int Uncertainty,
             [In] int idTwister,
-            [MarshalAs(UnmanagedType.LPArray, SizeConst = 400)]byte[] error_buffer,
+            [MarshalAs(UnmanagedType.LPArray, SizeConst = Utils.ERROR_BUFFERS_SIZE)]byte[] error_buffer,
             [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 10), In, Out] double[] stats = null);
 
 

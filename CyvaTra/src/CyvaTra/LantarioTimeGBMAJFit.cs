@@ -30,7 +30,7 @@ namespace CyvaTra
             [Out] out double z0,
             [Out] out double z1,
              double[] data, int data_len, int Uncertainty, int LogReturns, int idTwister,
-            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeConst = 400)]
+            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeConst = Utils.ERROR_BUFFERS_SIZE)]
         Byte[] error_buffer,
            [In, Out] double[] stats = null);
 
@@ -52,7 +52,7 @@ namespace CyvaTra
             int LogReturn,
             double LastValue,
             int idTwister = -1,
-            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeConst = 400)]
+            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeConst = Utils.ERROR_BUFFERS_SIZE)]
             Byte[] error_bufer = null
         );
 

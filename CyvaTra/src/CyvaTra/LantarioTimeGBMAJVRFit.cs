@@ -33,7 +33,7 @@ namespace CyvaTra
 
 
              double[] data, int data_len, int Uncertainty, int idTwister,
-            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeConst = 400)]
+            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeConst = Utils.ERROR_BUFFERS_SIZE)]
         Byte[] error_buffer,
            [In, Out] double[] stats = null);
 
@@ -54,7 +54,7 @@ namespace CyvaTra
             double PjumpUp,
             double LastValue,
             int idTwister = -1,
-            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeConst = 400)]
+            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeConst = Utils.ERROR_BUFFERS_SIZE)]
             Byte[] error_bufer = null
         );
 

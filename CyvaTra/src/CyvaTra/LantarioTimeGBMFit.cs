@@ -25,7 +25,7 @@ namespace CyvaTra
             [Out] out double sigma,
              double[] data, int data_len, double[] TimeStamp,
              int Uncertainty, int LogReturns, int idTwister,
-            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeConst = 400)]
+            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeConst = Utils.ERROR_BUFFERS_SIZE)]
         Byte[] error_buffer,
            [In, Out] double[] stats);
 
@@ -35,7 +35,7 @@ namespace CyvaTra
             [Out] out double sigma,
              double[] data, int data_len, double[] TimeStamp,
              int Uncertainty, int LogReturns, int idTwister,
-            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeConst = 400)]
+            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeConst = Utils.ERROR_BUFFERS_SIZE)]
         Byte[] error_buffer);
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace CyvaTra
             int LogReturn,
             double t0 = 0.0,
             int idTwister = -1,
-            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeConst = 400)]
+            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeConst = Utils.ERROR_BUFFERS_SIZE)]
             Byte[] error_bufer = null
         );
 
@@ -74,7 +74,7 @@ namespace CyvaTra
             int  LogReturns,
             double LastValue,
             int idTwister = -1,
-            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeConst = 400)]
+            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeConst = Utils.ERROR_BUFFERS_SIZE)]
             Byte[] error_bufer = null
         );
 

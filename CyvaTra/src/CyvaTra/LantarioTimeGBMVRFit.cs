@@ -27,7 +27,7 @@ namespace CyvaTra
             [Out] out double Sigma,
             [Out] out double alpha,
              double[] data, int data_len, int Uncertainty, int idTwister,
-            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeConst = 400)]
+            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeConst = Utils.ERROR_BUFFERS_SIZE)]
         Byte[] error_buffer,
            [In, Out] double[] stats = null);
 
@@ -44,7 +44,7 @@ namespace CyvaTra
             double alpha,
             double LastValue,
             int idTwister = -1,
-            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeConst = 400)]
+            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1, SizeConst = Utils.ERROR_BUFFERS_SIZE)]
             Byte[] error_bufer = null
         );
 

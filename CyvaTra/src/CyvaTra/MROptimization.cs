@@ -41,7 +41,7 @@ namespace CyvaTra
         #region Core Dll
 
         /// <summary>
-        /// Shared by every call of this class and sized to match SizeConst = 400 in both imports.
+        /// Shared by every call of this class and sized to match the SizeConst of both imports.
         /// It is only read when the core returns 0.
         /// </summary>
         static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
@@ -58,7 +58,7 @@ namespace CyvaTra
                         [In] double[] pMax = null,
                         [In] double[] pShiftValue = null,
                         [In] int idTwister = -1,
-                        [MarshalAs(UnmanagedType.LPArray, SizeConst = 400), In, Out] byte[] error_bufer = null
+                        [MarshalAs(UnmanagedType.LPArray, SizeConst = Utils.ERROR_BUFFERS_SIZE), In, Out] byte[] error_bufer = null
                         );
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, EntryPoint = "LantarioLogisticArray_Core")]
@@ -73,7 +73,7 @@ namespace CyvaTra
                         [In] double[] pMax = null,
                         [In] double[] pShiftValue = null,
                         [In] int idTwister = -1,
-                        [MarshalAs(UnmanagedType.LPArray, SizeConst = 400), In, Out] byte[] error_bufer = null
+                        [MarshalAs(UnmanagedType.LPArray, SizeConst = Utils.ERROR_BUFFERS_SIZE), In, Out] byte[] error_bufer = null
                         );
 
 
@@ -271,7 +271,7 @@ namespace CyvaTra
                         [In] double[] pMax = null,
                         [In] double[] pShiftValue = null,
                         [In] int idTwister = -1,
-                        [MarshalAs(UnmanagedType.LPArray, SizeConst = 400), In, Out] byte[] error_bufer = null
+                        [MarshalAs(UnmanagedType.LPArray, SizeConst = Utils.ERROR_BUFFERS_SIZE), In, Out] byte[] error_bufer = null
                         );
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, EntryPoint = "LantarioLogLaplaceArray_Core")]
@@ -287,7 +287,7 @@ namespace CyvaTra
                         [In] double[] pMax = null,
                         [In] double[] pShiftValue = null,
                         [In] int idTwister = -1,
-                        [MarshalAs(UnmanagedType.LPArray, SizeConst = 400), In, Out] byte[] error_bufer = null
+                        [MarshalAs(UnmanagedType.LPArray, SizeConst = Utils.ERROR_BUFFERS_SIZE), In, Out] byte[] error_bufer = null
                         );
 
 
@@ -468,7 +468,7 @@ namespace CyvaTra
                         [In] double[] pMax = null,
                         [In] double[] pShiftValue = null,
                         [In] int idTwister = -1,
-                        [MarshalAs(UnmanagedType.LPArray, SizeConst = 400), In, Out] byte[] error_bufer = null
+                        [MarshalAs(UnmanagedType.LPArray, SizeConst = Utils.ERROR_BUFFERS_SIZE), In, Out] byte[] error_bufer = null
                         );
 
         [DllImport("ModelRisk_CoreForLIB.dll", CharSet = CharSet.Unicode, EntryPoint = "LantarioLogLogisticArray_Core")]
@@ -483,7 +483,7 @@ namespace CyvaTra
                         [In] double[] pMax = null,
                         [In] double[] pShiftValue = null,
                         [In] int idTwister = -1,
-                        [MarshalAs(UnmanagedType.LPArray, SizeConst = 400), In, Out] byte[] error_bufer = null
+                        [MarshalAs(UnmanagedType.LPArray, SizeConst = Utils.ERROR_BUFFERS_SIZE), In, Out] byte[] error_bufer = null
                         );
 
 

@@ -42,12 +42,12 @@ namespace CyvaTra
                             [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.R8, SizeParamIndex = 2)] double[] x,
                             int x_count, double n, double alpha, double beta, double pi, [Optional] int[] pCumulative, [Optional] int[] pBoundsMode,
                             [Optional] double[] pMin, [Optional] double[] pMax, [Optional] double[] pShiftValue,
-                            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U1, SizeConst = 400), Out] byte[] error_bufer = null);
+                            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U1, SizeConst = Utils.ERROR_BUFFERS_SIZE), Out] byte[] error_bufer = null);
 
         private string functionName = "LantarioZIBetaBinomialProb10";
 
         /// <summary>
-        /// Its length must stay equal to SizeConst = 400 on the error_bufer parameter, because the
+        /// Its length must stay equal to the SizeConst on the error_bufer parameter, because the
         /// marshaller copies exactly that many bytes back. This array is static, so every
         /// evaluation of this function writes into the same buffer.
         /// </summary>
@@ -191,7 +191,7 @@ namespace CyvaTra
                             [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.R8, SizeParamIndex = 2)] double[] x,
                             int x_count, double alpha, double beta, double pi, [Optional] int[] pCumulative, [Optional] int[] pBoundsMode,
                             [Optional] double[] pMin, [Optional] double[] pMax, [Optional] double[] pShiftValue,
-                            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U1, SizeConst = 400), Out] byte[] error_bufer = null);
+                            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U1, SizeConst = Utils.ERROR_BUFFERS_SIZE), Out] byte[] error_bufer = null);
 
         private string functionName = "LantarioZIBetaGeometricProb10";
 
@@ -315,7 +315,7 @@ namespace CyvaTra
                             [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.R8, SizeParamIndex = 2)] double[] x,
                             int x_count, double s, double alpha, double beta, double pi, [Optional] int[] pCumulative, [Optional] int[] pBoundsMode,
                             [Optional] double[] pMin, [Optional] double[] pMax, [Optional] double[] pShiftValue,
-                            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U1, SizeConst = 400), Out] byte[] error_bufer = null);
+                            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U1, SizeConst = Utils.ERROR_BUFFERS_SIZE), Out] byte[] error_bufer = null);
 
         private string functionName = "LantarioZIBetaNegBinProb10";
 
@@ -432,7 +432,7 @@ namespace CyvaTra
                             [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.R8, SizeParamIndex = 2)] double[] x,
                             int x_count, double n, double p, double pi, [Optional] int[] pCumulative, [Optional] int[] pBoundsMode,
                             [Optional] double[] pMin, [Optional] double[] pMax, [Optional] double[] pShiftValue,
-                            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U1, SizeConst = 400), Out] byte[] error_bufer = null);
+                            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U1, SizeConst = Utils.ERROR_BUFFERS_SIZE), Out] byte[] error_bufer = null);
 
         private string functionName = "LantarioZIBinomialProb10";
 
@@ -549,7 +549,7 @@ namespace CyvaTra
                             [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.R8, SizeParamIndex = 2)] double[] x,
                             int x_count, double alpha, double beta, double lambda, double pi, [Optional] int[] pCumulative, [Optional] int[] pBoundsMode,
                             [Optional] double[] pMin, [Optional] double[] pMax, [Optional] double[] pShiftValue,
-                            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U1, SizeConst = 400), Out] byte[] error_bufer = null);
+                            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U1, SizeConst = Utils.ERROR_BUFFERS_SIZE), Out] byte[] error_bufer = null);
 
         private string functionName = "LantarioZIDelaporteProb10";
 
