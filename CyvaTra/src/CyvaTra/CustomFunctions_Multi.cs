@@ -61,12 +61,12 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string error;
+            string strRef;
             int rows = 0;
             int columns = 0;
             // rows and columns give the size of the range the formula was entered into; the output
             // layout checks below depend on them.
-            int numOutputCells = Utils.GetOutputCellsCount(out error, out rows, out columns, ref context);
+            int numOutputCells = Utils.GetOutputCellsCount(out strRef, out rows, out columns, ref context);
 
             // Initialise arg 1
             if (!CDigitsArray.InitArray(parameters[0], out double[] data, out int lDataLen, out int row, out int col, true))
@@ -193,10 +193,10 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string error;
+            string strRef;
             int rows = 0;
             int columns = 0;
-            int numOutputCells = Utils.GetOutputCellsCount(out error, out rows, out columns, ref context);
+            int numOutputCells = Utils.GetOutputCellsCount(out strRef, out rows, out columns, ref context);
 
             // Initialise arg 1
             if (!CDigitsArray.InitArray(parameters[0], out double[] data, out int lDataLen, out int row, out int col, true))
@@ -314,10 +314,10 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string error;
+            string strRef;
             int rows = 0;
             int columns = 0;
-            int numOutputCells = Utils.GetOutputCellsCount(out error, out rows, out columns, ref context);
+            int numOutputCells = Utils.GetOutputCellsCount(out strRef, out rows, out columns, ref context);
 
             // Initialise arg 1
             if (!CDigitsArray.InitArray(parameters[0], out double[] data, out int lDataLen, out int row, out int col, true))
@@ -442,10 +442,10 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string error;
+            string strRef;
             int rows = 0;
             int columns = 0;
-            int numOutputCells = Utils.GetOutputCellsCount(out error, out rows, out columns, ref context);
+            int numOutputCells = Utils.GetOutputCellsCount(out strRef, out rows, out columns, ref context);
 
             // Initialise arg 1
             if (!CDigitsArray.InitArray(parameters[0], out double[] data, out int lDataLen, out int row, out int col, true))

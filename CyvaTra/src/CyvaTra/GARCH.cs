@@ -90,9 +90,9 @@ namespace CyvaTra
 		/// </summary>
 		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 		{
-			string sError;
+			string strRef;
 			int rows_cnt = 0, cols_cnt = 0;
-			int outputRangeSize = Utils.GetOutputCellsCount(out sError, out rows_cnt, out cols_cnt, ref context);
+			int outputRangeSize = Utils.GetOutputCellsCount(out strRef, out rows_cnt, out cols_cnt, ref context);
 			// The range must be a single row or a single column of params_cnt cells. For example,
 			// 1x7 and 7x1 are accepted, but 2x4 (8 cells) is rejected by the size test.
 			if ((outputRangeSize != params_cnt) || ((rows_cnt != 1) && (!(cols_cnt == 1))))
@@ -213,9 +213,9 @@ public class LantarioTimeGBMAJFitP : ICustomFunction
 	static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 	ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 	{
-		string sError;
+		string strRef;
 		int rows_cnt = 0, cols_cnt = 0;
-		int outputRangeSize = Utils.GetOutputCellsCount(out sError, out rows_cnt, out cols_cnt, ref context);
+		int outputRangeSize = Utils.GetOutputCellsCount(out strRef, out rows_cnt, out cols_cnt, ref context);
 		// The range must be 1x6 or 6x1.
 		if ((outputRangeSize != params_cnt) || ((rows_cnt != 1) && (!(cols_cnt == 1))))
 			return string.Format("Error: Output array must be of(1x{0}) or({0}x1) cells size", params_cnt);
@@ -329,9 +329,9 @@ public class LantarioTimeGBMAJVRFitP : ICustomFunction
 	static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
 	ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 	{
-		string sError;
+		string strRef;
 		int rows_cnt = 0, cols_cnt = 0;
-		int outputRangeSize = Utils.GetOutputCellsCount(out sError, out rows_cnt, out cols_cnt, ref context);
+		int outputRangeSize = Utils.GetOutputCellsCount(out strRef, out rows_cnt, out cols_cnt, ref context);
 		if ((outputRangeSize != params_cnt) || ((rows_cnt != 1) && (!(cols_cnt == 1))))
 			return string.Format("Error: Output array must be of(1x{0}) or({0}x1) cells size", params_cnt);
 

@@ -83,9 +83,9 @@ namespace CyvaTra
         //-----------
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string sError;
+            string strRef;
             int rows_cnt = 0, cols_cnt = 0;
-            int outputRangeSize = Utils.GetOutputCellsCount(out sError, out rows_cnt, out cols_cnt, ref context);
+            int outputRangeSize = Utils.GetOutputCellsCount(out strRef, out rows_cnt, out cols_cnt, ref context);
             // Only the total of 2 cells is checked here, not the shape. The writes below assume a
             // 1x2 or 2x1 range.
             if (outputRangeSize != 2)
@@ -232,9 +232,9 @@ namespace CyvaTra
         static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string sError;
+            string strRef;
             int rows_cnt = 0, cols_cnt = 0;
-            int outputRangeSize = Utils.GetOutputCellsCount(out sError, out rows_cnt, out cols_cnt, ref context);
+            int outputRangeSize = Utils.GetOutputCellsCount(out strRef, out rows_cnt, out cols_cnt, ref context);
             // The range must be 1x3 or 3x1.
             if ((outputRangeSize != params_cnt) || ((rows_cnt != 1) && (!(cols_cnt == 1))))
                 return string.Format("Error: Output array must be of(1x{0}) or({0}x1) cells size", params_cnt);

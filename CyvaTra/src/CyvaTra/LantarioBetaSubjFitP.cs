@@ -59,9 +59,9 @@ namespace CyvaTra
         /// </summary>
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string sError;
+            string strRef;
             int outputRowsCount = 0, outputColumnsCount = 0;
-            int outputLength = Utils.GetOutputCellsCount(out sError, out outputRowsCount, out outputColumnsCount, ref context);
+            int outputLength = Utils.GetOutputCellsCount(out strRef, out outputRowsCount, out outputColumnsCount, ref context);
             // The check passes when either dimension is 1, so a single cell, a single row or a
             // single column is accepted.
             if (outputColumnsCount != 1 && outputRowsCount != 1)

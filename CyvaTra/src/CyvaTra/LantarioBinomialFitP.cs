@@ -59,9 +59,9 @@ namespace CyvaTra
         /// </summary>
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string sError;
+            string strRef;
             int outputRowsCount = 0, outputColumnsCount = 0;
-            int outputLength = Utils.GetOutputCellsCount(out sError, out outputRowsCount, out outputColumnsCount, ref context);
+            int outputLength = Utils.GetOutputCellsCount(out strRef, out outputRowsCount, out outputColumnsCount, ref context);
             // A single cell, row or column passes. Only a range with more than one row and more
             // than one column is rejected.
             if (outputColumnsCount != 1 && outputRowsCount != 1)

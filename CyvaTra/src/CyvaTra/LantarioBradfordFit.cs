@@ -62,11 +62,11 @@ namespace CyvaTra
 
 		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 		{
-            string outMessage;
+            string strRef;
 			// Get output cells count and ranges
 			int rowsCount = 0, colsCount = 0;
 			// The size of the calling range decides how many values the core is asked to produce.
-			int outCellsCount = Utils.GetOutputCellsCount(out outMessage, out rowsCount, out colsCount, ref context);
+			int outCellsCount = Utils.GetOutputCellsCount(out strRef, out rowsCount, out colsCount, ref context);
 
 			// Convert argument to double[]
 			double[] data;

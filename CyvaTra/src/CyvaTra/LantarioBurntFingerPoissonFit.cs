@@ -63,12 +63,12 @@ namespace CyvaTra
 
 		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 		{
-            string outMessage;
+            string strRef;
 			// Get output cells count and ranges
 			int rowsCount = 0, colsCount = 0;
 			// The shape of the calling range gives the rows, the columns and their product as the
 			// result count.
-			int outCellsCount = Utils.GetOutputCellsCount(out outMessage, out rowsCount, out colsCount, ref context);
+			int outCellsCount = Utils.GetOutputCellsCount(out strRef, out rowsCount, out colsCount, ref context);
 
 			// Convert argument to double[]
 			double[] data;

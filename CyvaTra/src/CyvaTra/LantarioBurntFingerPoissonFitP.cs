@@ -60,9 +60,9 @@ namespace CyvaTra
         /// </summary>
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string sError;
+            string strRef;
             int outputRowsCount = 0, outputColumnsCount = 0;
-            int outputLength = Utils.GetOutputCellsCount(out sError, out outputRowsCount, out outputColumnsCount, ref context);
+            int outputLength = Utils.GetOutputCellsCount(out strRef, out outputRowsCount, out outputColumnsCount, ref context);
             // Passes when the output range is a single row, a single column or a single cell.
             if (outputColumnsCount != 1 && outputRowsCount != 1)
                 return "Output CellRange must be one-dimensional";

@@ -76,11 +76,11 @@ namespace CyvaTra
         DevExpress.Spreadsheet.Functions.ParameterValue DevExpress.Spreadsheet.Functions.IFunction.Evaluate(System.Collections.Generic.IList<DevExpress.Spreadsheet.Functions.ParameterValue> parameters, DevExpress.Spreadsheet.Functions.EvaluationContext context)
         {
 
-            string path_err;
+            string strRef;
             int rows_count = 0, columns_count = 0;
-            // The fit object belongs in one cell. path_err also identifies where the fit
+            // The fit object belongs in one cell. strRef also identifies where the fit
             // statistics are cached.
-            int result = Utils.GetOutputCellsCount(out path_err, out rows_count, out columns_count, ref context);
+            int result = Utils.GetOutputCellsCount(out strRef, out rows_count, out columns_count, ref context);
             if (result != 1)
             {
                 return ("Error: Please select single cell");
@@ -163,10 +163,10 @@ namespace CyvaTra
             Utils.dbl_to_str_no_lastzeros(ref str, alpha, 15);
             fit_function += str + Utils.list_delimiter + Dir.ToString() + ")";
 
-            // The statistics are cached under path_err before the fit object is returned.
-            Utils.FitStatsCache_AddCommon_LIBCore(path_err, goodness_of_fit, fit_function, null);
+            // The statistics are cached under strRef before the fit object is returned.
+            Utils.FitStatsCache_AddCommon_LIBCore(strRef, goodness_of_fit, fit_function, null);
 
-            return (Utils.ReturnFitObject(path_err, fit_function, goodness_of_fit));
+            return (Utils.ReturnFitObject(strRef, fit_function, goodness_of_fit));
 
         }
 

@@ -75,11 +75,11 @@ namespace CyvaTra
         {
 
             int nrows, ncols;
-            string tooltip;
+            string strRef;
 
             // The output size comes from the calling cell range. The result buffer below is sized
             // to it, and rc_len tells the core that limit.
-            int resultLen = Utils.GetOutputCellsCount(out tooltip, out nrows, out ncols, ref context);
+            int resultLen = Utils.GetOutputCellsCount(out strRef, out nrows, out ncols, ref context);
 
             double[] data = { };
             int dataLen;
