@@ -60,11 +60,11 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            String strNumFormat;
+            String strRef;
             int outputRows = 0, outputCols = 0;
             // This reads the size and number format of the range the formula occupies. The count
             // decides whether the single-cell requirement is met.
-            int outputCount = Utils.GetOutputCellsCount(out strNumFormat, out outputRows, out outputCols, ref context);
+            int outputCount = Utils.GetOutputCellsCount(out strRef, out outputRows, out outputCols, ref context);
 
             // A fit object is a single value, so the call is refused unless exactly one output
             // cell is selected.
@@ -131,7 +131,7 @@ namespace CyvaTra
                     // The fit object is built from the best-fit values and, when uncertainty was
                     // not requested, a null drc. It also gets the original data and the format
                     // string taken from the output cells.
-                    return Utils.ReturnDistributionFitObject(strNumFormat, "LantarioZTDelaporte", rc, drc, rc_len, dataArray, data_len);
+                    return Utils.ReturnDistributionFitObject(strRef, "LantarioZTDelaporte", rc, drc, rc_len, dataArray, data_len);
                 }
             }
         }
@@ -188,9 +188,9 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            String strNumFormat;
+            String strRef;
             int outputRows = 0, outputCols = 0;
-            int outputCount = Utils.GetOutputCellsCount(out strNumFormat, out outputRows, out outputCols, ref context);
+            int outputCount = Utils.GetOutputCellsCount(out strRef, out outputRows, out outputCols, ref context);
 
             if (outputCount != 1)
                 return "Error: Please select 1 cell";
@@ -235,7 +235,7 @@ namespace CyvaTra
                         }
                     }
 
-                    return Utils.ReturnDistributionFitObject(strNumFormat, "LantarioZTGeometric", rc, drc, rc_len, dataArray, data_len);
+                    return Utils.ReturnDistributionFitObject(strRef, "LantarioZTGeometric", rc, drc, rc_len, dataArray, data_len);
                 }
             }
         }
@@ -291,9 +291,9 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            String strNumFormat;
+            String strRef;
             int outputRows = 0, outputCols = 0;
-            int outputCount = Utils.GetOutputCellsCount(out strNumFormat, out outputRows, out outputCols, ref context);
+            int outputCount = Utils.GetOutputCellsCount(out strRef, out outputRows, out outputCols, ref context);
 
             if (outputCount != 1)
                 return "Error: Please select 1 cell";
@@ -338,7 +338,7 @@ namespace CyvaTra
                         }
                     }
 
-                    return Utils.ReturnDistributionFitObject(strNumFormat, "LantarioZTNegBin", rc, drc, rc_len, dataArray, data_len);
+                    return Utils.ReturnDistributionFitObject(strRef, "LantarioZTNegBin", rc, drc, rc_len, dataArray, data_len);
                 }
             }
         }
@@ -394,9 +394,9 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            String strNumFormat;
+            String strRef;
             int outputRows = 0, outputCols = 0;
-            int outputCount = Utils.GetOutputCellsCount(out strNumFormat, out outputRows, out outputCols, ref context);
+            int outputCount = Utils.GetOutputCellsCount(out strRef, out outputRows, out outputCols, ref context);
 
             if (outputCount != 1)
                 return "Error: Please select 1 cell";
@@ -441,7 +441,7 @@ namespace CyvaTra
                         }
                     }
 
-                    return Utils.ReturnDistributionFitObject(strNumFormat, "LantarioZTPoisson", rc, drc, rc_len, dataArray, data_len);
+                    return Utils.ReturnDistributionFitObject(strRef, "LantarioZTPoisson", rc, drc, rc_len, dataArray, data_len);
                 }
             }
         }
@@ -494,9 +494,9 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            String strNumFormat;
+            String strRef;
             int outputRows = 0, outputCols = 0;
-            int outputCount = Utils.GetOutputCellsCount(out strNumFormat, out outputRows, out outputCols, ref context);
+            int outputCount = Utils.GetOutputCellsCount(out strRef, out outputRows, out outputCols, ref context);
 
             if (outputCount != 1)
                 return "Error: Please select 1 cell";
@@ -541,7 +541,7 @@ namespace CyvaTra
                         }
                     }
 
-                    return Utils.ReturnDistributionFitObject(strNumFormat, "LantarioZTPolya", rc, drc, rc_len, dataArray, data_len);
+                    return Utils.ReturnDistributionFitObject(strRef, "LantarioZTPolya", rc, drc, rc_len, dataArray, data_len);
                 }
             }
         }
@@ -610,9 +610,9 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            String strNumFormat;
+            String strRef;
             int outputRows = 0, outputCols = 0;
-            int outputCount = Utils.GetOutputCellsCount(out strNumFormat, out outputRows, out outputCols, ref context);
+            int outputCount = Utils.GetOutputCellsCount(out strRef, out outputRows, out outputCols, ref context);
 
             // This accepts any range that is a single row or a single column, unlike the
             // fit-object functions, which insist on exactly one cell. For example, a 1x4 or a 4x1

@@ -49,10 +49,10 @@ namespace CyvaTra {
             get { return true; }
         }
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context) {
-            string sStart;
+            string strRef;
             int rows = 0;
             int columns = 0;
-            int cellsCount = Utils.GetOutputCellsCount(out sStart, out rows, out columns, ref context);
+            int cellsCount = Utils.GetOutputCellsCount(out strRef, out rows, out columns, ref context);
             // A fit object fills exactly one cell, so any other selection is refused.
             if(cellsCount != 1)return "Error: Please select 1 cell";
             double[] data = null;
@@ -89,7 +89,7 @@ namespace CyvaTra {
                 }
             }
 
-            return Utils.ReturnDistributionFitObject(sStart, "LantarioBernoulli", rc, SD, rc_len, data, data_len);
+            return Utils.ReturnDistributionFitObject(strRef, "LantarioBernoulli", rc, SD, rc_len, data, data_len);
 
         }
 

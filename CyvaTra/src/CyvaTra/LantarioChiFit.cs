@@ -55,11 +55,11 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string _outName;
+            string strRef;
             int Cols = 0, rows=0;
             // The fit returns as many values as the caller's output range holds; rows times Cols
             // gives total.
-            int total = Utils.GetOutputCellsCount(out _outName, out rows, out Cols, ref context);
+            int total = Utils.GetOutputCellsCount(out strRef, out rows, out Cols, ref context);
 
             double[] buffer;
             int len;

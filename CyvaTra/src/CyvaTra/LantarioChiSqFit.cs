@@ -53,11 +53,11 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string _outName;
+            string strRef;
             int Cols = 0, rows=0;
             // total is the number of output cells the caller spans, rows times Cols, and it fixes
             // how many fitted values are asked for.
-            int total = Utils.GetOutputCellsCount(out _outName, out rows, out Cols, ref context);
+            int total = Utils.GetOutputCellsCount(out strRef, out rows, out Cols, ref context);
 
             double[] buffer;
             int len;

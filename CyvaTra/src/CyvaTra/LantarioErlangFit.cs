@@ -53,11 +53,11 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string _outName;
+            string strRef;
             int Cols = 0, rows=0;
             // The size of the caller's output range sets how many values the fit returns, rows
             // times Cols.
-            int total = Utils.GetOutputCellsCount(out _outName, out rows, out Cols, ref context);
+            int total = Utils.GetOutputCellsCount(out strRef, out rows, out Cols, ref context);
 
             double[] buffer;
             int len;

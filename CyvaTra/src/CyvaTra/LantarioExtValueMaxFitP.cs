@@ -83,9 +83,9 @@ namespace CyvaTra
         {
             Int32 rowCount;
             Int32 columnCount;
-            string strSheetName;
+            string strRef;
 
-            Int32 countOutputCells = Utils.GetOutputCellsCount(out strSheetName, out rowCount, out columnCount, ref context);
+            Int32 countOutputCells = Utils.GetOutputCellsCount(out strRef, out rowCount, out columnCount, ref context);
             // Passes when either dimension is 1. A 2x2 range returns the message; a single row or
             // column is accepted.
             if ((columnCount != 1) && (rowCount != 1))

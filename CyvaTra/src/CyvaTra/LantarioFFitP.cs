@@ -60,8 +60,8 @@ public class LantarioFFitP : ICustomFunction
     ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
     {
         int data_rows = 0, data_cols = 0;
-        string funcCallText;
-        var caller = Utils.GetOutputCellsCount(out funcCallText, out data_rows, out data_cols, ref context);
+        string strRef;
+        var caller = Utils.GetOutputCellsCount(out strRef, out data_rows, out data_cols, ref context);
         // The output range must be a single row or a single column so the parameters can be
         // written in order.
         if ((data_cols != 1) && (data_rows != 1))

@@ -60,8 +60,8 @@ public class LantarioGeometricFitP : ICustomFunction
     ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
     {
         int data_rows = 0, data_cols = 0;
-        string funcCallText;
-        var caller = Utils.GetOutputCellsCount(out funcCallText, out data_rows, out data_cols, ref context);
+        string strRef;
+        var caller = Utils.GetOutputCellsCount(out strRef, out data_rows, out data_cols, ref context);
         // Only a single row or column may receive the result, matching the flat parameter list.
         if ((data_cols != 1) && (data_rows != 1))
             return "Output CellRange must be one-dimensional";

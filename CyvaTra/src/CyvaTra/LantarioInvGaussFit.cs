@@ -52,12 +52,12 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            String sFname;
+            String strRef;
             int iRows = 0, iColumns = 0;
 
             // size is the number of cells the formula occupies, and the native call fills exactly
             // that many results.
-            int size = Utils.GetOutputCellsCount(out sFname, out iRows, out iColumns, ref context);
+            int size = Utils.GetOutputCellsCount(out strRef, out iRows, out iColumns, ref context);
 
             double[] data;
             int data_len;

@@ -51,12 +51,12 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            String sFname;
+            String strRef;
             int iRows = 0, iColumns = 0;
 
             // size is the output cell count, and it sets the length of both the buffer and the
             // native rc_len.
-            int size = Utils.GetOutputCellsCount(out sFname, out iRows, out iColumns, ref context);
+            int size = Utils.GetOutputCellsCount(out strRef, out iRows, out iColumns, ref context);
 
             double[] data;
             int data_len;

@@ -54,12 +54,12 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            String sFname;
+            String strRef;
             int iRows = 0, iColumns = 0;
 
             // size is the number of cells the formula covers, and the engine returns exactly that
             // many values.
-            int size = Utils.GetOutputCellsCount(out sFname, out iRows, out iColumns, ref context);
+            int size = Utils.GetOutputCellsCount(out strRef, out iRows, out iColumns, ref context);
 
             double[] data;
             int data_len;

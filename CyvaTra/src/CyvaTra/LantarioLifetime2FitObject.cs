@@ -42,8 +42,8 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             int cols, rows;
-            string strScope;
-            int count = Utils.GetOutputCellsCount(out strScope, out rows, out cols, ref context);
+            string strRef;
+            int count = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             // The fit object fills exactly one cell; a larger selection is rejected before any
             // native call.
             if (count != 1)
@@ -87,7 +87,7 @@ namespace CyvaTra
                 }
 
             }
-            return Utils.ReturnDistributionFitObject(strScope, "LantarioLifetime2", rc, rc_sim, rc_len, p_par, p_n_par);
+            return Utils.ReturnDistributionFitObject(strRef, "LantarioLifetime2", rc, rc_sim, rc_len, p_par, p_n_par);
         }
 
         string IFunction.GetName(CultureInfo culture) => functionName;

@@ -66,13 +66,13 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             //function body
-            String strFnName;
+            String strRef;
             int outSheetCols = 0;
             int outSheetRows = 0;
             // The number of parameters requested equals the number of output cells. The rows and
             // columns give the output grid shape, for example 2 rows by 1 column, which asks for 2
             // values.
-            int iOutParams = Utils.GetOutputCellsCount(out strFnName, out outSheetRows, out outSheetCols, ref context);
+            int iOutParams = Utils.GetOutputCellsCount(out strRef, out outSheetRows, out outSheetCols, ref context);
             // Evaluate input parameters
 
             double[] data;
