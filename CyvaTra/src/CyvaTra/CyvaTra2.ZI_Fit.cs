@@ -73,10 +73,10 @@ namespace CyvaTra
             /// </summary>
             ParameterValue DevExpress.Spreadsheet.Functions.IFunction.Evaluate(IList<DevExpress.Spreadsheet.Functions.ParameterValue> parameters, DevExpress.Spreadsheet.Functions.EvaluationContext context)
             {
-                string funcName;
-                int row1 = 0;
-                int columnscount = 0;
-                int outputCellsCount = Utils.GetOutputCellsCount(out funcName, out row1, out columnscount, ref context);
+                string strRef;
+                int rows = 0;
+                int cols = 0;
+                int outputCellsCount = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
                 // Only a single-cell formula is accepted. A formula entered over a multi-cell
                 // range is rejected before any data is read.
                 if (outputCellsCount != 1)
@@ -133,7 +133,7 @@ namespace CyvaTra
 
                 // rp_uncert is null when uncertainty was not requested. The distribution name
                 // passed here is the fit name without the FitObject suffix.
-                return Utils.ReturnDistributionFitObject(funcName, "LantarioZIPolya", rc, rp_uncert, rc_len, data, datalen);
+                return Utils.ReturnDistributionFitObject(strRef, "LantarioZIPolya", rc, rp_uncert, rc_len, data, datalen);
             }
 
             /// <summary>
@@ -200,10 +200,10 @@ namespace CyvaTra
 
             ParameterValue DevExpress.Spreadsheet.Functions.IFunction.Evaluate(IList<DevExpress.Spreadsheet.Functions.ParameterValue> parameters, DevExpress.Spreadsheet.Functions.EvaluationContext context)
             {
-                string funcName;
-                int row1 = 0;
-                int columnscount = 0;
-                int outputCellsCount = Utils.GetOutputCellsCount(out funcName, out row1, out columnscount, ref context);
+                string strRef;
+                int rows = 0;
+                int cols = 0;
+                int outputCellsCount = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
                 if (outputCellsCount != 1)
                     return "Error: Please select 1 cell";
                 double[] data;
@@ -250,7 +250,7 @@ namespace CyvaTra
                     }
                 }
 
-                return Utils.ReturnDistributionFitObject(funcName, "LantarioZISkellam", rc, rp_uncert, rc_len, data, datalen);
+                return Utils.ReturnDistributionFitObject(strRef, "LantarioZISkellam", rc, rp_uncert, rc_len, data, datalen);
             }
 
             string DevExpress.Spreadsheet.Functions.IFunction.GetName(CultureInfo culture)
@@ -312,10 +312,10 @@ namespace CyvaTra
 
             ParameterValue DevExpress.Spreadsheet.Functions.IFunction.Evaluate(IList<DevExpress.Spreadsheet.Functions.ParameterValue> parameters, DevExpress.Spreadsheet.Functions.EvaluationContext context)
             {
-                string funcName;
-                int row1 = 0;
-                int columnscount = 0;
-                int outputCellsCount = Utils.GetOutputCellsCount(out funcName, out row1, out columnscount, ref context);
+                string strRef;
+                int rows = 0;
+                int cols = 0;
+                int outputCellsCount = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
                 if (outputCellsCount != 1)
                     return "Error: Please select 1 cell";
                 double[] data;
@@ -361,7 +361,7 @@ namespace CyvaTra
                     }
                 }
 
-                return Utils.ReturnDistributionFitObject(funcName, "LantarioZTBetaBinomial", rc, rp_uncert, rc_len, data, datalen);
+                return Utils.ReturnDistributionFitObject(strRef, "LantarioZTBetaBinomial", rc, rp_uncert, rc_len, data, datalen);
             }
 
             string DevExpress.Spreadsheet.Functions.IFunction.GetName(CultureInfo culture)
@@ -423,10 +423,10 @@ namespace CyvaTra
 
             ParameterValue DevExpress.Spreadsheet.Functions.IFunction.Evaluate(IList<DevExpress.Spreadsheet.Functions.ParameterValue> parameters, DevExpress.Spreadsheet.Functions.EvaluationContext context)
             {
-                string funcName;
-                int row1 = 0;
-                int columnscount = 0;
-                int outputCellsCount = Utils.GetOutputCellsCount(out funcName, out row1, out columnscount, ref context);
+                string strRef;
+                int rows = 0;
+                int cols = 0;
+                int outputCellsCount = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
                 if (outputCellsCount != 1)
                     return "Error: Please select 1 cell";
                 double[] data;
@@ -474,7 +474,7 @@ namespace CyvaTra
 
                 // The fit object gets both arrays plus the original data, so it can refer back to
                 // the fitted sample.
-                return Utils.ReturnDistributionFitObject(funcName, "LantarioZTBetaGeometric", rc, rp_uncert, rc_len, data, datalen);
+                return Utils.ReturnDistributionFitObject(strRef, "LantarioZTBetaGeometric", rc, rp_uncert, rc_len, data, datalen);
             }
 
             string DevExpress.Spreadsheet.Functions.IFunction.GetName(CultureInfo culture)
@@ -534,10 +534,10 @@ namespace CyvaTra
 
             ParameterValue DevExpress.Spreadsheet.Functions.IFunction.Evaluate(IList<DevExpress.Spreadsheet.Functions.ParameterValue> parameters, DevExpress.Spreadsheet.Functions.EvaluationContext context)
             {
-                string funcName;
-                int row1 = 0;
-                int columnscount = 0;
-                int outputCellsCount = Utils.GetOutputCellsCount(out funcName, out row1, out columnscount, ref context);
+                string strRef;
+                int rows = 0;
+                int cols = 0;
+                int outputCellsCount = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
                 if (outputCellsCount != 1)
                     return "Error: Please select 1 cell";
                 double[] data;
@@ -584,7 +584,7 @@ namespace CyvaTra
                     }
                 }
 
-                return Utils.ReturnDistributionFitObject(funcName, "LantarioZTBetaNegBin", rc, rp_uncert, rc_len, data, datalen);
+                return Utils.ReturnDistributionFitObject(strRef, "LantarioZTBetaNegBin", rc, rp_uncert, rc_len, data, datalen);
             }
 
             string DevExpress.Spreadsheet.Functions.IFunction.GetName(CultureInfo culture)
@@ -643,10 +643,10 @@ namespace CyvaTra
 
             ParameterValue DevExpress.Spreadsheet.Functions.IFunction.Evaluate(IList<DevExpress.Spreadsheet.Functions.ParameterValue> parameters, DevExpress.Spreadsheet.Functions.EvaluationContext context)
             {
-                string funcName;
-                int row1 = 0;
-                int columnscount = 0;
-                int outputCellsCount = Utils.GetOutputCellsCount(out funcName, out row1, out columnscount, ref context);
+                string strRef;
+                int rows = 0;
+                int cols = 0;
+                int outputCellsCount = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
                 if (outputCellsCount != 1)
                     return "Error: Please select 1 cell";
                 double[] data;
@@ -693,7 +693,7 @@ namespace CyvaTra
 
                 // The name passed here drops the FitObject suffix and identifies the fitted
                 // distribution.
-                return Utils.ReturnDistributionFitObject(funcName, "LantarioZTBinomial", rc, rp_uncert, rc_len, data, datalen);
+                return Utils.ReturnDistributionFitObject(strRef, "LantarioZTBinomial", rc, rp_uncert, rc_len, data, datalen);
             }
 
             string DevExpress.Spreadsheet.Functions.IFunction.GetName(CultureInfo culture)

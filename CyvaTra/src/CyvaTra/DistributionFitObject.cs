@@ -85,10 +85,10 @@ namespace CyvaTra
         DevExpress.Spreadsheet.Functions.ParameterValue DevExpress.Spreadsheet.Functions.IFunction.Evaluate(IList<DevExpress.Spreadsheet.Functions.ParameterValue> parameters, DevExpress.Spreadsheet.Functions.EvaluationContext context)
         {
             string sOutputCellAddress;
-            int iOutputRowIndex = 0;
-            int iOutputColIndex = 0;
+            int rows = 0;
+            int cols = 0;
             // The total number of cells wuth this formula - we need only 1
-            int iOutputCellsCount = Utils.GetOutputCellsCount(out sOutputCellAddress, out iOutputRowIndex, out iOutputColIndex, ref context);
+            int iOutputCellsCount = Utils.GetOutputCellsCount(out sOutputCellAddress, out rows, out cols, ref context);
 
             if (iOutputCellsCount != 1)
                 return "Error: Please select 1 cell";
@@ -229,10 +229,10 @@ namespace CyvaTra
         DevExpress.Spreadsheet.Functions.ParameterValue DevExpress.Spreadsheet.Functions.IFunction.Evaluate(IList<DevExpress.Spreadsheet.Functions.ParameterValue> parameters, DevExpress.Spreadsheet.Functions.EvaluationContext context)
         {
             string sOutputCellAddress;
-            int iOutputRowIndex = 0;
-            int iOutputColIndex = 0;
+            int rows = 0;
+            int cols = 0;
             // The total number of cells wuth this formula - we need only 1
-            int iOutputCellsCount = Utils.GetOutputCellsCount(out sOutputCellAddress, out iOutputRowIndex, out iOutputColIndex, ref context);
+            int iOutputCellsCount = Utils.GetOutputCellsCount(out sOutputCellAddress, out rows, out cols, ref context);
 
             // A formula spread over more than one cell is rejected, because the object is bound to
             // one address.
@@ -364,10 +364,10 @@ namespace CyvaTra
         DevExpress.Spreadsheet.Functions.ParameterValue DevExpress.Spreadsheet.Functions.IFunction.Evaluate(IList<DevExpress.Spreadsheet.Functions.ParameterValue> parameters, DevExpress.Spreadsheet.Functions.EvaluationContext context)
         {
             string sOutputCellAddress;
-            int iOutputRowIndex = 0;
-            int iOutputColIndex = 0;
+            int rows = 0;
+            int cols = 0;
             // The total number of cells wuth this formula - we need only 1
-            int iOutputCellsCount = Utils.GetOutputCellsCount(out sOutputCellAddress, out iOutputRowIndex, out iOutputColIndex, ref context);
+            int iOutputCellsCount = Utils.GetOutputCellsCount(out sOutputCellAddress, out rows, out cols, ref context);
 
             // Only a single-cell formula gets a fit object.
             if (iOutputCellsCount != 1)
@@ -499,10 +499,10 @@ namespace CyvaTra
         DevExpress.Spreadsheet.Functions.ParameterValue DevExpress.Spreadsheet.Functions.IFunction.Evaluate(IList<DevExpress.Spreadsheet.Functions.ParameterValue> parameters, DevExpress.Spreadsheet.Functions.EvaluationContext context)
         {
             string sOutputCellAddress;
-            int iOutputRowIndex = 0;
-            int iOutputColIndex = 0;
+            int rows = 0;
+            int cols = 0;
             // The total number of cells wuth this formula - we need only 1
-            int iOutputCellsCount = Utils.GetOutputCellsCount(out sOutputCellAddress, out iOutputRowIndex, out iOutputColIndex, ref context);
+            int iOutputCellsCount = Utils.GetOutputCellsCount(out sOutputCellAddress, out rows, out cols, ref context);
 
             // A formula spanning several cells is refused before any parsing.
             if (iOutputCellsCount != 1)
@@ -634,10 +634,10 @@ namespace CyvaTra
         DevExpress.Spreadsheet.Functions.ParameterValue DevExpress.Spreadsheet.Functions.IFunction.Evaluate(IList<DevExpress.Spreadsheet.Functions.ParameterValue> parameters, DevExpress.Spreadsheet.Functions.EvaluationContext context)
         {
             string sOutputCellAddress;
-            int iOutputRowIndex = 0;
-            int iOutputColIndex = 0;
+            int rows = 0;
+            int cols = 0;
             // The total number of cells wuth this formula - we need only 1
-            int iOutputCellsCount = Utils.GetOutputCellsCount(out sOutputCellAddress, out iOutputRowIndex, out iOutputColIndex, ref context);
+            int iOutputCellsCount = Utils.GetOutputCellsCount(out sOutputCellAddress, out rows, out cols, ref context);
 
             // Only a single-cell formula is accepted.
             if (iOutputCellsCount != 1)
@@ -805,10 +805,10 @@ namespace CyvaTra
         DevExpress.Spreadsheet.Functions.ParameterValue DevExpress.Spreadsheet.Functions.IFunction.Evaluate(IList<DevExpress.Spreadsheet.Functions.ParameterValue> parameters, DevExpress.Spreadsheet.Functions.EvaluationContext context)
         {
             string sOutputCellAddress;
-            int iOutputRowIndex = 0;
-            int iOutputColIndex = 0;
+            int rows = 0;
+            int cols = 0;
             // The total number of cells wuth this formula - we need only 1
-            int iOutputCellsCount = Utils.GetOutputCellsCount(out sOutputCellAddress, out iOutputRowIndex, out iOutputColIndex, ref context);
+            int iOutputCellsCount = Utils.GetOutputCellsCount(out sOutputCellAddress, out rows, out cols, ref context);
 
             // The object belongs to one cell address, so multi-cell formulas are rejected.
             if (iOutputCellsCount != 1)

@@ -85,11 +85,11 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
 
-            string output_cache_key;
-            int output_matrix_row, output_matrix_column;
-            // The fit object is tied to one output cell through output_cache_key, so a multi-cell
+            string strRef;
+            int outRows, outCols;
+            // The fit object is tied to one output cell through strRef, so a multi-cell
             // selection is refused before any work is done.
-            int returned_cell_count = Utils.GetOutputCellsCount(out output_cache_key, out output_matrix_row, out output_matrix_column, ref context);
+            int returned_cell_count = Utils.GetOutputCellsCount(out strRef, out outRows, out outCols, ref context);
             if (returned_cell_count != 1)
                 return "Error: Please select single cell";
 
@@ -137,9 +137,9 @@ namespace CyvaTra
             gen_str += cacheStr + ")";
             // The statistics are cached under the cell's key before returning, so the returned fit
             // object can be looked up by that key.
-            Utils.FitStatsCache_AddCommon_LIBCore(output_cache_key, fit_statistics, gen_str, null);
+            Utils.FitStatsCache_AddCommon_LIBCore(strRef, fit_statistics, gen_str, null);
 
-            return Utils.ReturnFitObject(output_cache_key, gen_str, fit_statistics);
+            return Utils.ReturnFitObject(strRef, gen_str, fit_statistics);
 
         }
 
@@ -200,9 +200,9 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
 
-            string output_cache_key;
-            int output_matrix_row, output_matrix_column;
-            int returned_cell_count = Utils.GetOutputCellsCount(out output_cache_key, out output_matrix_row, out output_matrix_column, ref context);
+            string strRef;
+            int outRows, outCols;
+            int returned_cell_count = Utils.GetOutputCellsCount(out strRef, out outRows, out outCols, ref context);
             if (returned_cell_count != 1)
                 return "Error: Please select single cell";
 
@@ -244,9 +244,9 @@ namespace CyvaTra
             string cacheStr = "";
             Utils.dbl_to_str_no_lastzeros(ref cacheStr, Alpha, 15);
             gen_str += cacheStr + ")";
-            Utils.FitStatsCache_AddCommon_LIBCore(output_cache_key, fit_statistics, gen_str, null);
+            Utils.FitStatsCache_AddCommon_LIBCore(strRef, fit_statistics, gen_str, null);
 
-            return Utils.ReturnFitObject(output_cache_key, gen_str, fit_statistics);
+            return Utils.ReturnFitObject(strRef, gen_str, fit_statistics);
 
         }
 
@@ -309,9 +309,9 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
 
-            string output_cache_key;
-            int output_matrix_row, output_matrix_column;
-            int returned_cell_count = Utils.GetOutputCellsCount(out output_cache_key, out output_matrix_row, out output_matrix_column, ref context);
+            string strRef;
+            int outRows, outCols;
+            int returned_cell_count = Utils.GetOutputCellsCount(out strRef, out outRows, out outCols, ref context);
             if (returned_cell_count != 1)
                 return "Error: Please select single cell";
 
@@ -351,9 +351,9 @@ namespace CyvaTra
             string cacheStr = "";
             Utils.dbl_to_str_no_lastzeros(ref cacheStr, Alpha, 15);
             gen_str += cacheStr + ")";
-            Utils.FitStatsCache_AddCommon_LIBCore(output_cache_key, fit_statistics, gen_str, null);
+            Utils.FitStatsCache_AddCommon_LIBCore(strRef, fit_statistics, gen_str, null);
 
-            return Utils.ReturnFitObject(output_cache_key, gen_str, fit_statistics);
+            return Utils.ReturnFitObject(strRef, gen_str, fit_statistics);
 
         }
 
@@ -418,9 +418,9 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
 
-            string output_cache_key;
-            int output_matrix_row, output_matrix_column;
-            int returned_cell_count = Utils.GetOutputCellsCount(out output_cache_key, out output_matrix_row, out output_matrix_column, ref context);
+            string strRef;
+            int outRows, outCols;
+            int returned_cell_count = Utils.GetOutputCellsCount(out strRef, out outRows, out outCols, ref context);
             if (returned_cell_count != 1)
                 return "Error: Please select single cell";
 
@@ -467,9 +467,9 @@ namespace CyvaTra
             // cached.
             if (!Utils.array_to_str(out cacheStr, alpha, alpha_len, alpha_len)) return "N/A";
             gen_str += cacheStr + ")";
-            Utils.FitStatsCache_AddCommon_LIBCore(output_cache_key, fit_statistics, gen_str, null);
+            Utils.FitStatsCache_AddCommon_LIBCore(strRef, fit_statistics, gen_str, null);
 
-            return Utils.ReturnFitObject(output_cache_key, gen_str, fit_statistics);
+            return Utils.ReturnFitObject(strRef, gen_str, fit_statistics);
 
         }
 
@@ -533,9 +533,9 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
 
-            string output_cache_key;
-            int output_matrix_row, output_matrix_column;
-            int returned_cell_count = Utils.GetOutputCellsCount(out output_cache_key, out output_matrix_row, out output_matrix_column, ref context);
+            string strRef;
+            int outRows, outCols;
+            int returned_cell_count = Utils.GetOutputCellsCount(out strRef, out outRows, out outCols, ref context);
             if (returned_cell_count != 1)
                 return "Error: Please select single cell";
 
@@ -587,9 +587,9 @@ namespace CyvaTra
             // is cached.
             if (!Utils.array_to_str(out cacheStr, alpha, alpha_len, alpha_len)) return "N/A";
             gen_str += cacheStr + ")"; // rank correlation
-            Utils.FitStatsCache_AddCommon_LIBCore(output_cache_key, fit_statistics, gen_str, null);
+            Utils.FitStatsCache_AddCommon_LIBCore(strRef, fit_statistics, gen_str, null);
 
-            return Utils.ReturnFitObject(output_cache_key, gen_str, fit_statistics);
+            return Utils.ReturnFitObject(strRef, gen_str, fit_statistics);
 
         }
 
@@ -654,9 +654,9 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
 
-            string output_cache_key;
-            int output_matrix_row, output_matrix_column;
-            int returned_cell_count = Utils.GetOutputCellsCount(out output_cache_key, out output_matrix_row, out output_matrix_column, ref context);
+            string strRef;
+            int outRows, outCols;
+            int returned_cell_count = Utils.GetOutputCellsCount(out strRef, out outRows, out outCols, ref context);
             if (returned_cell_count != 1)
                 return "Error: Please select single cell";
 
@@ -741,9 +741,9 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
 
-            string output_cache_key;
-            int output_matrix_row, output_matrix_column;
-            int returned_cell_count = Utils.GetOutputCellsCount(out output_cache_key, out output_matrix_row, out output_matrix_column, ref context);
+            string strRef;
+            int outRows, outCols;
+            int returned_cell_count = Utils.GetOutputCellsCount(out strRef, out outRows, out outCols, ref context);
             if (returned_cell_count != 1)
                 return "Error: Please select single cell";
 

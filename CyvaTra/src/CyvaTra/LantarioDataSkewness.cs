@@ -67,11 +67,11 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            int row = 0;
-            int col = 0;
-            // The row and col counts of the caller's output range are what the shape check below
+            int rows = 0;
+            int cols = 0;
+            // rows and cols, the counts of the caller's output range, are what the shape check below
             // tests; the return value is not used.
-            int retval = Utils.GetOutputCellsCount(out row, out col, ref context);
+            int retval = Utils.GetOutputCellsCount(out rows, out cols, ref context);
 
             double[] DataArray;
             int DataArraySize, cols_db, cols_wg;
@@ -80,7 +80,7 @@ namespace CyvaTra
 
             // The formula must be entered over exactly one row and as many columns as the data;
             // for 3 data columns only a 1x3 range is accepted.
-            if (!((row == 1) && (col == cols_wg))) return string.Format("Error: output CellRange must be 1x{0}", cols_wg);
+            if (!((rows == 1) && (cols == cols_wg))) return string.Format("Error: output CellRange must be 1x{0}", cols_wg);
 
             // The returned function is an array, so we need to set the cells within the array argument passed to Evaluate, according to the cells of the array returned from the external function 
             bool usePrePostmoments = false; // set default

@@ -62,11 +62,11 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
 
-            int row = 0;
-            int col = 0;
+            int rows = 0;
+            int cols = 0;
             // The output range size is read but, unlike the other data functions, never checked
             // here.
-            int retval = Utils.GetOutputCellsCount(out row, out col, ref context);
+            int retval = Utils.GetOutputCellsCount(out rows, out cols, ref context);
 
             double[] DataArray;
             int DataArraySize, cols_db, cols_wg;

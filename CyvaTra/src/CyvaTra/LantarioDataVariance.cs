@@ -64,10 +64,10 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            int row = 0;
-            int col = 0;
-            // Only the row and col outputs are used; the return value is discarded.
-            int retval = Utils.GetOutputCellsCount(out row, out col, ref context);
+            int rows = 0;
+            int cols = 0;
+            // Only the rows and cols outputs are used; the return value is discarded.
+            int retval = Utils.GetOutputCellsCount(out rows, out cols, ref context);
 
             double[] DataArray;
             int DataArraySize, cols_db, cols_wg;
@@ -76,7 +76,7 @@ namespace CyvaTra
 
             // The output range must be exactly one row wide and match the data's column count,
             // otherwise an error string is returned.
-            if (!((row == 1) && (col == cols_wg))) return string.Format("Error: output CellRange must be 1x{0}", cols_wg);
+            if (!((rows == 1) && (cols == cols_wg))) return string.Format("Error: output CellRange must be 1x{0}", cols_wg);
 
             // The returned function is an array, so we need to set the cells within the array argument passed to Evaluate, according to the cells of the array returned from the external function 
             bool usePrePostmoments = false; // set default

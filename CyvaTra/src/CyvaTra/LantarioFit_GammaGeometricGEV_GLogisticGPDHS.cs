@@ -49,13 +49,13 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string cellFormula;
-            int o_row = 0;
-            int o_col = 0;
+            string strRef;
+            int rows = 0;
+            int cols = 0;
             // The output size is read from the calling cells before anything else because rc is
-            // allocated from it. For a 2x3 spill range, o_row is 2, o_col is 3 and
+            // allocated from it. For a 2x3 spill range, rows is 2, cols is 3 and
             // numOfOutputCells bounds how many values are requested.
-            int numOfOutputCells = Utils.GetOutputCellsCount(out cellFormula, out o_row, out o_col, ref context);
+            int numOfOutputCells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
 
             // init data
             double[] data;
@@ -100,13 +100,13 @@ namespace CyvaTra
             if (success != 1)
                 return Utils.GetFitCoreError();
 
-            // Results are laid out row by row, left to right. With o_row 2, o_col 3 and 4 output
+            // Results are laid out row by row, left to right. With rows 2, cols 3 and 4 output
             // values, row 0 gets rc[0..2], row 1 column 0 gets rc[3], and the loop returns early.
             // Cells past that keep their default value.
-            CellValue[,] outout = new CellValue[o_row, o_col];
+            CellValue[,] outout = new CellValue[rows, cols];
             int index = 0;
-            for (int r_i = 0; r_i < o_row; ++r_i)
-                for (int c_i = 0; c_i < o_col; ++c_i)
+            for (int r_i = 0; r_i < rows; ++r_i)
+                for (int c_i = 0; c_i < cols; ++c_i)
                 {
                     outout[r_i, c_i] = rc[index++];
                     // Stops as soon as every requested value is placed, so rc is never read past
@@ -164,11 +164,11 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string cellFormula;
-            int o_row = 0;
-            int o_col = 0;
+            string strRef;
+            int rows = 0;
+            int cols = 0;
             // Must run before rc is sized, since rc holds exactly numOfOutputCells values.
-            int numOfOutputCells = Utils.GetOutputCellsCount(out cellFormula, out o_row, out o_col, ref context);
+            int numOfOutputCells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
 
             // init data
             double[] data;
@@ -205,10 +205,10 @@ namespace CyvaTra
                 return Utils.GetFitCoreError();
 
             // Filled row-major, stopping after numOfOutputCells values.
-            CellValue[,] outout = new CellValue[o_row, o_col];
+            CellValue[,] outout = new CellValue[rows, cols];
             int index = 0;
-            for (int r_i = 0; r_i < o_row; ++r_i)
-                for (int c_i = 0; c_i < o_col; ++c_i)
+            for (int r_i = 0; r_i < rows; ++r_i)
+                for (int c_i = 0; c_i < cols; ++c_i)
                 {
                     outout[r_i, c_i] = rc[index++];
                     if (index == numOfOutputCells)
@@ -261,11 +261,11 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string cellFormula;
-            int o_row = 0;
-            int o_col = 0;
+            string strRef;
+            int rows = 0;
+            int cols = 0;
             // Must run before rc is sized, since rc holds exactly numOfOutputCells values.
-            int numOfOutputCells = Utils.GetOutputCellsCount(out cellFormula, out o_row, out o_col, ref context);
+            int numOfOutputCells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
 
             // init data
             double[] data;
@@ -301,10 +301,10 @@ namespace CyvaTra
                 return Utils.GetFitCoreError();
 
             // Filled row-major, stopping after numOfOutputCells values.
-            CellValue[,] outout = new CellValue[o_row, o_col];
+            CellValue[,] outout = new CellValue[rows, cols];
             int index = 0;
-            for (int r_i = 0; r_i < o_row; ++r_i)
-                for (int c_i = 0; c_i < o_col; ++c_i)
+            for (int r_i = 0; r_i < rows; ++r_i)
+                for (int c_i = 0; c_i < cols; ++c_i)
                 {
                     outout[r_i, c_i] = rc[index++];
                     if (index == numOfOutputCells)
@@ -357,11 +357,11 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string cellFormula;
-            int o_row = 0;
-            int o_col = 0;
+            string strRef;
+            int rows = 0;
+            int cols = 0;
             // Must run before rc is sized, since rc holds exactly numOfOutputCells values.
-            int numOfOutputCells = Utils.GetOutputCellsCount(out cellFormula, out o_row, out o_col, ref context);
+            int numOfOutputCells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
 
             // init data
             double[] data;
@@ -397,10 +397,10 @@ namespace CyvaTra
                 return Utils.GetFitCoreError();
 
             // Filled row-major, stopping after numOfOutputCells values.
-            CellValue[,] outout = new CellValue[o_row, o_col];
+            CellValue[,] outout = new CellValue[rows, cols];
             int index = 0;
-            for (int r_i = 0; r_i < o_row; ++r_i)
-                for (int c_i = 0; c_i < o_col; ++c_i)
+            for (int r_i = 0; r_i < rows; ++r_i)
+                for (int c_i = 0; c_i < cols; ++c_i)
                 {
                     outout[r_i, c_i] = rc[index++];
                     if (index == numOfOutputCells)
@@ -462,10 +462,10 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string cellFormula;
-            int o_row = 0;
-            int o_col = 0;
-            int numOfOutputCells = Utils.GetOutputCellsCount(out cellFormula, out o_row, out o_col, ref context);
+            string strRef;
+            int rows = 0;
+            int cols = 0;
+            int numOfOutputCells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
 
             // init data
             double[] data;
@@ -532,10 +532,10 @@ namespace CyvaTra
                 return Utils.GetFitCoreError();
 
             // Filled row-major, stopping after numOfOutputCells values.
-            CellValue[,] outout = new CellValue[o_row, o_col];
+            CellValue[,] outout = new CellValue[rows, cols];
             int index = 0;
-            for (int r_i = 0; r_i < o_row; ++r_i)
-                for (int c_i = 0; c_i < o_col; ++c_i)
+            for (int r_i = 0; r_i < rows; ++r_i)
+                for (int c_i = 0; c_i < cols; ++c_i)
                 {
                     outout[r_i, c_i] = rc[index++];
                     if (index == numOfOutputCells)
@@ -588,11 +588,11 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string cellFormula;
-            int o_row = 0;
-            int o_col = 0;
+            string strRef;
+            int rows = 0;
+            int cols = 0;
             // Must run before rc is sized, since rc holds exactly numOfOutputCells values.
-            int numOfOutputCells = Utils.GetOutputCellsCount(out cellFormula, out o_row, out o_col, ref context);
+            int numOfOutputCells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
 
             // init data
             double[] data;
@@ -629,10 +629,10 @@ namespace CyvaTra
                 return Utils.GetFitCoreError();
 
             // Filled row-major, stopping after numOfOutputCells values.
-            CellValue[,] outout = new CellValue[o_row, o_col];
+            CellValue[,] outout = new CellValue[rows, cols];
             int index = 0;
-            for (int r_i = 0; r_i < o_row; ++r_i)
-                for (int c_i = 0; c_i < o_col; ++c_i)
+            for (int r_i = 0; r_i < rows; ++r_i)
+                for (int c_i = 0; c_i < cols; ++c_i)
                 {
                     outout[r_i, c_i] = rc[index++];
                     if (index == numOfOutputCells)

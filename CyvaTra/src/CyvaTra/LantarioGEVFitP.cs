@@ -59,12 +59,12 @@ public class LantarioGEVFitP : ICustomFunction
     private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
     {
-        int data_rows = 0, data_cols = 0;
+        int rows = 0, cols = 0;
         string strRef;
-        var caller = Utils.GetOutputCellsCount(out strRef, out data_rows, out data_cols, ref context);
+        var caller = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
         // The output must be one row or one column because the parameters are written as a flat
         // sequence.
-        if ((data_cols != 1) && (data_rows != 1))
+        if ((cols != 1) && (rows != 1))
             return "Output CellRange must be one-dimensional";
         double[] data_dpr;
         int data_dpr_len;
@@ -93,11 +93,11 @@ public class LantarioGEVFitP : ICustomFunction
 
         // Filling goes row-major and stops after the third value. In a 1x2 output only the first
         // two parameters appear, and in a 1x5 output the last two cells keep their default value.
-        CellValue[,] values = new CellValue[data_rows, data_cols];
+        CellValue[,] values = new CellValue[rows, cols];
         int index = 0;
-        for (int i = 0; i < data_rows; i++)
+        for (int i = 0; i < rows; i++)
         {
-            for (int j = 0; j < data_cols; j++)
+            for (int j = 0; j < cols; j++)
             {
                 values[i, j] = rc[index++];
                 if (index == rc_len)

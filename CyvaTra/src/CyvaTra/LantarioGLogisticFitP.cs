@@ -59,12 +59,12 @@ public class LantarioGLogisticFitP : ICustomFunction
     private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
     {
-        int data_rows = 0, data_cols = 0;
+        int rows = 0, cols = 0;
         string strRef;
-        var caller = Utils.GetOutputCellsCount(out strRef, out data_rows, out data_cols, ref context);
+        var caller = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
         // A result needs a single-row or single-column range, since the parameters are emitted as
         // one ordered list.
-        if ((data_cols != 1) && (data_rows != 1))
+        if ((cols != 1) && (rows != 1))
             return "Output CellRange must be one-dimensional";
         double[] data_dpr;
         int data_dpr_len;
@@ -93,11 +93,11 @@ public class LantarioGLogisticFitP : ICustomFunction
         // The three values go into cells in row-major order, and the method returns after the
         // third. Extra cells keep their default value, and a shorter range shows only the leading
         // parameters.
-        CellValue[,] values = new CellValue[data_rows, data_cols];
+        CellValue[,] values = new CellValue[rows, cols];
         int index = 0;
-        for (int i = 0; i < data_rows; i++)
+        for (int i = 0; i < rows; i++)
         {
-            for (int j = 0; j < data_cols; j++)
+            for (int j = 0; j < cols; j++)
             {
                 values[i, j] = rc[index++];
                 if (index == rc_len)

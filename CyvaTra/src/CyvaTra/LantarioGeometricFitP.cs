@@ -59,11 +59,11 @@ public class LantarioGeometricFitP : ICustomFunction
     private static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
     ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
     {
-        int data_rows = 0, data_cols = 0;
+        int rows = 0, cols = 0;
         string strRef;
-        var caller = Utils.GetOutputCellsCount(out strRef, out data_rows, out data_cols, ref context);
+        var caller = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
         // Only a single row or column may receive the result, matching the flat parameter list.
-        if ((data_cols != 1) && (data_rows != 1))
+        if ((cols != 1) && (rows != 1))
             return "Output CellRange must be one-dimensional";
         double[] data_dpr;
         int data_dpr_len;
@@ -91,11 +91,11 @@ public class LantarioGeometricFitP : ICustomFunction
 
         // With one result, the first output cell receives it and the loop returns at once. All
         // other cells in the range keep their default value.
-        CellValue[,] values = new CellValue[data_rows, data_cols];
+        CellValue[,] values = new CellValue[rows, cols];
         int index = 0;
-        for (int i = 0; i < data_rows; i++)
+        for (int i = 0; i < rows; i++)
         {
-            for (int j = 0; j < data_cols; j++)
+            for (int j = 0; j < cols; j++)
             {
                 values[i, j] = rc[index++];
                 if (index == rc_len)

@@ -47,9 +47,9 @@ namespace CyvaTra
         {
             string firstCellAddress;
 
-            int row = 0, col = 0;
+            int rows = 0, cols = 0;
             // A multi-cell selection is refused because the result is one fit object.
-            int rows_cols = Utils.GetOutputCellsCount(out firstCellAddress, out row, out col, ref context);
+            int rows_cols = Utils.GetOutputCellsCount(out firstCellAddress, out rows, out cols, ref context);
             if (rows_cols != 1)
                 return "Error: Please select 1 cell";
             

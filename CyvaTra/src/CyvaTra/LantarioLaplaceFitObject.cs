@@ -47,9 +47,9 @@ namespace CyvaTra
         {
             string firstCellAddress;
 
-            int row = 0, col = 0;
+            int rows = 0, cols = 0;
             // One output cell only, since a single fit object is returned.
-            int rows_cols = Utils.GetOutputCellsCount(out firstCellAddress, out row, out col, ref context);
+            int rows_cols = Utils.GetOutputCellsCount(out firstCellAddress, out rows, out cols, ref context);
             if (rows_cols != 1)
                 return "Error: Please select 1 cell";
             

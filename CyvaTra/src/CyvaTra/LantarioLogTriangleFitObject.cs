@@ -43,10 +43,10 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             string strAddress;
-            int firstRow, firstCol;
+            int rows, cols;
             // The fit object occupies exactly one cell, so a multi-cell selection is refused
             // before any data is read.
-            int nCells = Utils.GetOutputCellsCount(out strAddress, out firstRow, out firstCol, ref context);
+            int nCells = Utils.GetOutputCellsCount(out strAddress, out rows, out cols, ref context);
             if (nCells != 1)
                 return "Error: Please select 1 cell";
 
