@@ -121,10 +121,10 @@ namespace CyvaTra
                             return (ParameterValue)pValue.GetStaticValue();
                 }
             }
-            int arrW = 1; int arrH = 1;
+            int rows = 1; int cols = 1;
             // Number of cells the formula occupies. For an array formula over 3 by 2 cells this
-            // returns 6, and arrW and arrH receive the two extents.
-            int intOutputCellsExpected = Utils.GetOutputCellsCount(out arrW, out arrH, ref context);
+            // returns 6, and rows and cols receive the two extents.
+            int intOutputCellsExpected = Utils.GetOutputCellsCount(out rows, out cols, ref context);
             byte rc_byte = 0;
             //Call the final function
             if (intOutputCellsExpected == 1)
@@ -185,11 +185,11 @@ namespace CyvaTra
                 {
                     // The engine fills a flat array; it is copied in order with the second index
                     // varying fastest, so rc[0], rc[1] land in [0,0], [0,1].
-                    CellValue[,] outputArr = new CellValue[arrW, arrH];
+                    CellValue[,] outputArr = new CellValue[rows, cols];
                     int intIndex = 0;
-                    for (int iRow = 0; iRow < arrW; iRow++)
+                    for (int iRow = 0; iRow < rows; iRow++)
                     {
-                        for (int iCol = 0; iCol < arrH; iCol++)
+                        for (int iCol = 0; iCol < cols; iCol++)
                             outputArr[iRow, iCol] = Utils.return_distrib_value(rc[intIndex++]);
                     }
                     return outputArr;

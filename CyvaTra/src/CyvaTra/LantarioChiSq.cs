@@ -130,11 +130,11 @@ namespace CyvaTra
                 }
             }
 
-            int c = 1;
-            int r = 1;
-            // retCount is the number of cells the formula fills, reported as c by r. A value of 1
+            int rows = 1;
+            int cols = 1;
+            // retCount is the number of cells the formula fills, reported as rows by cols. A value of 1
             // takes the single-value path.
-            int retCount = Utils.GetOutputCellsCount(out c, out r, ref context);
+            int retCount = Utils.GetOutputCellsCount(out rows, out cols, ref context);
 
             Byte ret = 0;
             if (retCount == 1)
@@ -198,14 +198,14 @@ namespace CyvaTra
                 }
                 else
                 {
-                    // The matrix is laid out as [c, r]. Samples fill it in order with the first
-                    // index outermost, so n runs from 0 to c*r-1. For example, with c=2 and r=3,
+                    // The matrix is laid out as [rows, cols]. Samples fill it in order with the first
+                    // index outermost, so n runs from 0 to rows*cols-1. For example, with rows=2 and cols=3,
                     // rc[0..2] goes to i=0 and rc[3..5] to i=1.
-                    var resultMatrix = new DevExpress.Spreadsheet.CellValue[c, r];
+                    var resultMatrix = new DevExpress.Spreadsheet.CellValue[rows, cols];
                     int n = 0;
-                    for (int i = 0; i < c; i++)
+                    for (int i = 0; i < rows; i++)
                     {
-                        for (int j = 0; j < r; j++)
+                        for (int j = 0; j < cols; j++)
                             resultMatrix[i, j] = Utils.return_distrib_value(rc[n++]);
                     }
                     return resultMatrix;

@@ -165,10 +165,10 @@ namespace CyvaTra
                 }
             }
 
-            int c = 1;
-            int r = 1;
-            // The size of the calling range decides whether one sample or c*r samples are drawn.
-            int retCount = Utils.GetOutputCellsCount(out c, out r, ref context);
+            int rows = 1;
+            int cols = 1;
+            // The size of the calling range decides whether one sample or rows*cols samples are drawn.
+            int retCount = Utils.GetOutputCellsCount(out rows, out cols, ref context);
 
             Byte ret = 0;
             if (retCount == 1)
@@ -233,13 +233,13 @@ namespace CyvaTra
                 else
                 {
                     // The flat results fill the matrix with the first index outermost. For
-                    // example, with c=3 and r=2, rc[0] and rc[1] go to i=0, rc[2] and rc[3] to
+                    // example, with rows=3 and cols=2, rc[0] and rc[1] go to i=0, rc[2] and rc[3] to
                     // i=1, and rc[4] and rc[5] to i=2.
-                    var resultMatrix = new DevExpress.Spreadsheet.CellValue[c, r];
+                    var resultMatrix = new DevExpress.Spreadsheet.CellValue[rows, cols];
                     int n = 0;
-                    for (int i = 0; i < c; i++)
+                    for (int i = 0; i < rows; i++)
                     {
-                        for (int j = 0; j < r; j++)
+                        for (int j = 0; j < cols; j++)
                             resultMatrix[i, j] = Utils.return_distrib_value(rc[n++]);
                     }
                     return resultMatrix;

@@ -134,9 +134,9 @@ namespace CyvaTra
             }
 
             //All input parameters are correct here
-            int nLHS = 1, nRHS = 1;
-			// nCells is nLHS times nRHS of the calling range; 1 means a single cell.
-			int nCells = Utils.GetOutputCellsCount(out nLHS, out nRHS, ref context);
+            int rows = 1, cols = 1;
+			// nCells is rows times cols of the calling range; 1 means a single cell.
+			int nCells = Utils.GetOutputCellsCount(out rows, out cols, ref context);
 
 			byte valid_result = 0;
 
@@ -214,12 +214,12 @@ namespace CyvaTra
 				if (valid_result == 0)
 					return Utils.ReturnErrorStr(ref error_buffer);
 
-				CellValue[,] result_array = new CellValue[nLHS, nRHS];
+				CellValue[,] result_array = new CellValue[rows, cols];
 
 				// rc is filled row by row: for a 2x3 block, rc[4] goes to row 1, column 1.
 				int cur_index = 0;
-				for (int i = 0; i < nLHS; i++)
-					for (int j = 0; j < nRHS; j++)
+				for (int i = 0; i < rows; i++)
+					for (int j = 0; j < cols; j++)
 						result_array[i, j] = Utils.return_distrib_value(rc[cur_index++]);
 
 				return result_array;

@@ -123,10 +123,10 @@ namespace CyvaTra {
                 }
             }
 
-            Int32 w = 1, h = 1;
+            Int32 rows = 1, cols = 1;
             // Cell count of the output range, for example 3 by 4 gives 12. A single cell takes the
             // scalar path.
-            Int32 res_count = Utils.GetOutputCellsCount(out w, out h, ref context);
+            Int32 res_count = Utils.GetOutputCellsCount(out rows, out cols, ref context);
 
             Byte ret_val = 0;
 
@@ -166,12 +166,12 @@ namespace CyvaTra {
                 if (ret_val == 0) {
                     return Utils.ReturnErrorStr(ref error_buffer);
                 } else {
-                    // The first index runs over w and the second over h. rc is consumed in that
-                    // order: for w=2 and h=3, rc[0..2] fill row 0 and rc[3..5] fill row 1.
-                    CellValue[,] crRes = new CellValue[w, h];
+                    // The first index runs over rows and the second over cols. rc is consumed in that
+                    // order: for rows=2 and cols=3, rc[0..2] fill row 0 and rc[3..5] fill row 1.
+                    CellValue[,] crRes = new CellValue[rows, cols];
                     Int32 u = 0;
-                    for (Int32 row = 0; row < w; row++) {
-                        for (Int32 col = 0; col < h; col++) crRes[row, col] = Utils.return_distrib_value(rc[u++]);
+                    for (Int32 row = 0; row < rows; row++) {
+                        for (Int32 col = 0; col < cols; col++) crRes[row, col] = Utils.return_distrib_value(rc[u++]);
                     }
                     return crRes;
                 }

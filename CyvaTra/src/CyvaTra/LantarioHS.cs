@@ -95,9 +95,9 @@ namespace CyvaTra {
                 }
             }
 
-            Int32 w = 1, h = 1;
+            Int32 rows = 1, cols = 1;
             // The number of output cells chooses between the scalar path and the array path.
-            Int32 res_count = Utils.GetOutputCellsCount(out w, out h, ref context);
+            Int32 res_count = Utils.GetOutputCellsCount(out rows, out cols, ref context);
 
             Byte ret_val = 0;
 
@@ -135,12 +135,12 @@ namespace CyvaTra {
                 if (ret_val == 0) {
                     return Utils.ReturnErrorStr(ref error_buffer);
                 } else {
-                    // Filled in the order of [w,h] indices. For w=3 and h=1, rc[0..2] land in
+                    // Filled in the order of [rows,cols] indices. For rows=3 and cols=1, rc[0..2] land in
                     // [0,0], [1,0], [2,0].
-                    CellValue[,] crRes = new CellValue[w, h];
+                    CellValue[,] crRes = new CellValue[rows, cols];
                     Int32 u = 0;
-                    for (Int32 row = 0; row < w; row++) {
-                        for (Int32 col = 0; col < h; col++) crRes[row, col] = Utils.return_distrib_value(rc[u++]);
+                    for (Int32 row = 0; row < rows; row++) {
+                        for (Int32 col = 0; col < cols; col++) crRes[row, col] = Utils.return_distrib_value(rc[u++]);
                     }
                     return crRes;
                 }

@@ -107,9 +107,9 @@ namespace CyvaTra {
                 }
             }
 
-            Int32 w = 1, h = 1;
+            Int32 rows = 1, cols = 1;
             // Size of the range the formula spills into. One cell returns a scalar.
-            Int32 res_count = Utils.GetOutputCellsCount(out w, out h, ref context);
+            Int32 res_count = Utils.GetOutputCellsCount(out rows, out cols, ref context);
 
             Byte ret_val = 0;
 
@@ -147,12 +147,12 @@ namespace CyvaTra {
                 if (ret_val == 0) {
                     return Utils.ReturnErrorStr(ref error_buffer);
                 } else {
-                    // Filled with the second index fastest. For w=2 and h=2, rc[0], rc[1] go to
+                    // Filled with the second index fastest. For rows=2 and cols=2, rc[0], rc[1] go to
                     // [0,0], [0,1] and rc[2], rc[3] to [1,0], [1,1].
-                    CellValue[,] crRes = new CellValue[w, h];
+                    CellValue[,] crRes = new CellValue[rows, cols];
                     Int32 u = 0;
-                    for (Int32 row = 0; row < w; row++) {
-                        for (Int32 col = 0; col < h; col++) crRes[row, col] = Utils.return_distrib_value(rc[u++]);
+                    for (Int32 row = 0; row < rows; row++) {
+                        for (Int32 col = 0; col < cols; col++) crRes[row, col] = Utils.return_distrib_value(rc[u++]);
                     }
                     return crRes;
                 }

@@ -136,9 +136,9 @@ namespace CyvaTra
             }
 
             //All input parameters are correct here
-            int nLHS = 1, nRHS = 1;
-            // nCells equals nLHS times nRHS of the calling range; 1 means one cell.
-            int nCells = Utils.GetOutputCellsCount(out nLHS, out nRHS, ref context);
+            int rows = 1, cols = 1;
+            // nCells equals rows times cols of the calling range; 1 means one cell.
+            int nCells = Utils.GetOutputCellsCount(out rows, out cols, ref context);
 
             byte valid_result = 0;
 
@@ -222,12 +222,12 @@ namespace CyvaTra
                 if (valid_result == 0)
                     return Utils.ReturnErrorStr(ref error_buffer);
 
-                CellValue[,] result_array = new CellValue[nLHS, nRHS];
+                CellValue[,] result_array = new CellValue[rows, cols];
 
                 // rc is read row by row: in a 2x2 block, rc[2] fills row 1, column 0.
                 int cur_index = 0;
-                for (int i = 0; i < nLHS; i++)
-                    for (int j = 0; j < nRHS; j++)
+                for (int i = 0; i < rows; i++)
+                    for (int j = 0; j < cols; j++)
                         result_array[i, j] = Utils.return_distrib_value(rc[cur_index++]);
 
                 return result_array;
