@@ -65,10 +65,10 @@ public class LantarioSkewNormalFit : ICustomFunction
 
     ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context) 
     {
-        string error_str; int r, c;
+        string strRef; int r, c;
         // The size of the selected output range sets how many values the native core is asked for,
         // and the row and column counts of the returned array.
-        int result_count = Utils.GetOutputCellsCount(out error_str, out r, out c, ref context);
+        int result_count = Utils.GetOutputCellsCount(out strRef, out r, out c, ref context);
 
         // ************************* decode the input data argument **********************************
         // read in the data array

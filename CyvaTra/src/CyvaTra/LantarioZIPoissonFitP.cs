@@ -68,10 +68,10 @@ namespace CyvaTra
         /// </summary>
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string err;
+            string strRef;
             int rows = 0;
             int cols = 0;
-            int output_cells_count = Utils.GetOutputCellsCount(out err, out rows, out cols, ref context);
+            int output_cells_count = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             // A call is rejected only when both dimensions differ from 1. For example, 2x1 and 1x4
             // pass, but 2x2 fails.
             if ((cols != 1) && (rows != 1))

@@ -48,10 +48,10 @@ namespace CyvaTra
 		bool IFunction.Volatile { get { return true; } }
 		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 		{
-			String sError;
+			String strRef;
 			// No one-dimensional check is made here. A two-dimensional range is filled row by row
 			// from rc.
-			int rows = 0, cols = 0, n_output_cells = Utils.GetOutputCellsCount(out sError, out rows, out cols, ref context);
+			int rows = 0, cols = 0, n_output_cells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
 
 			double[] pData; int data_len;
 			if (!CDigitsArray.InitSingleDimArray(parameters[0], out pData, out data_len))

@@ -46,10 +46,10 @@ namespace CyvaTra
 		bool IFunction.Volatile { get { return true; } }
 		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 		{
-			String sError;
+			String strRef;
 			// rows and cols describe the output range the formula spans. They set the shape of the
 			// returned array and the point at which writing stops.
-			int rows = 0, cols = 0, n_output_cells = Utils.GetOutputCellsCount(out sError, out rows, out cols, ref context);
+			int rows = 0, cols = 0, n_output_cells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
 			// The range is refused only when both dimensions exceed 1. A single cell, a single row
 			// or a single column all pass.
 			if (cols != 1 && rows != 1) return "Output CellRange must be one-dimensional";
@@ -143,8 +143,8 @@ namespace CyvaTra
 		bool IFunction.Volatile { get { return true; } }
 		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 		{
-			String sError;
-			int rows = 0, cols = 0, n_output_cells = Utils.GetOutputCellsCount(out sError, out rows, out cols, ref context);
+			String strRef;
+			int rows = 0, cols = 0, n_output_cells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
 			if (cols != 1 && rows != 1) return "Output CellRange must be one-dimensional";
 
 			double[] pData; int data_len;
@@ -224,8 +224,8 @@ namespace CyvaTra
 		bool IFunction.Volatile { get { return true; } }
 		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 		{
-			String sError;
-			int rows = 0, cols = 0, n_output_cells = Utils.GetOutputCellsCount(out sError, out rows, out cols, ref context);
+			String strRef;
+			int rows = 0, cols = 0, n_output_cells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
 			if (cols != 1 && rows != 1) return "Output CellRange must be one-dimensional";
 
 			double[] pData; int data_len;
@@ -305,8 +305,8 @@ namespace CyvaTra
 		bool IFunction.Volatile { get { return true; } }
 		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 		{
-			String sError;
-			int rows = 0, cols = 0, n_output_cells = Utils.GetOutputCellsCount(out sError, out rows, out cols, ref context);
+			String strRef;
+			int rows = 0, cols = 0, n_output_cells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
 			if (cols != 1 && rows != 1) return "Output CellRange must be one-dimensional";
 
 			double[] pData; int data_len;
@@ -384,8 +384,8 @@ namespace CyvaTra
 		bool IFunction.Volatile { get { return true; } }
 		ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
 		{
-			String sError;
-			int rows = 0, cols = 0, n_output_cells = Utils.GetOutputCellsCount(out sError, out rows, out cols, ref context);
+			String strRef;
+			int rows = 0, cols = 0, n_output_cells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
 			if (cols != 1 && rows != 1) return "Output CellRange must be one-dimensional";
 
 			double[] pData; int data_len;

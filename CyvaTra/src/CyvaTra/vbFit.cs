@@ -84,11 +84,11 @@ namespace CyvaTra
         /// </summary>
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {      
-            string strErr;
+            string strRef;
             int rows = 0, cols = 0;
             // num_values is the number of output cells and sizes both the native buffer and the
             // fill loop below, so it has to be known before the native call.
-            int num_values = Utils.GetOutputCellsCount(out strErr, out rows, out cols, ref context);
+            int num_values = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             
             //Digits array - NOT ianrr, NOT jconstant
             double[] arr;
@@ -220,10 +220,10 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {      
-            string strErr;
+            string strRef;
             int rows = 0, cols = 0;
             // The output cell count sets the size of rc and limits how many cells the loop writes.
-            int num_values = Utils.GetOutputCellsCount(out strErr, out rows, out cols, ref context);
+            int num_values = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             
             //Digits array - NOT ianrr, NOT jconstant
             double[] arr;
@@ -351,11 +351,11 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {      
-            string strErr;
+            string strRef;
             int rows = 0, cols = 0;
             // The output range size decides how many fitted values are requested from the native
             // fit.
-            int num_values = Utils.GetOutputCellsCount(out strErr, out rows, out cols, ref context);
+            int num_values = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             
             //Digits array - NOT ianrr, NOT jconstant
             double[] arr;
@@ -482,10 +482,10 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {      
-            string strErr;
+            string strRef;
             int rows = 0, cols = 0;
             // num_values, rows and cols all come from the calling formula's output range.
-            int num_values = Utils.GetOutputCellsCount(out strErr, out rows, out cols, ref context);
+            int num_values = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             
             //Digits array - NOT ianrr, NOT jconstant
             double[] arr;
@@ -611,11 +611,11 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {      
-            string strErr;
+            string strRef;
             int rows = 0, cols = 0;
             // The output cell count is read before any argument parsing because it sizes the
             // result buffer.
-            int num_values = Utils.GetOutputCellsCount(out strErr, out rows, out cols, ref context);
+            int num_values = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             
             //Digits array - NOT ianrr, NOT jconstant
             double[] arr;
@@ -741,10 +741,10 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {      
-            string strErr;
+            string strRef;
             int rows = 0, cols = 0;
             // Output range dimensions set both the native request size and the fill loop bounds.
-            int num_values = Utils.GetOutputCellsCount(out strErr, out rows, out cols, ref context);
+            int num_values = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             
             //Digits array - NOT ianrr, NOT jconstant
             double[] arr;
