@@ -54,12 +54,12 @@ namespace CyvaTra
         
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string err_out;
-			int h_out = 0, v_out = 0;
-            int OutputCount = Utils.GetOutputCellsCount(out err_out, out h_out, out v_out, ref context);
+            string strRef;
+			int rows = 0, cols = 0;
+            int OutputCount = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             // Rejected only when neither dimension is 1. A single row, a single column or one cell
             // all pass.
-            if ((v_out != 1) && (h_out != 1)) return "Output CellRange must be one-dimensional";
+            if ((cols != 1) && (rows != 1)) return "Output CellRange must be one-dimensional";
 
             double[] data;
             int data_len;
@@ -89,11 +89,11 @@ namespace CyvaTra
                 return Utils.GetFitCoreError();
             }
 
-            CellValue[,] m = new CellValue[h_out, v_out];
+            CellValue[,] m = new CellValue[rows, cols];
             int n = 0;
-            for (int i = 0; i < h_out; i++)
+            for (int i = 0; i < rows; i++)
             {
-                for (int j = 0; j < v_out; j++)
+                for (int j = 0; j < cols; j++)
                 {
                     m[i, j] = rc[n++];
                     // Cells are filled in row-major order until rc_len values are written. For a

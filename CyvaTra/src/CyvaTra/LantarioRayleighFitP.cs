@@ -54,11 +54,11 @@ namespace CyvaTra
         
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string err_out;
-			int h_out = 0, v_out = 0;
-            int OutputCount = Utils.GetOutputCellsCount(out err_out, out h_out, out v_out, ref context);
+            string strRef;
+			int rows = 0, cols = 0;
+            int OutputCount = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             // Rejected only if neither height nor width is 1. Rows, columns and single cells pass.
-            if ((v_out != 1) && (h_out != 1)) return "Output CellRange must be one-dimensional";
+            if ((cols != 1) && (rows != 1)) return "Output CellRange must be one-dimensional";
 
             double[] data;
             int data_len;
@@ -87,11 +87,11 @@ namespace CyvaTra
                 return Utils.GetFitCoreError();
             }
 
-            CellValue[,] m = new CellValue[h_out, v_out];
+            CellValue[,] m = new CellValue[rows, cols];
             int n = 0;
-            for (int i = 0; i < h_out; i++)
+            for (int i = 0; i < rows; i++)
             {
-                for (int j = 0; j < v_out; j++)
+                for (int j = 0; j < cols; j++)
                 {
                     m[i, j] = rc[n++];
                     // With rc_len 1 the loop returns after the first cell. A 1×4 range gets rc[0]
