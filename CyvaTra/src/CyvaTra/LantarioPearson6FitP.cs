@@ -75,12 +75,12 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
           
-            string e_range;
-            int e_count;
-            int e_cols;
-            var outRaw = Utils.GetOutputCellsCount(out e_range, out e_count, out e_cols, ref context);
+            string strRef;
+            int rows;
+            int cols;
+            var outRaw = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
 
-            if (e_cols != 1 && e_count != 1)
+            if (cols != 1 && rows != 1)
             {
                 return "Output CellRange must be one-dimensional";
             }
@@ -131,11 +131,11 @@ namespace CyvaTra
 
             // Cells are filled row by row. For example, a 4x1 range gets rc[0] to rc[2] and its
             // fourth cell is left empty. A 2x1 range gets only rc[0] and rc[1].
-            var result = new CellValue[e_count, e_cols];
+            var result = new CellValue[rows, cols];
             int counter = 0;
-            for (int i = 0; i < e_count; i++)
+            for (int i = 0; i < rows; i++)
             {
-                for (int j = 0; j < e_cols; j++)
+                for (int j = 0; j < cols; j++)
                 {
                     result[i, j] = rc[counter++];
                     // Stop once all three parameters are written, so rc is never read past rc_len.

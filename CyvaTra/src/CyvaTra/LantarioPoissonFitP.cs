@@ -75,12 +75,12 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
           
-            string e_range;
-            int e_count;
-            int e_cols;
-            var outRaw = Utils.GetOutputCellsCount(out e_range, out e_count, out e_cols, ref context);
+            string strRef;
+            int rows;
+            int cols;
+            var outRaw = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
 
-            if (e_cols != 1 && e_count != 1)
+            if (cols != 1 && rows != 1)
             {
                 return "Output CellRange must be one-dimensional";
             }
@@ -131,11 +131,11 @@ namespace CyvaTra
 
             // Only the first cell is filled. For example, a 3x1 range gets rc[0] in its top cell
             // and the other two cells are left empty.
-            var result = new CellValue[e_count, e_cols];
+            var result = new CellValue[rows, cols];
             int counter = 0;
-            for (int i = 0; i < e_count; i++)
+            for (int i = 0; i < rows; i++)
             {
-                for (int j = 0; j < e_cols; j++)
+                for (int j = 0; j < cols; j++)
                 {
                     result[i, j] = rc[counter++];
                     // Returns right after the first cell, because rc_len is 1 and counter reaches

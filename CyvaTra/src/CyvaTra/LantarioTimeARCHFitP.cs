@@ -46,12 +46,12 @@ namespace CyvaTra {
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context) {
 
             // Parameter count
-            string error_msg;
-            int dstRow, dstColumn;
-            int output_cnt = Utils.GetOutputCellsCount(out error_msg, out dstRow, out dstColumn, ref context);
+            string strRef;
+            int rows, cols;
+            int output_cnt = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             // The range must hold exactly four cells and have one row or one column, so 1x4 and
             // 4x1 pass. A 2x2 range fails here even though it also holds four cells.
-            if (output_cnt != params_cnt || (dstRow != 1 && dstColumn != 1))
+            if (output_cnt != params_cnt || (rows != 1 && cols != 1))
                 return string.Format("Error: Output array must be of({0}x2) or(2x{0}) cells size", params_cnt);
 
 
@@ -86,10 +86,10 @@ namespace CyvaTra {
             if (1 != LantarioTimeARCHFitP_LLH_Core(0, out LLH, out double_res[0], out double_res[1], out double_res[2], out double_res[3], data, data_len, (uncertainty ? 1 : 0), (logReturns ? 1 : 0), -1, error_buffer))
                 return Utils.ReturnErrorStr(ref error_buffer);
 
-            CellValue[,] string_res = new CellValue[dstRow, dstColumn];
+            CellValue[,] string_res = new CellValue[rows, cols];
             // Values go down the column when the range is taller than it is wide, otherwise across
             // the row. The order matches the out parameters: mu, omega, b, z0.
-            if (dstRow > dstColumn) {
+            if (rows > cols) {
                 for (int i = 0; i < params_cnt; i++)
                     string_res[i, 0] = double_res[i];
             } else {

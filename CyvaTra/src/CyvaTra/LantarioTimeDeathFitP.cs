@@ -46,11 +46,11 @@ namespace CyvaTra {
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context) {
 
             // Parameter count
-            string error_msg;
-            int dstRow, dstColumn;
-            int output_cnt = Utils.GetOutputCellsCount(out error_msg, out dstRow, out dstColumn, ref context);
+            string strRef;
+            int rows, cols;
+            int output_cnt = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             // Only a 1x1 range passes, because exactly one cell is required.
-            if (output_cnt != params_cnt || (dstRow != 1 && dstColumn != 1))
+            if (output_cnt != params_cnt || (rows != 1 && cols != 1))
                 return string.Format("Error: Output array must be of({0}x2) or(2x{0}) cells size", params_cnt);
 
 
@@ -85,10 +85,10 @@ namespace CyvaTra {
             if (1 != LantarioTimeDeathFitP_LLH_Core(0, out LLH, out double_res[0], data, data_len, (uncertainty ? 1 : 0), (logReturns ? 1 : 0), -1, error_buffer))
                 return Utils.ReturnErrorStr(ref error_buffer);
 
-            CellValue[,] string_res = new CellValue[dstRow, dstColumn];
+            CellValue[,] string_res = new CellValue[rows, cols];
             // For a 1x1 range, rows do not exceed columns, so the value is written at [0,0] by the
             // row branch.
-            if (dstRow > dstColumn) {
+            if (rows > cols) {
                 for (int i = 0; i < params_cnt; i++)
                     string_res[i, 0] = double_res[i];
             } else {
