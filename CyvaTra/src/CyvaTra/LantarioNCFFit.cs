@@ -65,10 +65,10 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             int rowcount, colcount;
-            string formula;
+            string strRef;
             // The size of the output range fixes how many values are requested from the native
             // fit.
-            int total_cells = Utils.GetOutputCellsCount(out formula, out rowcount, out colcount, ref context);
+            int total_cells = Utils.GetOutputCellsCount(out strRef, out rowcount, out colcount, ref context);
 
             if (!CDigitsArray.InitSingleDimArray(parameters[0], out double[] data, out int data_len))
                 return Utils.ReturnErrorStr("Error: data must be a valid array!");

@@ -52,9 +52,9 @@ namespace CyvaTra
         /// </summary>
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string to_return1;
+            string strRef;
             int nRows, nCols;
-            int output_count = Utils.GetOutputCellsCount(out to_return1, out nRows, out nCols, ref context);
+            int output_count = Utils.GetOutputCellsCount(out strRef, out nRows, out nCols, ref context);
 
             // Only a one-cell or two-cell output area is accepted; any other shape returns the
             // area error.
@@ -95,7 +95,7 @@ namespace CyvaTra
             // core and returns false, skipping validation of the other arguments.
             if (Simulation.g_TestOutputsMode == true)
             {
-                AddPrecisionFuncInfo_LIBCore(to_return1, pf_type, idSimul);
+                AddPrecisionFuncInfo_LIBCore(strRef, pf_type, idSimul);
                 return false;
             }
     
@@ -136,7 +136,7 @@ namespace CyvaTra
 
             // The 200 passed as length is below the 400-byte buffer, leaving room past what the
             // core may write.
-            bres = LantarioPrecisionStdev_LIBCore(out rc_est, out rc_cond, to_return1, strVarRef, bValidData, varData, precision, confidence, idSimul, AllSimuls, error_buffer, 200);
+            bres = LantarioPrecisionStdev_LIBCore(out rc_est, out rc_cond, strRef, strVarRef, bValidData, varData, precision, confidence, idSimul, AllSimuls, error_buffer, 200);
             if (1 == bres)
             {
                 //scalar

@@ -69,12 +69,12 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string function_type;
+            string strRef;
             int rows_count = 0;
             int cols_count = 0;
             // The size of the calling cell range fixes how many values are produced; the
             // forecast-periods argument can then override rows_count and cols_count.
-            int samples = Utils.GetOutputCellsCount(out function_type, out rows_count, out cols_count, ref context);
+            int samples = Utils.GetOutputCellsCount(out strRef, out rows_count, out cols_count, ref context);
 
             string error_message = "";
             // Index 4 is where the forecast-periods argument is looked for in this function's

@@ -103,9 +103,9 @@ namespace CyvaTra
         static byte[] error_buffer = new byte[Utils.ERROR_BUFFERS_SIZE];
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string functionname;
+            string strRef;
             int rows = 0, columns = 0;
-            int cells = Utils.GetOutputCellsCount(out functionname, out rows, out columns, ref context);
+            int cells = Utils.GetOutputCellsCount(out strRef, out rows, out columns, ref context);
             string err_msg = "";
 
             // Index 4 is the forecast-periods argument; it can resize rows or columns before the

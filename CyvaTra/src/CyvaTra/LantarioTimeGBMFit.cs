@@ -117,9 +117,9 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             #region DEFAULT
-            string functionname;
+            string strRef;
             int rows = 0, columns = 0;
-            int cells = Utils.GetOutputCellsCount(out functionname, out rows, out columns, ref context);
+            int cells = Utils.GetOutputCellsCount(out strRef, out rows, out columns, ref context);
             string err_msg = "";
 
             // Index 6 is the forecast-periods argument.

@@ -97,12 +97,12 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
 
-            string Message;
+            string strRef;
             int FutureDataRows = 0;
             int FutureDataCols = 0;
             // Output shape defaults to the size of the range holding the formula; the
             // ForecastPeriods argument may replace it further down.
-            int outCount = Utils.GetOutputCellsCount(out Message, out FutureDataRows, out FutureDataCols, ref context);
+            int outCount = Utils.GetOutputCellsCount(out strRef, out FutureDataRows, out FutureDataCols, ref context);
 
             //Load array:
 

@@ -90,11 +90,11 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
 
-            string Message;
+            string strRef;
             int FutureDataRows = 0;
             int FutureDataCols = 0;
             // Output shape comes from the calling range unless ForecastPeriods overrides it below.
-            int outCount = Utils.GetOutputCellsCount(out Message, out FutureDataRows, out FutureDataCols, ref context);
+            int outCount = Utils.GetOutputCellsCount(out strRef, out FutureDataRows, out FutureDataCols, ref context);
 
             //Load array:
 

@@ -60,10 +60,10 @@ namespace CyvaTra
         /// </summary>
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string errorMsg;
+            string strRef;
             int outputRowCount = 0;
             int outputColCount = 0;
-            int outputCellsCount = Utils.GetOutputCellsCount(out errorMsg, out outputRowCount, out outputColCount, ref context);
+            int outputCellsCount = Utils.GetOutputCellsCount(out strRef, out outputRowCount, out outputColCount, ref context);
             // Rejects only a range with more than one row and more than one column. A single cell
             // passes, and then holds only the first fitted parameter.
             if (outputColCount != 1 && outputRowCount != 1) return "Output CellRange must be one-dimensional";

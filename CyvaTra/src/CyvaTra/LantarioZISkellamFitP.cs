@@ -74,8 +74,8 @@ namespace CyvaTra
         {
             // Check number of OUTPUT cells
             int nb_rows = 0, nb_cols = 0;
-            string reason;
-            int ret = Utils.GetOutputCellsCount(out reason, out nb_rows, out nb_cols, ref context);
+            string strRef;
+            int ret = Utils.GetOutputCellsCount(out strRef, out nb_rows, out nb_cols, ref context);
             // A range is accepted if either dimension is 1, so both a row and a column work; a 2x3
             // range is rejected.
             if ((nb_cols != 1) && (nb_rows != 1))

@@ -70,8 +70,8 @@ namespace CyvaTra
         {
             // Check number of OUTPUT cells
             int nb_rows = 0, nb_cols = 0;
-            string reason;
-            int ret = Utils.GetOutputCellsCount(out reason, out nb_rows, out nb_cols, ref context);
+            string strRef;
+            int ret = Utils.GetOutputCellsCount(out strRef, out nb_rows, out nb_cols, ref context);
             // Passes when there is one row or one column, including a single cell.
             if ((nb_cols != 1) && (nb_rows != 1))
                 return "Output CellRange must be one-dimensional";

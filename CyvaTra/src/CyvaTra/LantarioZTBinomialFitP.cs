@@ -69,8 +69,8 @@ namespace CyvaTra
         {
             // Check number of OUTPUT cells
             int nb_rows = 0, nb_cols = 0;
-            string reason;
-            int ret = Utils.GetOutputCellsCount(out reason, out nb_rows, out nb_cols, ref context);
+            string strRef;
+            int ret = Utils.GetOutputCellsCount(out strRef, out nb_rows, out nb_cols, ref context);
             // Accepts a row, a column or a single cell; a block with both dimensions above 1
             // returns a message.
             if ((nb_cols != 1) && (nb_rows != 1))

@@ -92,11 +92,11 @@ namespace CyvaTra
         {
             int ColCount;
             int RowCount;
-            string StrWhatHappened;
+            string strRef;
 
             // The size of the range the formula was entered into decides how many cells the result
             // array has.
-            Utils.GetOutputCellsCount(out StrWhatHappened, out RowCount, out ColCount, ref context);
+            Utils.GetOutputCellsCount(out strRef, out RowCount, out ColCount, ref context);
 
             // The fitted parameters are laid out along one row or one column. A range that is
             // neither gets a message string and no fit is run.
@@ -217,9 +217,9 @@ namespace CyvaTra
         {
             int ColCount;
             int RowCount;
-            string StrWhatHappened;
+            string strRef;
 
-            Utils.GetOutputCellsCount(out StrWhatHappened, out RowCount, out ColCount, ref context);
+            Utils.GetOutputCellsCount(out strRef, out RowCount, out ColCount, ref context);
 
             // The output must be a single row or a single column. Otherwise a message string is
             // returned before any fitting.
@@ -329,9 +329,9 @@ namespace CyvaTra
         {
             int ColCount;
             int RowCount;
-            string StrWhatHappened;
+            string strRef;
 
-            Utils.GetOutputCellsCount(out StrWhatHappened, out RowCount, out ColCount, ref context);
+            Utils.GetOutputCellsCount(out strRef, out RowCount, out ColCount, ref context);
 
             // Only a single row or column can hold the parameter list. Any other shape returns a
             // message string.
@@ -438,9 +438,9 @@ namespace CyvaTra
         {
             int ColCount;
             int RowCount;
-            string StrWhatHappened;
+            string strRef;
 
-            Utils.GetOutputCellsCount(out StrWhatHappened, out RowCount, out ColCount, ref context);
+            Utils.GetOutputCellsCount(out strRef, out RowCount, out ColCount, ref context);
 
             // The output shape must be a single row or column. Otherwise a message string is
             // returned.
@@ -548,9 +548,9 @@ namespace CyvaTra
         {
             int ColCount;
             int RowCount;
-            string StrWhatHappened;
+            string strRef;
 
-            Utils.GetOutputCellsCount(out StrWhatHappened, out RowCount, out ColCount, ref context);
+            Utils.GetOutputCellsCount(out strRef, out RowCount, out ColCount, ref context);
 
             // The output must be one row or one column. Any other shape returns a message string.
             if (RowCount != 1 && ColCount != 1)
@@ -655,9 +655,9 @@ namespace CyvaTra
         {
             int ColCount;
             int RowCount;
-            string StrWhatHappened;
+            string strRef;
 
-            Utils.GetOutputCellsCount(out StrWhatHappened, out RowCount, out ColCount, ref context);
+            Utils.GetOutputCellsCount(out strRef, out RowCount, out ColCount, ref context);
 
             // Only a single row or column is accepted. Any other shape returns a message string
             // before fitting.

@@ -67,12 +67,12 @@ namespace CyvaTra
         /// </summary>
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            String strMin = "";
+            String strRef = "";
             int rows = 0;
             int columns = 0;
             // rows and columns describe the caller's cell area. outputCellsCount sizes the result
             // buffer and limits how many values are written back.
-            int outputCellsCount = Utils.GetOutputCellsCount(out strMin, out rows, out columns, ref context);
+            int outputCellsCount = Utils.GetOutputCellsCount(out strRef, out rows, out columns, ref context);
 
             double[] data;
             Int32 data_len;
@@ -191,10 +191,10 @@ namespace CyvaTra
         /// </summary>
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            String strMin = "";
+            String strRef = "";
             int rows = 0;
             int columns = 0;
-            int outputCellsCount = Utils.GetOutputCellsCount(out strMin, out rows, out columns, ref context);
+            int outputCellsCount = Utils.GetOutputCellsCount(out strRef, out rows, out columns, ref context);
 
             double[] data;
             Int32 data_len;
@@ -302,12 +302,12 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            String strMin = "";
+            String strRef = "";
             int rows = 0;
             int columns = 0;
             // The size of the caller's area decides both the rc length and how much is written
             // back.
-            int outputCellsCount = Utils.GetOutputCellsCount(out strMin, out rows, out columns, ref context);
+            int outputCellsCount = Utils.GetOutputCellsCount(out strRef, out rows, out columns, ref context);
 
             double[] data;
             Int32 data_len;
@@ -411,10 +411,10 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            String strMin = "";
+            String strRef = "";
             int rows = 0;
             int columns = 0;
-            int outputCellsCount = Utils.GetOutputCellsCount(out strMin, out rows, out columns, ref context);
+            int outputCellsCount = Utils.GetOutputCellsCount(out strRef, out rows, out columns, ref context);
 
             double[] data;
             Int32 data_len;
@@ -518,10 +518,10 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            String strMin = "";
+            String strRef = "";
             int rows = 0;
             int columns = 0;
-            int outputCellsCount = Utils.GetOutputCellsCount(out strMin, out rows, out columns, ref context);
+            int outputCellsCount = Utils.GetOutputCellsCount(out strRef, out rows, out columns, ref context);
 
             double[] data;
             Int32 data_len;
@@ -636,10 +636,10 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            String strMin = "";
+            String strRef = "";
             int rows = 0;
             int columns = 0;
-            int outputCellsCount = Utils.GetOutputCellsCount(out strMin, out rows, out columns, ref context);
+            int outputCellsCount = Utils.GetOutputCellsCount(out strRef, out rows, out columns, ref context);
 
             double[] data;
             Int32 data_len;
