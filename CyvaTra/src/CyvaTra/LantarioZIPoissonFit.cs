@@ -72,12 +72,12 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string outputName;
-            int dlgChoice = 0;
-            int outputType = 0;
-            // The output shape comes from the calling context. dlgChoice rows times outputType
-            // columns are filled, capped at outputCells values.
-            int outputCells = Utils.GetOutputCellsCount(out outputName, out dlgChoice, out outputType, ref context);
+            string strRef;
+            int rows = 0;
+            int cols = 0;
+            // The output shape comes from the calling context. rows times cols
+            // cells are filled, capped at outputCells values.
+            int outputCells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             if (!CDigitsArray.InitSingleDimArray(parameters[0], out double[] dataArray, out int dataCount))
                 return Utils.ReturnErrorStr("Error: data must be a valid array!");
 
@@ -112,13 +112,13 @@ namespace CyvaTra
                 return Utils.GetFitCoreError();
             }
 
-            CellValue[,] cv = new CellValue[dlgChoice, outputType];
+            CellValue[,] cv = new CellValue[rows, cols];
             int id = 0;
             // Cells are filled row by row. For example, with 2 rows, 3 columns and 5 outputs,
             // cells (0,0)..(1,1) get res[0..4], and (1,2) is left at its default.
-            for (int r = 0; r < dlgChoice; r++)
+            for (int r = 0; r < rows; r++)
             {
-                for (int c = 0; c < outputType; c++)
+                for (int c = 0; c < cols; c++)
                 {
                     cv[r, c] = res[id++];
                     if (id == outputCells)

@@ -73,12 +73,12 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string outputName;
-            int dlgChoice = 0;
-            int outputType = 0;
-            // The context gives the output grid, dlgChoice rows by outputType columns, and the
+            string strRef;
+            int rows = 0;
+            int cols = 0;
+            // The context gives the output grid, rows by cols, and the
             // number of values to fill.
-            int outputCells = Utils.GetOutputCellsCount(out outputName, out dlgChoice, out outputType, ref context);
+            int outputCells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             if (!CDigitsArray.InitSingleDimArray(parameters[0], out double[] dataArray, out int dataCount))
                 return Utils.ReturnErrorStr("Error: data must be a valid array!");
 
@@ -121,13 +121,13 @@ namespace CyvaTra
                 return Utils.GetFitCoreError();
             }
 
-            CellValue[,] cv = new CellValue[dlgChoice, outputType];
+            CellValue[,] cv = new CellValue[rows, cols];
             int id = 0;
             // Row-major fill that stops after outputCells values. For example, 2×3 cells with 4
             // results fill row 0 and (1,0) only.
-            for (int r = 0; r < dlgChoice; r++)
+            for (int r = 0; r < rows; r++)
             {
-                for (int c = 0; c < outputType; c++)
+                for (int c = 0; c < cols; c++)
                 {
                     cv[r, c] = res[id++];
                     if (id == outputCells)

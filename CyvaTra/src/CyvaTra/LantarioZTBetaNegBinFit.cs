@@ -73,12 +73,12 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string outputName;
-            int dlgChoice = 0;
-            int outputType = 0;
-            // The context sets the output grid, dlgChoice rows by outputType columns, and caps the
+            string strRef;
+            int rows = 0;
+            int cols = 0;
+            // The context sets the output grid, rows by cols, and caps the
             // values at outputCells.
-            int outputCells = Utils.GetOutputCellsCount(out outputName, out dlgChoice, out outputType, ref context);
+            int outputCells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             if (!CDigitsArray.InitSingleDimArray(parameters[0], out double[] dataArray, out int dataCount))
                 return Utils.ReturnErrorStr("Error: data must be a valid array!");
 
@@ -119,13 +119,13 @@ namespace CyvaTra
                 return Utils.GetFitCoreError();
             }
 
-            CellValue[,] cv = new CellValue[dlgChoice, outputType];
+            CellValue[,] cv = new CellValue[rows, cols];
             int id = 0;
             // Row-major fill that stops once outputCells values are placed. For example, 2×2 cells
             // with 3 results leave (1,1) at its default.
-            for (int r = 0; r < dlgChoice; r++)
+            for (int r = 0; r < rows; r++)
             {
-                for (int c = 0; c < outputType; c++)
+                for (int c = 0; c < cols; c++)
                 {
                     cv[r, c] = res[id++];
                     if (id == outputCells)
