@@ -44,9 +44,9 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             string strAddress;
-            int firstRow, firstCol;
+            int rows, cols;
             // Exactly one output cell is required, because the result is a single object.
-            int nCells = Utils.GetOutputCellsCount(out strAddress, out firstRow, out firstCol, ref context);
+            int nCells = Utils.GetOutputCellsCount(out strAddress, out rows, out cols, ref context);
             if (nCells != 1)
                 return "Error: Please select 1 cell";
 

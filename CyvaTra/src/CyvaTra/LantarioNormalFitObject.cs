@@ -84,13 +84,13 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string sheetName;
-            int startColumn = 0;
-            int startRow = 0;
+            string strRef;
+            int rows = 0;
+            int cols = 0;
             // The result is a single object, so any output selection other than exactly one cell
             // is rejected.
-            var count = Utils.GetOutputCellsCount(out sheetName,
-    out startColumn, out startRow, ref context);
+            var count = Utils.GetOutputCellsCount(out strRef,
+    out rows, out cols, ref context);
             if (count != 1)
                 return "Error: Please select 1 cell";
 
@@ -145,7 +145,7 @@ namespace CyvaTra
                 }
             }
             // errors is null when uncertainty was not requested.
-            return Utils.ReturnDistributionFitObject(sheetName, "LantarioNormal", rc, errors, rc_len,data, data_len);
+            return Utils.ReturnDistributionFitObject(strRef, "LantarioNormal", rc, errors, rc_len,data, data_len);
         }
 
         #endregion #IFunction Members

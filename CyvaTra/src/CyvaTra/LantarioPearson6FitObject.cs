@@ -80,11 +80,11 @@ namespace CyvaTra
 
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string sheetName;
-            int startColumn = 0;
-            int startRow = 0;
-            var count = Utils.GetOutputCellsCount(out sheetName,
-    out startColumn, out startRow, ref context);
+            string strRef;
+            int rows = 0;
+            int cols = 0;
+            var count = Utils.GetOutputCellsCount(out strRef,
+    out rows, out cols, ref context);
             if (count != 1)
                 return "Error: Please select 1 cell";
 
@@ -133,7 +133,7 @@ namespace CyvaTra
                 }
             }
             // The object is tagged "LantarioPearson6". errors remains null without uncertainty.
-            return Utils.ReturnDistributionFitObject(sheetName, "LantarioPearson6", rc, errors, rc_len, data, data_len);
+            return Utils.ReturnDistributionFitObject(strRef, "LantarioPearson6", rc, errors, rc_len, data, data_len);
         }
 
         #endregion #IFunction Members

@@ -59,9 +59,9 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             string output_address;
-            int tmp = 0;
+            int row_count = 0;
             int column_count = 0;
-            int output_count = Utils.GetOutputCellsCount(out output_address, out tmp, out column_count, ref context);
+            int output_count = Utils.GetOutputCellsCount(out output_address, out row_count, out column_count, ref context);
 
             // The fit object is keyed to one output address, so exactly one cell must be selected.
             if (output_count != 1)

@@ -64,8 +64,8 @@ namespace CyvaTra
         { get { return true; } }
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string sheetName; int rowIdx = 0; int colIdx = 0;
-            int cells = Utils.GetOutputCellsCount(out sheetName, out rowIdx, out colIdx, ref context);
+            string strRef; int rows = 0; int cols = 0;
+            int cells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             // The result is one fit object, so the formula must occupy exactly one cell. An array
             // formula spread over several cells is rejected.
             if (cells != 1) return "Error: Please select 1 cell";
@@ -103,7 +103,7 @@ namespace CyvaTra
             }
             // rcU stays null unless uncertainty was requested; the fit object receives both
             // parameter sets together with the source data and the sheet name.
-            return Utils.ReturnDistributionFitObject(sheetName, "LantarioSkellam", rc, rcU, rc_len, data, data_len);
+            return Utils.ReturnDistributionFitObject(strRef, "LantarioSkellam", rc, rcU, rc_len, data, data_len);
         }
         string IFunction.GetName(CultureInfo culture) { return functionName; }       
     }
@@ -147,8 +147,8 @@ namespace CyvaTra
         { get { return true; } }
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string sheetName; int rowIdx = 0; int colIdx = 0;
-            int cells = Utils.GetOutputCellsCount(out sheetName, out rowIdx, out colIdx, ref context);
+            string strRef; int rows = 0; int cols = 0;
+            int cells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             if (cells != 1) return "Error: Please select 1 cell";
             double[] data;
             int data_len;
@@ -171,7 +171,7 @@ namespace CyvaTra
                 if (1 != LantarioSkewNormalFitP_Core(rcU, rc_len, data, data_len, new int[1] { 1 }, tl, tr))
                 { return Utils.GetFitCoreError(); }
             }
-            return Utils.ReturnDistributionFitObject(sheetName, "LantarioSkewNormal", rc, rcU, rc_len, data, data_len);
+            return Utils.ReturnDistributionFitObject(strRef, "LantarioSkewNormal", rc, rcU, rc_len, data, data_len);
         }
         string IFunction.GetName(CultureInfo culture) { return functionName; }       
     }
@@ -215,8 +215,8 @@ namespace CyvaTra
         { get { return true; } }
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string sheetName; int rowIdx = 0; int colIdx = 0;
-            int cells = Utils.GetOutputCellsCount(out sheetName, out rowIdx, out colIdx, ref context);
+            string strRef; int rows = 0; int cols = 0;
+            int cells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             if (cells != 1) return "Error: Please select 1 cell";
             double[] data;
             int data_len;
@@ -239,7 +239,7 @@ namespace CyvaTra
                 if (1 != LantarioSlashFitP_Core(rcU, rc_len, data, data_len, new int[1] { 1 }, tl, tr))
                 { return Utils.GetFitCoreError(); }
             }
-            return Utils.ReturnDistributionFitObject(sheetName, "LantarioSlash", rc, rcU, rc_len, data, data_len);
+            return Utils.ReturnDistributionFitObject(strRef, "LantarioSlash", rc, rcU, rc_len, data, data_len);
         }
         string IFunction.GetName(CultureInfo culture) { return functionName; }       
     }
@@ -284,8 +284,8 @@ namespace CyvaTra
         { get { return true; } }
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string sheetName; int rowIdx = 0; int colIdx = 0;
-            int cells = Utils.GetOutputCellsCount(out sheetName, out rowIdx, out colIdx, ref context);
+            string strRef; int rows = 0; int cols = 0;
+            int cells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             if (cells != 1) return "Error: Please select 1 cell";
             double[] data;
             int data_len;
@@ -308,7 +308,7 @@ namespace CyvaTra
                 if (1 != LantarioStudent3FitP_Core(rcU, rc_len, data, data_len, new int[1] { 1 }, tl, tr))
                 { return Utils.GetFitCoreError(); }
             }
-            return Utils.ReturnDistributionFitObject(sheetName, "LantarioStudent3", rc, rcU, rc_len, data, data_len);
+            return Utils.ReturnDistributionFitObject(strRef, "LantarioStudent3", rc, rcU, rc_len, data, data_len);
         }
         string IFunction.GetName(CultureInfo culture) { return functionName; }       
     }
@@ -356,8 +356,8 @@ namespace CyvaTra
         { get { return true; } }
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string sheetName; int rowIdx = 0; int colIdx = 0;
-            int cells = Utils.GetOutputCellsCount(out sheetName, out rowIdx, out colIdx, ref context);
+            string strRef; int rows = 0; int cols = 0;
+            int cells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             if (cells != 1) return "Error: Please select 1 cell";
             double[] data;
             int data_len;
@@ -380,7 +380,7 @@ namespace CyvaTra
                 if (1 != LantarioStudentFitP_Core(rcU, rc_len, data, data_len, new int[1] { 1 }, tl, tr))
                 { return Utils.GetFitCoreError(); }
             }
-            return Utils.ReturnDistributionFitObject(sheetName, "LantarioStudent", rc, rcU, rc_len, data, data_len);
+            return Utils.ReturnDistributionFitObject(strRef, "LantarioStudent", rc, rcU, rc_len, data, data_len);
         }
         string IFunction.GetName(CultureInfo culture) { return functionName; }       
     }
@@ -438,8 +438,8 @@ namespace CyvaTra
         { get { return true; } }
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string sheetName; int rowIdx = 0; int colIdx = 0;
-            int cells = Utils.GetOutputCellsCount(out sheetName, out rowIdx, out colIdx, ref context);
+            string strRef; int rows = 0; int cols = 0;
+            int cells = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
             if (cells != 1) return "Error: Please select 1 cell";
             double[] data;
             int data_len;
@@ -469,7 +469,7 @@ namespace CyvaTra
 
             // The distribution name passed here tags the fit object, and it must match the name
             // the fit object expects.
-            return Utils.ReturnDistributionFitObject(sheetName, "LantarioTriangle", rc, rcU, rc_len, data, data_len);
+            return Utils.ReturnDistributionFitObject(strRef, "LantarioTriangle", rc, rcU, rc_len, data, data_len);
         }
         string IFunction.GetName(CultureInfo culture) { return functionName; }       
     }
