@@ -61,12 +61,12 @@ namespace CyvaTra
         }
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string cachedResult;
-            int cachedFitNum = 0; //to identify fit object
-            int cachedFitNum_original = 0; //to make sure the cached fit object is the same as the one in listbox in dialog
+            string strRef;
+            int rows = 0;
+            int cols = 0;
 
             // Gives the cache key used below to store the fit statistics.
-            int output_rows_count = Utils.GetOutputCellsCount(out cachedResult, out cachedFitNum, out cachedFitNum_original, ref context);
+            int output_rows_count = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
 
             double[] data;
             Int32 data_len;
@@ -202,8 +202,8 @@ namespace CyvaTra
                 resultString = resultString + (bFutureInRows ? "TRUE" : "FALSE") + ")";
 
                 //to identify fit object
-                Utils.FitStatsCache_AddCommon_LIBCore(cachedResult, stats, resultString);
-                return Utils.ReturnFitObject(cachedResult, resultString, stats);
+                Utils.FitStatsCache_AddCommon_LIBCore(strRef, stats, resultString);
+                return Utils.ReturnFitObject(strRef, resultString, stats);
             }
         }
         string IFunction.GetName(CultureInfo culture)

@@ -54,9 +54,9 @@ namespace CyvaTra
         public ParameterValue Evaluate(IList<ParameterValue> parameters, EvaluationContext context) {
            
             string functionAddress;
-            int functionLocalRow;
-            int functionLocalCol;
-            int  output_count = Utils.GetOutputCellsCount(out functionAddress, out functionLocalRow, out functionLocalCol, ref context);
+            int rows;
+            int cols;
+            int  output_count = Utils.GetOutputCellsCount(out functionAddress, out rows, out cols, ref context);
             double[] data;
             int data_len;
             int data_h;
@@ -88,7 +88,7 @@ namespace CyvaTra
             // The output needs 1 row of means, n rows of Phi, n rows of covariance and 1 row of
             // y0, with n columns. For 3 series that is 8 x 3. The size check runs before rotation
             // because it only uses series_count.
-            if (functionLocalCol != series_count || (functionLocalRow != series_count * 2 + 2))
+            if (cols != series_count || (rows != series_count * 2 + 2))
             {
                 return string.Format("Error: for selected historical values output array size must be {0} x {1}", series_count * 2 + 2, series_count);
             }
@@ -114,9 +114,9 @@ namespace CyvaTra
                 return Utils.ReturnErrorStr(ref error_buffer);
 
             // Fill the array to spit out:
-            CellValue[,] result = new CellValue[functionLocalRow, functionLocalCol];
+            CellValue[,] result = new CellValue[rows, cols];
             // The two null arguments are the unused slots of the shared fill helper.
-            Utils.FillResultFromArrays(ref result, functionLocalRow, functionLocalCol,
+            Utils.FillResultFromArrays(ref result, rows, cols,
                                            Means, Phi, CovMatrix, y0, null, null);
 
             return result;

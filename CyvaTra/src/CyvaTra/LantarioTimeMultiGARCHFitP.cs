@@ -57,9 +57,9 @@ namespace CyvaTra
         public ParameterValue Evaluate(IList<ParameterValue> parameters, EvaluationContext context) {
            
             string functionAddress;
-            int functionLocalRow;
-            int functionLocalCol;
-            int  output_count = Utils.GetOutputCellsCount(out functionAddress, out functionLocalRow, out functionLocalCol, ref context);
+            int rows;
+            int cols;
+            int  output_count = Utils.GetOutputCellsCount(out functionAddress, out rows, out cols, ref context);
             double[] data;
             int data_len;
             int data_h;
@@ -90,7 +90,7 @@ namespace CyvaTra
             int series_count = bDataInRows ? data_h : data_w;
             // The output needs 1 row of means, n rows each of a, b, c and h_last, then 1 row of
             // e_last, with n columns. For 3 series that is 14 x 3.
-            if (functionLocalCol != series_count || (functionLocalRow != series_count * 4 + 2))
+            if (cols != series_count || (rows != series_count * 4 + 2))
             {
                 return string.Format("Error: for selected historical values output array size must be {0} x {1}", series_count * 4 + 2, series_count);
             }
@@ -121,9 +121,9 @@ namespace CyvaTra
                 return Utils.ReturnErrorStr(ref error_buffer);
 
             // Fill the array to spit out:
-            CellValue[,] result = new CellValue[functionLocalRow, functionLocalCol];
+            CellValue[,] result = new CellValue[rows, cols];
             // The order of the arrays here sets the order of the rows in the output block.
-            Utils.FillResultFromArrays(ref result, functionLocalRow, functionLocalCol,
+            Utils.FillResultFromArrays(ref result, rows, cols,
                                            Means, a, b, c, h_last, e_last);
 
             return result;

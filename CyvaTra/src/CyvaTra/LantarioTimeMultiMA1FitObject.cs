@@ -63,11 +63,11 @@ namespace CyvaTra
         // Computes the function value.
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string headerData;
-            int nr_stat_functions = 1;
-            int fit_index_COMMON = 0;
+            string strRef;
+            int rows = 1;
+            int cols = 0;
             //
-            int fit_index_stats = Utils.GetOutputCellsCount(out headerData, out nr_stat_functions, out fit_index_COMMON, ref context);
+            int fit_index_stats = Utils.GetOutputCellsCount(out strRef, out rows, out cols, ref context);
 
             //
             double[] data;
@@ -225,12 +225,12 @@ namespace CyvaTra
             // bNotCalcLLH
             tmp_str += (bFutureDataInRows ? "TRUE" : "FALSE") + ")"; // don not forget closing parantheses
             //
-            Utils.FitStatsCache_AddCommon_LIBCore(headerData, fit_stats, tmp_str, null);
+            Utils.FitStatsCache_AddCommon_LIBCore(strRef, fit_stats, tmp_str, null);
 
 
             //
             // Finally return the fit object
-            return Utils.ReturnFitObject(headerData, tmp_str, fit_stats);
+            return Utils.ReturnFitObject(strRef, tmp_str, fit_stats);
 
         }
     }

@@ -70,9 +70,9 @@ namespace CyvaTra
         public ParameterValue Evaluate(IList<ParameterValue> parameters, EvaluationContext context) {
            
             string functionAddress;
-            int functionLocalRow;
-            int functionLocalCol;
-            int  output_count = Utils.GetOutputCellsCount(out functionAddress, out functionLocalRow, out functionLocalCol, ref context);
+            int rows;
+            int cols;
+            int  output_count = Utils.GetOutputCellsCount(out functionAddress, out rows, out cols, ref context);
             double[] data;
             int data_len;
             int data_h;
