@@ -72,9 +72,9 @@ namespace CyvaTra
             IList<ParameterValue> parameters, EvaluationContext context)
         {
             //----------------------------------------------------------------------
-            int defaultInputCellsCount = 0;
-            int defaultOutputCellsCount = 0;
-            int cells_count = Utils.GetOutputCellsCount(out defaultInputCellsCount, out defaultOutputCellsCount, ref context);
+            int rows = 0;
+            int cols = 0;
+            int cells_count = Utils.GetOutputCellsCount(out rows, out cols, ref context);
             //----------------------------------------------------------------------
 
             //---------------------------------------------------------------------
