@@ -59,22 +59,22 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
 
-            int w, h, maxSize, minSize;
+            int rows, cols, maxSize, minSize;
             // rc is not checked; only the width and height are used.
-            int rc = Utils.GetOutputCellsCount(out w, out h, ref context);
+            int rc = Utils.GetOutputCellsCount(out rows, out cols, ref context);
             
-            if (w > h)
+            if (rows > cols)
             {
-                maxSize = w;
-                minSize = h;
+                maxSize = rows;
+                minSize = cols;
             }
             else
             {
-                maxSize = h;
-                minSize = w;
+                maxSize = cols;
+                minSize = rows;
             }
 
-            // Allowed shapes: 4 by 1 or 4 by 2 in either orientation; e.g. w 4, h 2 gives maxSize
+            // Allowed shapes: 4 by 1 or 4 by 2 in either orientation; e.g. rows 4, cols 2 gives maxSize
             // 4, minSize 2 and passes, while 3 by 2 fails.
             if ((maxSize != 4 || minSize != 2) && (maxSize != 4 || minSize != 1))
                 return "Output area must be 2x4(4x2) or 1x4(4x1)";
@@ -143,8 +143,8 @@ namespace CyvaTra
 
 
             double SimMean, SimVariance, SimSkewness, SimKurtosis;
-            // Indexed [w, h], so when w > h the first index runs over the four statistics.
-            CellValue[,] rez = new CellValue[w,h];
+            // Indexed [rows, cols], so when rows > cols the first index runs over the four statistics.
+            CellValue[,] rez = new CellValue[rows,cols];
             byte bNoSimResult;
 
             byte b = LantarioSimMoments_LIBCore(out bNoSimResult, out SimMean, out SimVariance, out SimSkewness, out SimKurtosis, strFncRef, strVarRef, bValidData, data, idSim, AllSimuls, error_buffer, 200);
@@ -156,7 +156,7 @@ namespace CyvaTra
             // Utils.NO_SIMRESULTS.
             if (0 == bNoSimResult)
             {                
-                if (w > h)
+                if (rows > cols)
                 {
                     // Labels appear only in the 2-wide layout, and they take index 0, so the
                     // values always go to index minSize - 1: 1 with labels, 0 without.
@@ -292,7 +292,7 @@ namespace CyvaTra
             {
                 // With no simulation results the labels still appear, so the layout matches the
                 // results case.
-                if (w > h)
+                if (rows > cols)
                 {
                     if (minSize == 2)
                     {

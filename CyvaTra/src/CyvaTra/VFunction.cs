@@ -103,11 +103,11 @@ namespace CyvaTra
                 }
             }
 
-            // GetOutputCellsCount overwrites c and r. They are the sizes of the first and second
+            // GetOutputCellsCount overwrites rows and cols. They are the sizes of the first and second
             // dimensions of the returned array.
-            int c = 1;
-            int r = 1;
-            int nCellCount = Utils.GetOutputCellsCount(out c, out r, ref context);
+            int rows = 1;
+            int cols = 1;
+            int nCellCount = Utils.GetOutputCellsCount(out rows, out cols, ref context);
             byte uRes = 0;
             if (nCellCount == 1)
             {
@@ -163,17 +163,17 @@ namespace CyvaTra
                 return Utils.ReturnErrorStr(ref error_buffer);
             }
             
-            // The flat buffer is laid out with r values per c index. For example, with c=2 and
-            // r=3, rca[0..2] fill rcv[0,0..2] and rca[3..5] fill rcv[1,0..2]. Changing the loop
+            // The flat buffer is laid out with cols values per row index. For example, with rows=2 and
+            // cols=3, rca[0..2] fill rcv[0,0..2] and rca[3..5] fill rcv[1,0..2]. Changing the loop
             // order changes where each sample lands.
-            CellValue[,] rcv = new CellValue[c, r];
+            CellValue[,] rcv = new CellValue[rows, cols];
             int offs = 0;
-            for (int ic = 0; ic < c; ic++)
+            for (int irow = 0; irow < rows; irow++)
             {
-                for (int ir = 0; ir < r; ir++)
+                for (int icol = 0; icol < cols; icol++)
                 {
                     // return_distrib_value handles the marker conversion for each array element.
-                    rcv[ic, ir] = Utils.return_distrib_value(rca[offs++]);
+                    rcv[irow, icol] = Utils.return_distrib_value(rca[offs++]);
                 }
             }
 
@@ -270,9 +270,9 @@ namespace CyvaTra
                 }
             }
 
-            int c = 1;
-            int r = 1;
-            int nCellCount = Utils.GetOutputCellsCount(out c, out r, ref context);
+            int rows = 1;
+            int cols = 1;
+            int nCellCount = Utils.GetOutputCellsCount(out rows, out cols, ref context);
             byte uRes = 0;
             if (nCellCount == 1)
             {
@@ -322,15 +322,15 @@ namespace CyvaTra
                 return Utils.ReturnErrorStr(ref error_buffer);
             }
             
-            // The samples fill r cells per c index in buffer order. For example, with c=2 and r=2,
+            // The samples fill cols cells per row index in buffer order. For example, with rows=2 and cols=2,
             // rca[2] goes to rcv[1,0].
-            CellValue[,] rcv = new CellValue[c, r];
+            CellValue[,] rcv = new CellValue[rows, cols];
             int offs = 0;
-            for (int ic = 0; ic < c; ic++)
+            for (int irow = 0; irow < rows; irow++)
             {
-                for (int ir = 0; ir < r; ir++)
+                for (int icol = 0; icol < cols; icol++)
                 {
-                    rcv[ic, ir] = Utils.return_distrib_value(rca[offs++]);
+                    rcv[irow, icol] = Utils.return_distrib_value(rca[offs++]);
                 }
             }
 
@@ -433,9 +433,9 @@ namespace CyvaTra
                 }
             }
 
-            int c = 1;
-            int r = 1;
-            int nCellCount = Utils.GetOutputCellsCount(out c, out r, ref context);
+            int rows = 1;
+            int cols = 1;
+            int nCellCount = Utils.GetOutputCellsCount(out rows, out cols, ref context);
             byte uRes = 0;
             if (nCellCount == 1)
             {
@@ -486,15 +486,15 @@ namespace CyvaTra
                 return Utils.ReturnErrorStr(ref error_buffer);
             }
             
-            // The samples fill r cells per c index in buffer order, matching the order of the flat
+            // The samples fill cols cells per row index in buffer order, matching the order of the flat
             // buffer.
-            CellValue[,] rcv = new CellValue[c, r];
+            CellValue[,] rcv = new CellValue[rows, cols];
             int offs = 0;
-            for (int ic = 0; ic < c; ic++)
+            for (int irow = 0; irow < rows; irow++)
             {
-                for (int ir = 0; ir < r; ir++)
+                for (int icol = 0; icol < cols; icol++)
                 {
-                    rcv[ic, ir] = Utils.return_distrib_value(rca[offs++]);
+                    rcv[irow, icol] = Utils.return_distrib_value(rca[offs++]);
                 }
             }
 
