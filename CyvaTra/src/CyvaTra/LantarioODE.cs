@@ -149,11 +149,11 @@ namespace CyvaTra
                 if (Utils.GetDefaultArgBool(parameters[10], ref l_bShowExtremum))
                     return "Error: ShowExtremum must be TRUE or FALSE (1 or 0)";
             }
-            int lrow, lcol;
+            int rows, cols;
             // The size of the caller's output range is passed to the engine and fixes the bounds
-            // of cellArray, so every write below must stay inside lrow by lcol.
-            int numOutputCells = Utils.GetOutputCellsCount(out lrow, out lcol, ref context);
-            CellValue[,] cellArray = new CellValue[lrow, lcol];
+            // of cellArray, so every write below must stay inside rows by cols.
+            int numOutputCells = Utils.GetOutputCellsCount(out rows, out cols, ref context);
+            CellValue[,] cellArray = new CellValue[rows, cols];
             IntPtr engine = LantarioODE_CreateEngine_LIBCore();
             Int32 l_nCountEq;
             // Optional slots past the supplied count are sent as null rather than indexed, so a
@@ -161,7 +161,7 @@ namespace CyvaTra
             byte rslt = LantarioODE_LIBCore(engine, ArResult, out ArResultSize,out l_nCountEq, parameters[1], l_nBeginArg, l_nStepArg,
                   parameters.Count > 4 ? parameters[4] : null, parameters.Count > 5 ? parameters[5] : null,
                 parameters.Count > 6 ? parameters[6] : null, parameters.Count > 7 ? parameters[7] : null, parameters.Count > 8 ? parameters[8] : null, parameters.Count > 9 ? parameters[9] : null,
-                (byte)(l_bShowExtremum ? 1 : 0), lrow, lcol, error_buffer);
+                (byte)(l_bShowExtremum ? 1 : 0), rows, cols, error_buffer);
             // On failure the engine is destroyed before the buffered message is returned; every
             // return after creation must release it the same way.
             if (rslt == 0)
@@ -177,9 +177,9 @@ namespace CyvaTra
             // If the output width matches that length, labels run across row 0 and equations down
             // the rows; if the height matches, the layout is transposed. When neither matches,
             // both multipliers stay 0 and every write lands on cell [0,0].
-            if (lcol == nCountRowsCols)
+            if (cols == nCountRowsCols)
                 l_nMultRow = 1;
-            else if (lrow == nCountRowsCols)
+            else if (rows == nCountRowsCols)
                 l_nMultCol = 1;
             cellArray[0, 0] = " ";
             double l_snaValue;

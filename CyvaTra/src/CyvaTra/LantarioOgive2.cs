@@ -124,8 +124,8 @@ namespace CyvaTra
             // sampling calls in place of the raw values.
             IntPtr ptrOgiveCache = MakeOgiveCache(Values, Values_length);
 
-            int whatIs = 1, noi=1;
-            int param_count = Utils.GetOutputCellsCount(out whatIs, out noi, ref context);
+            int rows = 1, cols=1;
+            int param_count = Utils.GetOutputCellsCount(out rows, out cols, ref context);
 
             byte retVoid;
 
@@ -173,12 +173,12 @@ namespace CyvaTra
             // arrResult.
             if (retVoid == 0) return (ParameterValue)Utils.ReturnErrorStr(ref error_buffer);
             
-            CellValue[,] retValue = new CellValue[whatIs, noi];
+            CellValue[,] retValue = new CellValue[rows, cols];
 
             int ind = 0;
 
-            for (int i = 0; i < whatIs; ++i)
-                for (int j = 0; j < noi; ++j)
+            for (int i = 0; i < rows; ++i)
+                for (int j = 0; j < cols; ++j)
                     retValue[i,j] = Utils.return_distrib_value(arrResult[ind++]);
 
             return (ParameterValue)retValue;

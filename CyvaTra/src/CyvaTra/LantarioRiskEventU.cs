@@ -108,11 +108,11 @@ namespace CyvaTra
 
             }
 
-            Int32 dims_numb = 1;
-            Int32 firstdim = 1;
+            Int32 rows = 1;
+            Int32 cols = 1;
             // Gives the size of the calling range; rows times columns must equal outputCellsCount,
             // since the fill loop below reads that many values.
-            Int32 outputCellsCount = Utils.GetOutputCellsCount(out dims_numb, out firstdim, ref context);
+            Int32 outputCellsCount = Utils.GetOutputCellsCount(out rows, out cols, ref context);
 
             // U is sent by pointer as a one-element array.
             Double[] _U = new Double[1] { U }; Byte res = 0;
@@ -166,11 +166,11 @@ namespace CyvaTra
                 }
                 // Filled row by row: with 2 rows and 3 columns, value[0..2] go to row 0 and
                 // value[3..5] to row 1.
-                CellValue[,] res_array = new CellValue[dims_numb, firstdim];
+                CellValue[,] res_array = new CellValue[rows, cols];
                 int cell_index = 0;
-                for (int irow = 0; irow < dims_numb; irow++)
+                for (int irow = 0; irow < rows; irow++)
                 {
-                    for (int icol = 0; icol < firstdim; icol++)
+                    for (int icol = 0; icol < cols; icol++)
                         res_array[irow, icol] = Utils.return_distrib_value(value[cell_index++]);
                 }
                 return res_array;

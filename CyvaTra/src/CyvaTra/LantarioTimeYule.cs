@@ -65,15 +65,15 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             // Get size of output range
-            int row = 1;
-            int col = 1;
-            int vector_out = Utils.GetOutputCellsCount(out row, out col, ref context);
+            int rows = 1;
+            int cols = 1;
+            int vector_out = Utils.GetOutputCellsCount(out rows, out cols, ref context);
 
             // Set orientation of function over output array
             string resulto = "";
-            // Parameter index 4 may reshape row and col; on false, resulto already holds the text
+            // Parameter index 4 may reshape rows and cols; on false, resulto already holds the text
             // to return.
-            if (!Utils.ApplyForecastPeriods(parameters, 4, ref row, ref col, ref resulto))
+            if (!Utils.ApplyForecastPeriods(parameters, 4, ref rows, ref cols, ref resulto))
                 return resulto;
 
             int idelta_col = 0;
@@ -81,14 +81,14 @@ namespace CyvaTra
             int isize;
             // A square or taller range is filled down the first column, a wider one across the
             // first row; only one delta is 1, so the walk stays on one line.
-            if (row >= col)
+            if (rows >= cols)
             {
-                isize = row;
+                isize = rows;
                 idelta_row = 1;
             }
             else
             {
-                isize = col;
+                isize = cols;
                 idelta_col = 1;
             }
 
@@ -123,7 +123,7 @@ namespace CyvaTra
                 return Utils.ReturnErrorStr(ref error_buffer);
 
             // Write to cell
-            CellValue[,] returned_val = new CellValue[row, col];
+            CellValue[,] returned_val = new CellValue[rows, cols];
             int cur_row = 0;
             int cur_col = 0;
             for (int i = 0; i < isize; ++i)

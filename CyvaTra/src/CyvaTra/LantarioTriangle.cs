@@ -139,10 +139,10 @@ namespace CyvaTra
             }
 
             //is there an array caller?
-            Int32 rNo = 1, rCo = 1;
-            // Size is rNo * rCo when called from a range, for example 3 rows by 2 columns gives 6,
+            Int32 rows = 1, cols = 1;
+            // Size is rows * cols when called from a range, for example 3 rows by 2 columns gives 6,
             // and 1 for a single cell.
-            Int32 Size = Utils.GetOutputCellsCount(out rNo, out rCo, ref context);
+            Int32 Size = Utils.GetOutputCellsCount(out rows, out cols, ref context);
 
             //single value call
             byte rc_bool = 0;
@@ -195,13 +195,13 @@ namespace CyvaTra
                 }
                 else
                 {
-                    var arr = new CellValue[rNo, rCo];
+                    var arr = new CellValue[rows, cols];
                     Int32 count = 0;
                     // The flat results fill the range row by row: for 2 columns, tt[0] and tt[1]
                     // form row 0 and tt[2] starts row 1.
-                    for (var rr = 0; rr < rNo; rr++)
+                    for (var rr = 0; rr < rows; rr++)
                     {
-                        for (var cc = 0; cc < rCo; cc++)
+                        for (var cc = 0; cc < cols; cc++)
                         {
                             arr[rr, cc] = Utils.return_distrib_value(tt[count++]);
                         }

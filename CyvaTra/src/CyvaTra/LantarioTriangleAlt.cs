@@ -144,9 +144,9 @@ namespace CyvaTra
             }
 
             //is there an array caller?
-            Int32 rNo = 1, rCo = 1;
+            Int32 rows = 1, cols = 1;
             // For a range of 4 rows and 1 column, Size is 4; a single cell gives 1.
-            Int32 Size = Utils.GetOutputCellsCount(out rNo, out rCo, ref context);
+            Int32 Size = Utils.GetOutputCellsCount(out rows, out cols, ref context);
 
             //single value call
             byte rc_bool = 0;
@@ -198,13 +198,13 @@ namespace CyvaTra
                 }
                 else
                 {
-                    var arr = new CellValue[rNo, rCo];
+                    var arr = new CellValue[rows, cols];
                     Int32 count = 0;
                     // Row-major fill: the flat index count moves across each row before going to
                     // the next.
-                    for (var rr = 0; rr < rNo; rr++)
+                    for (var rr = 0; rr < rows; rr++)
                     {
-                        for (var cc = 0; cc < rCo; cc++)
+                        for (var cc = 0; cc < cols; cc++)
                         {
                             arr[rr, cc] = Utils.return_distrib_value(tt[count++]);
                         }

@@ -150,9 +150,9 @@ namespace CyvaTra
             }
 
             //is there an array caller?
-            Int32 rNo = 1, rCo = 1;
+            Int32 rows = 1, cols = 1;
             // For a range of 2 rows by 5 columns, Size is 10.
-            Int32 Size = Utils.GetOutputCellsCount(out rNo, out rCo, ref context);
+            Int32 Size = Utils.GetOutputCellsCount(out rows, out cols, ref context);
 
             //single value call
             byte rc_bool = 0;
@@ -204,13 +204,13 @@ namespace CyvaTra
                 }
                 else
                 {
-                    var arr = new CellValue[rNo, rCo];
+                    var arr = new CellValue[rows, cols];
                     Int32 count = 0;
-                    // Fills row by row, so tt[count] for row rr and column cc equals tt[rr * rCo +
+                    // Fills row by row, so tt[count] for row rr and column cc equals tt[rr * cols +
                     // cc].
-                    for (var rr = 0; rr < rNo; rr++)
+                    for (var rr = 0; rr < rows; rr++)
                     {
-                        for (var cc = 0; cc < rCo; cc++)
+                        for (var cc = 0; cc < cols; cc++)
                         {
                             arr[rr, cc] = Utils.return_distrib_value(tt[count++]);
                         }

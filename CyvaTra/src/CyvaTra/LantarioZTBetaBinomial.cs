@@ -181,11 +181,11 @@ namespace CyvaTra {
             }
 
             // check if output range is horizontal or vertical array or a single cell (horizontal arrays preferred)
-            int a = 1;
-            int b = 1;
-            // a and b receive the output range's row and column counts. For a 2 by 3 range,
+            int rows = 1;
+            int cols = 1;
+            // rows and cols receive the output range's row and column counts. For a 2 by 3 range,
             // outputCount is 6.
-            int outputCount = Utils.GetOutputCellsCount(out a, out b, ref context);
+            int outputCount = Utils.GetOutputCellsCount(out rows, out cols, ref context);
 
             // COMPUTING
             byte resultCode = 0;
@@ -234,13 +234,13 @@ namespace CyvaTra {
             if (resultCode == 0) {
                 return Utils.ReturnErrorStr(ref error_buffer);
             } else {
-                CellValue[,] arrRes = new CellValue[a, b];
+                CellValue[,] arrRes = new CellValue[rows, cols];
                 int icount = 0;
 
-                // Fills row-major: resArr[0..b-1] goes to row 0, and so on, so a times b must
+                // Fills row-major: resArr[0..cols-1] goes to row 0, and so on, so rows times cols must
                 // equal outputCount.
-                for (int irow = 0; irow < a; irow++) {
-                    for (int icol = 0; icol < b; icol++)
+                for (int irow = 0; irow < rows; irow++) {
+                    for (int icol = 0; icol < cols; icol++)
                         arrRes[irow, icol] = Utils.return_distrib_value(resArr[icount++]);
                 }
 

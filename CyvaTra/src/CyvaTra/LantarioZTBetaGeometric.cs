@@ -166,10 +166,10 @@ namespace CyvaTra {
             }
 
             // check if output range is horizontal or vertical array or a single cell (horizontal arrays preferred)
-            int a = 1;
-            int b = 1;
-            // For a 1 by 4 output range, a=1, b=4 and outputCount is 4.
-            int outputCount = Utils.GetOutputCellsCount(out a, out b, ref context);
+            int rows = 1;
+            int cols = 1;
+            // For a 1 by 4 output range, rows=1, cols=4 and outputCount is 4.
+            int outputCount = Utils.GetOutputCellsCount(out rows, out cols, ref context);
 
             // COMPUTING
             byte resultCode = 0;
@@ -216,12 +216,12 @@ namespace CyvaTra {
             if (resultCode == 0) {
                 return Utils.ReturnErrorStr(ref error_buffer);
             } else {
-                CellValue[,] arrRes = new CellValue[a, b];
+                CellValue[,] arrRes = new CellValue[rows, cols];
                 int icount = 0;
 
-                // Row-major copy: index irow*b+icol, which relies on a*b == outputCount.
-                for (int irow = 0; irow < a; irow++) {
-                    for (int icol = 0; icol < b; icol++)
+                // Row-major copy: index irow*cols+icol, which relies on rows*cols == outputCount.
+                for (int irow = 0; irow < rows; irow++) {
+                    for (int icol = 0; icol < cols; icol++)
                         arrRes[irow, icol] = Utils.return_distrib_value(resArr[icount++]);
                 }
 

@@ -172,10 +172,10 @@ namespace CyvaTra {
             }
 
             // check if output range is horizontal or vertical array or a single cell (horizontal arrays preferred)
-            int a = 1;
-            int b = 1;
-            // For a 3 by 1 output range, a=3, b=1 and outputCount is 3.
-            int outputCount = Utils.GetOutputCellsCount(out a, out b, ref context);
+            int rows = 1;
+            int cols = 1;
+            // For a 3 by 1 output range, rows=3, cols=1 and outputCount is 3.
+            int outputCount = Utils.GetOutputCellsCount(out rows, out cols, ref context);
 
             // COMPUTING
             byte resultCode = 0;
@@ -222,12 +222,12 @@ namespace CyvaTra {
             if (resultCode == 0) {
                 return Utils.ReturnErrorStr(ref error_buffer);
             } else {
-                CellValue[,] arrRes = new CellValue[a, b];
+                CellValue[,] arrRes = new CellValue[rows, cols];
                 int icount = 0;
 
-                // Row-major fill. A mismatch between a*b and outputCount would misindex resArr.
-                for (int irow = 0; irow < a; irow++) {
-                    for (int icol = 0; icol < b; icol++)
+                // Row-major fill. A mismatch between rows*cols and outputCount would misindex resArr.
+                for (int irow = 0; irow < rows; irow++) {
+                    for (int icol = 0; icol < cols; icol++)
                         arrRes[irow, icol] = Utils.return_distrib_value(resArr[icount++]);
                 }
 
