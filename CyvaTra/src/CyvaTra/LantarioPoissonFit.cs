@@ -83,12 +83,12 @@ namespace CyvaTra
         }
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
-            string strOutputCallFormula;
+            string strRef;
             int n_out_rows = 0;
             int n_out_cols = 0;
             // The size of the calling range fixes how many results are requested; for example, a 1
             // x 4 range asks the core for 4 values.
-            int output_cells_count = Utils.GetOutputCellsCount(out strOutputCallFormula, out n_out_rows,out n_out_cols, ref context);
+            int output_cells_count = Utils.GetOutputCellsCount(out strRef, out n_out_rows,out n_out_cols, ref context);
 
             double[] data;
             int data_len;
