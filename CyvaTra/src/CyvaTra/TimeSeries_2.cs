@@ -63,8 +63,8 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             string cell_add;
-            int ret_col = 0, ret_row = 0;
-            int output_count = Utils.GetOutputCellsCount(out cell_add, out ret_row, out ret_col, ref context);
+            int cols = 0, rows = 0;
+            int output_count = Utils.GetOutputCellsCount(out cell_add, out rows, out cols, ref context);
             // The result is one formula text, so only a single output cell is accepted.
             if (output_count != 1)
                 return "Error: Please select single cell";
@@ -215,8 +215,8 @@ namespace CyvaTra
         ParameterValue IFunction.Evaluate(IList<ParameterValue> parameters, EvaluationContext context)
         {
             string cell_add;
-            int ret_col = 0, ret_row = 0;
-            int output_count = Utils.GetOutputCellsCount(out cell_add, out ret_row, out ret_col, ref context);
+            int cols = 0, rows = 0;
+            int output_count = Utils.GetOutputCellsCount(out cell_add, out rows, out cols, ref context);
             if (output_count != 1)
                 return "Error: Please select single cell";
 
