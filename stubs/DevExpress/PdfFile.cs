@@ -19,6 +19,7 @@ namespace DevExpress.Spreadsheet
                 pages.Add(lines.Skip(i).Take(LinesPerPage).ToList());
 
             // Objects: 1 catalog, 2 page tree, 3 font, then a page and its content stream for each page.
+            Encoding ansi = Encoding.GetEncoding(1252);
             List<string> objects = new List<string>();
             objects.Add("<< /Type /Catalog /Pages 2 0 R >>");
             objects.Add("<< /Type /Pages /Kids [" + string.Join(" ", pages.Select((p, i) => (4 + 2 * i) + " 0 R")) + "] /Count " + pages.Count + " >>");
@@ -29,10 +30,9 @@ namespace DevExpress.Spreadsheet
                 foreach (string line in pages[i]) content.Append('(').Append(Escape(line)).Append(") '\n");
                 content.Append("ET");
                 objects.Add("<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 3 0 R >> >> /Contents " + (5 + 2 * i) + " 0 R >>");
-                objects.Add("<< /Length " + Encoding.GetEncoding(1252).GetByteCount(content.ToString()) + " >>\nstream\n" + content + "\nendstream");
+                objects.Add("<< /Length " + ansi.GetByteCount(content.ToString()) + " >>\nstream\n" + content + "\nendstream");
             }
 
-            Encoding ansi = Encoding.GetEncoding(1252);
             using (MemoryStream pdf = new MemoryStream())
             {
                 List<long> offsets = new List<long>();
