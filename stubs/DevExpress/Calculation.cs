@@ -72,15 +72,22 @@ namespace DevExpress.Spreadsheet
             return values[r, c] ?? CellValue.Empty;
         }
 
-        /// <summary>Evaluates an expression for a cell; relative references move by rowShift and columnShift (a conditional format's rule).</summary>
-        internal static ParameterValue EvaluateExpression(string expression, WorksheetImpl sheet, int row, int column, int rowShift = 0, int columnShift = 0)
+        /// <summary>Evaluates an expression for a cell.</summary>
+        internal static ParameterValue EvaluateExpression(string expression, WorksheetImpl sheet, int row, int column)
+        {
+            return ToParameterValue(EvaluateExpressionResult(expression, sheet, row, column, 0, 0));
+        }
+
+        /// <summary>
+        /// An expression's result for a cell (a range, an array or a value); relative references move by rowShift and
+        /// columnShift (a conditional format's rule).
+        /// </summary>
+        internal static object EvaluateExpressionResult(string expression, WorksheetImpl sheet, int row, int column, int rowShift, int columnShift)
         {
             string text = expression == null ? string.Empty : expression.Trim();
             if (text.StartsWith("=")) text = text.Substring(1);
-            object result;
-            try { result = Evaluate(text, sheet, row, column, rowShift, columnShift); }
-            catch (Exception) { result = CellValue.Error("#VALUE!"); }
-            return ToParameterValue(result);
+            try { return Evaluate(text, sheet, row, column, rowShift, columnShift); }
+            catch (Exception) { return CellValue.Error("#VALUE!"); }
         }
 
         /// <summary>What a typed entry means: a number, a boolean, text, or nothing.</summary>
@@ -147,7 +154,7 @@ namespace DevExpress.Spreadsheet
             return new ParameterValue(value as CellValue ?? CellValue.Empty);
         }
 
-        internal static object FromParameterValue(ParameterValue value)
+        private static object FromParameterValue(ParameterValue value)
         {
             if (value == null) return CellValue.Error("#VALUE!");
             if (value.IsRange) return RangeImpl.From(value.RangeValue) ?? (object)CellValue.Error("#REF!");

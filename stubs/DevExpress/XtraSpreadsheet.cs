@@ -308,8 +308,8 @@ namespace DevExpress.XtraSpreadsheet
                 RangeImpl range = RangeImpl.From(rule.Range);
                 if (range == null || !range.Contains(e.RowIndex, e.ColumnIndex)) continue;
                 // A range or array result counts by its first cell (a report's "=D18:G18=1" on D18:G18).
-                CellValue result = Calculation.ToCellValue(Calculation.FromParameterValue(Calculation.EvaluateExpression(rule.Expression,
-                    sheet, e.RowIndex, e.ColumnIndex, e.RowIndex - range.Top, e.ColumnIndex - range.Left)));
+                CellValue result = Calculation.ToCellValue(Calculation.EvaluateExpressionResult(rule.Expression,
+                    sheet, e.RowIndex, e.ColumnIndex, e.RowIndex - range.Top, e.ColumnIndex - range.Left));
                 if (!result.IsBoolean || !result.BooleanValue) continue;
                 if (!rule.Formatting.Fill.BackgroundColor.IsEmpty) e.CellStyle.BackColor = rule.Formatting.Fill.BackgroundColor;
                 e.CellStyle.ForeColor = rule.Formatting.Font.Color;
