@@ -304,14 +304,6 @@ unsigned char CYVATRA_ReadStatisticsRangeOptions(void *StatisticsRanges, int Ind
     return 1;
 }
 
-static FILE *fopen_w(const uint16_t *FilePath, const char *mode)
-{
-    char *p = wtoutf8(FilePath);
-    FILE *f = p ? fopen(p, mode) : NULL;
-    free(p);
-    return f;
-}
-
 unsigned char CYVATRA_SaveStatisticsRangesArray_To_File(void *StatisticsRanges, uint16_t *FilePath)
 {
     static const uint16_t tab = '\t', nl = '\n';

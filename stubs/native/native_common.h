@@ -348,13 +348,20 @@ static int decode_to_named_file(const uint16_t *data, const uint16_t *OutputFile
 int CYVATRA_DecodeBase64_To_TempFile_A(uint16_t *data, uint16_t *OutputFileName) { return decode_to_named_file(data, OutputFileName); }
 int CYVATRA_DecodeBase64_To_TempFile_W(uint16_t *data, uint16_t *OutputFileName) { return decode_to_named_file(data, OutputFileName); }
 
+/* Opens the file at a UTF-16 path. */
+static FILE *fopen_w(const uint16_t *FilePath, const char *mode)
+{
+    char *p = wtoutf8(FilePath);
+    FILE *f = p ? fopen(p, mode) : NULL;
+    free(p);
+    return f;
+}
+
 /* Reads the file and returns its base64 text as a library string (NULL when it can't be read). */
 static void *encode_file(const uint16_t *FilePath)
 {
-    char *p = wtoutf8(FilePath);
-    FILE *f = p ? fopen(p, "rb") : NULL;
+    FILE *f = fopen_w(FilePath, "rb");
     unsigned char *d = NULL; size_t n = 0, cap = 0, i, o = 0; uint16_t *r;
-    free(p);
     if (!f) return NULL;
     for (;;) {
         size_t got;
