@@ -98,7 +98,7 @@ public class LantarioCauchyU : ICustomFunction
         }
         int rportCols = 1, rportRows = 1;
         // The size of the caller's output range. A single cell gives 1, and a 3x2 range gives 6.
-        int retCount = Utils.GetOutputCellsCount(out rportCols, out rportRows, ref context);
+        int retCount = Utils.GetOutputCellsCount(out rportRows, out rportCols, ref context);
         byte ret = 0;
         if (retCount == 1)
         {

@@ -86,7 +86,7 @@ public class LantarioChiSqU : ICustomFunction
         }
         int rportCols = 1, rportRows = 1;
         // The number of cells to fill, which is rows times columns of the output range.
-        int retCount = Utils.GetOutputCellsCount(out rportCols, out rportRows, ref context);
+        int retCount = Utils.GetOutputCellsCount(out rportRows, out rportCols, ref context);
         byte ret = 0;
         if (retCount == 1)
         {

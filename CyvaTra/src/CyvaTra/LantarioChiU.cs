@@ -85,7 +85,7 @@ public class LantarioChiU : ICustomFunction
         }
         int rportCols = 1, rportRows = 1;
         // The output cell count, for example 6 for a 2x3 range.
-        int retCount = Utils.GetOutputCellsCount(out rportCols, out rportRows, ref context);
+        int retCount = Utils.GetOutputCellsCount(out rportRows, out rportCols, ref context);
         byte ret = 0;
         if (retCount == 1)
         {

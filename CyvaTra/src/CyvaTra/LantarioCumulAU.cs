@@ -108,7 +108,7 @@ public class LantarioCumulAU : ICustomFunction
 
         int rportCols = 1, rportRows = 1;
         // The cells to fill, which is rows times columns of the output range.
-        int retCount = Utils.GetOutputCellsCount(out rportCols, out rportRows, ref context);
+        int retCount = Utils.GetOutputCellsCount(out rportRows, out rportCols, ref context);
         byte ret = 0;
         if (retCount == 1)
         {

@@ -151,7 +151,7 @@ namespace CyvaTra
                rows_count = 1;
             // The number of cells the formula occupies decides between a single value and a filled
             // range. For example, a 3x2 range gives 6.
-            int output_cells_count = Utils.GetOutputCellsCount(out columns_count, out rows_count, ref context);
+            int output_cells_count = Utils.GetOutputCellsCount(out rows_count, out columns_count, ref context);
             byte rc = 0;
 
             if (output_cells_count == 1)

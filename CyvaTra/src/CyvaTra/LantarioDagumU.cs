@@ -128,7 +128,7 @@ namespace CyvaTra
                rows_count = 1;
             // The size of the occupied range picks the path: 1 cell returns a scalar, more cells
             // fill an array.
-            int output_cells_count = Utils.GetOutputCellsCount(out columns_count, out rows_count, ref context);
+            int output_cells_count = Utils.GetOutputCellsCount(out rows_count, out columns_count, ref context);
             byte rc = 0;
 
             if (output_cells_count == 1)

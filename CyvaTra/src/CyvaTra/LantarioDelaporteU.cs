@@ -129,7 +129,7 @@ namespace CyvaTra
                rows_count = 1;
             // A single occupied cell returns a scalar, and a larger range is filled in one array
             // call.
-            int output_cells_count = Utils.GetOutputCellsCount(out columns_count, out rows_count, ref context);
+            int output_cells_count = Utils.GetOutputCellsCount(out rows_count, out columns_count, ref context);
             byte rc = 0;
 
             if (output_cells_count == 1)

@@ -135,7 +135,7 @@ namespace CyvaTra
 
             int columns_count = 1,
                rows_count = 1;
-            int output_cells_count = Utils.GetOutputCellsCount(out columns_count, out rows_count, ref context);
+            int output_cells_count = Utils.GetOutputCellsCount(out rows_count, out columns_count, ref context);
             byte rc = 0;
 
             double ResVal = -1;
