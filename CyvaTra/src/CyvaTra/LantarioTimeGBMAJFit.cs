@@ -120,14 +120,14 @@ namespace CyvaTra
             if (rows >= columns)
             {
                 cells = rows;
-                column_multiplyer = 1;
-                // there is no need to set row_multiplyer = 0;
+                row_multiplyer = 1;
+                // there is no need to set column_multiplyer = 0;
             }
             else
             {
                 cells = columns;
-                row_multiplyer = 1;
-                // there is no need to set column_multiplyer = 0;
+                column_multiplyer = 1;
+                // there is no need to set row_multiplyer = 0;
             }
             // OK, now adjust according to what size we actually got 
             double[] data;
