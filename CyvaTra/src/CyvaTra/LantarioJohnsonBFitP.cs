@@ -43,6 +43,7 @@ namespace CyvaTra
             double[] rc,
             int rc_len,
             double[] data, int data_len,
+            double Min, double Max,
             int[] uncertainty,
             double cMin = 1e100,
             double cMax = 1e100,
@@ -124,10 +125,17 @@ namespace CyvaTra
                         return "Error: Uncertainty must boolean";
                 }
 
+                // Min and Max: FITPARAM_INFINITY, when not given, leaves the bound to be estimated.
+                double Min = Utils.FITPARAM_INFINITY, Max = Utils.FITPARAM_INFINITY;
+                if (parameters.Count > 2 && !Utils.GetDefaultArgDouble(parameters[2], ref Min))
+                    return "Error: Min is invalid";
+                if (parameters.Count > 3 && !Utils.GetDefaultArgDouble(parameters[3], ref Max))
+                    return "Error: Max is invalid";
+
                 double[] rc_output = new double[rc_len];
                 // Uncertainty is sent as a one-element int array, 1 or 0; shift, start values and
                 // caching use defaults.
-                if (LantarioJohnsonBFitP_Core(rc_output, rc_len, data, data_len, new int[] { Uncertainty ? 1 : 0 }, cMin, cMax, null,
+                if (LantarioJohnsonBFitP_Core(rc_output, rc_len, data, data_len, Min, Max, new int[] { Uncertainty ? 1 : 0 }, cMin, cMax, null,
                                     null, null, 0) != 1)
                 {
                     return Utils.GetFitCoreError();
