@@ -424,6 +424,11 @@ namespace XLReaderLib.Cluster_optimization
                 var sheets = workbookPart.Workbook.Sheets.Cast<Sheet>().ToList();
                 var worksheetNames = sheets.Select(s => s.Name.Value).ToList();
 
+                // Worksheet parts load on first use from the one package, which is not safe across
+                // threads: load them here, one after another, before the parallel pass reads them.
+                foreach (var sheet in sheets)
+                    _ = (workbookPart.GetPartById(sheet.Id) as WorksheetPart)?.Worksheet;
+
                 Parallel.For(0, sheets.Count, sheetIndex =>
                 {
                     var sheet = sheets[sheetIndex];
@@ -678,6 +683,11 @@ namespace XLReaderLib.Cluster_optimization
                 var sheets = workbookPart.Workbook.Sheets.Cast<Sheet>().ToList();
 
                 var worksheetNames = sheets.Select(s => s.Name.Value).ToList();
+
+                // Worksheet parts load on first use from the one package, which is not safe across
+                // threads: load them here, one after another, before the parallel pass reads them.
+                foreach (var sheet in sheets)
+                    _ = (workbookPart.GetPartById(sheet.Id) as WorksheetPart)?.Worksheet;
 
                 Parallel.For(0, sheets.Count, sheetIndex =>
                 {
