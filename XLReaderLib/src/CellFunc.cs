@@ -43,10 +43,6 @@ namespace XLReaderLib
             PrecedentRefs = new List<string>();
             PrecedentInds = new List<int>();
             PrecedentRefsLocations = new List<TRect>();
-
-            // The locations list starts with one default entry, so it can hold one more item than
-            // the refs list.
-            PrecedentRefsLocations.Add(new TRect());
         }
 
         public static String ShortRefA1(int colIndex, int rowIndex)
@@ -94,8 +90,8 @@ namespace XLReaderLib
         {
             StringBuilder sb = new StringBuilder();
 
-            // This walks the locations list, so the extra default entry produces a link that
-            // LinkLocationToRef returns empty.
+            // This walks the locations list; a location past the end of the refs list gives an
+            // empty link.
             for (int i = 0; i < PrecedentRefsLocations.Count; i++)
             {
                 sb.Append("<link>" + LinkLocationToRef(i, ref sheetIndexToName) + "</link>");
