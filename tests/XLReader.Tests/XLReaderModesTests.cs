@@ -188,6 +188,7 @@ namespace XLReader.Tests
         public void SharedFormula_KeepsFunctionNamesAndTextsWithDigits()
         {
             Assert.Equal("LOG10(A3)&\"AB12\"", DependenciesOptimization.AdaptFormula("LOG10(A1)&\"AB12\"", "B1", "B3"));
+            Assert.Equal("_xll.LantarioSimMean('Q1 Data'!A3)", DependenciesOptimization.AdaptFormula("_xll.LantarioSimMean('Q1 Data'!A1)", "B1", "B3"));
         }
     }
 }

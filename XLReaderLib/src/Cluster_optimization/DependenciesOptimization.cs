@@ -136,10 +136,11 @@ namespace XLReaderLib.Cluster_optimization
             int rowOffset = targetRef.Row - originalRef.Row;
             int colOffset = targetRef.Column - originalRef.Column;
             // The pattern only sees uppercase columns of 1 to 3 letters followed by a 1 to 7 digit
-            // row, so lowercase text and whole-row or whole-column references are left unchanged.
-            return Regex.Replace(formula, @"""[^""]*""|(?<![A-Za-z0-9_])\$?[A-Z]{1,3}\$?[0-9]{1,7}(?![A-Za-z0-9_(])", match =>
+            // row, so lowercase text and whole-row or whole-column references are left unchanged;
+            // texts and quoted sheet names ('Q1 Data'!A1) are kept as they are.
+            return Regex.Replace(formula, @"""[^""]*""|'(?:[^']|'')*'|(?<![A-Za-z0-9_])\$?[A-Z]{1,3}\$?[0-9]{1,7}(?![A-Za-z0-9_(])", match =>
             {
-                if (match.Value.StartsWith("\""))
+                if (match.Value.StartsWith("\"") || match.Value.StartsWith("'"))
                     return match.Value;
                 var displayRef = CellReferenceHelper.Parse(match.Value);
 
