@@ -11,12 +11,13 @@ namespace CyvaTra
     {
         /// <summary>
         /// A single value or a range or array of one row or one column. A block of several rows and
-        /// columns, or a cell that isn't a number, returns false.
+        /// columns, or a cell that isn't a number, returns false. With MarkMissingCells empty cells
+        /// become NaN, else 0.
         /// </summary>
-        public static bool InitSingleDimArray(ParameterValue xlArg, out double[] csArray, out int count)
+        public static bool InitSingleDimArray(ParameterValue xlArg, out double[] csArray, out int count, bool MarkMissingCells = false)
         {
             int rows, cols;
-            if (!InitArray(xlArg, out csArray, out count, out rows, out cols, false))
+            if (!InitArray(xlArg, out csArray, out count, out rows, out cols, MarkMissingCells))
                 return false;
             return rows == 1 || cols == 1;
         }

@@ -93,7 +93,7 @@ namespace CyvaTra
 
             double[] data;
             int data_len;
-            if (!CDigitsArray.InitSingleDimArray(parameters[0], out data, out data_len))  return Utils.ReturnErrorStr("Error: data must be a valid array!");
+            if (!CDigitsArray.InitSingleDimArray(parameters[0], out data, out data_len, true))  return Utils.ReturnErrorStr("Error: data must be a valid array!");
 
             double[] TimeStamp = null;
             if (parameters.Count > 1)
@@ -101,7 +101,7 @@ namespace CyvaTra
                 if (!Utils.param_is_missing(parameters[1]))
                 {
                     int TimeStamp_len;
-                    if (!CDigitsArray.InitSingleDimArray(parameters[1], out TimeStamp, out TimeStamp_len)) return Utils.ReturnErrorStr("Error: data must be a valid array!");
+                    if (!CDigitsArray.InitSingleDimArray(parameters[1], out TimeStamp, out TimeStamp_len, true)) return Utils.ReturnErrorStr("Error: data must be a valid array!");
 
                     // Timestamps are paired with data by index, so the two arrays must have the
                     // same length.

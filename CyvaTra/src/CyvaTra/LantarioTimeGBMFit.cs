@@ -145,7 +145,7 @@ namespace CyvaTra
             // OK, now adjust according to what size we actually got 
             double[] data;
             int data_count;
-            if (!CDigitsArray.InitSingleDimArray(parameters[0], out data, out data_count))
+            if (!CDigitsArray.InitSingleDimArray(parameters[0], out data, out data_count, true))
             {
                 return Utils.ReturnErrorStr("Error: data must be a valid array!");
             }
@@ -158,7 +158,7 @@ namespace CyvaTra
                 {
 
                     int pastTSCnt;
-                    if (!CDigitsArray.InitSingleDimArray(parameters[1], out PastTimeStamps, out pastTSCnt))
+                    if (!CDigitsArray.InitSingleDimArray(parameters[1], out PastTimeStamps, out pastTSCnt, true))
                     {
                         return Utils.ReturnErrorStr("Error: data must be a valid array!");
                     }

@@ -68,14 +68,14 @@ namespace CyvaTra
 
             double[] data;
             int dataLen;
-            if (!CDigitsArray.InitSingleDimArray(parameters[0], out data, out dataLen))
+            if (!CDigitsArray.InitSingleDimArray(parameters[0], out data, out dataLen, true))
                 return Utils.ReturnErrorStr("Error: data must be a valid array!");
 
             double[] pastTimeStamps = null;
             if (parameters.Count > 1 && !Utils.param_is_missing(parameters[1]))
             {
                 int pastLen;
-                if (!CDigitsArray.InitSingleDimArray(parameters[1], out pastTimeStamps, out pastLen))
+                if (!CDigitsArray.InitSingleDimArray(parameters[1], out pastTimeStamps, out pastLen, true))
                     return Utils.ReturnErrorStr("Error: data must be a valid array!");
                 if (pastLen != dataLen)
                     return "Error: {Past Time Stamps} array size must be equal to {Data} array size";
