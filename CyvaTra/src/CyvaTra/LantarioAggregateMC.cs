@@ -83,10 +83,12 @@ namespace CyvaTra
         {
             // here we could have fixed or stochastic frequency
             string sFreqDistr = "";
-            // NaN marks a stochastic frequency; a numeric first argument is passed as a fixed
-            // count with an empty expression.
+            // NaN marks a stochastic frequency; a numeric first argument, or a cell holding a
+            // number, is passed as a fixed count with an empty expression.
             double dbFreqOrValue = double.NaN;
-            if (!parameters[0].IsNumeric)
+            if (parameters[0].IsRange && parameters[0].RangeValue.Value.IsNumeric)
+                dbFreqOrValue = parameters[0].RangeValue.Value.NumericValue;
+            else if (!parameters[0].IsNumeric)
             {
                 if (!Utils.GetDistributionExpressionOnly(parameters[0], out sFreqDistr))
                     return "Error: Frequency Distribution is not valid";
