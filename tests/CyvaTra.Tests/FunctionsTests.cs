@@ -215,6 +215,24 @@ namespace CyvaTra.Tests
             Assert.Equal("Error: Mu is missing", Text(ws, "A4"));
         }
 
+        // A fixed frequency may stand in a cell, as the Tranche function also takes it; blank cells at
+        // the end of a GBM fit's data range are left out, not read as zeros.
+        [Fact]
+        public void AggregateMC_TakesAFixedFrequencyFromACell_GBMFit_LeavesOutBlankCells()
+        {
+            Worksheet ws = Calculate(new[,] {
+                { "E1", "1.1" }, { "E2", "1.2" }, { "E3", "1.3" },
+                { "F1", "10" }, { "F2", "LantarioNormal(0,1)" },
+                { "A1", "=LantarioAggregateMC(F1,F2)" },
+                { "A2", "=LantarioTimeGBMFit(E1:E5)" },
+                { "A3", "=LantarioTimeGBMFit(G1:G3)" },
+            });
+
+            Assert.Contains(EngineRefusal, Text(ws, "A1"));
+            Assert.Contains(EngineRefusal, Text(ws, "A2"));
+            Assert.Equal("Error: All elements in source data array are empty", Text(ws, "A3"));
+        }
+
         // Distribution dialogs: the Lantario calls of a formula, nested ones too, with their
         // arguments split at the top level only; an edited call is written back in place.
         [Fact]
